@@ -1,0 +1,30 @@
+using UnityEngine;
+using XNode;
+
+namespace LansaLix.Ares.SharedSOs.ConversionNodes
+{
+     /// <summary>
+     /// Output allows multiple connections so one converted string can feed several nodes.
+     /// </summary>
+     [Node.NodeTint("#3300A0")]
+     public class FixToStringNode : ActionNodeBase, IActionNodeString
+     {
+          [SerializeField] [Input] private PortFix input = new PortFix();
+          [SerializeField] [Output(connectionType = ConnectionType.Multiple)] private PortString output = new PortString();
+
+          public override string GetDescription()
+          {
+               return "Converts a Fix point value into a string.";
+          }
+
+          public string GetString(string portName, ActionNodeMethodParameters methodParams)
+          {
+               // Any port other than "output" yields an empty string rather than a value.
+               if ( portName != "output" )
+                    return string.Empty;
+
+               // The text format is whatever Fix.ToString produces.
+               return GetPortFix("input", methodParams).ToString();
+          }
+     }
+}

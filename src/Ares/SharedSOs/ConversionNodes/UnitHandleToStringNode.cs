@@ -1,0 +1,30 @@
+using UnityEngine;
+using XNode;
+
+namespace LansaLix.Ares.SharedSOs.ConversionNodes
+{
+     /// <summary>
+     /// Output allows multiple connections so one converted string can feed several nodes.
+     /// </summary>
+     [Node.NodeTint("#3300A0")]
+     public class UnitHandleToStringNode : ActionNodeBase, IActionNodeString
+     {
+          [SerializeField] [Input] private PortEntityHandle input = new PortEntityHandle();
+          [SerializeField] [Output(connectionType = ConnectionType.Multiple)] private PortString output = new PortString();
+
+          public override string GetDescription()
+          {
+               return "Converts a EntityHandle into a string.";
+          }
+
+          public string GetString(string portName, ActionNodeMethodParameters methodParams)
+          {
+               // Any port other than "output" yields an empty string rather than a value.
+               if ( portName != "output" )
+                    return string.Empty;
+
+               // The text comes from EntityHandle.ToString.
+               return GetPortEntityHandle("input", methodParams).ToString();
+          }
+     }
+}

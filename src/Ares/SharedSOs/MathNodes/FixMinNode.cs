@@ -1,0 +1,36 @@
+using FixedPointy;
+using LansaLix.SharedDataLoader.UnityEngine;
+using LansaLix.SharedDataLoader.XNode;
+
+namespace LansaLix.Ares.SharedSOs.MathNodes {
+	/// <summary>
+	/// Returns the smaller of two fixed-point inputs. Each input accepts one connection, and the
+	/// output can feed many nodes.
+	/// </summary>
+	public sealed class FixMinNode : ActionNodeBase, IActionNodeFix {
+		[SerializeField]
+		[Node.Input(connectionType = Node.ConnectionType.Override)]
+		private PortFix in1 = new();
+
+		[SerializeField]
+		[Node.Input(connectionType = Node.ConnectionType.Override)]
+		private PortFix in2 = new();
+
+		[SerializeField]
+		[Node.Output(connectionType = Node.ConnectionType.Multiple)]
+		private PortFix output = new();
+
+		public override string GetDescription() => "Returns FixMath.Min(in1, in2)";
+
+		/// <summary>
+		/// The port strings must match the field names in1, in2 and output. Any unknown port gives
+		/// the default Fix.
+		/// </summary>
+		public Fix GetFix(string portName, ActionNodeMethodParameters methodParams) => 
+			portName == "output" ? 
+				FixMath.Min(
+					GetPortFix("in1", methodParams), 
+					GetPortFix("in2", methodParams)
+				) : default	;
+	}
+}
