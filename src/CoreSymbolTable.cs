@@ -60,16 +60,15 @@ namespace LansaLix
         // ACCESS  --------------------------------
         public bool TryGetValue(CoreSymbol symbolKey, out T value, T valueDefault)
         { 
-            // The default is set first, but a failed TryGetValue overwrites value with default(T),
-            // so the caller's default is not what comes back on a miss.
-            value = valueDefault;
-            return mTable != null && mTable.TryGetValue(symbolKey.value, out value);
+            return TryGetValue(symbolKey.value, out value, valueDefault);
         }
         // ACCESS  --------------------------------
         public bool TryGetValue(uint hashCode, out T value, T valueDefault)
         { 
+            if (mTable != null && mTable.TryGetValue(hashCode, out value))
+                return true;
             value = valueDefault;
-            return mTable != null && mTable.TryGetValue(hashCode, out value);
+            return false;
         }
 
         #endregion // end Add remove find

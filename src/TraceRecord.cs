@@ -56,9 +56,7 @@ namespace LansaLix
         public void Set(string name, long timeUs, long duration, string data)
         {
             Log.Assert(LogGroups.Engine, timeUs >= 0);
-            // The assert checks the field before the assignment below, so it tests the previous
-            // duration, not the argument.
-            Log.Assert(LogGroups.Engine, durationUs >= 0);
+            Log.Assert(LogGroups.Engine, duration >= 0);
 
             this.name = name;
             this.timeUs = timeUs;

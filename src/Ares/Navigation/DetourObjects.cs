@@ -7,7 +7,7 @@ namespace LansaLix.Ares.Navigation
     #region DtNavMeshParams
 
     [System.Serializable]
-    public struct DtNavMeshParams
+    public partial struct DtNavMeshParams
     {
         public unsafe fixed int orig[3];    // Origin of the tile (0,0)
         public int tileWidth;               // Grid size that will hold all the tiles
@@ -310,7 +310,7 @@ namespace LansaLix.Ares.Navigation
     #region DtTileCacheParams
 
     [System.Serializable]
-    public unsafe struct DtTileCacheParams
+    public unsafe partial struct DtTileCacheParams
     {
         public fixed int orig[3];       //!< Origin of the tile cache. [(x, y, z)]
         public int cs;                  //!< Grid size. [Unit: FP]
@@ -645,6 +645,7 @@ namespace LansaLix.Ares.Navigation
         {
             NavMeshTileSetHeader result = NavMeshTileSetHeader.Default();
             result.numTiles = base.Count;
+            result.geomBounds = geomBounds;
             return result;
         }
 

@@ -1,0 +1,19 @@
+using System;
+
+namespace LansaLix.Logging
+{
+    public enum LogType
+    {
+        Log,
+        Warning,
+        Assert,
+        Error,
+    }
+
+    [Flags]
+    public enum LogOptions
+    {
+        None = 0,
+        DontCollectWarning = 1 << 0,
+    }
+}

@@ -1,0 +1,7 @@
+namespace LansaLix
+{
+    public enum SignalExceptionType
+    {
+        None,
+    }
+}

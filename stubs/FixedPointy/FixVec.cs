@@ -1,0 +1,53 @@
+// Stand-in for the FixedPointy library's vectors, written from this project's callers.
+using System;
+
+namespace FixedPointy
+{
+    [Serializable]
+    public struct FixVec2 : IEquatable<FixVec2>
+    {
+        public static readonly FixVec2 Zero = new FixVec2(Fix.Zero, Fix.Zero);
+
+        public Fix X;
+        public Fix Y;
+
+        public FixVec2(Fix x, Fix y)
+        {
+            X = x;
+            Y = y;
+        }
+
+        public static FixVec2 operator +(FixVec2 a, FixVec2 b) => new FixVec2(a.X + b.X, a.Y + b.Y);
+        public static FixVec2 operator -(FixVec2 a, FixVec2 b) => new FixVec2(a.X - b.X, a.Y - b.Y);
+        public static bool operator ==(FixVec2 a, FixVec2 b) => a.X == b.X && a.Y == b.Y;
+        public static bool operator !=(FixVec2 a, FixVec2 b) => !(a == b);
+
+        public bool Equals(FixVec2 other) => this == other;
+        public override bool Equals(object obj) => obj is FixVec2 other && this == other;
+        public override int GetHashCode() => (X.Raw * 397) ^ Y.Raw;
+        public override string ToString() => $"({X}, {Y})";
+    }
+
+    [Serializable]
+    public struct FixVec3 : IEquatable<FixVec3>
+    {
+        public Fix X;
+        public Fix Y;
+        public Fix Z;
+
+        public FixVec3(Fix x, Fix y, Fix z)
+        {
+            X = x;
+            Y = y;
+            Z = z;
+        }
+
+        public static bool operator ==(FixVec3 a, FixVec3 b) => a.X == b.X && a.Y == b.Y && a.Z == b.Z;
+        public static bool operator !=(FixVec3 a, FixVec3 b) => !(a == b);
+
+        public bool Equals(FixVec3 other) => this == other;
+        public override bool Equals(object obj) => obj is FixVec3 other && this == other;
+        public override int GetHashCode() => (((X.Raw * 397) ^ Y.Raw) * 397) ^ Z.Raw;
+        public override string ToString() => $"({X}, {Y}, {Z})";
+    }
+}

@@ -1,0 +1,10 @@
+// Stand-in for UnityEngine (the engine is not rebuilt): the inspector attribute base.
+using System;
+
+namespace UnityEngine
+{
+    [AttributeUsage(AttributeTargets.Field, Inherited = true, AllowMultiple = false)]
+    public abstract class PropertyAttribute : Attribute
+    {
+    }
+}

@@ -1,0 +1,58 @@
+using LansaLix;
+using Xunit;
+
+namespace Ares.Tests
+{
+    public class SymbolTests
+    {
+        private enum Color { Red, Green, Blue }
+
+        [Fact]
+        public void ATableFindsAnEntryByTheSymbolBuiltFromItsName()
+        {
+            var table = new CoreSymbolTable<string>(false);
+            table.AddName("sword", "a sword");
+            table.Add(new CoreSymbol("shield"), "a shield");
+
+            Assert.True(table.TryGetValue(new CoreSymbol("sword"), out var sword, null));
+            Assert.Equal("a sword", sword);
+            Assert.True(table.TryGetValue(new CoreSymbolName("shield").value, out var shield, null));
+            Assert.Equal("a shield", shield);
+        }
+
+        [Fact]
+        public void AMissGivesTheCallersDefault()
+        {
+            var table = new CoreSymbolTable<Color>();
+            Assert.False(table.TryGetValue(new CoreSymbol("Purple"), out var color, Color.Blue));
+            Assert.Equal(Color.Blue, color);
+            Assert.True(table.TryGetValue(new CoreSymbol("Green"), out color, Color.Blue));
+            Assert.Equal(Color.Green, color);
+        }
+
+        [Fact]
+        public void SymbolsCompareByTheirCrc()
+        {
+            Assert.Equal(0xCBF43926u, new CoreSymbol("123456789").value);
+            Assert.True(new CoreSymbol("abc").Equals(new CoreSymbolName("abc")));
+            Assert.False(new CoreSymbol("abc").Equals((object)new CoreSymbolName("abc")));
+            Assert.True(new CoreSymbolName("abc").Equals("abc"));
+            Assert.Equal("abc", new CoreSymbolName("abc").ToString());
+            Assert.Equal(CoreSymbol.InvalidSymbol, new CoreSymbol().value);
+        }
+
+        [Fact]
+        public void ANameListIndexesItsSymbolsAndFallsBackToTheirNames()
+        {
+            var list = new CoreSymbolNameList();
+            list.Init(new[] { "One", "Two" });
+            int hash = list.GetSymbolHashCode(1);
+
+            Assert.Equal(1, list.FindSymbolHashCodeListIndex(hash));
+            Assert.Equal("Two", list.FindSymbolHashCodeName(hash));
+            Assert.Equal(0, list.GetSymbolHashCode(2));
+            Assert.Equal(CoreSymbolNameList.invalidIndex, list.FindSymbolHashCodeListIndex(12345));
+            Assert.Equal(new[] { "One", "Two" }, list.GetSymbolDisplayList());
+        }
+    }
+}
