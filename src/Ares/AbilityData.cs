@@ -5,7 +5,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using LansaLix;
-using Ares.ActionNodes;
+using LansaLix.Ares.SharedSOs;
 
 namespace LansaLix.Ares
 {

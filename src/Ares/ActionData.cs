@@ -4,6 +4,7 @@ using LansaLix.SharedDataLoader;
 using System.Collections.Generic;
 using LansaLix;
 using LansaLix.Ares;
+using LansaLix.Ares.SharedSOs;
 
 namespace LansaLix.Ares
 {

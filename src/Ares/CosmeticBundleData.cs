@@ -2,6 +2,7 @@ using UnityEngine;
 using FixedPointy;
 
 using UnityEngine.AddressableAssets;
+using LansaLix.Ares.SharedSOs;
 
 namespace LansaLix.Ares {
 

@@ -1,11 +1,11 @@
 using System;
 using System.Collections.Generic;
 using FixedPointy;
-using QFSW.QC;
 using LansaLix.Ares.WorldGen;
 using UnityEngine;
 using UnityEngine.AddressableAssets;
 using UnityEngine.Serialization;
+using LansaLix.Ares.SharedSOs;
 
 namespace LansaLix.Ares
 {

@@ -5,6 +5,7 @@ using LansaLix.Ares.WorldGen;
 using UnityEngine;
 using UnityEngine.AddressableAssets;
 using UnityEngine.Serialization;
+using LansaLix.Ares.SharedSOs;
 
 namespace LansaLix.Ares
 {

@@ -5,7 +5,6 @@ using System.Text;
 using Newtonsoft.Json;
 using UnityEngine;
 using UnityEngine.AddressableAssets;
-using UnityEngine.Localization.SmartFormat.PersistentVariables;
 using LansaLix;
 
 namespace LansaLix.Ares

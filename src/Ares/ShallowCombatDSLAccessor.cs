@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using FixedPointy;
 using UnityEngine;
 using UnityEngine.AddressableAssets;
+using LansaLix.Ares.SharedSOs;
 
 namespace LansaLix.Ares
 {

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using LansaLix.Ares.WorldGen;
+using LansaLix.Ares.SharedSOs;
 
 namespace LansaLix.Ares
 {

@@ -1,8 +1,6 @@
 using System;
 using FixedPointy;
-using UAssert = UnityEngine.Assertions.Assert;
 using UnityEngine;
-using LansaLix.Loc;
 
 namespace LansaLix.Ares
 {

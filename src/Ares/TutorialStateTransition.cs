@@ -1,6 +1,5 @@
 using System;
 using FixedPointy;
-using UAssert = UnityEngine.Assertions.Assert;
 using UnityEngine;
 
 namespace LansaLix.Ares

@@ -1,7 +1,5 @@
 using FixedPointy;
-using LansaLix.Loc;
 using System.Collections.Generic;
-using UAssert = UnityEngine.Assertions.Assert;
 using UnityEngine;
 using UnityEngine.Serialization;
 using LansaLix.Ares.WorldGen;

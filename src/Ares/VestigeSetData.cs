@@ -1,8 +1,8 @@
 using System.Collections.Generic;
 using FixedPointy;
-using UAssert = UnityEngine.Assertions.Assert;
 using UnityEngine;
 using UnityEngine.Serialization;
+using LansaLix.Ares.SharedSOs;
 
 namespace LansaLix.Ares
 {

@@ -1,6 +1,4 @@
 using System;
-using LansaLix.Loc;
-using UAssert = UnityEngine.Assertions.Assert;
 using UnityEngine;
 using UnityEngine.AddressableAssets;
 using LansaLix.Ares.WorldGen;

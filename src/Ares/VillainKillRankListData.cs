@@ -1,10 +1,8 @@
 using System;
 using System.Collections.Generic;
-using UAssert = UnityEngine.Assertions.Assert;
 using FixedPointy;
 using UnityEngine;
 using UnityEngine.Serialization;
-using LansaLix.Loc;
 
 namespace LansaLix.Ares
 {

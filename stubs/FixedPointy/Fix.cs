@@ -38,7 +38,7 @@ namespace FixedPointy
             return new Fix((int)(((long)numerator << FRACTIONAL_BITS) / denominator));
         }
 
-        public static explicit operator Fix(int value) => new Fix(value << FRACTIONAL_BITS);
+        public static implicit operator Fix(int value) => new Fix(value << FRACTIONAL_BITS);
         public static explicit operator int(Fix value) => value.raw >> FRACTIONAL_BITS;
         public static explicit operator float(Fix value) => value.raw / (float)(1 << FRACTIONAL_BITS);
         public static explicit operator double(Fix value) => value.raw / (double)(1 << FRACTIONAL_BITS);

@@ -6,5 +6,11 @@ namespace FixedPointy
         public static Fix Abs(Fix value) => value < Fix.Zero ? -value : value;
         public static Fix Min(Fix a, Fix b) => a < b ? a : b;
         public static Fix Max(Fix a, Fix b) => a > b ? a : b;
+
+        /// <summary>The sine of an angle in degrees.</summary>
+        public static Fix Sin(Fix degrees) => new Fix((float)System.Math.Sin((double)degrees * System.Math.PI / 180));
+
+        /// <summary>The cosine of an angle in degrees.</summary>
+        public static Fix Cos(Fix degrees) => new Fix((float)System.Math.Cos((double)degrees * System.Math.PI / 180));
     }
 }

@@ -7,6 +7,8 @@ namespace FixedPointy
     public struct FixVec2 : IEquatable<FixVec2>
     {
         public static readonly FixVec2 Zero = new FixVec2(Fix.Zero, Fix.Zero);
+        public static readonly FixVec2 UnitX = new FixVec2(Fix.One, Fix.Zero);
+        public static readonly FixVec2 UnitY = new FixVec2(Fix.Zero, Fix.One);
 
         public Fix X;
         public Fix Y;
@@ -19,6 +21,8 @@ namespace FixedPointy
 
         public static FixVec2 operator +(FixVec2 a, FixVec2 b) => new FixVec2(a.X + b.X, a.Y + b.Y);
         public static FixVec2 operator -(FixVec2 a, FixVec2 b) => new FixVec2(a.X - b.X, a.Y - b.Y);
+        public static FixVec2 operator -(FixVec2 a) => new FixVec2(-a.X, -a.Y);
+        public static FixVec2 operator *(FixVec2 a, Fix b) => new FixVec2(a.X * b, a.Y * b);
         public static bool operator ==(FixVec2 a, FixVec2 b) => a.X == b.X && a.Y == b.Y;
         public static bool operator !=(FixVec2 a, FixVec2 b) => !(a == b);
 

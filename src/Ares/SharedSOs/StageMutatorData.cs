@@ -3,11 +3,7 @@ using System.Collections.Generic;
 using FixedPointy;
 using LansaLix;
 using LansaLix.Ares;
-using LansaLix.Ares.Visuals.DataVisualizers;
-using LansaLix.Ares.Visuals;
-using LansaLix.Loading;
 using UnityEngine;
-using Unity.Collections;
 
 namespace LansaLix.Ares.SharedSOs
 {

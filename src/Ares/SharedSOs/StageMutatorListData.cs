@@ -1,6 +1,4 @@
 using System.Collections.Generic;
-using LansaLix.Loading;
-using LansaLix.GameConfiguration;
 using UnityEngine;
 
 namespace LansaLix.Ares.SharedSOs

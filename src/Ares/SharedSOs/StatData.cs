@@ -1,7 +1,5 @@
 using System;
 using FixedPointy;
-using LansaLix.Ares.Visuals.DataVisualizers;
-using LansaLix.Loading;
 using UnityEngine;
 using UnityEngine.AddressableAssets;
 

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using FixedPointy;
-using LansaLix.Loading;
 using UnityEngine;
 
 namespace LansaLix.Ares.SharedSOs

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using LansaLix.Loading;
 using UnityEngine;
 
 namespace LansaLix.Ares.SharedSOs

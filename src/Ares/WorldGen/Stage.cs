@@ -1,8 +1,8 @@
 using System.Collections.Generic;
-using LansaLix.Ares.UnitStatNodes;
 using UnityEngine;
 using UnityEngine.AddressableAssets;
 using UnityEngine.Serialization;
+using LansaLix.Ares.SharedSOs;
 
 namespace LansaLix.Ares.WorldGen
 {

@@ -1,0 +1,55 @@
+using System;
+
+namespace LansaLix.Ares
+{
+    /// <summary>
+    /// Sets a data field from an editor tool or a test.
+    /// </summary>
+    public static class EditorOnlySetter
+    {
+        public static void Set<T>(ref T field, T value)
+        {
+            field = value;
+        }
+    }
+
+    /// <summary>
+    /// Makes new asset guids: 8 letters and digits, the form of the shipped data's guids.
+    /// </summary>
+    public sealed class GuidProvider
+    {
+        private const string Characters = "ABCDEFGHIJKLMNOPQRSTUVWXYZabcdefghijklmnopqrstuvwxyz0123456789";
+
+        public static readonly GuidProvider Asset = new GuidProvider();
+
+        public string CreateGuid(bool _)
+        {
+            var chars = new char[8];
+            for (int i = 0; i < chars.Length; i++)
+                chars[i] = Characters[System.Security.Cryptography.RandomNumberGenerator.GetInt32(Characters.Length)];
+            return new string(chars);
+        }
+    }
+
+    // An equipment type and the cosmetic slot that holds it share a name.
+    public static class EquipmentTypeHelper
+    {
+        public static CosmeticSlotType GetCosmeticSlotType(EquipmentType equipmentType)
+        {
+            return Enum.TryParse(equipmentType.ToString(), out CosmeticSlotType slot) ? slot : CosmeticSlotType.None;
+        }
+    }
+
+    public static class CosmeticSlotTypeHelper
+    {
+        public static EquipmentType GetEquipmentType(CosmeticSlotType slot)
+        {
+            return Enum.TryParse(slot.ToString(), out EquipmentType equipmentType) ? equipmentType : default;
+        }
+
+        public static bool HasEquipmentType(CosmeticSlotType slot)
+        {
+            return Enum.IsDefined(typeof(EquipmentType), slot.ToString());
+        }
+    }
+}

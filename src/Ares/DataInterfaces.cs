@@ -1,0 +1,18 @@
+namespace LansaLix.Ares
+{
+    public interface IEquipmentAttribute
+    {
+    }
+
+    public interface IEquipmentAttributes
+    {
+    }
+
+    public interface IEquipmentVisual
+    {
+    }
+
+    public interface IHasInteractionStates
+    {
+    }
+}

@@ -1,0 +1,27 @@
+using System;
+using FixedPointy;
+using LansaLix.Ares;
+using UnityEngine;
+
+namespace LansaLix
+{
+    /// <summary>
+    /// A span between a minimum and a maximum fixed-point value.
+    /// </summary>
+    [Serializable]
+    public sealed class Range : Range.IReadonly
+    {
+        [SerializeField] private FixWrapper min;
+        [SerializeField] private FixWrapper max;
+
+        public Range(Fix setMin, Fix setMax)
+        {
+            min = new FixWrapper(setMin);
+            max = new FixWrapper(setMax);
+        }
+
+        public interface IReadonly
+        {
+        }
+    }
+}

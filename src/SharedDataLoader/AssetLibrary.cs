@@ -1,0 +1,173 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using LansaLix.Ares;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+using Newtonsoft.Json.Serialization;
+
+namespace LansaLix.SharedDataLoader
+{
+    /// <summary>
+    /// The authored data, loaded from a folder of JSON files, one object a file:
+    /// <c>{ "type": "LansaLix.Ares.UnitData", "name": "Grunt", "fields": { ... } }</c>.
+    /// The file name, without ".json", is the object's guid. The fields are the serialized fields
+    /// of the type, under their names (or a FormerlySerializedAs name); a field the file leaves
+    /// out keeps its initial value. A field that holds another data object holds its guid, and a
+    /// fixed-point number is written as a decimal number.
+    /// </summary>
+    public sealed class AssetLibrary
+    {
+        private readonly Dictionary<string, global::UnityEngine.Object> dataByGuid = new Dictionary<string, global::UnityEngine.Object>();
+        private GlobalGameData globalGameData;
+
+        public AssetLibrary(string dataFolder)
+        {
+            var files = Directory.GetFiles(dataFolder, "*.json", SearchOption.AllDirectories).OrderBy(f => f, StringComparer.Ordinal).ToList();
+            var fieldsByGuid = new Dictionary<string, JObject>();
+            foreach (string file in files)
+            {
+                string guid = Path.GetFileNameWithoutExtension(file);
+                JObject json = JObject.Parse(File.ReadAllText(file));
+                Type type = typeof(AssetLibrary).Assembly.GetType((string)json["type"], true);
+                var data = (global::UnityEngine.Object)Activator.CreateInstance(type, true);
+                data.name = (string)json["name"] ?? guid;
+                if (data is BaseData baseData)
+                    baseData.Guid = guid;
+                dataByGuid.Add(guid, data);
+                fieldsByGuid.Add(guid, (JObject)json["fields"] ?? new JObject());
+            }
+
+            var serializer = JsonSerializer.Create(new JsonSerializerSettings
+            {
+                ContractResolver = new SerializedFieldsResolver(),
+                ObjectCreationHandling = ObjectCreationHandling.Replace,
+                Converters = { new DataReferenceConverter(this), new FixConverter() },
+            });
+            foreach (var pair in fieldsByGuid)
+            {
+                using var reader = pair.Value.CreateReader();
+                serializer.Populate(reader, dataByGuid[pair.Key]);
+            }
+        }
+
+        public bool TryGetData<T>(string guid, out T data, bool expectToFind = true) where T : class
+        {
+            if (guid != null && dataByGuid.TryGetValue(guid, out var found) && found is T typed)
+            {
+                data = typed;
+                return true;
+            }
+
+            if (expectToFind)
+                Log.Error(LogGroups.GameData, $"No {typeof(T).Name} with guid '{guid}' in the asset library");
+            data = null;
+            return false;
+        }
+
+        public IReadOnlyList<T> GetDataList<T>() where T : class
+        {
+            return dataByGuid.Values.OfType<T>().ToList();
+        }
+
+        public GlobalGameData GetOrLoadGlobalGameData()
+        {
+            return globalGameData ??= dataByGuid.Values.OfType<GlobalGameData>().FirstOrDefault();
+        }
+
+        /// <summary>
+        /// Reads the fields Unity would serialize: public fields and fields marked SerializeField,
+        /// each also under its FormerlySerializedAs names. Properties are left alone.
+        /// </summary>
+        private sealed class SerializedFieldsResolver : DefaultContractResolver
+        {
+            protected override List<MemberInfo> GetSerializableMembers(Type objectType)
+            {
+                var members = new List<MemberInfo>();
+                for (Type type = objectType; type != null && type != typeof(object); type = type.BaseType)
+                {
+                    foreach (FieldInfo field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                    {
+                        bool serialized = (field.IsPublic && !field.IsNotSerialized) || HasAttribute(field, "SerializeField");
+                        if (serialized && !field.IsInitOnly)
+                            members.Add(field);
+                    }
+                }
+                return members;
+            }
+
+            protected override IList<JsonProperty> CreateProperties(Type type, MemberSerialization memberSerialization)
+            {
+                var properties = new List<JsonProperty>();
+                foreach (MemberInfo member in GetSerializableMembers(type))
+                {
+                    JsonProperty property = CreateProperty(member, memberSerialization);
+                    property.Readable = true;
+                    property.Writable = true;
+                    properties.Add(property);
+                    foreach (Attribute formerName in member.GetCustomAttributes().Where(a => a.GetType().Name.StartsWith("FormerlySerializedAs")))
+                    {
+                        JsonProperty alias = CreateProperty(member, memberSerialization);
+                        alias.PropertyName = (string)formerName.GetType().GetProperty("oldName").GetValue(formerName);
+                        alias.Readable = false;
+                        alias.Writable = true;
+                        properties.Add(alias);
+                    }
+                }
+                return properties;
+            }
+
+            private static bool HasAttribute(FieldInfo field, string name)
+            {
+                return field.GetCustomAttributes().Any(a => a.GetType().Name == name);
+            }
+        }
+
+        private sealed class FixConverter : JsonConverter<FixedPointy.Fix>
+        {
+            public override FixedPointy.Fix ReadJson(JsonReader reader, Type objectType, FixedPointy.Fix existingValue, bool hasExistingValue, JsonSerializer serializer)
+            {
+                double value = Convert.ToDouble(reader.Value, System.Globalization.CultureInfo.InvariantCulture);
+                return new FixedPointy.Fix((int)Math.Round(value * (1 << FixedPointy.Fix.FRACTIONAL_BITS)));
+            }
+
+            public override void WriteJson(JsonWriter writer, FixedPointy.Fix value, JsonSerializer serializer)
+            {
+                writer.WriteValue((double)value);
+            }
+        }
+
+        /// <summary>
+        /// A field that holds a data object is written as the object's guid.
+        /// </summary>
+        private sealed class DataReferenceConverter : JsonConverter
+        {
+            private readonly AssetLibrary library;
+
+            public DataReferenceConverter(AssetLibrary setLibrary)
+            {
+                library = setLibrary;
+            }
+
+            public override bool CanConvert(Type objectType) => typeof(global::UnityEngine.Object).IsAssignableFrom(objectType);
+
+            public override object ReadJson(JsonReader reader, Type objectType, object existingValue, JsonSerializer serializer)
+            {
+                string guid = reader.Value as string;
+                if (string.IsNullOrEmpty(guid))
+                    return null;
+                if (library.dataByGuid.TryGetValue(guid, out var data) && objectType.IsInstanceOfType(data))
+                    return data;
+                Log.Error(LogGroups.GameData, $"Reference to a missing {objectType.Name} '{guid}'");
+                return null;
+            }
+
+            public override void WriteJson(JsonWriter writer, object value, JsonSerializer serializer)
+            {
+                writer.WriteValue((value as BaseData)?.Guid);
+            }
+        }
+    }
+}
