@@ -1,3 +1,7 @@
+using System;
+using System.IO;
+using UnityEngine;
+
 namespace LansaLix
 {
     public static class CoreUtilShared
@@ -15,6 +19,36 @@ namespace LansaLix
         /// </summary>
         public static void NoOp<T>(T value)
         {
+        }
+
+        /// <summary>
+        /// The game client runs with graphics; a server or tool runs in batch mode.
+        /// </summary>
+        public static bool IsClient()
+        {
+            return !Application.isBatchMode;
+        }
+
+        public static bool IsEditor()
+        {
+            return Application.isEditor;
+        }
+
+        /// <summary>
+        /// Expands %VAR% environment variables and makes the path absolute.
+        /// </summary>
+        public static string NormalizePath(string path)
+        {
+            return Path.GetFullPath(Environment.ExpandEnvironmentVariables(path));
+        }
+
+        /// <summary>
+        /// As NormalizePath, for a Windows-style path used on Linux: the backslashes become
+        /// slashes first, so "%AppData%\..\LocalLow" resolves next to the AppData folder.
+        /// </summary>
+        public static string NormalizePathForWSL(string path)
+        {
+            return Path.GetFullPath(Environment.ExpandEnvironmentVariables(path).Replace('\\', '/'));
         }
     }
 }

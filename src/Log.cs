@@ -34,6 +34,8 @@ namespace LansaLix
 
         private static readonly List<string> collectedWarnings = new List<string>();
 
+        private static IMaliciousBytesHandler maliciousBytesHandler;
+
         public static void Info(LogGroups group, string message)
         {
             Write(LogType.Log, group, message);
@@ -83,6 +85,24 @@ namespace LansaLix
 
         public static void NoOp()
         {
+        }
+
+        public static void SetMaliciousBytesHandler(IMaliciousBytesHandler handler)
+        {
+            maliciousBytesHandler = handler;
+        }
+
+        /// <summary>
+        /// Logs bad bytes received from the network and reports them to the handler, which blames
+        /// the sender. With no handler set there is no one to blame, which is an error too.
+        /// </summary>
+        public static void MaliciousBytesError(LogType type, string message)
+        {
+            Write(type, LogGroups.Networking, message);
+            if (maliciousBytesHandler != null)
+                maliciousBytesHandler.HandleMaliciousBytesError(message);
+            else
+                Error(LogGroups.Engine, "Log.MaliciousBytesError called without a client to blame");
         }
 
         private static void Write(LogType type, LogGroups group, string message)

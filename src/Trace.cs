@@ -24,6 +24,8 @@ namespace LansaLix
 
         public static void Start()
         {
+            if (tracer == null)
+                Init();
             // Always records to replay and never writes a trace file from this entry point.
             tracer?.Start(true, false, false);
             if(tracer == null)

@@ -9,7 +9,10 @@ namespace LansaLix.Logging
         Assert,
         Error,
     }
+}
 
+namespace LansaLix
+{
     [Flags]
     public enum LogOptions
     {

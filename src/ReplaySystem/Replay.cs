@@ -10,7 +10,6 @@ using LansaLix.ReplaySystem.SteamAPI;
 using LansaLix.ReplaySystem.UnityScreen;
 using Steamworks;
 using UnityEngine;
-using LansaLix.Saves;
 
 #pragma warning disable 1998
 #pragma warning disable 162

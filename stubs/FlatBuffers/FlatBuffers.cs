@@ -80,6 +80,13 @@ namespace FlatBuffers
         public ArraySegment<byte>? __vector_as_arraysegment(int offset) => Google.__vector_as_arraysegment(offset);
         public T[] __vector_as_array<T>(int offset) where T : struct => Google.__vector_as_array<T>(offset);
 
+        public T __union<T>(int offset) where T : struct, IFlatbufferObject
+        {
+            T t = new T();
+            t.__init(__indirect(offset), bb);
+            return t;
+        }
+
     }
 
     public struct Struct

@@ -1,0 +1,10 @@
+// Stand-in for UnityEngine.Debug (the engine is not rebuilt): Break does nothing outside the Editor.
+namespace UnityEngine
+{
+    public static class Debug
+    {
+        public static void Break()
+        {
+        }
+    }
+}

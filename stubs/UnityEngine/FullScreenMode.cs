@@ -1,0 +1,11 @@
+// Stand-in for UnityEngine.FullScreenMode (the engine is not rebuilt).
+namespace UnityEngine
+{
+    public enum FullScreenMode
+    {
+        ExclusiveFullScreen,
+        FullScreenWindow,
+        MaximizedWindow,
+        Windowed,
+    }
+}
