@@ -4,20 +4,22 @@ using System.Collections.Generic;
 namespace LansaLix.ReplaySystem
 {
     /// <summary>
-    /// The type id written before each replay entry. The value is the id: values below 0x80 take
-    /// one byte in the file, the rest two (see ReplayEntryTypeUtil). The entries are grouped by
-    /// the apps that use them; each group ends with a GROUP_END marker, which is never written.
+    /// The type of a replay entry. The value gives the id written before the entry: values below
+    /// 8 take one byte in the file, the rest two (see ReplayEntryTypeUtil). The entries are
+    /// grouped by the apps that use them; each group ends with a GROUP_END marker, which is never
+    /// written.
     /// </summary>
     public enum ReplayEntryType : ushort
     {
-        // One-byte ids, for entries written several times a frame. Used by every app.
+        // One-byte ids, for entries the server writes several times a frame. Used by the server
+        // only, which never splits its replays, so these short ids are never searched for.
         StopwatchTimeSmall = 1,
         StopwatchTimeFloatSmall,
         TraceTimeIntSmall,
         TraceTimeLongSmall,
 
         // Two-byte ids from here on. Used by every app.
-        Header = 0x80,
+        Header = 8,
         BuildNumber,
         CommitHash,
         IdleMode,
@@ -180,7 +182,9 @@ namespace LansaLix.ReplaySystem
 
     public static class ReplayEntryTypeUtil
     {
-        private const int TwoByteFlag = 0x80;
+        private const int NumOneByteIds = 8;
+        private const byte OneByteIdBase = 0xF0;
+        private const byte TwoByteIdBase = 0xF8;
 
         /// <summary>
         /// For each first byte of an id, the types whose id starts with it. The GROUP_END markers
@@ -189,20 +193,21 @@ namespace LansaLix.ReplaySystem
         public static readonly Dictionary<byte, List<ReplayEntryType>> replayEntryStartingBytes = CreateStartingBytes();
 
         /// <summary>
-        /// A two-byte id starts with its high byte with the top bit set, and a one-byte id never
-        /// has that bit, so no id is the start of another.
+        /// A one-byte id is 0xF0 plus the value; a two-byte id is 0xF8 with the value's high bits,
+        /// then its low byte. So no id is the start of another, and the ids start with bytes that
+        /// small numbers and text seldom hold.
         /// </summary>
         public static int GetIdNumBytes(ReplayEntryType type)
         {
-            return (ushort)type < TwoByteFlag ? 1 : 2;
+            return (ushort)type < NumOneByteIds ? 1 : 2;
         }
 
         public static byte GetIdIthByte(ReplayEntryType type, int i)
         {
-            ushort id = (ushort)type;
-            if (GetIdNumBytes(type) == 2 && i == 0)
-                return (byte)(TwoByteFlag | (id >> 8));
-            return (byte)id;
+            ushort value = (ushort)type;
+            if (GetIdNumBytes(type) == 1)
+                return (byte)(OneByteIdBase + value);
+            return i == 0 ? (byte)(TwoByteIdBase | (value >> 8)) : (byte)value;
         }
 
         /// <summary>
@@ -220,7 +225,7 @@ namespace LansaLix.ReplaySystem
 
         public static bool IsInClientPlaybackStream(ReplayEntryType type, Replay.ClientReplayType clientReplayType)
         {
-            if (type < ReplayEntryType.GROUP_END_IN_ALL)
+            if (type >= ReplayEntryType.Header && type < ReplayEntryType.GROUP_END_IN_ALL)
                 return true;
             if (type > ReplayEntryType.GROUP_END_IN_SERVER && type < ReplayEntryType.GROUP_END_IN_CLIENT_SIMULATION)
                 return true;
