@@ -3,7 +3,7 @@ using FixedPointy;
 
 namespace LansaLix.Ares
 {
-    public static class UnitCombatDBHelper
+    public static partial class UnitCombatDBHelper
     {
         public static int GetUnitMaxHealth(EntityHandle unit, UnitCombatDB.IReadonly unitCombatDB)
         {
@@ -11,7 +11,7 @@ namespace LansaLix.Ares
         }
     }
 
-    public static class DamageHelper
+    public static partial class DamageHelper
     {
         /// <summary>The hit points that are the given percent of max health, rounded down.</summary>
         public static int GetHpFromPercent(Fix percent, int maxHealth)

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace LansaLix.Ares
 {
-    public sealed class WorldState : WorldState.IReadonly
+    public sealed partial class WorldState : WorldState.IReadonly
     {
         private readonly UnitCombatDB unitCombatDB = new UnitCombatDB();
         private readonly StatusEffectDB statusEffectDB = new StatusEffectDB();
@@ -14,14 +14,14 @@ namespace LansaLix.Ares
         public UnitCombatDB.IReadonly GetUnitCombatDBRo() => unitCombatDB;
         public StatusEffectDB.IReadonly GetStatusEffectDBRo() => statusEffectDB;
 
-        public interface IReadonly
+        public partial interface IReadonly
         {
             UnitCombatDB.IReadonly GetUnitCombatDBRo();
             StatusEffectDB.IReadonly GetStatusEffectDBRo();
         }
     }
 
-    public sealed class UnitCombatDB : UnitCombatDB.IReadonly
+    public sealed partial class UnitCombatDB : UnitCombatDB.IReadonly
     {
         private readonly Dictionary<(EntityHandle, string), int> stats = new Dictionary<(EntityHandle, string), int>();
         private readonly Dictionary<EntityHandle, int> aiBehaviorIndices = new Dictionary<EntityHandle, int>();
@@ -34,14 +34,14 @@ namespace LansaLix.Ares
 
         public int GetFunctionalStat(EntityHandle unit, string statDataGuid) => stats.TryGetValue((unit, statDataGuid), out int value) ? value : 0;
 
-        public interface IReadonly
+        public partial interface IReadonly
         {
             int GetFunctionalStat(EntityHandle unit, string statDataGuid);
             int GetCurrentAIBehaviorIndex(EntityHandle unit);
         }
     }
 
-    public sealed class StatusEffectDB : StatusEffectDB.IReadonly
+    public sealed partial class StatusEffectDB : StatusEffectDB.IReadonly
     {
         private readonly Dictionary<(EntityHandle, string), int> stacks = new Dictionary<(EntityHandle, string), int>();
 
@@ -49,7 +49,7 @@ namespace LansaLix.Ares
 
         public int GetNumStacks(EntityHandle unit, string statusEffectDataGuid) => stacks.TryGetValue((unit, statusEffectDataGuid), out int value) ? value : 0;
 
-        public interface IReadonly
+        public partial interface IReadonly
         {
             int GetNumStacks(EntityHandle unit, string statusEffectDataGuid);
         }
