@@ -101,20 +101,31 @@ namespace LansaLix.SharedDataLoader
             protected override IList<JsonProperty> CreateProperties(Type type, MemberSerialization memberSerialization)
             {
                 var properties = new List<JsonProperty>();
-                foreach (MemberInfo member in GetSerializableMembers(type))
+                var fieldsByFormerName = new Dictionary<string, List<FieldInfo>>();
+                foreach (FieldInfo field in GetSerializableMembers(type))
                 {
-                    JsonProperty property = CreateProperty(member, memberSerialization);
+                    JsonProperty property = CreateProperty(field, memberSerialization);
                     property.Readable = true;
                     property.Writable = true;
                     properties.Add(property);
-                    foreach (Attribute formerName in member.GetCustomAttributes().Where(a => a.GetType().Name.StartsWith("FormerlySerializedAs")))
+                    foreach (Attribute formerName in field.GetCustomAttributes().Where(a => a.GetType().Name.StartsWith("FormerlySerializedAs")))
                     {
-                        JsonProperty alias = CreateProperty(member, memberSerialization);
-                        alias.PropertyName = (string)formerName.GetType().GetProperty("oldName").GetValue(formerName);
-                        alias.Readable = false;
-                        alias.Writable = true;
-                        properties.Add(alias);
+                        string name = (string)formerName.GetType().GetProperty("oldName").GetValue(formerName);
+                        if (!fieldsByFormerName.TryGetValue(name, out var fields))
+                            fieldsByFormerName.Add(name, fields = new List<FieldInfo>());
+                        fields.Add(field);
                     }
+                }
+
+                // A former name sets every field that once had it.
+                foreach (var pair in fieldsByFormerName.Where(p => properties.All(property => property.PropertyName != p.Key)))
+                {
+                    JsonProperty alias = CreateProperty(pair.Value[0], memberSerialization);
+                    alias.PropertyName = pair.Key;
+                    alias.Readable = false;
+                    alias.Writable = true;
+                    alias.ValueProvider = new FieldsValueProvider(pair.Value);
+                    properties.Add(alias);
                 }
                 return properties;
             }
@@ -123,6 +134,24 @@ namespace LansaLix.SharedDataLoader
             {
                 return field.GetCustomAttributes().Any(a => a.GetType().Name == name);
             }
+        }
+
+        private sealed class FieldsValueProvider : IValueProvider
+        {
+            private readonly List<FieldInfo> fields;
+
+            public FieldsValueProvider(List<FieldInfo> setFields)
+            {
+                fields = setFields;
+            }
+
+            public void SetValue(object target, object value)
+            {
+                foreach (FieldInfo field in fields)
+                    field.SetValue(target, value);
+            }
+
+            public object GetValue(object target) => fields[0].GetValue(target);
         }
 
         private sealed class FixConverter : JsonConverter<FixedPointy.Fix>
