@@ -5,7 +5,6 @@ using FixedPointy;
 using Newtonsoft.Json;
 using LansaLix.Ares.SharedSOs;
 using LansaLix.SharedDataLoader;
-using Log = LansaLix.Ares.Log;
 using Vector2 = UnityEngine.Vector2;
 using Vector3 = UnityEngine.Vector3;
 using LansaLix.Ares.WorldHandle;

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using LansaLix.Ares.Networking;
 using LansaLix.Ares.SharedSOs;
-using LansaLix.Ares.WorldGenRuntime;
 using LansaLix.SharedDataLoader;
 
 namespace LansaLix.Ares

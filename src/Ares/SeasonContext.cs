@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Newtonsoft.Json;
-using Ares;
 namespace LansaLix.Ares
 {
 	public class SeasonContext :

@@ -1,13 +1,10 @@
 using System.Collections.Generic;
 using FixedPointy;
-using LansaLix.Loggy;
 using LansaLix.Ares.Navigation;
 using LansaLix.Ares.SharedSOs;
-using LansaLix.Ares.SharedSOs.WorldGen;
+using LansaLix.Ares.WorldGen;
 using LansaLix.Ares.WorldHandle;
-using LansaLix.Ares.Utilities;
 using LansaLix.SharedDataLoader;
-using LansaLix.Ares.WorldGenRuntime;
 using System;
 
 namespace LansaLix.Ares

@@ -4,16 +4,9 @@ using FixedPointy;
 using FlatBuffers;
 using UnityEngine;
 using LansaLix;
-using LansaLix.Ares.Encounters;
-using LansaLix.Ares.InkExtensions;
 using LansaLix.Ares.SharedSOs;
-using LansaLix.Ares.SharedSOs.DevOnly;
-using LansaLix.Ares.SharedSOs.ShowTimeOptions;
-using LansaLix.Ares.SharedSOs.StageMutator;
-using LansaLix.Ares.SharedSOs.StageMutator.Template;
-using LansaLix.Ares.SharedSOs.WorldGen;
+using LansaLix.Ares.WorldGen;
 using LansaLix.SharedDataLoader;
-using LansaLix.SharedSOs;
 
 namespace LansaLix.Ares
 {
