@@ -57,7 +57,7 @@ namespace LansaLix
             Write(LogType.Error, group, $"{message} ({methodName} at {sourceFile}:{lineNumber})");
         }
 
-        public static void Assert(LogGroups group, bool condition, string message = "",
+        public static void Assert(LogGroups group, bool condition, string message = "", LogOptions options = LogOptions.None,
             [CallerMemberName] string methodName = "", [CallerFilePath] string sourceFile = "", [CallerLineNumber] int lineNumber = 0)
         {
             if (!condition)

@@ -20,6 +20,9 @@ namespace LansaLix
             max = new FixWrapper(setMax);
         }
 
+        public Fix GetMinRange() => min.ToFix();
+        public Fix GetMaxRange() => max.ToFix();
+
         public interface IReadonly
         {
         }

@@ -40,7 +40,7 @@ namespace FixedPointy
 
         public static implicit operator Fix(int value) => new Fix(value << FRACTIONAL_BITS);
         public static explicit operator int(Fix value) => value.raw >> FRACTIONAL_BITS;
-        public static explicit operator float(Fix value) => value.raw / (float)(1 << FRACTIONAL_BITS);
+        public static implicit operator float(Fix value) => value.raw / (float)(1 << FRACTIONAL_BITS);
         public static explicit operator double(Fix value) => value.raw / (double)(1 << FRACTIONAL_BITS);
 
         public static Fix operator +(Fix a, Fix b) => new Fix(a.raw + b.raw);

@@ -26,6 +26,25 @@ namespace FixedPointy
         public static bool operator ==(FixVec2 a, FixVec2 b) => a.X == b.X && a.Y == b.Y;
         public static bool operator !=(FixVec2 a, FixVec2 b) => !(a == b);
 
+        /// <summary>The length, rounded down to the smallest step.</summary>
+        public Fix GetMagnitude()
+        {
+            ulong squared = (ulong)((long)X.Raw * X.Raw) + (ulong)((long)Y.Raw * Y.Raw);
+            ulong root = (ulong)Math.Sqrt(squared);
+            while (root * root > squared)
+                root--;
+            while ((root + 1) * (root + 1) <= squared)
+                root++;
+            return new Fix((int)root);
+        }
+
+        /// <summary>The vector of length 1 in the same direction; the zero vector stays zero.</summary>
+        public FixVec2 Normalize()
+        {
+            Fix magnitude = GetMagnitude();
+            return magnitude == Fix.Zero ? Zero : new FixVec2(X / magnitude, Y / magnitude);
+        }
+
         public bool Equals(FixVec2 other) => this == other;
         public override bool Equals(object obj) => obj is FixVec2 other && this == other;
         public override int GetHashCode() => (X.Raw * 397) ^ Y.Raw;

@@ -1,6 +1,5 @@
 using System;
 using FixedPointy;
-using LansaLix.Graphs;
 using UnityEngine;
 using XNode;
 

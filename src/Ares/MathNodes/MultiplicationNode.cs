@@ -1,5 +1,4 @@
 using System;
-using LansaLix.Graphs;
 using UnityEngine;
 using XNode;
 

@@ -1,5 +1,4 @@
 using System;
-using LansaLix.Graphs;
 using FixedPointy;
 using LansaLix.Ares;
 using UnityEngine;

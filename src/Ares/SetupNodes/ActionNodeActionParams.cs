@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using FixedPointy;
+using LansaLix.Ares.SharedSOs;
 using LansaLix;
 using UnityEngine;
 using XNode;

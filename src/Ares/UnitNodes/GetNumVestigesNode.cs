@@ -1,4 +1,3 @@
-using LansaLix.Ares.Simulation.HelperEnumTypes;
 using LansaLix.Ares.SharedSOs;
 using LansaLix.Ares.WorldHandle;
 using UnityEngine;

@@ -75,7 +75,7 @@ namespace LansaLix.Ares.UnitStatNodes
                 // boost by damage multiplier
                 Fix boostMultiplier = Fix.Zero;
 
-                IReadOnlyList<StatTagData.StatTagDataEntry> statTagDataEntries = globalGameData.GetStatTagData().StatTagEntries;
+                IEnumerable<StatTagData.StatTagDataEntry> statTagDataEntries = globalGameData.GetStatTagData().StatTagEntries;
                 foreach( var statTagDataEntry in statTagDataEntries )
                 {
                     if( false == actionTags.Contains( statTagDataEntry.GetActionTag().Guid ) )

@@ -42,7 +42,7 @@ namespace LansaLix.Ares.UnitStatNodes
             AbilityDB.IReadonly abilityDb = methodParams.worldStateRo.GetAbilityDBRo();
             bool sourceEntityHandleIsSpecified = sourceEntityHandleNullable != EntityHandle.InvalidEntity;
             // An unknown status effect id gives false rather than an error.
-            if (!assetLibrary.TryGetData(statusEffectDataId, out LansaLix.Ares.SharedSOs.StatusEffectData statusEffectData))
+            if (!assetLibrary.TryGetData(statusEffectDataId, out StatusEffectData statusEffectData))
             {
                 return false;
             }

@@ -1,6 +1,5 @@
 using LansaLix.SharedDataLoader;
 using LansaLix.SharedDataLoader.UnityEngine;
-using XNode = LansaLix.SharedDataLoader.XNode;
 
 namespace LansaLix.Ares.SharedSOs.ActionNodes
 {

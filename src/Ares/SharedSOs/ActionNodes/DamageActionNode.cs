@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using LansaLix.SharedDataLoader;
 using LansaLix.SharedDataLoader.UnityEngine;
-using XNode = LansaLix.SharedDataLoader.XNode;
 
 namespace LansaLix.Ares.SharedSOs.ActionNodes
 {

@@ -1,0 +1,184 @@
+using System;
+using System.IO;
+using FixedPointy;
+using LansaLix;
+using LansaLix.Ares;
+using LansaLix.Ares.ConditionalNodes;
+using LansaLix.Ares.ConversionNodes;
+using LansaLix.Ares.FlowNodes;
+using LansaLix.Ares.MathNodes;
+using LansaLix.Ares.SetupNodes;
+using LansaLix.Ares.SharedSOs.ActionNodes;
+using LansaLix.Ares.SharedSOs.UnitNodes;
+using LansaLix.Ares.UnitStatNodes;
+using LansaLix.SharedDataLoader;
+using Newtonsoft.Json;
+using Xunit;
+using FixFromIntegerNode = LansaLix.Ares.SharedSOs.MathNodes.FixFromIntegerNode;
+
+namespace Ares.Tests
+{
+    public class ActionGraphTests
+    {
+        private static readonly EntityHandle Caster = new EntityHandle(1);
+        private static readonly EntityHandle Target = new EntityHandle(2);
+
+        private readonly WorldState world = new WorldState();
+
+        /// <summary>
+        /// Loads nodes and data, each written as the shipped data files are, with the backing values
+        /// of the ports among its fields; the type is the full name under LansaLix.Ares.
+        /// </summary>
+        private static AssetLibrary Load(params (string guid, string type, object fields)[] objects)
+        {
+            string folder = Path.Combine(Path.GetTempPath(), "ares-tests", Path.GetRandomFileName());
+            Directory.CreateDirectory(folder);
+            foreach (var (guid, type, fields) in objects)
+                File.WriteAllText(Path.Combine(folder, guid + ".json"), JsonConvert.SerializeObject(new { type = "LansaLix.Ares." + type, name = guid, fields }));
+            return new AssetLibrary(folder);
+        }
+
+        private static T Get<T>(AssetLibrary library, string guid) where T : class
+        {
+            Assert.True(library.TryGetData(guid, out T data));
+            return data;
+        }
+
+        private static void Connect(XNode.Node from, string output, XNode.Node to, string input)
+        {
+            from.GetPort(output).Connect(to.GetPort(input));
+        }
+
+        private ActionNodeMethodParameters Params(AssetLibrary library)
+        {
+            var actionState = new ActionState(Caster, Target, FixVec2.Zero, null, null);
+            return new ActionNodeMethodParameters(actionState, Get<ActionData>(library, "action"), null, world, world, library);
+        }
+
+        [Fact]
+        public void AGraphBuiltInCodeEvaluatesThroughItsPortsAndTheFlowTakesTheExitItsConditionNames()
+        {
+            AssetLibrary library = Load(
+                ("action", "ActionData", new { paramInt = 7, paramInt2 = 2 }),
+                ("entry", "SetupNodes.ActionNodeEntry", new { }),
+                ("params", "SetupNodes.ActionNodeActionParams", new { }),
+                ("sum", "MathNodes.AdditionNode", new { in2 = new { value = 3 } }),
+                ("quotient", "MathNodes.DivisionNode", new { }),
+                ("compare", "ConditionalNodes.IntCompareNode", new { comparator = "GreaterThan", value2 = new { value = 4 } }),
+                ("branch", "FlowNodes.BoolFlowControlNode", new { }),
+                ("onTrue", "SharedSOs.ActionNodes.ChatActionNode", new { }),
+                ("onFalse", "SharedSOs.ActionNodes.ChatActionNode", new { }));
+            var parameters = Get<ActionNodeActionParams>(library, "params");
+            var sum = Get<AdditionNode>(library, "sum");
+            var quotient = Get<DivisionNode>(library, "quotient");
+            var compare = Get<IntCompareNode>(library, "compare");
+            var branch = Get<BoolFlowControlNode>(library, "branch");
+            Connect(parameters, "paramInt", sum, "in1");
+            Connect(sum, "output", quotient, "in1");
+            Connect(parameters, "paramInt2", quotient, "in2");
+            Connect(quotient, "output", compare, "value1");
+            Connect(compare, "output", branch, "input");
+            Connect(Get<ActionNodeEntry>(library, "entry"), "exit", branch, "enter");
+            Connect(branch, "exitTrue", Get<ChatActionNode>(library, "onTrue"), "enter");
+            Connect(branch, "exitFalse", Get<ChatActionNode>(library, "onFalse"), "enter");
+            ActionNodeMethodParameters methodParams = Params(library);
+
+            Assert.Equal(5, quotient.GetInteger("output", methodParams));
+            Assert.True(compare.GetBool("output", methodParams));
+            ActionNodeBase next = Get<ActionNodeEntry>(library, "entry").Resolve(methodParams, new WorldStateChanges());
+            Assert.Same(branch, next);
+            Assert.Same(Get<ChatActionNode>(library, "onTrue"), next.Resolve(methodParams, new WorldStateChanges()));
+        }
+
+        [Fact]
+        public void AUnitQueryNodeReadsTheWorldStateForTheUnitItsParametersName()
+        {
+            AssetLibrary library = Load(
+                ("action", "ActionData", new { }),
+                ("might", "SharedSOs.StatData", new { }),
+                ("targeting", "SetupNodes.ActionNodeTargeting", new { }),
+                ("stat", "UnitStatNodes.GetUnitStatNode", new { statData = new { value = "might" } }));
+            var stat = Get<GetUnitStatNode>(library, "stat");
+            Connect(Get<ActionNodeTargeting>(library, "targeting"), "targetEntityHandle", stat, "unitEntityHandle");
+            world.GetUnitCombatDB().SetStat(Target, "might", 42);
+            world.GetUnitCombatDB().SetStat(Caster, "might", 9);
+
+            Assert.Equal(42, stat.GetInteger("value", Params(library)));
+        }
+
+        [Fact]
+        public void ADamageNodesPreviewIsTheDamageTheHelperComputesForItsPorts()
+        {
+            AssetLibrary library = Load(
+                ("action", "ActionData", new { paramPercent1 = 50 }),
+                ("might", "SharedSOs.StatData", new { }),
+                ("params", "SetupNodes.ActionNodeActionParams", new { }),
+                ("targeting", "SetupNodes.ActionNodeTargeting", new { }),
+                ("damage", "SharedSOs.ActionNodes.DamageActionNode", new { statData = new { value = "might" }, ignoreShields = new { value = true } }));
+            var damage = Get<DamageActionNode>(library, "damage");
+            var targeting = Get<ActionNodeTargeting>(library, "targeting");
+            Connect(Get<ActionNodeActionParams>(library, "params"), "paramPercent1", damage, "percent1");
+            Connect(targeting, "ownerEntityHandle", damage, "ownerEntityHandle");
+            Connect(targeting, "targetEntityHandle", damage, "targetEntityHandle");
+            world.GetUnitCombatDB().SetStat(Caster, "might", 31);
+
+            damage.CollectDamage(new ActionState(Caster, Target, FixVec2.Zero, null, null), Get<ActionData>(library, "action"), true, world, library,
+                out int baseDamage, out int buffedDamage, out int finalDamage, out bool ignoresShield);
+
+            Assert.Equal((15, 15, 15, true), (baseDamage, buffedDamage, finalDamage, ignoresShield));
+        }
+
+        [Fact]
+        public void UnconnectedPortsGiveTheirBackingValueAndAHandlePortTheInvalidHandle()
+        {
+            AssetLibrary library = Load(
+                ("action", "ActionData", new { }),
+                ("sum", "MathNodes.AdditionNode", new { in1 = new { value = 2 }, in2 = new { value = 3 } }),
+                ("fix", "SharedSOs.MathNodes.FixFromIntegerNode", new { input = new { value = 3 } }),
+                ("isValid", "ConditionalNodes.EntityHandleIsValidNode", new { }));
+            ActionNodeMethodParameters methodParams = Params(library);
+
+            Assert.Equal(5, Get<AdditionNode>(library, "sum").GetInteger("output", methodParams));
+            Assert.Equal((Fix)3, Get<FixFromIntegerNode>(library, "fix").GetFix("output", methodParams));
+            Assert.False(Get<EntityHandleIsValidNode>(library, "isValid").GetBool("output", methodParams));
+        }
+
+        [Fact]
+        public void TheDirectTargetNodeGivesTheTargetOnItsDirectTargetPort()
+        {
+            AssetLibrary library = Load(
+                ("action", "ActionData", new { }),
+                ("targeting", "SetupNodes.ActionNodeTargeting", new { }),
+                ("directTarget", "SharedSOs.UnitNodes.GetUnitDirectTargetNode", new { }),
+                ("text", "ConversionNodes.UnitHandleToStringNode", new { }));
+            var directTarget = Get<GetUnitDirectTargetNode>(library, "directTarget");
+            Connect(Get<ActionNodeTargeting>(library, "targeting"), "ownerEntityHandle", directTarget, "unitEntityHandle");
+            Connect(directTarget, "directTarget", Get<UnitHandleToStringNode>(library, "text"), "input");
+            world.GetUnitCombatDB().SetDirectTargetEntityHandle(Caster, Target);
+
+            Assert.Equal("2", Get<UnitHandleToStringNode>(library, "text").GetString("output", Params(library)));
+        }
+
+        [Fact]
+        public void DivisionByZeroAndTheClampAndModuloEdgesBehaveAsTheNodesAreWritten()
+        {
+            AssetLibrary library = Load(
+                ("action", "ActionData", new { }),
+                ("byZero", "MathNodes.DivisionNode", new { in1 = new { value = 7 } }),
+                ("half", "MathNodes.DivisionNode", new { in1 = new { value = 7 }, in2 = new { value = 2 } }),
+                ("clamp", "MathNodes.IntClampNode", new { input = new { value = 12 }, max = new { value = 10 } }),
+                ("reversed", "MathNodes.IntClampNode", new { input = new { value = 7 }, min = new { value = 5 }, max = new { value = 3 } }),
+                ("modulo", "MathNodes.ModuloNode", new { in1 = new { value = -7 }, in2 = new { value = 3 } }),
+                ("moduloByZero", "MathNodes.ModuloNode", new { in1 = new { value = 7 } }));
+            ActionNodeMethodParameters methodParams = Params(library);
+
+            Assert.Equal(-1, Get<DivisionNode>(library, "byZero").GetInteger("output", methodParams));
+            Assert.Equal(3, Get<DivisionNode>(library, "half").GetInteger("output", methodParams));
+            Assert.Equal(10, Get<IntClampNode>(library, "clamp").GetInteger("output", methodParams));
+            Assert.Throws<ArgumentException>(() => Get<IntClampNode>(library, "reversed").GetInteger("output", methodParams));
+            Assert.Equal(-1, Get<ModuloNode>(library, "modulo").GetInteger("output", methodParams));
+            Assert.Equal(-2, Get<ModuloNode>(library, "modulo").GetInteger("dividedBy", methodParams));
+            Assert.Throws<DivideByZeroException>(() => Get<ModuloNode>(library, "moduloByZero").GetInteger("dividedBy", methodParams));
+        }
+    }
+}
