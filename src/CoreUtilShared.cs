@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using LansaLix.Ares;
 using UnityEngine;
 
 namespace LansaLix
@@ -49,6 +51,40 @@ namespace LansaLix
         public static string NormalizePathForWSL(string path)
         {
             return Path.GetFullPath(Environment.ExpandEnvironmentVariables(path).Replace('\\', '/'));
+        }
+
+        /// <summary>
+        /// Makes to hold copies of from's items, copying into the items to already holds and
+        /// making new ones only for the rest, so a repeated copy does not allocate.
+        /// </summary>
+        public static void CopyTo<T>(this List<T> from, List<T> to) where T : class, ICopyTo<T>, new()
+        {
+            if (to.Count > from.Count)
+                to.RemoveRange(from.Count, to.Count - from.Count);
+            for (int i = 0; i < from.Count; i++)
+            {
+                if (i == to.Count)
+                    to.Add(from[i].CopyTo(new T()));
+                else
+                    to[i] = from[i].CopyTo(to[i] ?? new T());
+            }
+        }
+
+        /// <summary>
+        /// True when index names an item of list.
+        /// </summary>
+        public static bool HasIndex<T>(this IReadOnlyList<T> list, int index)
+        {
+            return index >= 0 && index < list.Count;
+        }
+
+        /// <summary>
+        /// Makes to hold the same items as from (the items themselves are shared).
+        /// </summary>
+        public static void ShallowCopyTo<T>(this List<T> from, List<T> to)
+        {
+            to.Clear();
+            to.AddRange(from);
         }
     }
 }

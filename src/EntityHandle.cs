@@ -1,4 +1,5 @@
 using System;
+using FlatBuffers;
 
 namespace LansaLix
 {
@@ -27,5 +28,40 @@ namespace LansaLix
 
         public static bool operator ==(EntityHandle a, EntityHandle b) => a.id == b.id;
         public static bool operator !=(EntityHandle a, EntityHandle b) => a.id != b.id;
+
+        /// <summary>
+        /// Flatbuffer struct form: the id as one inline int.
+        /// </summary>
+        public struct FbEntityHandle : IFlatbufferObject
+        {
+            private Struct __p;
+
+            public ByteBuffer ByteBuffer => __p.bb;
+
+            public void __init(int _i, ByteBuffer _bb)
+            {
+                __p = new Struct(_i, _bb);
+            }
+
+            public FbEntityHandle __assign(int _i, ByteBuffer _bb)
+            {
+                __init(_i, _bb);
+                return this;
+            }
+
+            public int Id => __p.bb.GetInt(__p.bb_pos + 0);
+
+            public EntityHandle UnPack()
+            {
+                return new EntityHandle(Id);
+            }
+
+            public static Offset<FbEntityHandle> Pack(FlatBufferBuilder builder, EntityHandle _o, IFlatBufferContext context)
+            {
+                builder.Prep(4, 4);
+                builder.PutInt(_o.id);
+                return new Offset<FbEntityHandle>(builder.Offset);
+            }
+        }
     }
 }

@@ -6,7 +6,6 @@ using Newtonsoft.Json;
 using LansaLix.Ares.SharedSOs;
 using LansaLix.SharedDataLoader;
 using Vector2 = UnityEngine.Vector2;
-using Vector3 = UnityEngine.Vector3;
 using LansaLix.Ares.WorldHandle;
 
 namespace LansaLix.Ares

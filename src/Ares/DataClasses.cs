@@ -107,9 +107,20 @@ namespace LansaLix.Ares
     {
     }
 
+    /// <summary>
+    /// One action an AI unit may take in an evaluation block.
+    /// </summary>
+    [Serializable]
+    public sealed class AIAction
+    {
+    }
+
     [Serializable]
     public sealed class AIEvaluationBlock
     {
+        [SerializeField] private List<AIAction> actions = new List<AIAction>();
+
+        public IReadOnlyList<AIAction> GetActions() => actions;
     }
 
     [Serializable]
@@ -137,6 +148,10 @@ namespace LansaLix.Ares
     [Serializable]
     public sealed class AIState
     {
+        [SerializeField] private string name = string.Empty;
+
+        public string Name => name;
+
         [SerializeField] private List<AIEvaluationBlock> evaluationBlocks = new List<AIEvaluationBlock>();
 
         public IReadOnlyList<AIEvaluationBlock> EvaluationBlocks => evaluationBlocks;
@@ -152,14 +167,52 @@ namespace LansaLix.Ares
     {
     }
 
+    /// <summary>
+    /// Scales for enemies, bosses, villains, loot and opportunity; each starts at one, so an
+    /// untuned entry leaves values unscaled.
+    /// </summary>
     [Serializable]
     public sealed class DifficultyBalanceMultipliers
     {
+        [SerializeField] private FixWrapper bossMaxHealthScale = FixWrapper.One;
+        [SerializeField] private FixWrapper bossAttackMultiplier = FixWrapper.One;
+        [SerializeField] private FixWrapper villainMaxHealthScale = FixWrapper.One;
+        [SerializeField] private FixWrapper villainAttackMultiplier = FixWrapper.One;
+        [SerializeField] private FixWrapper enemyMaxHealthScale = FixWrapper.One;
+        [SerializeField] private FixWrapper enemyAttackMultiplier = FixWrapper.One;
+        [SerializeField] private FixWrapper enemyDirectAttackMultiplier = FixWrapper.One;
+        [SerializeField] private FixWrapper enemyXPMultiplier = FixWrapper.One;
+        [SerializeField] private FixWrapper runCurrencyLootMinMultiplier = FixWrapper.One;
+        [SerializeField] private FixWrapper runCurrencyLootMaxMultiplier = FixWrapper.One;
+        [SerializeField] private FixWrapper opportunityOnAbilityUseMultiplier = FixWrapper.One;
+
+        public Fix GetBossMaxHealthScale() => bossMaxHealthScale.ToFix();
+        public Fix GetBossAttackMultiplier() => bossAttackMultiplier.ToFix();
+        public Fix GetVillainMaxHealthScale() => villainMaxHealthScale.ToFix();
+        public Fix GetVillainAttackMultiplier() => villainAttackMultiplier.ToFix();
+        public Fix GetEnemyMaxHealthScale() => enemyMaxHealthScale.ToFix();
+        public Fix GetEnemyAttackMultiplier() => enemyAttackMultiplier.ToFix();
+        public Fix GetEnemyDirectAttackMultiplier() => enemyDirectAttackMultiplier.ToFix();
+        public Fix GetEnemyXPMultiplier() => enemyXPMultiplier.ToFix();
+        public Fix GetRunCurrencyLootMinMultiplier() => runCurrencyLootMinMultiplier.ToFix();
+        public Fix GetRunCurrencyLootMaxMultiplier() => runCurrencyLootMaxMultiplier.ToFix();
+        public Fix GetOpportunityOnAbilityUseMultiplier() => opportunityOnAbilityUseMultiplier.ToFix();
     }
 
+    /// <summary>
+    /// A status effect for enemies at a difficulty tier, with the enemy scaling models it applies
+    /// to and whether it adds to the effects of lower tiers.
+    /// </summary>
     [Serializable]
     public sealed class EnemyLevelStatusEffectData
     {
+        [SerializeField] private StatusEffectData statusEffectData;
+        [SerializeField] private bool isAdditive;
+        [SerializeField] private StageMutatorEnemyScalingModelFilter stageMutatorEnemyScalingModelFilter;
+
+        public StatusEffectData StatusEffectData => statusEffectData;
+        public bool IsAdditive => isAdditive;
+        public StageMutatorEnemyScalingModelFilter StageMutatorEnemyScalingModelFilter => stageMutatorEnemyScalingModelFilter;
     }
 
     [Serializable]

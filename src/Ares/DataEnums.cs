@@ -70,12 +70,17 @@ namespace LansaLix.Ares
         Cuboid,
     }
 
+    /// <summary>
+    /// Flags: callers test teams with HasFlag and ask for several at once (Friendly | Enemy); a
+    /// player is friendly.
+    /// </summary>
+    [System.Flags]
     public enum Team
     {
         None = 0,
-        Player,
-        Friendly,
-        Enemy,
+        Friendly = 1,
+        Enemy = 2,
+        Player = Friendly | 4,
     }
 
     public enum TeamAlignment

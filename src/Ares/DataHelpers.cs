@@ -51,5 +51,34 @@ namespace LansaLix.Ares
         {
             return Enum.IsDefined(typeof(EquipmentType), slot.ToString());
         }
+
+        /// <summary>
+        /// Cosmetics worn as equipment are chosen per character class; the others (emotes) are
+        /// shared by every class.
+        /// </summary>
+        public static bool IsSavedPerClass(CosmeticSlotType slot)
+        {
+            return HasEquipmentType(slot);
+        }
+
+        /// <summary>
+        /// An emote can sit in several places of the emote wheel; every other slot holds one
+        /// cosmetic.
+        /// </summary>
+        public static bool IsSingleAttachableSlot(CosmeticSlotType slot)
+        {
+            return slot != CosmeticSlotType.Emote;
+        }
+    }
+
+    public static class CharacterClassTypeHelper
+    {
+        /// <summary>
+        /// One bit per class, for masks of classes.
+        /// </summary>
+        public static ushort ToFlag(CharacterClassType characterClassType)
+        {
+            return (ushort)(1 << (int)characterClassType);
+        }
     }
 }

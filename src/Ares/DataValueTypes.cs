@@ -45,6 +45,8 @@ namespace LansaLix.Ares
         public FixWrapper x;
         public FixWrapper y;
         public FixWrapper z;
+
+        public FixVec3 ToFixVec3() => new FixVec3(x.ToFix(), y.ToFix(), z.ToFix());
     }
 
     /// <summary>
@@ -104,6 +106,8 @@ namespace LansaLix.Ares
         [SerializeField] private FixWrapper height;
         [SerializeField] private FixVec3Wrapper extents;
 
+        public FixVec3Wrapper Extents => extents;
+
         public CollisionData(CollisionType setType, CollisionShape setShape, float radius, float height)
         {
             type = setType;
@@ -159,6 +163,11 @@ namespace LansaLix.Ares
     [Serializable]
     public sealed class CurrencyAmount
     {
+        [SerializeField] private CurrencyType currencyType;
+        [SerializeField] private long amount;
+
+        public CurrencyType CurrencyType => currencyType;
+        public long Amount => amount;
     }
 
     /// <summary>

@@ -1,3 +1,7 @@
+using System.Collections.Generic;
+using FixedPointy;
+using LansaLix.Ares.WorldHandle;
+
 namespace LansaLix.Ares
 {
     /// <summary>
@@ -23,6 +27,65 @@ namespace LansaLix.Ares
         public void Advance(string value)
         {
             Advance((int)CoreCRC.GenerateCRC(value));
+        }
+
+        public void Advance(long value)
+        {
+            Advance((int)value);
+            Advance((int)(value >> 32));
+        }
+
+        public void Advance(bool value)
+        {
+            Advance(value ? 1 : 0);
+        }
+
+        public void Advance(Fix value)
+        {
+            Advance(value.Raw);
+        }
+
+        public void Advance(FixVec2 value)
+        {
+            Advance(value.X);
+            Advance(value.Y);
+        }
+
+        public void Advance(EntityHandle value)
+        {
+            Advance(value.id);
+        }
+
+        public void Advance<T>(Handle<T> value)
+        {
+            Advance(value.id);
+        }
+
+        public void Advance(IVerifyHash value)
+        {
+            value.GetVerifyHash(this);
+        }
+
+        public void AdvanceStruct<T>(T value) where T : struct, IVerifyHash
+        {
+            value.GetVerifyHash(this);
+        }
+
+        /// <summary>
+        /// The count goes in first, so moving an item from one list to the next changes the hash.
+        /// </summary>
+        public void AdvanceList(List<string> values)
+        {
+            Advance(values.Count);
+            foreach (string value in values)
+                Advance(value);
+        }
+
+        public void AdvanceList<T>(List<T> values) where T : IVerifyHash
+        {
+            Advance(values.Count);
+            foreach (T value in values)
+                value.GetVerifyHash(this);
         }
     }
 }

@@ -5,7 +5,7 @@ using System;
 namespace FixedPointy
 {
     [Serializable]
-    public struct Fix : IEquatable<Fix>, IComparable<Fix>
+    public partial struct Fix : IEquatable<Fix>, IComparable<Fix>
     {
         public const int FRACTIONAL_BITS = 16;
         public const int FRACTION_MASK = (1 << FRACTIONAL_BITS) - 1;

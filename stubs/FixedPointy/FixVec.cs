@@ -4,7 +4,7 @@ using System;
 namespace FixedPointy
 {
     [Serializable]
-    public struct FixVec2 : IEquatable<FixVec2>
+    public partial struct FixVec2 : IEquatable<FixVec2>
     {
         public static readonly FixVec2 Zero = new FixVec2(Fix.Zero, Fix.Zero);
         public static readonly FixVec2 UnitX = new FixVec2(Fix.One, Fix.Zero);
@@ -23,6 +23,9 @@ namespace FixedPointy
         public static FixVec2 operator -(FixVec2 a, FixVec2 b) => new FixVec2(a.X - b.X, a.Y - b.Y);
         public static FixVec2 operator -(FixVec2 a) => new FixVec2(-a.X, -a.Y);
         public static FixVec2 operator *(FixVec2 a, Fix b) => new FixVec2(a.X * b, a.Y * b);
+
+        public Fix GetSqrMagnitude() => X * X + Y * Y;
+
         public static bool operator ==(FixVec2 a, FixVec2 b) => a.X == b.X && a.Y == b.Y;
         public static bool operator !=(FixVec2 a, FixVec2 b) => !(a == b);
 
@@ -45,6 +48,8 @@ namespace FixedPointy
             Y = y;
             Z = z;
         }
+
+        public Fix GetMagnitude() => new Fix((float)Math.Sqrt((double)X * (double)X + (double)Y * (double)Y + (double)Z * (double)Z));
 
         public static bool operator ==(FixVec3 a, FixVec3 b) => a.X == b.X && a.Y == b.Y && a.Z == b.Z;
         public static bool operator !=(FixVec3 a, FixVec3 b) => !(a == b);

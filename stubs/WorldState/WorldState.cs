@@ -1,57 +1,68 @@
 // Stand-in for the simulation engine's world state (not rebuilt here): it holds the world-state
 // databases, which keep what the project's code writes into them and answer reads from that.
-using System.Collections.Generic;
-
 namespace LansaLix.Ares
 {
     public sealed partial class WorldState : WorldState.IReadonly
     {
         private readonly UnitCombatDB unitCombatDB = new UnitCombatDB();
         private readonly StatusEffectDB statusEffectDB = new StatusEffectDB();
+        private readonly WorldGenerationDB worldGenerationDB = new WorldGenerationDB();
+        private readonly EntityDB entityDB = new EntityDB();
+        private readonly ScriptableObjectDB scriptableObjectDB = new ScriptableObjectDB();
+        private readonly WorldBoardDB worldBoardDB = new WorldBoardDB();
+        private readonly CombatZoneDB combatZoneDB = new CombatZoneDB();
+        private readonly UnitResourceDB unitResourceDB = new UnitResourceDB();
+        private readonly InventoryDB inventoryDB = new InventoryDB();
+        private readonly CharacterClassDB characterClassDB = new CharacterClassDB();
+        private readonly EquipmentDB equipmentDB = new EquipmentDB();
+        private readonly AIActionCooldownDB aiActionCooldownDB = new AIActionCooldownDB();
+        private readonly AIActionIntentDB aiActionIntentDB = new AIActionIntentDB();
+        private readonly PickupDB pickupDB = new PickupDB();
+        private readonly TotemDB totemDB = new TotemDB();
+        private readonly BoostedXpDB boostedXpDB = new BoostedXpDB();
+        private readonly RunTrackingDB runTrackingDB = new RunTrackingDB();
 
         public UnitCombatDB GetUnitCombatDB() => unitCombatDB;
         public StatusEffectDB GetStatusEffectDB() => statusEffectDB;
         public UnitCombatDB.IReadonly GetUnitCombatDBRo() => unitCombatDB;
         public StatusEffectDB.IReadonly GetStatusEffectDBRo() => statusEffectDB;
+        public WorldGenerationDB GetWorldGenerationDB() => worldGenerationDB;
+        public WorldGenerationDB.IReadonly GetWorldGenerationDBRo() => worldGenerationDB;
+        public EntityDB GetEntityDB() => entityDB;
+        public ScriptableObjectDB GetScriptableObjectDB() => scriptableObjectDB;
+        public ScriptableObjectDB.IReadonly GetScriptableObjectDBRo() => scriptableObjectDB;
+        public WorldBoardDB GetWorldBoardDB() => worldBoardDB;
+        public WorldBoardDB.IReadonly GetWorldBoardDBRo() => worldBoardDB;
+        public CombatZoneDB GetCombatZoneDB() => combatZoneDB;
+        public CombatZoneDB.IReadonly GetCombatZoneDBRo() => combatZoneDB;
+        public UnitResourceDB GetUnitResourceDB() => unitResourceDB;
+        public InventoryDB GetInventoryDB() => inventoryDB;
+        public InventoryDB.IReadonly GetInventoryDBRo() => inventoryDB;
+        public CharacterClassDB GetCharacterClassDB() => characterClassDB;
+        public CharacterClassDB.IReadonly GetCharacterClassDBRo() => characterClassDB;
+        public EquipmentDB.IReadonly GetEquipmentDBRo() => equipmentDB;
+        public AIActionCooldownDB GetAIActionCooldownDB() => aiActionCooldownDB;
+        public AIActionIntentDB GetAIActionIntentDB() => aiActionIntentDB;
+        public PickupDB GetPickupDB() => pickupDB;
+        public TotemDB.IReadonly GetTotemDBRo() => totemDB;
+        public BoostedXpDB GetBoostedXpDB() => boostedXpDB;
+        public BoostedXpDB.IReadonly GetBoostedXpDBRo() => boostedXpDB;
+        public RunTrackingDB GetRunTrackingDB() => runTrackingDB;
+        public RunTrackingDB.IReadonly GetRunTrackingDBRo() => runTrackingDB;
+
+        /// <summary>
+        /// The world's random numbers are the world generation's, seeded with the run.
+        /// </summary>
+        public RNG GetRNG() => worldGenerationDB.GetRNG();
 
         public partial interface IReadonly
         {
             UnitCombatDB.IReadonly GetUnitCombatDBRo();
             StatusEffectDB.IReadonly GetStatusEffectDBRo();
-        }
-    }
-
-    public sealed partial class UnitCombatDB : UnitCombatDB.IReadonly
-    {
-        private readonly Dictionary<(EntityHandle, string), int> stats = new Dictionary<(EntityHandle, string), int>();
-        private readonly Dictionary<EntityHandle, int> aiBehaviorIndices = new Dictionary<EntityHandle, int>();
-
-        public void SetCurrentAIBehaviorIndex(EntityHandle unit, int index) => aiBehaviorIndices[unit] = index;
-
-        public int GetCurrentAIBehaviorIndex(EntityHandle unit) => aiBehaviorIndices.TryGetValue(unit, out int index) ? index : 0;
-
-        public void SetStat(EntityHandle unit, string statDataGuid, int value) => stats[(unit, statDataGuid)] = value;
-
-        public int GetFunctionalStat(EntityHandle unit, string statDataGuid) => stats.TryGetValue((unit, statDataGuid), out int value) ? value : 0;
-
-        public partial interface IReadonly
-        {
-            int GetFunctionalStat(EntityHandle unit, string statDataGuid);
-            int GetCurrentAIBehaviorIndex(EntityHandle unit);
-        }
-    }
-
-    public sealed partial class StatusEffectDB : StatusEffectDB.IReadonly
-    {
-        private readonly Dictionary<(EntityHandle, string), int> stacks = new Dictionary<(EntityHandle, string), int>();
-
-        public void SetNumStacks(EntityHandle unit, string statusEffectDataGuid, int numStacks) => stacks[(unit, statusEffectDataGuid)] = numStacks;
-
-        public int GetNumStacks(EntityHandle unit, string statusEffectDataGuid) => stacks.TryGetValue((unit, statusEffectDataGuid), out int value) ? value : 0;
-
-        public partial interface IReadonly
-        {
-            int GetNumStacks(EntityHandle unit, string statusEffectDataGuid);
+            WorldGenerationDB.IReadonly GetWorldGenerationDBRo();
+            ScriptableObjectDB.IReadonly GetScriptableObjectDBRo();
+            WorldBoardDB.IReadonly GetWorldBoardDBRo();
+            CombatZoneDB.IReadonly GetCombatZoneDBRo();
         }
     }
 }

@@ -1,0 +1,69 @@
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+
+namespace LansaLix
+{
+    /// <summary>
+    /// Lends an object from its pool; disposing it clears the object and hands it back.
+    /// </summary>
+    public readonly struct UsingGenericPoolObject<T> : IDisposable where T : class, new()
+    {
+        private readonly T pooled;
+        private readonly Action<T> clear;
+
+        internal UsingGenericPoolObject(T setPooled, Action<T> setClear)
+        {
+            pooled = setPooled;
+            clear = setClear;
+        }
+
+        public void Dispose()
+        {
+            clear(pooled);
+            GenericPools.Pool<T>.Items.Add(pooled);
+        }
+    }
+
+    /// <summary>
+    /// Pools of collections for short-lived use, so hot paths do not allocate. Safe across threads.
+    /// </summary>
+    public static class GenericPools
+    {
+        internal static class Pool<T> where T : class, new()
+        {
+            public static readonly ConcurrentBag<T> Items = new ConcurrentBag<T>();
+
+            public static T Take() => Items.TryTake(out T item) ? item : new T();
+        }
+
+        public static UsingGenericPoolObject<List<T>> GetList<T>(out List<T> list)
+        {
+            list = Pool<List<T>>.Take();
+            return new UsingGenericPoolObject<List<T>>(list, l => l.Clear());
+        }
+
+        /// <summary>
+        /// A pooled list that starts with the given items.
+        /// </summary>
+        public static UsingGenericPoolObject<List<T>> GetList<T>(out List<T> list, IEnumerable<T> items)
+        {
+            UsingGenericPoolObject<List<T>> lent = GetList(out list);
+            list.AddRange(items);
+            return lent;
+        }
+
+        public static UsingGenericPoolObject<HashSet<T>> GetHashSet<T>(out HashSet<T> set)
+        {
+            set = Pool<HashSet<T>>.Take();
+            return new UsingGenericPoolObject<HashSet<T>>(set, s => s.Clear());
+        }
+
+        public static UsingGenericPoolObject<HashSet<T>> GetHashSet<T>(out HashSet<T> set, IEnumerable<T> items)
+        {
+            UsingGenericPoolObject<HashSet<T>> lent = GetHashSet(out set);
+            set.UnionWith(items);
+            return lent;
+        }
+    }
+}

@@ -1,0 +1,30 @@
+using System;
+using System.Collections.Generic;
+
+namespace LansaLix
+{
+    public static class IEnumerableUtility
+    {
+        /// <summary>
+        /// True when any item matches.
+        /// </summary>
+        public static bool Contains<T>(this IEnumerable<T> items, Func<T, bool> match)
+        {
+            foreach (T item in items)
+            {
+                if (match(item))
+                    return true;
+            }
+
+            return false;
+        }
+
+        /// <summary>
+        /// True when an item equals value.
+        /// </summary>
+        public static bool Contains<T>(this IEnumerable<T> items, T value)
+        {
+            return Contains(items, item => EqualityComparer<T>.Default.Equals(item, value));
+        }
+    }
+}

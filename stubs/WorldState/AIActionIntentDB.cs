@@ -1,0 +1,68 @@
+// Stand-in for the simulation's AIActionIntentDB (not rebuilt here): the intents AI units set up for
+// their next turn. Only the AI, which is not rebuilt, writes intents, so this one holds none.
+using FixedPointy;
+
+namespace LansaLix.Ares
+{
+    /// <summary>
+    /// Stand-ins for the simulation's kinds of AI intent.
+    /// </summary>
+    public enum AIActionTimingType
+    {
+        Immediate,
+        OnNextTurn,
+    }
+
+    public enum AIActionIntentType
+    {
+        None,
+    }
+
+    public enum AIWhenTargetChangedBehavior
+    {
+        None,
+    }
+
+    public sealed partial class AIActionIntentDB : AIActionIntentDB.IReadonly
+    {
+        public bool TryGetIntent(EntityHandle unit, out AIActionTimingType timingType, out AIWhenTargetChangedBehavior whenTargetChangedBehavior,
+            out AIActionIntentType intentType, out string abilityGuid, out FixVec2 targetPosition, out bool didHitUnit, out string transitionToStateName,
+            out int onHitUnitToUnitCooldown, out int hitTargetUnitCooldown)
+        {
+            timingType = default;
+            whenTargetChangedBehavior = default;
+            intentType = default;
+            abilityGuid = null;
+            targetPosition = default;
+            didHitUnit = false;
+            transitionToStateName = null;
+            onHitUnitToUnitCooldown = 0;
+            hitTargetUnitCooldown = 0;
+            return false;
+        }
+
+        public bool TryGetDirectAttackIntent(EntityHandle unit, out AIActionIntentType intentType, out string abilityGuid, out Team team,
+            out TargetFilterMode targetFilterMode, out bool hasInterrupted, out bool didHitUnit, out Fix chargeDistance, out Fix chargeMinRange,
+            out Fix chargeMaxRange, out int cooldown, out bool forceMovement, out string transitionToStateName, out int hitTargetUnitCooldown)
+        {
+            intentType = default;
+            abilityGuid = null;
+            team = Team.None;
+            targetFilterMode = default;
+            hasInterrupted = false;
+            didHitUnit = false;
+            chargeDistance = Fix.Zero;
+            chargeMinRange = Fix.Zero;
+            chargeMaxRange = Fix.Zero;
+            cooldown = 0;
+            forceMovement = false;
+            transitionToStateName = null;
+            hitTargetUnitCooldown = 0;
+            return false;
+        }
+
+        public partial interface IReadonly
+        {
+        }
+    }
+}

@@ -1,0 +1,18 @@
+// Stand-in for the simulation's value types of a unit's health and look (not rebuilt here).
+namespace LansaLix.Ares
+{
+    public struct HpEnergyShield
+    {
+        public int hp;
+        public int maxHp;
+        public int energyShield;
+    }
+
+    public struct HairTints
+    {
+    }
+
+    public struct CharacterFaceDecalPlacement
+    {
+    }
+}
