@@ -13,6 +13,27 @@ namespace Ares.Tests
         {
             string folder = Path.Combine(Path.GetTempPath(), "ares-tests", Path.GetRandomFileName());
             Directory.CreateDirectory(folder);
+            return Write(folder, objects);
+        }
+
+        /// <summary>
+        /// The shipped data with the given objects added.
+        /// </summary>
+        public static AssetLibrary LoadWithShipped(params (string guid, string type, object fields)[] objects)
+        {
+            string shipped = Path.Combine(System.AppContext.BaseDirectory, "data");
+            string folder = Path.Combine(Path.GetTempPath(), "ares-tests", Path.GetRandomFileName());
+            foreach (string file in Directory.GetFiles(shipped, "*.json", SearchOption.AllDirectories))
+            {
+                string copy = Path.Combine(folder, Path.GetRelativePath(shipped, file));
+                Directory.CreateDirectory(Path.GetDirectoryName(copy));
+                File.Copy(file, copy);
+            }
+            return Write(folder, objects);
+        }
+
+        private static AssetLibrary Write(string folder, (string guid, string type, object fields)[] objects)
+        {
             foreach (var (guid, type, fields) in objects)
                 File.WriteAllText(Path.Combine(folder, guid + ".json"), JsonConvert.SerializeObject(new { type = "LansaLix.Ares." + type, name = guid, fields }));
             return new AssetLibrary(folder);
