@@ -9,7 +9,7 @@ namespace LansaLix.Ares
     /// </summary>
     public enum AIActionTimingType
     {
-        Immediate,
+        None,
         OnNextTurn,
     }
 

@@ -61,7 +61,6 @@ namespace LansaLix.Ares
         public enum CombatZoneRadius
         {
             TriggerRadius,
-            FenceRadius,
         }
     }
 
