@@ -1,54 +1,75 @@
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 
 namespace LansaLix
 {
     /// <summary>
-    /// Pools of reusable objects, one a type: Get hands one out, and disposing what Get returns puts
-    /// it back.
+    /// Lends an object from its pool; disposing it clears the object and hands it back.
+    /// </summary>
+    public readonly struct UsingGenericPoolObject<T> : IDisposable where T : class, new()
+    {
+        private readonly T pooled;
+        private readonly Action<T> clear;
+
+        internal UsingGenericPoolObject(T setPooled, Action<T> setClear)
+        {
+            pooled = setPooled;
+            clear = setClear;
+        }
+
+        public void Dispose()
+        {
+            clear(pooled);
+            GenericPools.Pool<T>.Items.Add(pooled);
+        }
+    }
+
+    /// <summary>
+    /// Pools of collections for short-lived use, so hot paths do not allocate. Safe across threads.
     /// </summary>
     public static class GenericPools
     {
-        public static Pooled<T> Get<T>(out T value) where T : class, new()
+        internal static class Pool<T> where T : class, new()
+        {
+            public static readonly ConcurrentBag<T> Items = new ConcurrentBag<T>();
+
+            public static T Take() => Items.TryTake(out T item) ? item : new T();
+        }
+
+        public static UsingGenericPoolObject<T> Get<T>(out T value) where T : class, new()
         {
             value = Pool<T>.Take();
-            return new Pooled<T>(value);
+            return new UsingGenericPoolObject<T>(value, _ => { });
         }
 
-        public readonly struct Pooled<T> : IDisposable where T : class, new()
+        public static UsingGenericPoolObject<List<T>> GetList<T>(out List<T> list)
         {
-            private readonly T value;
-
-            public Pooled(T value)
-            {
-                this.value = value;
-            }
-
-            public void Dispose()
-            {
-                Pool<T>.Return(value);
-            }
+            list = Pool<List<T>>.Take();
+            return new UsingGenericPoolObject<List<T>>(list, l => l.Clear());
         }
 
-        private static class Pool<T> where T : class, new()
+        /// <summary>
+        /// A pooled list that starts with the given items.
+        /// </summary>
+        public static UsingGenericPoolObject<List<T>> GetList<T>(out List<T> list, IEnumerable<T> items)
         {
-            private static readonly Stack<T> free = new Stack<T>();
+            UsingGenericPoolObject<List<T>> lent = GetList(out list);
+            list.AddRange(items);
+            return lent;
+        }
 
-            public static T Take()
-            {
-                lock (free)
-                {
-                    return free.Count > 0 ? free.Pop() : new T();
-                }
-            }
+        public static UsingGenericPoolObject<HashSet<T>> GetHashSet<T>(out HashSet<T> set)
+        {
+            set = Pool<HashSet<T>>.Take();
+            return new UsingGenericPoolObject<HashSet<T>>(set, s => s.Clear());
+        }
 
-            public static void Return(T value)
-            {
-                lock (free)
-                {
-                    free.Push(value);
-                }
-            }
+        public static UsingGenericPoolObject<HashSet<T>> GetHashSet<T>(out HashSet<T> set, IEnumerable<T> items)
+        {
+            UsingGenericPoolObject<HashSet<T>> lent = GetHashSet(out set);
+            set.UnionWith(items);
+            return lent;
         }
     }
 }

@@ -8,19 +8,7 @@ namespace LansaLix.Ares
 {
     public sealed partial class UnitCombatDB
     {
-        private readonly Dictionary<EntityHandle, EntityHandle> directTargets = new Dictionary<EntityHandle, EntityHandle>();
-
-        public void SetDirectTargetEntityHandle(EntityHandle unit, EntityHandle target) => directTargets[unit] = target;
-
-        public EntityHandle GetDirectTargetEntityHandle(EntityHandle unit) => directTargets.TryGetValue(unit, out EntityHandle target) ? target : EntityHandle.InvalidEntity;
-
-        public bool GetHasEntity(EntityHandle unit) => stats.Keys.Any(key => key.Item1 == unit);
-
         public bool GetDirectTargetIsLocked(EntityHandle unit) => false;
-
-        public EntityHandle GetCombatZoneEntityHandle(EntityHandle unit) => EntityHandle.InvalidEntity;
-
-        public bool GetIsDead(EntityHandle unit) => false;
 
         public bool GetInvulnerable(EntityHandle unit) => false;
 
@@ -39,10 +27,7 @@ namespace LansaLix.Ares
         public partial interface IReadonly
         {
             EntityHandle GetDirectTargetEntityHandle(EntityHandle unit);
-            bool GetHasEntity(EntityHandle unit);
             bool GetDirectTargetIsLocked(EntityHandle unit);
-            EntityHandle GetCombatZoneEntityHandle(EntityHandle unit);
-            bool GetIsDead(EntityHandle unit);
             bool GetInvulnerable(EntityHandle unit);
             bool IsPreSpawned(EntityHandle unit);
             bool GetIsNearDeath(EntityHandle unit);
