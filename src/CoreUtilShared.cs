@@ -4,7 +4,7 @@ using UnityEngine;
 
 namespace LansaLix
 {
-    public static class CoreUtilShared
+    public static partial class CoreUtilShared
     {
         /// <summary>
         /// True when min &lt;= value &lt; max, the range of an index into a list of max items.

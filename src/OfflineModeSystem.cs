@@ -2,9 +2,9 @@ using LansaLix.Ares;
 using LansaLix.Ares.Networking;
 using LansaLix.EcsEventSystem;
 using LansaLix.ReplaySystem;
+using SystemTime = LansaLix.ReplaySystem.SystemTime;
 using PlayerPrefs = LansaLix.ReplaySystem.UnityPlayerPrefs.PlayerPrefs;
 using LansaLix.SharedDataLoader;
-using LansaLix.Var;
 using System;
 using System.Collections;
 using System.IO;
@@ -14,6 +14,7 @@ using UnityEngine;
 
 namespace LansaLix {
     public sealed class OfflineModeSystem : EcsSystem<OfflineModeSystem.Components> {
+        private static Replay Replay => ReplayHelper.Replay;
 
     #region EXTERNAL_METHODS
         public static string GetFullSaveDir() {

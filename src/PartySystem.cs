@@ -3,16 +3,15 @@ using System.Collections.Generic;
 using LansaLix.Ares;
 using LansaLix.Ares.Networking;
 using LansaLix.Ares.SharedSOs;
-using LansaLix.Ares.WorldEngine;
-using LansaLix.Ares.WorldState;
 using LansaLix.AnalyticsTracking;
 using LansaLix.EcsEventSystem;
 using LansaLix.Loading;
 using LansaLix.SharedDataLoader;
 using LansaLix.Logging;
 using LansaLix.ReplaySystem;
-using Ares.Utils;
-using static LansaLix.Ares.SharedSOs.LogGroups;
+using SystemTime = LansaLix.ReplaySystem.SystemTime;
+using LansaLix.Ares.WorldGen;
+using static LansaLix.LogGroups;
 
 namespace LansaLix
 {
@@ -26,7 +25,7 @@ namespace LansaLix
             public IPlayerAccountSystemState playerAccount;
             public LansaLix.Ares.UnitCombatDB.IReadonly unitCombatDB;
             public LansaLix.Ares.WorldGenerationDB.IReadonly worldGenerationDB;
-            public LansaLix.Ares.SharedSOs.GlobalGameData globalGameData;
+            public LansaLix.Ares.GlobalGameData globalGameData;
             public ClientConfig.IReadonly clientConfig;
             public LansaLix.Ares.WorldState.IReadonly worldState;
             public LansaLix.SharedDataLoader.AssetLibrary assetLibrary;
@@ -688,9 +687,9 @@ namespace LansaLix
         {
             // The lower bound comes from a fixed tier GUID. If that lookup fails the request is
             // dropped with an error log, never sent.
-            if (!DifficultyHelper.TryGetTierLevelByGuid(comps.globalGameData, DifficultyHelper.GUID_DIFFICULTY_TIER_ONE, out int difficultyTierZero))
+            if (!DifficultyHelper.TryGetTierLevelByGuid(comps.globalGameData, DifficultyHelper.NeedlessDifficultyLevelData, out int difficultyTierZero))
             {
-                Log.Error(GameData, $"Attempt to get tier data using guid {DifficultyHelper.GUID_DIFFICULTY_TIER_ONE} failed");
+                Log.Error(GameData, $"Attempt to get tier data using guid {DifficultyHelper.NeedlessDifficultyLevelData} failed");
                 return;
             }
             int maxDifficultyTier = DifficultyHelper.GetMaxPartyTierLevel(comps.network.LocalEntityHandle, comps.unitCombatDB, comps.globalGameData, comps.party.Members);

@@ -1,0 +1,10 @@
+namespace LansaLix.Ares.Networking
+{
+    /// <summary>
+    /// What a player did while offline, kept in the local save for the backend to apply once the
+    /// player is back online. Its entries come with the offline backend.
+    /// </summary>
+    public sealed class OfflineProgressReport
+    {
+    }
+}

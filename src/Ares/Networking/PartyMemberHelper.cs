@@ -1,0 +1,22 @@
+using System;
+
+namespace LansaLix.Ares.Networking
+{
+    public static class PartyMemberHelper
+    {
+        /// <summary>
+        /// True when one of the members is the player and character whose unit is handle.
+        /// </summary>
+        public static bool Contains(PartyMember[] members, EntityHandle handle, UnitCombatDB.IReadonly unitCombatDbRo)
+        {
+            foreach (PartyMember member in members)
+            {
+                if (unitCombatDbRo.GetEntityHandleByPlayerIdCharacterId(member.playerId, member.characterId) == handle)
+                {
+                    return true;
+                }
+            }
+            return false;
+        }
+    }
+}

@@ -1,0 +1,62 @@
+using System;
+using System.IO;
+using LansaLix.EcsEventSystem;
+using LansaLix.Loading;
+using LansaLix.SharedDataLoader;
+using UnityEngine;
+
+namespace LansaLix
+{
+    /// <summary>
+    /// The client's start: the component the engine calls. It creates the application state and
+    /// the systems, starts them, and each frame moves the game-state machine (calling the systems'
+    /// state hooks when it enters a state), updates every system with the current state and ends
+    /// the frame's events. The client heads for the world once started. The authored data is read
+    /// from dataFolder.
+    /// </summary>
+    public sealed class ClientApplication : MonoBehaviour
+    {
+        public string playerId = string.Empty;
+        public string playerDisplayName = string.Empty;
+        public string characterId = string.Empty;
+        public string characterDisplayName = string.Empty;
+        public string dataFolder = Path.Combine(AppContext.BaseDirectory, "data");
+
+        public ClientApplicationState AppState { get; private set; }
+
+        private EcsSystem[] systems;
+        private readonly LoadingWaitList.Components waitComps = new LoadingWaitList.Components();
+
+        private void Start()
+        {
+            AppState = new ClientApplicationState(new AssetLibrary(dataFolder));
+            waitComps.appState = AppState;
+            systems = new EcsSystem[] { new NetworkSystem(), new PartySystem(), new OfflineModeSystem() };
+            AppState.PlayerAccount.LogIn(playerId, playerDisplayName, characterId, characterDisplayName);
+            GameState gameState = AppState.GameFsm.GetGameStateCur().gameState;
+            foreach (EcsSystem system in systems)
+            {
+                system.Initialize(AppState, gameState);
+            }
+            AppState.GameFsm.RequestGameState(GameState.World);
+        }
+
+        private void Update()
+        {
+            GameFsmSystem.State gameFsm = AppState.GameFsm;
+            if (gameFsm.Update(waitComps, out bool transitionInFailed))
+            {
+                foreach (EcsSystem system in systems)
+                {
+                    system.OnEnterState(gameFsm.GetGameStateCur().gameState, transitionInFailed);
+                }
+            }
+            GameState gameState = gameFsm.GetGameStateCur().gameState;
+            foreach (EcsSystem system in systems)
+            {
+                system.Update(gameState);
+            }
+            AppState.EventSystemState.EndFrame();
+        }
+    }
+}

@@ -1,0 +1,11 @@
+namespace LansaLix.EcsEventSystem
+{
+    /// <summary>
+    /// Names a system to the event system: each event remembers which systems have handled it.
+    /// </summary>
+    public enum SystemId
+    {
+        PartySystem,
+        OfflineModeSystem,
+    }
+}

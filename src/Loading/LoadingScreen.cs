@@ -1,0 +1,11 @@
+namespace LansaLix.Loading
+{
+    public static class LoadingScreen
+    {
+        public enum DisplayStyle
+        {
+            None,
+            FullScreen,
+        }
+    }
+}

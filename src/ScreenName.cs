@@ -1,0 +1,9 @@
+namespace LansaLix
+{
+    public enum ScreenName
+    {
+        ErrorDialog,
+        GeneralDialog,
+        PartyMatchmakingDialog,
+    }
+}

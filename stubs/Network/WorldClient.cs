@@ -1,0 +1,50 @@
+// Stand-in for the client's world connection (no world server or simulation here): the world state as the server last sent it (no prediction, so the predicted state is the same), the messages and commands sent to the server, and the server frames received.
+using System.Collections.Generic;
+
+namespace LansaLix.Ares
+{
+    public sealed class WorldClient : WorldClient.IReadonly
+    {
+        private readonly WorldState worldState = new WorldState();
+        private readonly WorldEngine worldEngine = new WorldEngine();
+        private int mostRecentServerWorldStateFrame;
+
+        public List<object> SentMessages { get; } = new List<object>();
+        public List<WorldCommand> BufferedWorldCommands { get; } = new List<WorldCommand>();
+
+        public WorldState GetWorldState() => worldState;
+        public WorldState.IReadonly GetWorldStateRo() => worldState;
+        public WorldState.IReadonly GetPredictedWorldStateRo() => worldState;
+        public WorldEngine.IReadonly GetWorldEngineRo() => worldEngine;
+        public int GetMostRecentServerWorldStateFrameAckByClient() => mostRecentServerWorldStateFrame;
+
+        public void SendMessageToServer(object message)
+        {
+            SentMessages.Add(message);
+        }
+
+        public void BufferWorldCommand(WorldCommand worldCommand)
+        {
+            BufferedWorldCommands.Add(worldCommand);
+        }
+
+        /// <summary>
+        /// The server adds the player's unit to the world; its handle is returned.
+        /// </summary>
+        public EntityHandle JoinWorld(string playerId, string characterId, string displayName)
+        {
+            return worldState.GetUnitCombatDB().AddPlayerUnit(playerId, characterId, displayName);
+        }
+
+        public void ReceiveServerWorldStateFrame()
+        {
+            mostRecentServerWorldStateFrame++;
+        }
+
+        public interface IReadonly
+        {
+            WorldState.IReadonly GetWorldStateRo();
+            WorldState.IReadonly GetPredictedWorldStateRo();
+        }
+    }
+}
