@@ -9,9 +9,9 @@ namespace LansaLix
 {
     /// <summary>
     /// The client's start: the component the engine calls. It creates the application state and
-    /// the systems, starts them, and each frame moves the game-state machine (calling the systems'
-    /// state hooks when it enters a state), updates every system with the current state and ends
-    /// the frame's events. The client heads for the world once started. The authored data is read
+    /// the systems and starts them. Each frame it updates every system with the current state,
+    /// then moves the game-state machine, calling the systems' state hooks when it enters a state,
+    /// and ends the frame's events. The client heads for the world once started. The authored data is read
     /// from dataFolder.
     /// </summary>
     public sealed class ClientApplication : MonoBehaviour
@@ -44,17 +44,17 @@ namespace LansaLix
         private void Update()
         {
             GameFsmSystem.State gameFsm = AppState.GameFsm;
+            GameState gameState = gameFsm.GetGameStateCur().gameState;
+            foreach (EcsSystem system in systems)
+            {
+                system.Update(gameState);
+            }
             if (gameFsm.Update(waitComps, out bool transitionInFailed))
             {
                 foreach (EcsSystem system in systems)
                 {
                     system.OnEnterState(gameFsm.GetGameStateCur().gameState, transitionInFailed);
                 }
-            }
-            GameState gameState = gameFsm.GetGameStateCur().gameState;
-            foreach (EcsSystem system in systems)
-            {
-                system.Update(gameState);
             }
             AppState.EventSystemState.EndFrame();
         }

@@ -20,6 +20,12 @@ namespace UnityEngine
             WithMainThreadContext(() => Call(component, "Awake"));
         }
 
+        internal static void Remove(MonoBehaviour component)
+        {
+            components.Remove(component);
+            notStarted.Remove(component);
+        }
+
         public static void RunFrame(float deltaTime)
         {
             Time.time += deltaTime;

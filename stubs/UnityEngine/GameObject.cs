@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.GameObject (the engine is not rebuilt): holds script components; adding one calls its Awake, as Unity does for an active object.
+// Stand-in for UnityEngine.GameObject (the engine is not rebuilt): holds script components; adding one calls its Awake, as Unity does for an active object; destroying the object ends them.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -18,6 +18,15 @@ namespace UnityEngine
             components.Add(component);
             EngineLoop.Add(component);
             return component;
+        }
+
+        internal void DestroyComponents()
+        {
+            foreach (MonoBehaviour component in components)
+            {
+                EngineLoop.Remove(component);
+            }
+            components.Clear();
         }
     }
 }

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine (the engine is not rebuilt): the base of engine objects and assets.
+// Stand-in for UnityEngine (the engine is not rebuilt): the base of engine objects and assets; destroying a game object takes its components out of the engine loop.
 namespace UnityEngine
 {
     public class Object
@@ -16,6 +16,11 @@ namespace UnityEngine
         public static implicit operator bool(Object obj) => !ReferenceEquals(obj, null);
 
         public override string ToString() => name;
+
+        public static void Destroy(Object obj)
+        {
+            (obj as GameObject)?.DestroyComponents();
+        }
     }
 
     public class ScriptableObject : Object

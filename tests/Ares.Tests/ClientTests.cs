@@ -1,0 +1,372 @@
+using System;
+using System.IO;
+using System.Linq;
+using LansaLix;
+using LansaLix.Ares;
+using LansaLix.Ares.Networking;
+using LansaLix.EcsEventSystem;
+using UnityEngine;
+using Xunit;
+
+namespace Ares.Tests
+{
+    /// <summary>
+    /// Starts clients the way the engine does and runs their frames.
+    /// </summary>
+    internal sealed class ClientTestHost : IDisposable
+    {
+        public readonly string Folder = Path.Combine(Path.GetTempPath(), "ares-tests", Path.GetRandomFileName());
+        private readonly System.Collections.Generic.List<GameObject> gameObjects = new System.Collections.Generic.List<GameObject>();
+
+        public ClientTestHost()
+        {
+            Directory.CreateDirectory(Folder);
+            Application.persistentDataPath = Path.Combine(Folder, "persistent");
+        }
+
+        /// <summary>
+        /// A client of a new player, run until it is in the world. With tiers, the ranked
+        /// difficulty tiers start at those thresholds, the first being the one the code names.
+        /// </summary>
+        public ClientApplication StartClient(string playerId, int[] tierThresholds = null, bool runToWorld = true)
+        {
+            var gameObject = new GameObject(playerId);
+            gameObjects.Add(gameObject);
+            var client = gameObject.AddComponent<ClientApplication>();
+            client.playerId = playerId;
+            client.playerDisplayName = playerId + " player";
+            client.characterId = playerId + "-character";
+            client.characterDisplayName = playerId + " hero";
+            if (tierThresholds != null)
+            {
+                client.dataFolder = WriteTierData(tierThresholds);
+            }
+            if (runToWorld)
+            {
+                RunUntil(() => client.AppState?.GameFsm.GetGameStateCur().gameState == GameState.World);
+            }
+            else
+            {
+                RunFrames(1);
+            }
+            return client;
+        }
+
+        public void Stop(ClientApplication client)
+        {
+            UnityEngine.Object.Destroy(gameObjects.First(gameObject => gameObject.name == client.playerId));
+        }
+
+        public static void RunFrames(int count, float deltaTime = 0.1f)
+        {
+            for (int i = 0; i < count; i++)
+            {
+                EngineLoop.RunFrame(deltaTime);
+            }
+        }
+
+        /// <summary>
+        /// Work done on other threads (the save's serialization) takes real time, so frames are
+        /// run a millisecond apart, for ten seconds at most.
+        /// </summary>
+        public static void RunUntil(Func<bool> condition)
+        {
+            var stopwatch = System.Diagnostics.Stopwatch.StartNew();
+            while (!condition() && stopwatch.Elapsed < TimeSpan.FromSeconds(10))
+            {
+                EngineLoop.RunFrame(0.1f);
+                System.Threading.Thread.Sleep(1);
+            }
+            Assert.True(condition(), "condition not reached");
+        }
+
+        public static T FindEvent<T>(ClientApplication client, Func<T, bool> match) where T : Event
+        {
+            EventDB eventDB = client.AppState.EventSystemState.GetEventDB();
+            return Enumerable.Range(0, eventDB.GetNumEvents()).Select(i => eventDB[i]).OfType<T>().LastOrDefault(match);
+        }
+
+        private string WriteTierData(int[] thresholds)
+        {
+            string dataFolder = Path.Combine(Folder, "data");
+            Directory.CreateDirectory(dataFolder);
+            string[] guids = thresholds.Select((_, i) => i == 0 ? DifficultyHelper.NeedlessDifficultyLevelData : "tier" + i).ToArray();
+            for (int i = 0; i < thresholds.Length; i++)
+            {
+                File.WriteAllText(Path.Combine(dataFolder, guids[i] + ".json"),
+                    $"{{\"type\":\"LansaLix.Ares.SharedSOs.DifficultyTierData\",\"name\":\"Tier{i}\",\"fields\":{{\"startingThreshold\":{thresholds[i]},\"tierNumber\":{i}}}}}");
+            }
+            File.WriteAllText(Path.Combine(dataFolder, "ranked.json"),
+                $"{{\"type\":\"LansaLix.Ares.SharedSOs.DifficultyData\",\"name\":\"Ranked\",\"fields\":{{\"difficultyLevelData\":[{string.Join(",", guids.Select(g => $"\"{g}\""))}]}}}}");
+            File.WriteAllText(Path.Combine(dataFolder, "global.json"),
+                "{\"type\":\"LansaLix.Ares.GlobalGameData\",\"name\":\"Global\",\"fields\":{\"rankedDifficultyData\":\"ranked\"}}");
+            return dataFolder;
+        }
+
+        public void Dispose()
+        {
+            foreach (GameObject gameObject in gameObjects)
+            {
+                UnityEngine.Object.Destroy(gameObject);
+            }
+        }
+    }
+
+    [Collection("ReplayHelper")]
+    public class PartySystemTests
+    {
+        private static WebSocketMessage.PartyInviteIncoming InviteTo(string partyId, ClientApplication invited, string from = "inviter")
+        {
+            return new WebSocketMessage.PartyInviteIncoming { partyId = partyId, fromConnectionId = from, fromDisplayName = from, gameSessionId = invited.AppState.Network.CurrentGameSessionId };
+        }
+
+        private static PartyWrapper CreateOtherPlayersParty(string playerId)
+        {
+            PartyWrapper party = null;
+            new BackendPartyService(null).CreateParty(new BackendPartyService.PartyRequestData { playerId = playerId, characterId = playerId + "-character", characterDisplayName = playerId }, (_, created) => party = created);
+            return party;
+        }
+
+        [Fact]
+        public void ThePlayerEntersTheWorldInASoloPartyJoinsAnInvitingPartyAndLeavesBackToASoloParty()
+        {
+            using var host = new ClientTestHost();
+            ClientApplication client = host.StartClient("p-join");
+            PartySystem.State party = client.AppState.Party;
+            Assert.True(party.IsInSoloParty());
+            Assert.True(party.IsPartyLeader("p-join", "p-join-character"));
+            Assert.Equal("p-join", BackendStore.Parties[party.PartyId].members.Single().playerId);
+            string soloPartyId = party.PartyId;
+
+            PartyWrapper otherParty = CreateOtherPlayersParty("p-host");
+            client.AppState.EventSystemState.AddEvent(EventPartyInvite.Create(InviteTo(otherParty.partyId, client)));
+            ClientTestHost.RunUntil(() => ClientTestHost.FindEvent<EventScreenOpen>(client, ev => ev.ScreenName == ScreenName.GeneralDialog) != null);
+            var dialog = (SimpleDialogScreenVisual.OpenParams)ClientTestHost.FindEvent<EventScreenOpen>(client, ev => ev.ScreenName == ScreenName.GeneralDialog).OpenParams;
+            dialog.button1Callback();
+            ClientTestHost.RunUntil(() => party.PartyId == otherParty.partyId);
+
+            Assert.Equal(new[] { "p-host", "p-join" }, party.GetMemberPlayerIds());
+            Assert.False(party.IsProcessingPartyInvite);
+            Assert.Contains(client.AppState.Messaging.Sent, sent => sent.type == nameof(MessagingSystem.State.SendPartyInviteAccept));
+            Assert.Contains(otherParty.partyId, client.AppState.Messaging.JoinedChannels);
+
+            client.AppState.EventSystemState.AddEvent(EventPartyLeave.Create());
+            ClientTestHost.RunUntil(() => party.IsInSoloParty());
+
+            Assert.NotEqual(otherParty.partyId, party.PartyId);
+            Assert.NotEqual(soloPartyId, party.PartyId);
+            Assert.Equal(new[] { "p-host" }, BackendStore.Parties[otherParty.partyId].members.Select(m => m.playerId));
+            Assert.DoesNotContain(otherParty.partyId, client.AppState.Messaging.JoinedChannels);
+            Assert.Contains(client.AppState.Messaging.Sent, sent => sent.type == nameof(MessagingSystem.State.SendPartyLeave) && sent.partyId == otherParty.partyId);
+        }
+
+        [Fact]
+        public void AnInviteIsRefusedWhileAnotherIsProcessedAndWhenItNamesNoGameSession()
+        {
+            using var host = new ClientTestHost();
+            ClientApplication client = host.StartClient("p-busy");
+            string ownPartyId = client.AppState.Party.PartyId;
+            string firstPartyId = CreateOtherPlayersParty("p-first").partyId;
+            string secondPartyId = CreateOtherPlayersParty("p-second").partyId;
+            string thirdPartyId = CreateOtherPlayersParty("p-third").partyId;
+            client.AppState.EventSystemState.AddEvent(EventPartyInvite.Create(InviteTo(firstPartyId, client, "first")));
+            ClientTestHost.RunUntil(() => client.AppState.Party.IsProcessingPartyInvite);
+            var firstDialog = (SimpleDialogScreenVisual.OpenParams)ClientTestHost.FindEvent<EventScreenOpen>(client, ev => ev.ScreenName == ScreenName.GeneralDialog).OpenParams;
+
+            client.AppState.EventSystemState.AddEvent(EventPartyInvite.Create(InviteTo(secondPartyId, client, "second")));
+            ClientTestHost.RunFrames(2);
+            firstDialog.button2Callback();
+            ClientTestHost.RunFrames(2);
+            WebSocketMessage.PartyInviteIncoming noSession = InviteTo(thirdPartyId, client, "third");
+            noSession.gameSessionId = string.Empty;
+            client.AppState.EventSystemState.AddEvent(EventPartyInvite.Create(noSession));
+            ClientTestHost.RunFrames(2);
+
+            var rejections = client.AppState.Messaging.Sent.Where(sent => sent.type == nameof(MessagingSystem.State.SendPartyInviteReject));
+            Assert.Equal(new[] { (secondPartyId, nameof(MsgLocKey.AlreadyBeenInvited)), (firstPartyId, nameof(MsgLocKey.DidntAcceptInvite)), (thirdPartyId, nameof(MsgLocKey.CannotJoinYourAtheneum)) },
+                rejections.Select(r => (r.partyId, r.text.Key)));
+            Assert.False(client.AppState.Party.IsProcessingPartyInvite);
+            Assert.Equal(ownPartyId, client.AppState.Party.PartyId);
+        }
+
+        [Fact]
+        public void ARankOverrideFromTheLeaderReachesThePartyAndOneFromAMemberIsRefused()
+        {
+            using var host = new ClientTestHost();
+            ClientApplication leader = host.StartClient("p-leader", new[] { 0, 100, 200 });
+            ClientTestHost.RunFrames(2);
+            UnitCombatDB unitCombatDB = leader.AppState.WorldClient.GetWorldState().GetUnitCombatDB();
+            unitCombatDB.SetStat(leader.AppState.Network.LocalEntityHandle, StatDataGuids.GetRankedDifficultyStat(1), 200);
+            unitCombatDB.SetStat(leader.AppState.Network.LocalEntityHandle, FunctionalStats.SubscriptionTierLevelMax, 5);
+
+            leader.AppState.EventSystemState.AddEvent(EventPartyRankSet.Create(1));
+            ClientTestHost.RunUntil(() => leader.AppState.Party.RankedModeDifficultyLevelOverride == 100);
+            ClientTestHost.RunFrames(2);
+
+            Assert.Equal(100, BackendStore.Parties[leader.AppState.Party.PartyId].rankedModeDifficultyLevelOverride);
+            Assert.Equal(100, leader.AppState.Party.RankedModeDifficultyLevelOverride);
+            Assert.Equal(1, leader.AppState.Preferences.SoloRankOverride);
+            Assert.IsType<WorldCommandNotifyPartyRankChange>(leader.AppState.WorldClient.BufferedWorldCommands.Single());
+
+            ClientApplication member = host.StartClient("p-member", new[] { 0, 100, 200 });
+            member.AppState.EventSystemState.AddEvent(EventPartyInvite.Create(InviteTo(leader.AppState.Party.PartyId, member)));
+            ClientTestHost.RunUntil(() => ClientTestHost.FindEvent<EventScreenOpen>(member, ev => ev.ScreenName == ScreenName.GeneralDialog) != null);
+            ((SimpleDialogScreenVisual.OpenParams)ClientTestHost.FindEvent<EventScreenOpen>(member, ev => ev.ScreenName == ScreenName.GeneralDialog).OpenParams).button1Callback();
+            ClientTestHost.RunUntil(() => member.AppState.Party.GetNumPartyMembers() == 2);
+            member.AppState.EventSystemState.AddEvent(EventPartyRankSet.Create(0));
+            ClientTestHost.RunFrames(2);
+
+            Assert.Equal(nameof(MsgLocKey.TierOnlyAdjustedByLeader), member.AppState.Messaging.Sent.Last().text.Key);
+            Assert.Equal(100, BackendStore.Parties[leader.AppState.Party.PartyId].rankedModeDifficultyLevelOverride);
+        }
+
+        [Fact]
+        public void MatchmakingPingsTheBackendEveryFifteenSecondsUntilCanceled()
+        {
+            using var host = new ClientTestHost();
+            ClientApplication client = host.StartClient("p-match");
+            client.AppState.EventSystemState.AddEvent(EventPartyMatchmakingStart.Create(PartySystem.State.MatchmakingPool.Quick | PartySystem.State.MatchmakingPool.Deep, PartySystem.State.MatchmakingPartySize.Two));
+            ClientTestHost.RunFrames(1);
+
+            Assert.True(client.AppState.Party.IsMatchmakingInProgress);
+            Assert.Equal(PartySystem.State.MatchmakingPool.Quick | PartySystem.State.MatchmakingPool.Deep, BackendStore.MatchmakingEntries["p-match"].matchmakingPools);
+            ClientTestHost.RunFrames(14, 1f);
+            Assert.False(BackendStore.MatchmakingPings.ContainsKey("p-match"));
+            ClientTestHost.RunFrames(2, 1f);
+            Assert.Equal(1, BackendStore.MatchmakingPings["p-match"]);
+
+            client.AppState.EventSystemState.AddEvent(EventPartyMatchmakingEnd.Create());
+            ClientTestHost.RunFrames(1);
+            ClientTestHost.RunFrames(40, 1f);
+
+            Assert.False(client.AppState.Party.IsMatchmakingInProgress);
+            Assert.False(BackendStore.MatchmakingEntries.ContainsKey("p-match"));
+            Assert.Equal(1, BackendStore.MatchmakingPings["p-match"]);
+            Assert.Equal(PartySystem.State.MatchmakingPool.Invalid, client.AppState.Party.LastMatchmakingPool);
+        }
+    }
+
+    [Collection("ReplayHelper")]
+    public class OfflineModeSystemTests
+    {
+        private static string SaveFileName(string playerId) => $"PlayerSave_Mock_{playerId}.plr";
+
+        [Fact]
+        public void TheWorldIsMirroredToTheLocalSaveAndAnOfflineSaveIsDetectedBackedUpAndComparedAtTheNextStart()
+        {
+            using var host = new ClientTestHost();
+            ClientApplication session = host.StartClient("p-offline");
+            ClientTestHost.RunUntil(() => session.AppState.OfflineMode.offlinePlayerSaveController != null);
+            session.AppState.Network.CurrentNetworkMode = NetworkMode.OfflineSoloRun;
+            session.AppState.Network.PremiumCurrency = 42;
+            session.AppState.EventSystemState.AddEvent(EventOnPremiumCurrencyRefreshed.Create());
+            string savePath = Path.Combine(OfflineModeSystem.GetFullSaveDir(), SaveFileName("p-offline"));
+            ClientTestHost.RunUntil(() => File.Exists(savePath));
+
+            Assert.True(PlayerSaveFile.TryDeserializeHeader(File.ReadAllBytes(savePath), out PlayerSaveFile written));
+            written.DeserializeDetails();
+            Assert.Equal((OfflineType.OfflineSoloRun, 1), (written.Header.OfflineType, written.Header.OnlineSaveCount));
+            Assert.Equal(42, written.PlayerData.premiumCurrency);
+            Assert.Contains("p-offline hero", written.CharacterSheet.characterIdentityJson);
+
+            host.Stop(session);
+            BackendStore.PlayerData["p-offline"] = new PlayerDataWrapper { premiumCurrency = 7 };
+            BackendStore.CharacterSheets[("p-offline", "p-offline-character")] = new CharacterSheetWrapper { playerId = "p-offline", characterId = "p-offline-character" };
+            ClientApplication nextStart = host.StartClient("p-offline", runToWorld: false);
+            OfflineModeSystem.State offline = nextStart.AppState.OfflineMode;
+            ClientTestHost.RunUntil(() => offline.playerSaveLastOnline != null);
+
+            Assert.True(offline.WasOfflineSoloRun());
+            Assert.Equal(42, offline.playerSaveWasOffline.PlayerData.premiumCurrency);
+            Assert.Equal(7, offline.playerSaveLastOnline.PlayerData.premiumCurrency);
+            Assert.Equal(OfflineType.None, offline.playerSaveLastOnline.Header.OfflineType);
+            string saveDir = OfflineModeSystem.GetFullSaveDir();
+            Assert.Single(Directory.GetFiles(Path.Combine(saveDir, OfflineModeSystem.State.backupOfflineDir, "Mock_p-offline")));
+            Assert.Single(Directory.GetFiles(Path.Combine(saveDir, OfflineModeSystem.State.backupOnlineDir, "Mock_p-offline")));
+
+            ClientTestHost.RunUntil(() => nextStart.AppState.GameFsm.GetGameStateCur().gameState == GameState.World);
+            ClientTestHost.RunFrames(1);
+            Assert.Null(offline.playerSaveWasOffline);
+            Assert.NotNull(ClientTestHost.FindEvent<EventRefreshPremiumCurrency>(nextStart, ev => ev.Force));
+        }
+
+        [Fact]
+        public void AtMostTwentyBackupsAreKeptTheOldestGoingFirst()
+        {
+            using var host = new ClientTestHost();
+            string backupDir = Path.Combine(OfflineModeSystem.GetFullSaveDir(), OfflineModeSystem.State.backupOfflineDir, "Mock_p-backups");
+            Directory.CreateDirectory(backupDir);
+            for (int i = 0; i < 25; i++)
+            {
+                string old = Path.Combine(backupDir, $"old{i:D2}.plr");
+                File.WriteAllText(old, "");
+                File.SetLastWriteTimeUtc(old, new DateTime(2020, 1, 1).AddDays(i));
+            }
+            File.WriteAllText(Path.Combine(backupDir, "notes.txt"), "");
+            var header = new PlayerSaveFileHeader("p-backups", "p-backups-character", OfflineType.OfflineSoloRun, 3, DateTime.UtcNow, 0);
+            var stream = new MemoryStream();
+            new PlayerSaveFile(header, new PlayerDataWrapper(), new CharacterSheetWrapper(), new OfflineProgressReport()).Serialize(new BinaryWriter(stream));
+            File.WriteAllBytes(Path.Combine(OfflineModeSystem.GetFullSaveDir(), SaveFileName("p-backups")), stream.ToArray());
+
+            host.StartClient("p-backups", runToWorld: false);
+
+            string[] backups = Directory.GetFiles(backupDir, "*.plr").Select(Path.GetFileName).OrderBy(name => name).ToArray();
+            Assert.Equal(20, backups.Length);
+            Assert.Equal(Enumerable.Range(6, 19).Select(i => $"old{i:D2}.plr"), backups.Where(name => name.StartsWith("old")));
+            Assert.Single(backups, name => name.StartsWith("PlayerSave_BackupOffline_"));
+            Assert.True(File.Exists(Path.Combine(backupDir, "notes.txt")));
+        }
+    }
+
+    [Collection("ReplayHelper")]
+    public class EcsEventSystemTests
+    {
+        private sealed class Comps : EcsComponents
+        {
+            public readonly System.Collections.Generic.List<string> handled = new System.Collections.Generic.List<string>();
+
+            public override void Init(ClientApplicationState appState, GameState gameState)
+            {
+            }
+        }
+
+        [Fact]
+        public void EachSystemHandlesAnEventOnceWithinTheNextFrameUnlessItHoldsOrQueuesIt()
+        {
+            var events = new EventSystemState();
+            var early = new EventHandlers<Comps>(SystemId.PartySystem);
+            var holding = new EventHandlers<Comps>(SystemId.OfflineModeSystem);
+            var earlyComps = new Comps();
+            var holdingComps = new Comps();
+            int refreshAttempts = 0;
+            early.Subscribe<EventPartyLeave>(events, (ev, wasQueued, c) => c.handled.Add("leave"));
+            early.Subscribe<EventPartyRefresh>(events, (ev, wasQueued, c) =>
+            {
+                c.handled.Add("refresh" + (wasQueued ? " queued" : ""));
+                return ++refreshAttempts < 3 ? HandlerResult.QueueEvent : HandlerResult.Success;
+            });
+            holding.Subscribe<EventPartyLeave>(events, (ev, wasQueued, c) => c.handled.Add("leave"), keepUntilHandled: true);
+
+            early.HandleEvents(events, earlyComps);
+            events.AddEvent(EventPartyLeave.Create());
+            events.AddEvent(EventPartyRefresh.Create());
+            events.EndFrame();
+            early.HandleEvents(events, earlyComps);
+            early.HandleEvents(events, earlyComps, handleQueuedEvents: false);
+            events.EndFrame();
+            events.EndFrame();
+            Assert.Equal(1, events.GetEventDB().GetNumEvents());
+
+            holding.HandleEvents(events, holdingComps);
+            holding.HandleEvents(events, holdingComps);
+            events.EndFrame();
+            events.EndFrame();
+            early.HandleEvents(events, earlyComps);
+            early.HandleEvents(events, earlyComps);
+
+            Assert.Equal(new[] { "leave", "refresh", "refresh queued", "refresh queued" }, earlyComps.handled);
+            Assert.Equal(new[] { "leave" }, holdingComps.handled);
+            Assert.Equal(0, events.GetEventDB().GetNumEvents());
+        }
+    }
+}
