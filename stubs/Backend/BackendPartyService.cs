@@ -57,11 +57,11 @@ namespace LansaLix
             public bool isJoining;
         }
 
-        private readonly IHttpRequest request;
-
+        /// <summary>
+        /// The requests would go through request; the stand-in answers from the backend store.
+        /// </summary>
         public BackendPartyService(IHttpRequest request)
         {
-            this.request = request;
         }
 
         public void GetParty(PartyRequestData data, Action<RequestResult, PartyWrapper> callback)

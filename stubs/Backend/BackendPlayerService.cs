@@ -13,11 +13,11 @@ namespace LansaLix
             public string characterId;
         }
 
-        private readonly IHttpRequest request;
-
+        /// <summary>
+        /// The requests would go through request; the stand-in answers from the backend store.
+        /// </summary>
         public BackendPlayerService(IHttpRequest request)
         {
-            this.request = request;
         }
 
         public void GetPlayerData(PlayerRequestData data, int retries, Action<RequestResult, PlayerDataWrapper, DisconnectReason> callback)

@@ -7,15 +7,16 @@ namespace LansaLix
 {
     public sealed class MockDataControllerSavePlayerForOffline
     {
-        private readonly AssetLibrary assetLibrary;
-
         public PlayerSaveFile PlayerSaveFile { get; }
         public int DirtyCount { get; private set; }
 
+        /// <summary>
+        /// The mock backend reads the authored data for the requests it serves; the setters here
+        /// need none.
+        /// </summary>
         public MockDataControllerSavePlayerForOffline(PlayerSaveFile playerSaveFile, AssetLibrary assetLibrary)
         {
             PlayerSaveFile = playerSaveFile;
-            this.assetLibrary = assetLibrary;
         }
 
         public void SetPremiumCurrency(int premiumCurrency)
