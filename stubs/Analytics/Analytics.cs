@@ -1,18 +1,27 @@
-// Stand-in for the analytics service (not reachable here): events are handed to it and sent nowhere.
-namespace LansaLix
+// Stand-in for the analytics service (not reachable here): a tracked event is logged and sent nowhere.
+namespace LansaLix.AnalyticsTracking
 {
-    public static class Analytics
+    public sealed class AnalyticsIdentity : AnalyticsIdentity.IReadonly
     {
-        public static void Track(AnalyticsTracking.AnalyticsEvent analyticsEvent, string identity, AnalyticsTracking.AnalyticsEvent.ProducerType producerType)
+        public interface IReadonly
         {
         }
     }
-}
 
-namespace LansaLix.AnalyticsTracking
-{
+    /// <summary>
+    /// The ids a replayed client session stands in with.
+    /// </summary>
+    public static class AnalyticsIdentityId
+    {
+        public const string replayPlayerId = "replay-player";
+        public const string replayCharId = "replay-character";
+        public const string replayPartyId = "replay-party";
+    }
+
     public abstract class AnalyticsEvent
     {
+        public string selectedOption;
+
         public enum ProducerType
         {
             Client,
@@ -26,7 +35,23 @@ namespace LansaLix.AnalyticsTracking
             public string runType;
             public string characterClassGuid;
             public int amount;
-            public string selectedOption;
+        }
+
+        public sealed class PartyFormedEvent : AnalyticsEvent
+        {
+        }
+    }
+}
+
+namespace LansaLix
+{
+    using LansaLix.AnalyticsTracking;
+
+    public static class Analytics
+    {
+        public static void Track(AnalyticsEvent analyticsEvent, AnalyticsIdentity.IReadonly identity, AnalyticsEvent.ProducerType producerType)
+        {
+            Log.Info(LogGroups.Analytics, $"{producerType} {analyticsEvent.GetType().Name}");
         }
     }
 }

@@ -5,7 +5,7 @@ namespace LansaLix.Ares
     /// <summary>
     /// Stand-in for the simulation's world commands: a change asked of the world.
     /// </summary>
-    public abstract class WorldCommand
+    public abstract partial class WorldCommand
     {
         public abstract void Resolve(WorldEngine worldEngine, WorldState worldState, WorldStateChanges worldStateChanges);
     }
@@ -53,7 +53,7 @@ namespace LansaLix.Ares
 
         public bool IsOfflineMode { get; set; }
 
-        public string AnalyticsIdentity { get; set; } = string.Empty;
+        public AnalyticsTracking.AnalyticsIdentity.IReadonly AnalyticsIdentity { get; set; } = new AnalyticsTracking.AnalyticsIdentity();
 
         public WorldStateNavigation.IReadonly GetNavigationRo() => navigation;
 
