@@ -3,7 +3,7 @@ using System;
 
 namespace UnityEngine
 {
-    public static class Application
+    public static partial class Application
     {
         public static bool isEditor => false;
 

@@ -4,7 +4,7 @@ using System;
 namespace UnityEngine
 {
     [Serializable]
-    public struct Color
+    public partial struct Color
     {
         public static Color white => new Color(1, 1, 1, 1);
         public static Color clear => new Color(0, 0, 0, 0);
@@ -24,7 +24,7 @@ namespace UnityEngine
     }
 
     [Serializable]
-    public struct Vector2
+    public partial struct Vector2
     {
         public float x;
         public float y;

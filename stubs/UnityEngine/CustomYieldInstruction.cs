@@ -3,7 +3,7 @@ using System.Collections;
 
 namespace UnityEngine
 {
-    public abstract class CustomYieldInstruction : IEnumerator
+    public abstract partial class CustomYieldInstruction : IEnumerator
     {
         public abstract bool keepWaiting { get; }
 

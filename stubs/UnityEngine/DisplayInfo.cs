@@ -1,7 +1,7 @@
 // Stand-in for UnityEngine.DisplayInfo (the engine is not rebuilt): a display's name and size.
 namespace UnityEngine
 {
-    public struct DisplayInfo
+    public partial struct DisplayInfo
     {
         public string name;
         public int width;

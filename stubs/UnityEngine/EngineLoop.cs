@@ -7,7 +7,7 @@ using System.Threading;
 
 namespace UnityEngine
 {
-    public static class EngineLoop
+    public static partial class EngineLoop
     {
         private static readonly List<MonoBehaviour> components = new List<MonoBehaviour>();
         private static readonly List<MonoBehaviour> notStarted = new List<MonoBehaviour>();

@@ -1,30 +1,47 @@
-// Stand-in for UnityEngine.GameObject (the engine is not rebuilt): holds script components; adding one calls its Awake, as Unity does for an active object; destroying the object ends them.
+// Stand-in for UnityEngine.GameObject (the engine is not rebuilt): holds components, a transform
+// first; adding a script component calls its Awake, as Unity does for an active object; destroying
+// the object ends them.
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public sealed class GameObject : Object
+    public sealed partial class GameObject : Object
     {
-        private readonly List<MonoBehaviour> components = new List<MonoBehaviour>();
+        private readonly List<Component> components = new List<Component>();
 
         public GameObject(string name)
         {
             this.name = name;
+            transform = AddComponent<Transform>();
         }
 
-        public T AddComponent<T>() where T : MonoBehaviour, new()
+        public Transform transform { get; }
+
+        public T AddComponent<T>() where T : Component, new()
         {
-            var component = new T();
+            var component = new T { gameObject = this };
             components.Add(component);
-            EngineLoop.Add(component);
+            if (component is MonoBehaviour behaviour)
+                EngineLoop.Add(behaviour);
             return component;
+        }
+
+        public T GetComponent<T>() where T : class
+        {
+            foreach (Component component in components)
+            {
+                if (component is T match)
+                    return match;
+            }
+            return null;
         }
 
         internal void DestroyComponents()
         {
-            foreach (MonoBehaviour component in components)
+            foreach (Component component in components)
             {
-                EngineLoop.Remove(component);
+                if (component is MonoBehaviour behaviour)
+                    EngineLoop.Remove(behaviour);
             }
             components.Clear();
         }

@@ -4,12 +4,12 @@ using System;
 namespace UnityEngine
 {
     [AttributeUsage(AttributeTargets.Field)]
-    public sealed class SerializeField : Attribute
+    public sealed partial class SerializeField : Attribute
     {
     }
 
     [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)]
-    public class HeaderAttribute : PropertyAttribute
+    public partial class HeaderAttribute : PropertyAttribute
     {
         public readonly string header;
 
@@ -20,7 +20,7 @@ namespace UnityEngine
     }
 
     [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)]
-    public class TooltipAttribute : PropertyAttribute
+    public partial class TooltipAttribute : PropertyAttribute
     {
         public readonly string tooltip;
 
@@ -31,7 +31,7 @@ namespace UnityEngine
     }
 
     [AttributeUsage(AttributeTargets.Field | AttributeTargets.Class | AttributeTargets.Struct, AllowMultiple = true)]
-    public class SpaceAttribute : PropertyAttribute
+    public partial class SpaceAttribute : PropertyAttribute
     {
         public readonly float height;
 
@@ -42,7 +42,7 @@ namespace UnityEngine
     }
 
     [AttributeUsage(AttributeTargets.Field)]
-    public sealed class RangeAttribute : PropertyAttribute
+    public sealed partial class RangeAttribute : PropertyAttribute
     {
         public readonly float min;
         public readonly float max;
@@ -55,7 +55,7 @@ namespace UnityEngine
     }
 
     [AttributeUsage(AttributeTargets.Field)]
-    public sealed class MinAttribute : PropertyAttribute
+    public sealed partial class MinAttribute : PropertyAttribute
     {
         public readonly float min;
 
@@ -66,7 +66,7 @@ namespace UnityEngine
     }
 
     [AttributeUsage(AttributeTargets.Field)]
-    public sealed class TextAreaAttribute : PropertyAttribute
+    public sealed partial class TextAreaAttribute : PropertyAttribute
     {
         public readonly int minLines;
         public readonly int maxLines;
@@ -79,7 +79,7 @@ namespace UnityEngine
     }
 
     [AttributeUsage(AttributeTargets.Class)]
-    public sealed class CreateAssetMenuAttribute : Attribute
+    public sealed partial class CreateAssetMenuAttribute : Attribute
     {
         public string menuName { get; set; }
         public string fileName { get; set; }
@@ -90,7 +90,7 @@ namespace UnityEngine
 namespace UnityEngine.Serialization
 {
     [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)]
-    public sealed class FormerlySerializedAsAttribute : Attribute
+    public sealed partial class FormerlySerializedAsAttribute : Attribute
     {
         public FormerlySerializedAsAttribute(string oldName)
         {

@@ -1,7 +1,7 @@
 // Stand-in for UnityEngine (the engine is not rebuilt): the base of engine objects and assets; destroying a game object takes its components out of the engine loop.
 namespace UnityEngine
 {
-    public class Object
+    public partial class Object
     {
         private static int nextInstanceId;
         private readonly int instanceId = System.Threading.Interlocked.Increment(ref nextInstanceId);
@@ -23,7 +23,7 @@ namespace UnityEngine
         }
     }
 
-    public class ScriptableObject : Object
+    public partial class ScriptableObject : Object
     {
     }
 }

@@ -1,7 +1,7 @@
 // Stand-in for UnityEngine.Screen (the engine is not rebuilt): the window size, set only by SetResolution.
 namespace UnityEngine
 {
-    public static class Screen
+    public static partial class Screen
     {
         public static int width { get; private set; }
         public static int height { get; private set; }
