@@ -31,6 +31,14 @@ namespace LansaLix
             return !Application.isBatchMode;
         }
 
+        /// <summary>
+        /// Cheats are left out of this build: the server's cheat handler does nothing.
+        /// </summary>
+        public static bool AreCheatsEnabled()
+        {
+            return false;
+        }
+
         public static bool IsEditor()
         {
             return Application.isEditor;

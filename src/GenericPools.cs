@@ -59,6 +59,12 @@ namespace LansaLix
             return lent;
         }
 
+        public static UsingGenericPoolObject<Dictionary<TKey, TValue>> GetDictionary<TKey, TValue>(out Dictionary<TKey, TValue> dictionary)
+        {
+            dictionary = Pool<Dictionary<TKey, TValue>>.Take();
+            return new UsingGenericPoolObject<Dictionary<TKey, TValue>>(dictionary, d => d.Clear());
+        }
+
         public static UsingGenericPoolObject<HashSet<T>> GetHashSet<T>(out HashSet<T> set)
         {
             set = Pool<HashSet<T>>.Take();

@@ -26,5 +26,10 @@ namespace LansaLix
         {
             return Contains(items, item => EqualityComparer<T>.Default.Equals(item, value));
         }
+
+        public static bool IsNullOrEmpty<T>(this IReadOnlyCollection<T> items)
+        {
+            return items == null || items.Count == 0;
+        }
     }
 }

@@ -93,6 +93,9 @@ namespace LansaLix.Ares
 
     public sealed class PlayerLevelBalanceData : BaseData
     {
+        [SerializeField] private int xpRequiredForLevelUp;
+
+        public int GetXpRequiredForLevelUp() => xpRequiredForLevelUp;
     }
 
     public sealed class SelectionShapeOverride : BaseData

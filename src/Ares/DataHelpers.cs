@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 
 namespace LansaLix.Ares
 {
@@ -56,9 +57,30 @@ namespace LansaLix.Ares
         /// Cosmetics worn as equipment are chosen per character class; the others (emotes) are
         /// shared by every class.
         /// </summary>
-        public static bool IsSavedPerClass(CosmeticSlotType slot)
+        public static bool IsSavedPerClass(this CosmeticSlotType slot)
         {
             return HasEquipmentType(slot);
+        }
+
+        private static readonly CosmeticSlotType[] EmoteSlots = { CosmeticSlotType.Emote, CosmeticSlotType.EmoteVictory, CosmeticSlotType.EmoteDefeat, CosmeticSlotType.EmoteEndTurn };
+
+        public static IReadOnlyList<CosmeticSlotType> GetEmoteSlots()
+        {
+            return EmoteSlots;
+        }
+
+        public static bool IsEmoteSlot(this CosmeticSlotType slot)
+        {
+            return Array.IndexOf(EmoteSlots, slot) >= 0;
+        }
+
+        /// <summary>
+        /// The slots that always hold a cosmetic: the victory, defeat and end-turn emotes, which
+        /// fall back to the global defaults.
+        /// </summary>
+        public static bool DoesRequireDefaultAttached(CosmeticSlotType slot)
+        {
+            return slot == CosmeticSlotType.EmoteVictory || slot == CosmeticSlotType.EmoteDefeat || slot == CosmeticSlotType.EmoteEndTurn;
         }
 
         /// <summary>
@@ -73,6 +95,15 @@ namespace LansaLix.Ares
 
     public static class CharacterClassTypeHelper
     {
+        /// <summary>
+        /// Every playable class, in the order of the enum.
+        /// </summary>
+        public static readonly List<CharacterClassType> AllCharacterClasses = new List<CharacterClassType>
+        {
+            CharacterClassType.C01, CharacterClassType.C02, CharacterClassType.C03, CharacterClassType.C04, CharacterClassType.C05,
+            CharacterClassType.C06_StarterClass, CharacterClassType.C07, CharacterClassType.C08, CharacterClassType.C09,
+        };
+
         /// <summary>
         /// One bit per class, for masks of classes.
         /// </summary>

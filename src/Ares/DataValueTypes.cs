@@ -61,7 +61,7 @@ namespace LansaLix.Ares
     }
 
     [Serializable]
-    public struct FixColor3
+    public struct FixColor3 : IVerifyHash
     {
         public static readonly FixColor3 Black = new FixColor3(Fix.Zero, Fix.Zero, Fix.Zero);
         public static readonly FixColor3 White = new FixColor3(Fix.One, Fix.One, Fix.One);
@@ -80,6 +80,19 @@ namespace LansaLix.Ares
         public Fix R => r.ToFix();
         public Fix G => g.ToFix();
         public Fix B => b.ToFix();
+
+        public static FixColor3 FromFixColor3Raw(Networking.FixColor3Raw raw)
+        {
+            return new FixColor3(new Fix(raw.r), new Fix(raw.g), new Fix(raw.b));
+        }
+
+        public int GetVerifyHash(VerifyHash hash)
+        {
+            hash.Advance(R);
+            hash.Advance(G);
+            hash.Advance(B);
+            return hash.hash;
+        }
     }
 
     /// <summary>
@@ -158,6 +171,11 @@ namespace LansaLix.Ares
     [Serializable]
     public sealed class ClockTime
     {
+        [SerializeField] private int hour;
+        [SerializeField] private int minute;
+
+        public int Hour => hour;
+        public int Minute => minute;
     }
 
     [Serializable]

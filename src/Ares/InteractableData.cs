@@ -201,6 +201,15 @@ namespace LansaLix.Ares
         }
         
         public IReadOnlyList<InteractionStateConditions> InitialInteractionStateOverrides =>  initialInteractionStateOverrides;
+
+        /// <summary>
+        /// The state a player's own instance starts in: the default state, as the initial-state
+        /// overrides carry no conditions that could pick another.
+        /// </summary>
+        public bool TryGetInitialInteractionStateHandle(EntityHandle playerUnitHandle, WorldEngine.IReadonly worldEngineRo, WorldState.IReadonly worldStateRo, SharedDataLoader.AssetLibrary assetLibrary, out InteractionStateHandle stateHandle)
+        {
+            return TryGetDefaultInteractionStateHandle(out stateHandle, expectToFind: false);
+        }
         
         /// <summary>
         /// expectToFind is also passed to the machine's lookup, so a missing transition may assert

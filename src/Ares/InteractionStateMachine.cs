@@ -21,6 +21,16 @@ namespace LansaLix.Ares
         /// </summary>
         [SerializeField] private int defaultStateIndex = -1;
         [SerializeField] private List<InteractionStateTransition> transitions = new List<InteractionStateTransition>();
+        [SerializeField] private SynchronizationMode synchronizationMode;
+
+        /// <summary>
+        /// The indices of the states in which the interactable has collision.
+        /// </summary>
+        [SerializeField] private List<int> collidingStateIndices = new List<int>();
+
+        public SynchronizationMode GetSynchronizationMode() => synchronizationMode;
+
+        public bool CanCollideInState(InteractionStateHandle stateHandle) => collidingStateIndices.Contains(stateHandle.index);
 
         public bool TryGetDefaultInteractionStateHandle(out InteractionStateHandle stateHandle)
         {

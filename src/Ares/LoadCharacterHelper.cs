@@ -170,11 +170,11 @@ namespace LansaLix.Ares
                 {
                     Season seasonsData = playerDataWrapper.Seasons.season;
                     SeasonHelper.LoadSeasonData(unitHandle, seasonsData.currentSeasonGuid, seasonsData.currentSeasonSliceGuid, worldState);
-                    foreach (ClaimedSeasonReward claimedReward in seasonsData.claimedSeasonRewards)
+                    foreach (Networking.ClaimedSeasonReward claimedReward in seasonsData.claimedSeasonRewards)
                     {
                         SeasonHelper.LoadClaimedSeasonReward(unitHandle, claimedReward.seasonRewardDataGuid, worldState);
                     }
-                    foreach (PendingSeasonReward pendingReward in seasonsData.pendingSeasonRewards)
+                    foreach (Networking.PendingSeasonReward pendingReward in seasonsData.pendingSeasonRewards)
                     {
                         // Pending rewards missing either guid cannot be matched to a season and
                         // are dropped rather than loaded half-filled.
@@ -808,7 +808,7 @@ namespace LansaLix.Ares
                 {
                     LoadQuestStarted(unitHandle, quest.dataId, worldState);
 
-                    foreach (QuestSubObjectiveProgress subObjectiveProgress in quest.subObjectiveProgress)
+                    foreach (Networking.QuestSubObjectiveProgress subObjectiveProgress in quest.subObjectiveProgress)
                     {
                         LoadQuestProgress(unitHandle, quest.dataId, subObjectiveProgress.subObjectiveId, subObjectiveProgress.progress, worldState);
                     }
@@ -816,9 +816,9 @@ namespace LansaLix.Ares
             }
         }
 
-        private static void LoadPendingQuestRewards(EntityHandle unitHandle, PendingQuestReward[] pendingRewards, QuestDB questDb, AssetLibrary assetLibrary)
+        private static void LoadPendingQuestRewards(EntityHandle unitHandle, Networking.PendingQuestReward[] pendingRewards, QuestDB questDb, AssetLibrary assetLibrary)
         {
-            foreach (PendingQuestReward pendingReward in pendingRewards)
+            foreach (Networking.PendingQuestReward pendingReward in pendingRewards)
             {
                 // Rewards whose cosmetic no longer exists are dropped.
                 if (assetLibrary.TryGetData(pendingReward.cosmeticDataGuid, out CosmeticData cosmeticData))
@@ -978,12 +978,12 @@ namespace LansaLix.Ares
 
         private static void LoadFriendship(
             EntityHandle playerUnitHandle,
-            FriendshipState[] friendshipStates,
+            Networking.FriendshipState[] friendshipStates,
             WorldState worldState,
             AssetLibrary assetLibrary)
         {
             FriendshipDB friendshipDb = worldState.GetFriendshipDB();
-            foreach (FriendshipState friendshipState in friendshipStates)
+            foreach (Networking.FriendshipState friendshipState in friendshipStates)
             {
                 // If we don't have NpcData for this npc, it's an older guid influencing a friend we don't have anymore, so skip it.
                 if (assetLibrary.TryGetData(friendshipState.npcGuid, out NpcData npcData))

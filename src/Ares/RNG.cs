@@ -20,6 +20,16 @@ namespace LansaLix.Ares
     {
         private ulong state;
 
+        /// <summary>
+        /// A seed from the system's random numbers, kept in the replay.
+        /// </summary>
+        public static int GetRandomSeed()
+        {
+            int seed = System.Security.Cryptography.RandomNumberGenerator.GetInt32(int.MaxValue);
+            LansaLix.ReplaySystem.ReplayHelper.Replay.RecPlaySeed(ref seed);
+            return seed;
+        }
+
         public RNG(int seed)
         {
             Reset(seed);

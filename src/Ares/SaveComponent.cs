@@ -25,6 +25,7 @@ namespace LansaLix.Ares
 
     public static class SaveComponentHelper
     {
+        public const SaveComponent saveComponentsNone = 0;
         public const SaveComponent saveComponentsAll = (SaveComponent)((1 << 13) - 1);
     }
 }

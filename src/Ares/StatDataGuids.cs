@@ -16,6 +16,17 @@ namespace LansaLix.Ares
         /// </summary>
         private static readonly string[] RankedDifficultyByPartySize = { "rnkDif01", "rnkDif02", "rnkDif03", "rnkDif04" };
 
+        /// <summary>
+        /// The stats a player keeps across their characters: the ranked difficulties, the trinket
+        /// counts, the level XP modifier and the season level and XP.
+        /// </summary>
+        private static readonly string[] PlayerLevelStats = { "rnkDif01", "rnkDif02", "rnkDif03", "rnkDif04", "YhryT6Wf", "gQKLeQ3n", "zhfm1nvz", "RPXu6D7I", "ggntvzpF" };
+
+        public static bool IsPlayerLevelStat(string statDataGuid)
+        {
+            return Array.IndexOf(PlayerLevelStats, statDataGuid) >= 0;
+        }
+
         public static bool IsCoreStat(string statDataGuid)
         {
             return statDataGuid == Health || statDataGuid == MaxHealth;

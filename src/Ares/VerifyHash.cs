@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.IO;
 using FixedPointy;
 using LansaLix.Ares.WorldHandle;
 
@@ -18,9 +19,25 @@ namespace LansaLix.Ares
     public sealed class VerifyHash
     {
         public int hash;
+        private readonly TextWriter debugLog;
+
+        public VerifyHash()
+        {
+        }
+
+        /// <summary>
+        /// A hash that starts from salt, so it differs from the plain hash of the same state. With a
+        /// debug log, each value advanced is written to it.
+        /// </summary>
+        public VerifyHash(TextWriter debugLog, int salt)
+        {
+            this.debugLog = debugLog;
+            hash = salt;
+        }
 
         public void Advance(int value)
         {
+            debugLog?.WriteLine(value);
             hash = unchecked(hash * 31 + value);
         }
 
@@ -79,6 +96,13 @@ namespace LansaLix.Ares
             Advance(values.Count);
             foreach (string value in values)
                 Advance(value);
+        }
+
+        public void AdvanceStructList<T>(IReadOnlyList<T> values) where T : struct, IVerifyHash
+        {
+            Advance(values.Count);
+            foreach (T value in values)
+                value.GetVerifyHash(this);
         }
 
         public void AdvanceList<T>(List<T> values) where T : IVerifyHash

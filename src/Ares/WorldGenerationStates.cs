@@ -155,21 +155,68 @@ namespace LansaLix.Ares
         public interface IReadonly
         {
             int GetPartySize();
+            long GetStartDateUtc();
         }
 
+        private int dayOffset;
         private int partySize;
+        private long startDateUtc;
+        private long endDateUtc;
+        private List<string> stageMutatorGuids = new List<string>();
+        private string villainGuid = string.Empty;
+        private List<string> characterClassGuids = new List<string>();
+        private List<string> trinketGuids = new List<string>();
+        private List<string> bookGuids = new List<string>();
+
+        public ActiveDailyChallenge()
+        {
+        }
+
+        /// <summary>
+        /// The dates are unix times in seconds; each class's trinket is at the class's index.
+        /// </summary>
+        public ActiveDailyChallenge(int setDayOffset, int setPartySize, long setStartDateUtc, long setEndDateUtc, List<string> setStageMutatorGuids, string setVillainGuid,
+            List<string> setCharacterClassGuids, List<string> setTrinketGuids, List<string> setBookGuids)
+        {
+            dayOffset = setDayOffset;
+            partySize = setPartySize;
+            startDateUtc = setStartDateUtc;
+            endDateUtc = setEndDateUtc;
+            stageMutatorGuids = new List<string>(setStageMutatorGuids);
+            villainGuid = setVillainGuid;
+            characterClassGuids = new List<string>(setCharacterClassGuids);
+            trinketGuids = new List<string>(setTrinketGuids);
+            bookGuids = new List<string>(setBookGuids);
+        }
 
         public int GetPartySize() { return partySize; }
+        public long GetStartDateUtc() { return startDateUtc; }
 
         public ActiveDailyChallenge CopyTo(ActiveDailyChallenge copyTo)
         {
+            copyTo.dayOffset = dayOffset;
             copyTo.partySize = partySize;
+            copyTo.startDateUtc = startDateUtc;
+            copyTo.endDateUtc = endDateUtc;
+            copyTo.stageMutatorGuids = new List<string>(stageMutatorGuids);
+            copyTo.villainGuid = villainGuid;
+            copyTo.characterClassGuids = new List<string>(characterClassGuids);
+            copyTo.trinketGuids = new List<string>(trinketGuids);
+            copyTo.bookGuids = new List<string>(bookGuids);
             return copyTo;
         }
 
         public int GetVerifyHash(VerifyHash hash)
         {
+            hash.Advance(dayOffset);
             hash.Advance(partySize);
+            hash.Advance(startDateUtc);
+            hash.Advance(endDateUtc);
+            hash.AdvanceList(stageMutatorGuids);
+            hash.Advance(villainGuid);
+            hash.AdvanceList(characterClassGuids);
+            hash.AdvanceList(trinketGuids);
+            hash.AdvanceList(bookGuids);
             return hash.hash;
         }
 

@@ -1,12 +1,10 @@
 using Newtonsoft.Json;
 using LansaLix.AnalyticsTracking;
 using LansaLix.Logging;
-using LansaLix.Ln;
 using LansaLix.Networking;
 using LansaLix.ReplaySystem;
 using LansaLix.ReplaySystem.SystemTime;
 using LansaLix.SharedDataLoader;
-using LansaLix.Uuid;
 using System;
 using System.Diagnostics;
 using System.Collections;
@@ -20,7 +18,8 @@ using DateTime = System.DateTime;
 using DateTimeOffset = LansaLix.ReplaySystem.SystemTime.DateTimeOffset;
 using Stopwatch = LansaLix.ReplaySystem.SystemTime.Stopwatch;
 using Debug = UnityEngine.Debug;
-using LansaLix.Ares.SharedSOs.WorldGen;
+using Activity = LansaLix.Ares.Networking.Activity;
+using LansaLix.Ares.WorldGen;
 using LansaLix.Ares.SharedSOs;
 using LansaLix.Ares;
 
@@ -3603,7 +3602,7 @@ namespace LansaLix.Ares
             foreach (EntityHandle entityHandle in worldGenerationDBRo.GetActiveStageChunks())
             {
                 if (scriptableObjectDBRo.TryGetGuid(entityHandle, out string chunkGuid) &&
-                    assetLibrary.TryGetData(chunkGuid, out LansaLix.Ares.SharedSOs.WorldGen.Chunk chunkData, false))
+                    assetLibrary.TryGetData(chunkGuid, out LansaLix.Ares.WorldGen.Chunk chunkData, false))
                 {
                     if (chunkData.chunkType == ChunkType.Basic || chunkData.chunkType == ChunkType.Bridge)
                     {

@@ -17,5 +17,16 @@ namespace LansaLix.ReplaySystem
         {
             return task;
         }
+
+        /// <summary>
+        /// Waits for the task for at most timeoutMs; the caller reads the task's result after.
+        /// </summary>
+        public static async Task RecPlayAwait(this Task task, int timeoutMs)
+        {
+            if (!task.IsCompleted)
+            {
+                await Task.WhenAny(task, Task.Delay(timeoutMs));
+            }
+        }
     }
 }

@@ -40,6 +40,46 @@ namespace LansaLix.AnalyticsTracking
         public sealed class PartyFormedEvent : AnalyticsEvent
         {
         }
+
+        public sealed class StageStartEvent : AnalyticsEvent
+        {
+            public bool isRanked;
+            public int difficultyTier;
+            public string runType;
+            public int value2;
+            public string stageGuid;
+            public int challengeRating;
+            public int maxPlayerCount;
+        }
+
+        public sealed class BytesTransmittedEvent : AnalyticsEvent
+        {
+            public bool isRanked;
+            public int difficultyTier;
+            public string runType;
+            public string stageGuid;
+            public long duration;
+            public int amount;
+            public int challengeRating;
+        }
+
+        public sealed class ServerHealthEvent : AnalyticsEvent
+        {
+            public bool isRanked;
+            public int difficultyTier;
+            public string runType;
+            public long duration;
+            public int amount;
+            public int value1;
+            public int value2;
+            public int value3;
+            public int value4;
+            public int value5;
+            public int maxPlayerCount;
+            public int challengeRating;
+            public bool result;
+            public string option1;
+        }
     }
 }
 
@@ -52,6 +92,23 @@ namespace LansaLix
         public static void Track(AnalyticsEvent analyticsEvent, AnalyticsIdentity.IReadonly identity, AnalyticsEvent.ProducerType producerType)
         {
             Log.Info(LogGroups.Analytics, $"{producerType} {analyticsEvent.GetType().Name}");
+        }
+
+        /// <summary>
+        /// Tracked events are sent nowhere, so none wait to be flushed.
+        /// </summary>
+        public static void Flush()
+        {
+        }
+    }
+
+    /// <summary>
+    /// The analytics service takes no settings: there is nothing to configure.
+    /// </summary>
+    public static class AnalyticsHelper
+    {
+        public static void Configure(AnalyticsConfigurationData configurationData, bool isCloudServer, EnvironmentConfig environmentConfig, bool isLocal, bool isClient, bool isOffline)
+        {
         }
     }
 }

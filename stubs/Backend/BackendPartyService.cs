@@ -7,7 +7,7 @@ namespace LansaLix
 {
     public sealed partial class BackendPartyService
     {
-        public sealed class PartyRequestData
+        public sealed partial class PartyRequestData
         {
             public string partyId;
             public string newPartyId;

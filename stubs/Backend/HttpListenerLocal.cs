@@ -36,7 +36,7 @@ namespace LansaLix
     /// <summary>
     /// Requests to a local listener; it announces no daily challenge.
     /// </summary>
-    public sealed class LocalHttpRequest : IHttpRequest
+    public sealed partial class LocalHttpRequest : IHttpRequest
     {
         private readonly MockNetworkPorts ports;
 

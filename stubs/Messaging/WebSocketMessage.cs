@@ -1,7 +1,7 @@
 // Stand-in for the chat server's websocket messages (not here): the fields of the incoming messages the client reads.
 namespace LansaLix
 {
-    public static class WebSocketMessage
+    public static partial class WebSocketMessage
     {
         public enum ChatMode
         {

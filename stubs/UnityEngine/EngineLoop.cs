@@ -1,4 +1,4 @@
-// Stand-in for Unity's player loop (the engine is not rebuilt): what the engine does for script components each frame. A frame advances Time.time, calls Start on components new since the last frame, runs the work posted to the main thread (async continuations), then calls Update on every component.
+// Stand-in for Unity's player loop (the engine is not rebuilt): what the engine does for script components each frame. A frame advances Time.time and Time.frameCount, calls Start on components new since the last frame, runs the work posted to the main thread (async continuations), then calls Update on every component.
 using System;
 using System.Collections.Generic;
 using System.Reflection;
@@ -29,6 +29,7 @@ namespace UnityEngine
         public static void RunFrame(float deltaTime)
         {
             Time.time += deltaTime;
+            Time.frameCount++;
             WithMainThreadContext(() =>
             {
                 MonoBehaviour[] toStart = notStarted.ToArray();

@@ -7,7 +7,7 @@ namespace LansaLix.Ares
     /// <summary>
     /// Stand-in for the simulation's stat lists of an equipment item.
     /// </summary>
-    public sealed class EquipmentStatsState
+    public sealed partial class EquipmentStatsState
     {
         private readonly List<StatusEffectDynamicStat> stats = new List<StatusEffectDynamicStat>();
 

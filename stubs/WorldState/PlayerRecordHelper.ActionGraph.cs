@@ -14,7 +14,7 @@ namespace LansaLix.Ares
     public static partial class PlayerRecordHelper
     {
         public static void UpdatePlayerRecord(EntityHandle unit, string playerRecordVariableGuid, WorldEngine worldEngine, WorldState worldState,
-            AssetLibrary assetLibrary, WorldStateChanges worldStateChanges)
+            AssetLibrary assetLibrary, WorldStateChanges worldStateChanges, bool logWorldState = false)
         {
         }
     }

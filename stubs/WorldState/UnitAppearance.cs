@@ -12,7 +12,7 @@ namespace LansaLix.Ares
     {
     }
 
-    public struct CharacterFaceDecalPlacement
+    public partial struct CharacterFaceDecalPlacement
     {
     }
 }

@@ -49,7 +49,7 @@ namespace LansaLix.Ares
 
     public sealed partial class WorldEngine
     {
-        private readonly WorldStateNavigation navigation = new WorldStateNavigation();
+        private WorldStateNavigation navigation = new WorldStateNavigation();
 
         public bool IsOfflineMode { get; set; }
 

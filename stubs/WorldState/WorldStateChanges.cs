@@ -22,7 +22,7 @@ namespace LansaLix.Ares
     public sealed record WorldStateChangeUnitRespawned(EntityHandle Unit, EntityHandle CombatZone, Team Team, bool IsInActiveCombat, CharacterClassType CharacterClassType,
         string AIState, HpEnergyShield HpEnergyShield, GameplayChangeContext Context) : WorldStateChange;
     public sealed record WorldStateChangeUnitRemoved(EntityHandle Unit) : WorldStateChange;
-    public sealed record WorldStateChangePlayerSaveDisable(EntityHandle Unit) : WorldStateChange;
+    public sealed record WorldStateChangePlayerSaveDisable(EntityHandle unitEntHandle) : WorldStateChange;
     public sealed record WorldStateChangeModifyHpEnergyShieldStat(EntityHandle Unit, Team Team, bool IsInActiveCombat, HpEnergyShield HpEnergyShield, GameplayChangeContext Context) : WorldStateChange;
     public sealed record WorldStateChangeCombatPlayerRecentered(EntityHandle Unit, FixVec2 Position) : WorldStateChange;
     public sealed record WorldStateChangeEnemyTeamTurnSubphaseBegin(EntityHandle CombatZone) : WorldStateChange;

@@ -2,6 +2,8 @@ using System;
 using LansaLix.Ares;
 using LansaLix.Ares.Networking;
 using Newtonsoft.Json;
+using PendingQuestReward = LansaLix.Ares.Networking.PendingQuestReward;
+using QuestSubObjectiveProgress = LansaLix.Ares.Networking.QuestSubObjectiveProgress;
 using Xunit;
 
 namespace Ares.Tests

@@ -18,5 +18,23 @@ namespace LansaLix.Ares.Networking
             }
             return false;
         }
+
+        /// <summary>
+        /// True when the party has the player; no party has no one.
+        /// </summary>
+        public static bool Contains(PartyWrapper party, string playerId)
+        {
+            if (party != null)
+            {
+                foreach (PartyMember member in party.members)
+                {
+                    if (member.playerId.Equals(playerId, StringComparison.OrdinalIgnoreCase))
+                    {
+                        return true;
+                    }
+                }
+            }
+            return false;
+        }
     }
 }

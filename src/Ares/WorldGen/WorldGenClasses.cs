@@ -4,8 +4,15 @@ using UnityEngine;
 
 namespace LansaLix.Ares.WorldGen
 {
+    public enum ChunkType
+    {
+        Basic,
+        Bridge,
+    }
+
     public sealed class Chunk : BaseData
     {
+        public ChunkType chunkType;
     }
 
     public sealed class CombatEncounter : BaseData

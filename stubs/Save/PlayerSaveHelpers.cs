@@ -1,0 +1,64 @@
+// Stand-ins for the server's save upgrades, boosted-XP accrual and offline-progress checks (not
+// rebuilt here): saves are taken as the current version with nothing to upgrade or refund, no
+// boosted XP accrues between sessions, and offline progress is handed to the backend as it is.
+using LansaLix.Ares.Networking;
+using LansaLix.SharedDataLoader;
+
+namespace LansaLix.Ares
+{
+    public static class PlayerSaveMigrationHelper
+    {
+        /// <summary>
+        /// What an upgrade gives back once: items to grant and bonus-XP currency.
+        /// </summary>
+        public sealed class SaveDataRefund
+        {
+            public BackendStoreService.GrantItemsRequest grantItems = new BackendStoreService.GrantItemsRequest();
+            public int currencyAmount;
+        }
+
+        public static bool UpgradePlayerData(PlayerDataWrapper playerData, ref SaveComponent saveComponent, AssetLibrary assetLibrary, out SaveDataRefund oneTimeRefund)
+        {
+            oneTimeRefund = null;
+            return true;
+        }
+
+        public static bool UpgradeCharacterSheet(CharacterSheetWrapper characterSheet, ref SaveComponent saveComponent, AssetLibrary assetLibrary)
+        {
+            return true;
+        }
+
+        public static void RestorePlayerResetValues(PlayerDataWrapper playerData, CharacterSheetWrapper characterSheet, ref SaveComponent saveComponent, AssetLibrary assetLibrary)
+        {
+        }
+
+        public static void SetDefaultCharacterAppearance(CharacterSheetWrapper characterSheet, ref SaveComponent saveComponent, AssetLibrary assetLibrary)
+        {
+        }
+    }
+
+    public static class BoostedXpHelper
+    {
+        public static void GrantBoostedXp(PlayerDataWrapper playerData, ref SaveComponent saveComponent, bool isOffline, WorldState worldState, AssetLibrary assetLibrary)
+        {
+        }
+    }
+
+    public static class PlayerSaveApplyOfflineProgressHelper
+    {
+        public static bool ApplyOfflineProgress(PlayerSaveFile playerSaveFileOfflineProgress, PlayerDataWrapper playerData, CharacterSheetWrapper characterSheet, long timeAdjustmentSecs,
+            AntiCheatParams antiCheatParams, BackendPlayerService backendPlayerService, AssetLibrary assetLibrary)
+        {
+            var data = new BackendPlayerService.PlayerCharacterSaveRequestData
+            {
+                playerId = characterSheet.playerId,
+                characterId = characterSheet.characterId,
+                playerData = playerSaveFileOfflineProgress.PlayerData,
+                characterData = playerSaveFileOfflineProgress.CharacterSheet,
+            };
+            bool success = false;
+            backendPlayerService.ApplyOfflineProgress(data, 1, (result, _) => success = result.Success);
+            return success;
+        }
+    }
+}
