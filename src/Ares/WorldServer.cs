@@ -1728,7 +1728,7 @@ namespace LansaLix.Ares
             for (int i = 0; i < clientInfos.Count; ++i)
             {
                 ClientInfo clientInfo = clientInfos[i];
-                if (clientInfo.state == ClientInfo.State.None || clientInfo.state == ClientInfo.State.Connected)
+                if (clientInfo.state == ClientInfo.State.Connecting || clientInfo.state == ClientInfo.State.Connected)
                 {
                     ++count;
                 }

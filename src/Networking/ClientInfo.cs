@@ -91,7 +91,7 @@ namespace LansaLix.Networking
 
         /// <summary>
         /// The same player coming back on a new connection: it connects again from the start,
-        /// keeping its unit.
+        /// keeping its unit, with nothing of the old connection held against it.
         /// </summary>
         public void ResetForReconnect(uint setClientId, long setClientTimeUtcUnixOffsetSecs)
         {
@@ -101,6 +101,7 @@ namespace LansaLix.Networking
             connectingCoroutine = null;
             connectingPaused = false;
             desyncCommandFrame = -1;
+            numMaliciousByteErrors = 0;
             worldStateFramePackagesToSend.Clear();
         }
     }

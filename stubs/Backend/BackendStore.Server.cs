@@ -1,5 +1,7 @@
 // Stand-in for the backend's storage (continued; the backend is not here): what the world server's services save.
 using System.Collections.Generic;
+using System.IO;
+using System.Linq;
 using LansaLix.Ares.Networking;
 
 namespace LansaLix
@@ -34,6 +36,34 @@ namespace LansaLix
         public static List<DailyChallenge> DailyChallenges { get; } = new List<DailyChallenge>();
 
         public static List<BackendChallengeService.SaveDailyChallengeLeaderboardScoreRequestData> DailyChallengeScores { get; } = new List<BackendChallengeService.SaveDailyChallengeLeaderboardScoreRequestData>();
+
+        /// <summary>
+        /// The player data and character sheets as a file keeps them.
+        /// </summary>
+        private sealed class StoreFile
+        {
+            public Dictionary<string, PlayerDataWrapper> playerData = new Dictionary<string, PlayerDataWrapper>();
+            public CharacterSheetWrapper[] characterSheets = new CharacterSheetWrapper[0];
+        }
+
+        /// <summary>
+        /// Takes in the player data and character sheets of a JSON file:
+        /// { "playerData": { "player id": {...} }, "characterSheets": [ {...} ] }.
+        /// </summary>
+        public static void Load(string path)
+        {
+            var file = JsonSerializerShared.Deserialize<StoreFile>(File.ReadAllText(path));
+            foreach (var (playerId, playerData) in file.playerData)
+                PlayerData[playerId] = playerData;
+            foreach (CharacterSheetWrapper sheet in file.characterSheets)
+                CharacterSheets[(sheet.playerId, sheet.characterId)] = sheet;
+        }
+
+        public static void Save(string path)
+        {
+            var file = new StoreFile { playerData = new Dictionary<string, PlayerDataWrapper>(PlayerData), characterSheets = CharacterSheets.Values.ToArray() };
+            File.WriteAllText(path, JsonSerializerShared.Serialize(file, true));
+        }
 
         public static PlayerDataWrapper GetOrAddPlayerData(string playerId)
         {

@@ -1,0 +1,366 @@
+using System.Collections.Generic;
+using System.Linq;
+using FixedPointy;
+using FlatBuffers;
+using LansaLix;
+using LansaLix.AnalyticsTracking;
+using LansaLix.Ares;
+using LansaLix.Ares.Networking;
+using LansaLix.Networking;
+using LansaLix.SharedDataLoader;
+using Xunit;
+using ServerHealth = LansaLix.Ares.ServerHealth;
+
+namespace Ares.Tests
+{
+    /// <summary>
+    /// The world server on the backend, fleet and world-state stand-ins, driven as its start drives
+    /// it. Its clients' players are kept in the backend store, so these share its collection.
+    /// </summary>
+    [Collection("ReplayHelper")]
+    public class WorldServerTests
+    {
+        internal sealed class RecordingHost : IServerCalledByWorldServer
+        {
+            public readonly List<(uint clientId, DisconnectReason reason)> removed = new List<(uint, DisconnectReason)>();
+
+            public void RemoveClient(uint clientId, DisconnectReason reason) => removed.Add((clientId, reason));
+        }
+
+        internal static AssetLibrary Library() => TestData.LoadWithShipped(("clsWar01", "CharacterClassData", new { }));
+
+        /// <summary>
+        /// A player the backend knows, whose character plays clsWar01 with a stat of 7, two plain
+        /// items and a ranked difficulty of 250.
+        /// </summary>
+        internal static void AddPlayerToBackend(string playerId)
+        {
+            (BackendStore.PlayerData[playerId], BackendStore.CharacterSheets[(playerId, playerId + "-c")]) = SavedPlayer(playerId);
+        }
+
+        internal static (PlayerDataWrapper, CharacterSheetWrapper) SavedPlayer(string playerId)
+        {
+            var playerData = new PlayerDataWrapper
+            {
+                statsJson = JsonSerializerShared.Serialize(new StatsWrapper(3, new[] { new Stat { statDataGuid = "rnkDif01", value = 250 } }), false),
+            };
+            var inventory = new InventoryWrapper { inventoryItems = new[] { new InventoryItem { location = new InventoryLocation(InventoryLocationType.Paperdoll, 2), stackCount = 2, plainItemWrapper = new PlainItemWrapper { items = new[] { new PlainItem("itmPlai1") } } } } };
+            return (playerData, new CharacterSheetWrapper
+            {
+                playerId = playerId,
+                characterId = playerId + "-c",
+                characterIdentityJson = JsonSerializerShared.Serialize(new CharacterIdentityWrapper(3, "Ada"), false),
+                characterClassJson = JsonSerializerShared.Serialize(new CharacterClassWrapper(3, "clsWar01", string.Empty), false),
+                statsJson = JsonSerializerShared.Serialize(new StatsWrapper(3, new[] { new Stat { statDataGuid = "sqThf2PJ", value = 7 } }), false),
+                inventoryJson = JsonSerializerShared.Serialize(inventory, false),
+            });
+        }
+
+        internal static byte[] ClientPropsBytes(string playerId, string clientVersion, string playerSessionId = "session")
+        {
+            var builder = new FlatBufferBuilder(64);
+            var props = ClientProps.FbClientProps.CreateFbClientProps(builder, builder.CreateString(playerSessionId), builder.CreateString(playerId),
+                builder.CreateString(playerId + "-c"), builder.CreateString(clientVersion), builder.CreateString("Ada"), builder.CreateString(playerId));
+            builder.Finish(FlatBufferMessage.FbFlatBufferMessage.CreateFbFlatBufferMessage(builder, FbMessageType.FbClientProps, props.Value).Value);
+            return builder.SizedByteArray();
+        }
+
+        private sealed class Session
+        {
+            public readonly AssetLibrary library = Library();
+            public readonly RecordingHost host = new RecordingHost();
+            public readonly LocalDeployServer deployServer = new LocalDeployServer(isHub: false);
+            public readonly WorldServer server;
+
+            public Session(ServerConfig.ServerType serverType = ServerConfig.ServerType.Local, string serverVersion = "100")
+            {
+                var request = new BackendHttpRequest();
+                server = new WorldServer(request, request, request, null, deployServer, serverVersion, "instance", "local", "run", serverType,
+                    OfflineType.None, new AnalyticsIdentity(), host);
+                server.BindAssetLibrary(library);
+                server.InitWorld(new[] { new GameParameter(GameParameterKey.MaxPlayerCount, "1") }, string.Empty);
+                server.Update(0.05f);
+            }
+
+            /// <summary>
+            /// A tick of the start: the datagram, the connection step, then the update.
+            /// </summary>
+            public void Tick(float dt, uint clientId = 0, byte[] bytes = null)
+            {
+                if (bytes != null)
+                    server.DataReceived(bytes, clientId);
+                WorldServerProgram.ConnectNextClient(server, library.GetOrLoadGlobalGameData());
+                server.Update(dt);
+            }
+
+            public ClientInfo Client(string playerId) => server.GetClientInfoFromPlayerId(playerId);
+        }
+
+        [Fact]
+        public void ASessionTakesAClientStepsItsFramesQueuesItsPackagesAndShutsDown()
+        {
+            AddPlayerToBackend("ws-host");
+            var session = new Session();
+            Assert.Equal(WorldServer.WorldServerState.WaitingForFirstPlayer, session.server.GetWorldServerState());
+
+            session.Tick(0.05f, 7, ClientPropsBytes("ws-host", "100"));
+            session.Tick(0.1f);
+            var sent = new List<(uint clientId, byte[] bytes)>();
+            WorldServerProgram.SendQueued(session.server, (clientId, bytes) => sent.Add((clientId, bytes)));
+
+            Assert.Equal(WorldServer.WorldServerState.Running, session.server.GetWorldServerState());
+            Assert.Equal(ClientInfo.State.Connected, session.Client("ws-host").state);
+            Assert.Equal(3, session.server.GetCurrentSimFrameCounter());
+            // the frames run since the client connected, one package each
+            Assert.Equal(new uint[] { 7, 7, 7 }, sent.Select(s => s.clientId));
+            Assert.All(sent, s => Assert.Equal(UdpMessageType.WorldStateFramePackage, UdpMessage.GetMessageType(s.bytes)));
+
+            session.server.RequestShutdown(IDeployServer.ShutdownType.Normal);
+            session.Tick(0.05f);
+            session.Tick(0.05f);
+
+            Assert.Equal(WorldServer.WorldServerState.Terminated, session.server.GetWorldServerState());
+            Assert.True(session.deployServer.IsShutDown);
+        }
+
+        [Theory]
+        [InlineData("101", DisconnectReason.VersionMismatchClientNew)]
+        [InlineData("99", DisconnectReason.VersionMismatch)]
+        [InlineData("beta", DisconnectReason.VersionMismatch)]
+        public void AClientOfAnotherVersionIsRefused(string clientVersion, DisconnectReason reason)
+        {
+            AddPlayerToBackend("ws-version");
+            var session = new Session();
+
+            session.Tick(0.05f, 3, ClientPropsBytes("ws-version", clientVersion));
+
+            Assert.Equal(new[] { (3u, reason) }, session.host.removed);
+            Assert.Null(session.Client("ws-version"));
+        }
+
+        [Theory]
+        [InlineData("100", "100-editor")]
+        [InlineData("unknown", "250")]
+        [InlineData("100", "unknown")]
+        public void AnEditorOrUnsetVersionIsTaken(string serverVersion, string clientVersion)
+        {
+            AddPlayerToBackend("ws-any");
+            var session = new Session(serverVersion: serverVersion);
+
+            session.Tick(0.05f, 3, ClientPropsBytes("ws-any", clientVersion));
+
+            Assert.Empty(session.host.removed);
+            Assert.Equal(ClientInfo.State.Connected, session.Client("ws-any").state);
+        }
+
+        [Fact]
+        public void EmptyAndMalformedPacketsAddNoClient()
+        {
+            var session = new Session();
+
+            session.Tick(0.05f, 4, new byte[0]);
+            session.Tick(0.05f, 4, new byte[] { 1 });
+            session.Tick(0.05f, 4, new byte[] { UdpMessage.HeaderMagicNumber, 99 });
+            session.Tick(0.05f, 4, new byte[] { 12, 0, 0, 0, 1, 2, 3 });
+
+            Assert.Null(session.server.GetClientInfoFromClientId(4));
+            Assert.Equal(WorldServer.WorldServerState.WaitingForFirstPlayer, session.server.GetWorldServerState());
+        }
+
+        [Fact]
+        public void APlayerTheBackendLacksIsRemovedAsABackendFailure()
+        {
+            var session = new Session();
+
+            session.Tick(0.05f, 5, ClientPropsBytes("ws-nobody", "100"));
+
+            Assert.Equal(new[] { (5u, DisconnectReason.BackendFailure) }, session.host.removed);
+            Assert.Null(session.Client("ws-nobody"));
+        }
+
+        [Fact]
+        public void AClientThatSendsTooManyBadPacketsIsSuspendedAndComesBackToItsUnit()
+        {
+            AddPlayerToBackend("ws-back");
+            var session = new Session(ServerConfig.ServerType.Cloud);
+            session.Tick(0.05f, 1, ClientPropsBytes("ws-back", "100"));
+            EntityHandle unit = session.Client("ws-back").entHandle;
+
+            for (int i = 0; i < 21; i++)
+                session.server.DataReceived(new byte[] { UdpMessage.HeaderMagicNumber, 99 }, 1);
+            session.Tick(0.05f);
+
+            Assert.Equal(new[] { (1u, DisconnectReason.SentBadData) }, session.host.removed);
+            Assert.Equal(ClientInfo.State.DirtyDisconnected, session.Client("ws-back").state);
+
+            session.Tick(0.05f, 2, ClientPropsBytes("ws-back", "100"));
+
+            ClientInfo client = session.Client("ws-back");
+            Assert.Equal((2u, ClientInfo.State.Connected, unit), (client.clientId, client.state, client.entHandle));
+            Assert.Single(session.server.GetConnectedClients());
+        }
+
+        [Fact]
+        public void APlayerConnectingAgainFromANewClientReplacesItsOldConnection()
+        {
+            AddPlayerToBackend("ws-twice");
+            var session = new Session();
+            session.Tick(0.05f, 1, ClientPropsBytes("ws-twice", "100"));
+            EntityHandle unit = session.Client("ws-twice").entHandle;
+
+            session.Tick(0.05f, 2, ClientPropsBytes("ws-twice", "100"));
+
+            Assert.Equal(new[] { (1u, DisconnectReason.Unknown) }, session.host.removed);
+            ClientInfo client = session.Client("ws-twice");
+            Assert.Equal((2u, ClientInfo.State.Connected, unit), (client.clientId, client.state, client.entHandle));
+        }
+
+        private static InputState Move(int x) => new InputState { moveDirection = new FixVec2((Fix)x, Fix.Zero) };
+
+        private static CommandFramePackage Package(int ack, params (int frame, InputState input)[] frames) =>
+            new CommandFramePackage(ack, 5, 0, frames.Select(f => new CommandFrame(f.frame, f.input)).ToList());
+
+        [Fact]
+        public void ACommandFramePackageLeavesOutRepeatedInputsAndReadsBackWhole()
+        {
+            var lastReceived = new InputStateAtFrame(4, Move(1));
+            CommandFramePackage package = Package(17, (5, Move(1)), (6, Move(-1)), (7, Move(-1)));
+
+            byte[] bytes = package.Minimize(lastReceived).bytes;
+            Assert.True(CommandFramePackage.TryToConvertFromMinimized(new CommandFramePackageMinimized(bytes), lastReceived, out CommandFramePackage read));
+
+            // 11 bytes of header, acknowledgement, latency ids and count, 5 a frame, 8 for the one input that changed
+            Assert.Equal(11 + 3 * 5 + 8, bytes.Length);
+            Assert.Equal((17, (ushort)5), (read.GetMostRecentServerWorldStateFrameAckByClient(), read.GetClientLatencyTrackingId()));
+            Assert.Equal(new[] { (5, 1), (6, -1), (7, -1) }, read.GetCommandFrames().Select(f => (f.GetFrame(), (int)f.GetInputState().moveDirection.X)));
+            Assert.True(read.HasClientInput());
+        }
+
+        [Fact]
+        public void ACommandFramePackageCutShortRunningOnOrMissingAnInputIsRefused()
+        {
+            byte[] bytes = Package(3, (5, Move(1))).Minimize(InputStateAtFrame.Invalid).bytes;
+            // the frame before 5 is not known, so 5 must carry its input
+            byte[] leftOut = Package(3, (5, Move(0))).Minimize(new InputStateAtFrame(4, Move(0))).bytes;
+
+            Assert.False(CommandFramePackage.TryToConvertFromMinimized(new CommandFramePackageMinimized(bytes[..^1]), InputStateAtFrame.Invalid, out _));
+            Assert.False(CommandFramePackage.TryToConvertFromMinimized(new CommandFramePackageMinimized(bytes.Append((byte)0).ToArray()), InputStateAtFrame.Invalid, out _));
+            Assert.False(CommandFramePackage.TryToConvertFromMinimized(new CommandFramePackageMinimized(leftOut), InputStateAtFrame.Invalid, out _));
+        }
+
+        [Fact]
+        public void TheServerTakesAClientsFramesInOrderAndItsAcknowledgementsUpToTheCurrentFrame()
+        {
+            AddPlayerToBackend("ws-frames");
+            var session = new Session();
+            session.Tick(0.05f, 1, ClientPropsBytes("ws-frames", "100"));
+            session.Tick(0.1f);
+            ClientInfo client = session.Client("ws-frames");
+
+            session.server.DataReceived(Package(2, (3, Move(1)), (4, Move(1))).Minimize(InputStateAtFrame.Invalid).bytes, 1);
+            // a frame skipped ahead, and an acknowledgement of a frame not run yet
+            session.server.DataReceived(Package(2, (6, Move(1))).Minimize(client.mostRecentReceivedInputState).bytes, 1);
+            session.server.DataReceived(Package(50, (5, Move(1))).Minimize(client.mostRecentReceivedInputState).bytes, 1);
+
+            Assert.Equal((4, 2), (client.mostRecentReceivedCommandFrame, client.mostRecentServerWorldStateFrameAckByClient));
+            Assert.Equal((4, 1), (client.mostRecentReceivedInputState.frame, (int)client.mostRecentReceivedInputState.inputState.moveDirection.X));
+        }
+
+        [Fact]
+        public void ATimerExpiresOnceItsSecondsHavePassedAndNotWhenCleared()
+        {
+            var timer = new SimpleSecsExpirationTimer();
+            Assert.False(timer.IsExpired());
+
+            timer.Restart(60);
+            Assert.True(timer.IsRunning());
+            Assert.False(timer.IsExpired());
+
+            timer.SetExpired();
+            Assert.True(timer.IsExpired());
+
+            timer.Clear();
+            Assert.False(timer.IsRunning() || timer.IsExpired());
+
+            var unixTimer = new SimpleSecsExpirationTimer(useUnixTime: true);
+            unixTimer.Restart(30);
+            Assert.InRange(unixTimer.GetStopTimeInSecs() - System.DateTimeOffset.UtcNow.ToUnixTimeSeconds(), 29, 30);
+        }
+
+        [Fact]
+        public void ServerHealthGradesEachEmissionByTheFramesItWasBehind()
+        {
+            var health = new ServerHealth();
+            foreach (int framesBehind in new[] { 0, 0, 1, 4, 5, 9 })
+                health.OnEmittingSimFrames(framesBehind);
+
+            Assert.Equal(6, health.NumTimesEmittedSimFrames);
+            Assert.Equal(new[] { 2, 1, 0, 0, 1, 2 }, System.Enum.GetValues<ServerHealth.Grade>().Select(health.GetNumTimesBehindBy));
+            Assert.Equal("Server health: emitted sim frames 6 times; A 2 B 1 B_Minus 0 C 0 D 1 D_Minus 2", health.GetReport());
+        }
+
+        [Fact]
+        public void AnotherSessionOfTheSamePlayerTakesOverFromTheFirst()
+        {
+            AddPlayerToBackend("ws-session");
+            var session = new Session();
+            session.Tick(0.05f, 1, ClientPropsBytes("ws-session", "100", "first"));
+            EntityHandle firstUnit = session.Client("ws-session").entHandle;
+
+            session.Tick(0.05f, 2, ClientPropsBytes("ws-session", "100", "second"));
+
+            Assert.Equal(new[] { (1u, DisconnectReason.Unknown) }, session.host.removed);
+            ClientInfo client = session.Client("ws-session");
+            Assert.Equal(("second", ClientInfo.State.Connected), (client.playerSessionId, client.state));
+            Assert.NotEqual(firstUnit, client.entHandle);
+        }
+    }
+}
+
+namespace Ares.Tests
+{
+    public class WorldServerStartTests
+    {
+        /// <summary>
+        /// The server's start runs in a process of its own, with a backend store file that knows
+        /// the player; a ClientProps datagram from here is answered with world-state packages.
+        /// </summary>
+        [Fact]
+        public void TheStartedServerAnswersAClientsPropsWithWorldStatePackages()
+        {
+            string store = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "ares-tests", System.IO.Path.GetRandomFileName() + ".json");
+            System.IO.Directory.CreateDirectory(System.IO.Path.GetDirectoryName(store));
+            var (playerData, characterSheet) = WorldServerTests.SavedPlayer("start-1");
+            System.IO.File.WriteAllText(store, JsonSerializerShared.Serialize(new { playerData = new Dictionary<string, PlayerDataWrapper> { ["start-1"] = playerData }, characterSheets = new[] { characterSheet } }, false));
+
+            var startInfo = new System.Diagnostics.ProcessStartInfo("dotnet", $"Ares.dll --version 100 --World run --backend-store \"{store}\"")
+            {
+                WorkingDirectory = System.AppContext.BaseDirectory,
+                RedirectStandardOutput = true,
+            };
+            using var server = System.Diagnostics.Process.Start(startInfo);
+            try
+            {
+                string line;
+                while ((line = server.StandardOutput.ReadLine()) != null && !line.StartsWith("World server listening on 127.0.0.1:"))
+                {
+                }
+                Assert.NotNull(line);
+                int port = int.Parse(line.Substring(line.LastIndexOf(':') + 1));
+
+                using var client = new System.Net.Sockets.UdpClient(new System.Net.IPEndPoint(System.Net.IPAddress.Loopback, 0));
+                byte[] props = WorldServerTests.ClientPropsBytes("start-1", "100");
+                client.Send(props, props.Length, new System.Net.IPEndPoint(System.Net.IPAddress.Loopback, port));
+                client.Client.ReceiveTimeout = 20000;
+                System.Net.IPEndPoint from = null;
+                byte[] reply = client.Receive(ref from);
+
+                Assert.Equal(UdpMessageType.WorldStateFramePackage, UdpMessage.GetMessageType(reply));
+            }
+            finally
+            {
+                server.Kill();
+            }
+        }
+    }
+}
