@@ -65,7 +65,8 @@ namespace LansaLix.Ares
 
         /// <summary>
         /// Makes copyTo the same world: each database's collections are filled with this one's
-        /// entries and its other fields take this one's values. There is no physics to leave out.
+        /// entries (the entries themselves are shared, not copied) and its other fields take this
+        /// one's values; the world generation copies itself. There is no physics to leave out.
         /// </summary>
         public void CopyTo(WorldState copyTo, CopyOptions copyOptions)
         {
@@ -88,12 +89,13 @@ namespace LansaLix.Ares
                         foreach (DictionaryEntry entry in dictionary)
                             target.Add(entry.Key, entry.Value);
                     }
-                    else if (value is IList list)
+                    else if (value is IEnumerable items && !(value is string))
                     {
-                        var target = (IList)field.GetValue(to);
-                        target.Clear();
-                        foreach (object item in list)
-                            target.Add(item);
+                        object target = field.GetValue(to);
+                        MethodInfo add = field.FieldType.GetMethod("Add");
+                        field.FieldType.GetMethod("Clear").Invoke(target, null);
+                        foreach (object item in items)
+                            add.Invoke(target, new[] { item });
                     }
                     else
                     {

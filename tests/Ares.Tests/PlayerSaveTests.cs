@@ -67,8 +67,9 @@ namespace Ares.Tests
         [Fact]
         public void ASaveSendsOnlyThePartsThatChangedAndASecondSaveSendsNone()
         {
-            var (playerData, characterSheet) = WorldServerTests.SavedPlayer("ps-save");
-            EntityHandle unit = LoadPlayer(playerData, characterSheet);
+            WorldServerTests.AddPlayerToBackend("ps-save");
+            PlayerDataWrapper playerData = BackendStore.PlayerData["ps-save"];
+            EntityHandle unit = LoadPlayer(playerData, BackendStore.CharacterSheets[("ps-save", "ps-save-c")]);
             var entry = new PlayerSaveEntry("ps-save", "ps-save-c", PlayerSaveHashes.CreateAndInitialize(unit, world, library));
 
             StatHelper.ModifyStatAbsolute(unit, "sqThf2PJ", 9, GameplayChangeContext.Initialization, engine, world, library, changes);
@@ -80,7 +81,7 @@ namespace Ares.Tests
             Assert.Equal(new[] { "SaveCharacterStats", "SaveLoot" }, firstSave);
             Assert.Equal(firstSave, SavedParts("ps-save"));
 
-            // what was saved loads back into another unit
+            // the character as saved loads back into another unit
             EntityHandle loaded = LoadPlayer(playerData, BackendStore.CharacterSheets[("ps-save", "ps-save-c")]);
             Assert.Equal(9, world.GetUnitCombatDB().GetFunctionalStat(loaded, "sqThf2PJ"));
             Assert.Equal(new[] { "loot0001" }, world.GetUnitCombatDB().GetFirstTimeLootsRo(loaded));

@@ -7,6 +7,7 @@ using LansaLix.AnalyticsTracking;
 using LansaLix.Ares;
 using LansaLix.Ares.Networking;
 using LansaLix.Networking;
+using LansaLix.ReplaySystem;
 using LansaLix.SharedDataLoader;
 using Xunit;
 using ServerHealth = LansaLix.Ares.ServerHealth;
@@ -269,7 +270,7 @@ namespace Ares.Tests
         [Fact]
         public void ATimerExpiresOnceItsSecondsHavePassedAndNotWhenCleared()
         {
-            var timer = new SimpleSecsExpirationTimer();
+            var timer = new SimpleSecsExpirationTimer(false, ReplayEntryType.ShutdownTimerIsExpired, ReplayEntryType.ShutdownTimerStopTime);
             Assert.False(timer.IsExpired());
 
             timer.Restart(60);
@@ -282,7 +283,7 @@ namespace Ares.Tests
             timer.Clear();
             Assert.False(timer.IsRunning() || timer.IsExpired());
 
-            var unixTimer = new SimpleSecsExpirationTimer(useUnixTime: true);
+            var unixTimer = new SimpleSecsExpirationTimer(true, ReplayEntryType.ShutdownScheduledTimerIsExpired, ReplayEntryType.ShutdownScheduledTimerStopTime);
             unixTimer.Restart(30);
             Assert.InRange(unixTimer.GetStopTimeInSecs() - System.DateTimeOffset.UtcNow.ToUnixTimeSeconds(), 29, 30);
         }
