@@ -26,7 +26,6 @@ namespace LansaLix.Networking
         [Flags]
         public enum StateFlag
         {
-            None = 1 << State.None,
             Connecting = 1 << State.Connecting,
             Connected = 1 << State.Connected,
             DirtyDisconnected = 1 << State.DirtyDisconnected,
