@@ -2,6 +2,7 @@ namespace LansaLix {
   using LansaLix.Ares;
   using LansaLix.EcsEventSystem;
   using LansaLix.ReplaySystem;
+  using UnityTime = LansaLix.ReplaySystem.UnityTime;
   using System;
   using TMPro;
   using UnityEngine;

@@ -23,6 +23,8 @@ namespace LansaLix
         public WorldClient WorldClient { get; } = new WorldClient();
         public MessagingSystem.State Messaging { get; } = new MessagingSystem.State();
         public ScreenSystem.State Screens { get; } = new ScreenSystem.State();
+        public InputSystem.State Input { get; } = new InputSystem.State();
+        public ClientAssetDB ClientAssetDB { get; } = new ClientAssetDB();
         public PreferencesSystem.State Preferences { get; } = new PreferencesSystem.State();
         public LocalizationSystem.State Localization { get; } = new LocalizationSystem.State();
         public AnalyticsIdentity AnalyticsIdentity { get; } = new AnalyticsIdentity();

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Linq;
 using LansaLix.Ares;
 using LansaLix.Ares.SharedSOs;
-using LansaLix.Ares.UnitCombatDB;
 using LansaLix.EcsEventSystem;
 using UnityEngine;
 using UnityEngine.Localization;

@@ -1,7 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using LansaLix.Ares.SharedSOs;
+using LansaLix.Ares;
 using UnityEngine;
 
 namespace LansaLix

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Text;
-using LansaLix.Ares.SharedSOs;
+using LansaLix.Ares;
 
 namespace LansaLix
 {

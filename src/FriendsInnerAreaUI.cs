@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using LansaLix.ReplaySystem;
+using SystemTime = LansaLix.ReplaySystem.SystemTime;
 using UnityEngine;
 using UnityEngine.UI;
 

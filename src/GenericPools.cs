@@ -28,7 +28,7 @@ namespace LansaLix
     /// <summary>
     /// Pools of collections for short-lived use, so hot paths do not allocate. Safe across threads.
     /// </summary>
-    public static class GenericPools
+    public static partial class GenericPools
     {
         internal static class Pool<T> where T : class, new()
         {

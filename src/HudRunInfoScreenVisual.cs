@@ -4,7 +4,6 @@ namespace LansaLix
     using System.Collections.Generic;
     using System.Linq;
     using Ares;
-    using Ares.AssetDatabase;
     using Ares.SharedSOs;
     using Ares.WorldHandle;
     using EcsEventSystem;

@@ -20,6 +20,22 @@ namespace LansaLix
         }
 
         /// <summary>
+        /// The index of the first item that matches, or -1.
+        /// </summary>
+        public static int IndexOf<T>(IEnumerable<T> items, Func<T, bool> match)
+        {
+            int index = 0;
+            foreach (T item in items)
+            {
+                if (match(item))
+                    return index;
+                index++;
+            }
+
+            return -1;
+        }
+
+        /// <summary>
         /// True when an item equals value.
         /// </summary>
         public static bool Contains<T>(this IEnumerable<T> items, T value)

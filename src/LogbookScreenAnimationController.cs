@@ -1,7 +1,8 @@
 using System.Collections;
 using System.Collections.Generic;
-using LansaLix.Ares.SharedSOs;
+using LansaLix.Ares;
 using LansaLix.ReplaySystem;
+using UnityTime = LansaLix.ReplaySystem.UnityTime;
 using UnityEngine;
 
 

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using LansaLix.EcsEventSystem;
 using UnityEngine;
 using UnityEngine.UI;
 using FMODUnity;

@@ -1,4 +1,5 @@
 using TMPro;
+using LansaLix.EcsEventSystem;
 using UnityEngine;
 using UnityEngine.Localization;
 using UnityEngine.Localization.Components;

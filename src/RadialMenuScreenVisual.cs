@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using DG.Tweening;
 using FMODUnity;
+using LansaLix.EcsEventSystem;
 using UnityEngine;
 using UnityEngine.Localization;
 using UnityEngine.UI;

@@ -1,9 +1,8 @@
 using DG.Tweening;
 using LansaLix.Ares;
 using LansaLix.Ares.SharedSOs;
-using LansaLix.Ares.WorldState;
+using static LansaLix.Ares.WorldState;
 using LansaLix.EcsEventSystem;
-using UnityEngine.SceneManagement;
 
 namespace LansaLix
 {
@@ -67,13 +66,12 @@ namespace LansaLix
 
         protected override void InitializeInternal(Components comps, IScreenOpenParams screenParams = null)
         {
-            // queueAllowed is true and dropAllowed is false, so a close request raised before the
-            // handler can run is queued and not lost.
+            // keepUntilHandled, so a close request raised before the handler can run is kept and
+            // not lost.
             EventHandlers.Subscribe<EventCloseRunStartScreen>(
                 comps.events,
                 HandleEventCloseRunStartScreen,
-                queueAllowed: true,
-                dropAllowed: false);
+                keepUntilHandled: true);
 
             // Closing is the screen's own job: the close handler does the fade, the scene unload
             // and the destroy.

@@ -1,7 +1,7 @@
 using LansaLix.SharedDataLoader;
 using LansaLix.Ares;
 using LansaLix.Ares.SharedSOs;
-using LansaLix.Ares.WorldState;
+using static LansaLix.Ares.WorldState;
 using LansaLix.EcsEventSystem;
 using TMPro;
 using UnityEngine;

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using DG.Tweening;
 using LansaLix.Ares;
 using LansaLix.Ares.SharedSOs;
-using LansaLix.Ares.WorldState;
+using static LansaLix.Ares.WorldState;
 using LansaLix.EcsEventSystem;
 using TMPro;
 using UnityEngine;

@@ -1,5 +1,6 @@
 using System;
 using LansaLix.EcsEventSystem;
+using UnityCommon;
 using UnityEngine;
 
 namespace LansaLix
@@ -18,9 +19,10 @@ namespace LansaLix
     public static class ScreenNameExtensions
     {
         /// <summary>
-        /// An unknown hash returns failureValue instead of throwing.
+        /// An unknown hash returns failureValue (the first screen name when not given) instead of
+        /// throwing.
         /// </summary>
-        public static ScreenName SymbolHashToScreenName(this int screenNameHash, ScreenName failureValue)
+        public static ScreenName SymbolHashToScreenName(this int screenNameHash, ScreenName failureValue = default)
         {
             symbolTable.TryGetValue((uint) screenNameHash, out var result, failureValue);
             return result;

@@ -5,6 +5,7 @@ using System;
 using LansaLix.Ares.SharedSOs;
 using LansaLix.Ares.Navigation;
 using LansaLix.ReplaySystem;
+using UnityTime = LansaLix.ReplaySystem.UnityTime;
 
 
 namespace LansaLix
@@ -659,7 +660,7 @@ namespace LansaLix
             return newDt;
         }
 
-        private void AddPredictedFrame(LansaLix.Ares.WorldBoardDB.IReadonly worldBoardDB, LansaLix.Ares.UnitCombatDB.IReadonly unitCombatDbRo, LansaLix.Ares.Navigation.WorldStateNavigation.IReadonly navigation)
+        private void AddPredictedFrame(LansaLix.Ares.WorldBoardDB.IReadonly worldBoardDB, LansaLix.Ares.UnitCombatDB.IReadonly unitCombatDbRo, LansaLix.Ares.WorldStateNavigation.IReadonly navigation)
         {
             Log.Assert(LogGroups.Gameplay, !frames.IsEmpty);
 
@@ -667,8 +668,8 @@ namespace LansaLix
             // A stopped unit is predicted to stay where it is, facing the same way.
             if (!frameMovementLast.IsMoving())
             {
-                FrameMovement frameNew = FrameMovement.CreatePredicted(frameMovementLast.frame + 1, frameMovementLast.GetPos(), frameMovementLast.GetRotation(), false);
-                frames.PushBack(frameNew);
+                FrameMovement frameStill = FrameMovement.CreatePredicted(frameMovementLast.frame + 1, frameMovementLast.GetPos(), frameMovementLast.GetRotation(), false);
+                frames.PushBack(frameStill);
                 return;
             }
 
@@ -699,7 +700,7 @@ namespace LansaLix
             // The distance travelled in one sim update is speed times the update interval. The
             // move is then clipped by TestMoveEntityPosition against navigation and the board, so
             // predictions do not pass through blocked areas.
-            Fix predMvmtLenPerFrame = combatPlayerMoveSpeed * SimUpdateRate.UpdateRateFixed;
+            Fix predMvmtLenPerFrame = combatPlayerMoveSpeed / SimUpdateRate.UpdateRateFixed;
 
             FixVec2 predFwdDirNormalizedFp = predFwdDirNormalized.ToFixVec2();
             FixVec2 predCurPos = frames[frames.Count-1].GetPos().ToFixVec2();

@@ -13,6 +13,7 @@ namespace LansaLix.Ares
         AbilityState,
         AbilityData,
         HelperData,
+        StageMutator,
     }
 
     /// <summary>

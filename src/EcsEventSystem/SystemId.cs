@@ -7,5 +7,12 @@ namespace LansaLix.EcsEventSystem
     {
         PartySystem,
         OfflineModeSystem,
+        ScreenSystem,
+        RunStartScreen,
+        RunDetailsScreen,
+        PartyInviteScreen,
+        RadialMenuScreen,
+        ChatScreen,
+        HudRunInfoScreen,
     }
 }

@@ -2,10 +2,12 @@ namespace LansaLix.SharedDataLoader
 {
     public interface INameable
     {
+        string NameKey { get; }
     }
 
     public interface IDescribeable
     {
+        string DescriptionKey { get; }
     }
 
     public interface IFlavorText

@@ -1,7 +1,7 @@
 // Stand-in for the FixedPointy library's conversion helpers, written from this project's callers.
 namespace FixedPointy
 {
-    public static class FixedPointyExtensions
+    public static partial class FixedPointyExtensions
     {
         public static float ToFloat(this Fix value) => (float)value;
 

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 
 namespace LansaLix.Ares
 {
-    public sealed class WorldClient : WorldClient.IReadonly
+    public sealed partial class WorldClient : WorldClient.IReadonly
     {
         private readonly WorldState worldState = new WorldState();
         private readonly WorldEngine worldEngine = new WorldEngine();
@@ -41,7 +41,7 @@ namespace LansaLix.Ares
             mostRecentServerWorldStateFrame++;
         }
 
-        public interface IReadonly
+        public partial interface IReadonly
         {
             WorldState.IReadonly GetWorldStateRo();
             WorldState.IReadonly GetPredictedWorldStateRo();

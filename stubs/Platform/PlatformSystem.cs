@@ -13,9 +13,9 @@ namespace LansaLix
         OnlineStatus GetOnlineStatus();
     }
 
-    public static class PlatformSystem
+    public static partial class PlatformSystem
     {
-        public sealed class State : IPlatformSystemStateReadonly
+        public sealed partial class State : IPlatformSystemStateReadonly
         {
             public OnlineStatus onlineStatus = OnlineStatus.Online;
 

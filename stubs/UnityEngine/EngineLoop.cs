@@ -1,4 +1,4 @@
-// Stand-in for Unity's player loop (the engine is not rebuilt): what the engine does for script components each frame. A frame advances Time.time, calls Start on components new since the last frame, runs the work posted to the main thread (async continuations), then calls Update on every component.
+// Stand-in for Unity's player loop (the engine is not rebuilt): what the engine does for script components each frame. A frame advances Time.time, calls Start on components new since the last frame, runs the work posted to the main thread (async continuations), then calls Update on every active component, runs the coroutines and calls LateUpdate.
 using System;
 using System.Collections.Generic;
 using System.Reflection;
@@ -29,6 +29,7 @@ namespace UnityEngine
         public static void RunFrame(float deltaTime)
         {
             Time.time += deltaTime;
+            Time.deltaTime = deltaTime;
             WithMainThreadContext(() =>
             {
                 MonoBehaviour[] toStart = notStarted.ToArray();
@@ -40,7 +41,14 @@ namespace UnityEngine
                 mainThreadContext.RunPosted();
                 foreach (MonoBehaviour component in components.ToArray())
                 {
-                    Call(component, "Update");
+                    if (IsRunning(component))
+                        Call(component, "Update");
+                }
+                RunCoroutines();
+                foreach (MonoBehaviour component in components.ToArray())
+                {
+                    if (IsRunning(component))
+                        Call(component, "LateUpdate");
                 }
             });
         }

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine (the engine is not rebuilt): the base of engine objects and assets; destroying a game object takes its components out of the engine loop.
+// Stand-in for UnityEngine (the engine is not rebuilt): the base of engine objects and assets; destroying a game object, or a component, takes the components out of the engine loop.
 namespace UnityEngine
 {
     public partial class Object
@@ -19,7 +19,8 @@ namespace UnityEngine
 
         public static void Destroy(Object obj)
         {
-            (obj as GameObject)?.DestroyComponents();
+            (obj as GameObject)?.DestroyHierarchy();
+            (obj as Component)?.gameObject?.RemoveComponent((Component)obj);
         }
     }
 

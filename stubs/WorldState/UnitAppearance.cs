@@ -1,7 +1,7 @@
 // Stand-in for the simulation's value types of a unit's health and look (not rebuilt here).
 namespace LansaLix.Ares
 {
-    public struct HpEnergyShield
+    public partial struct HpEnergyShield
     {
         public int hp;
         public int maxHp;
