@@ -26,9 +26,10 @@ namespace Ares.Tests
 
         /// <summary>
         /// A client of a new player, run until it is in the world. With tiers, the ranked
-        /// difficulty tiers start at those thresholds, the first being the one the code names.
+        /// difficulty tiers start at those thresholds, the first being the one the code names;
+        /// with a data folder, the data is read from there.
         /// </summary>
-        public ClientApplication StartClient(string playerId, int[] tierThresholds = null, bool runToWorld = true)
+        public ClientApplication StartClient(string playerId, int[] tierThresholds = null, bool runToWorld = true, string dataFolder = null)
         {
             var gameObject = new GameObject(playerId);
             gameObjects.Add(gameObject);
@@ -41,6 +42,7 @@ namespace Ares.Tests
             {
                 client.dataFolder = WriteTierData(tierThresholds);
             }
+            client.dataFolder = dataFolder ?? client.dataFolder;
             if (runToWorld)
             {
                 RunUntil(() => client.AppState?.GameFsm.GetGameStateCur().gameState == GameState.World);
