@@ -1,0 +1,63 @@
+using System;
+using System.Threading;
+using System.Threading.Tasks;
+using LansaLix;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Ares.Tests
+{
+    [Collection("ReplayHelper")]
+    public class EngineHelperTests
+    {
+        [Fact]
+        public void FollowTransformFollowsItsTargetWhileActive()
+        {
+            using var ui = new UiKit();
+            FollowTransform follower = ui.Build<FollowTransform>();
+            Transform target = UiKit.Get<Transform>(follower, "transformToFollow");
+
+            target.position = new Vector3(1, 2, 3);
+            ClientTestHost.RunFrames(1);
+            Assert.Equal(new Vector3(1, 2, 3), follower.transform.position);
+
+            follower.enabled = false;
+            target.position = new Vector3(4, 5, 6);
+            ClientTestHost.RunFrames(1);
+            Assert.Equal(new Vector3(1, 2, 3), follower.transform.position);
+        }
+
+        [Fact]
+        public void TheMainThreadRunnerRunsOnTheMainThreadAnActionQueuedFromAnother()
+        {
+            using var ui = new UiKit();
+            ui.Build<UnityMainThreadRunner>();
+            int ranOnThread = 0;
+
+            Task.Run(() => UnityMainThreadRunner.Run(() => ranOnThread = Environment.CurrentManagedThreadId)).Wait();
+            Assert.Equal(0, ranOnThread);
+            ClientTestHost.RunFrames(1);
+
+            Assert.Equal(Environment.CurrentManagedThreadId, ranOnThread);
+        }
+
+        [Fact]
+        public void AnAspectRatioFittedImageFitsItsSpriteAndHidesWithoutOne()
+        {
+            using var ui = new UiKit();
+            var gameObject = ui.Build<Image>().gameObject;
+            gameObject.AddComponent<AspectRatioFitter>();
+            var fitted = gameObject.AddComponent<AspectRatioFittedImage>();
+            UiKit.Set(fitted, "disableGameObjectWhenNoSprite", true);
+
+            fitted.sprite = Sprite.Create(new Texture2D(400, 100), new Rect(0, 0, 200, 100), Vector2.zero);
+            Assert.Equal(2f, fitted.aspectRatioFitter.aspectRatio);
+            Assert.True(gameObject.activeSelf);
+
+            fitted.sprite = null;
+            Assert.Equal(2f, fitted.aspectRatioFitter.aspectRatio);
+            Assert.False(gameObject.activeSelf);
+        }
+    }
+}

@@ -1,0 +1,77 @@
+using System;
+using System.IO;
+using FixedPointy;
+using LansaLix;
+using LansaLix.Ares;
+using LansaLix.SharedDataLoader;
+using UnityEngine;
+using Xunit;
+
+namespace Ares.Tests
+{
+    [Collection("ReplayHelper")]
+    public class RemotePlayerMovementTests : IDisposable
+    {
+        private const float SegmentSeconds = 0.05f;
+        private readonly string folder = Path.Combine(Path.GetTempPath(), "ares-tests", Path.GetRandomFileName());
+        private readonly GlobalGameData globalGameData;
+        private readonly GameObject units = new GameObject("units");
+
+        public RemotePlayerMovementTests()
+        {
+            globalGameData = new AssetLibrary(ScreenTestData.Write(folder)).GetOrLoadGlobalGameData();
+        }
+
+        /// <summary>
+        /// A remote player's unit, past its first update, so it takes movement frames.
+        /// </summary>
+        private WorldRemotePlayerUnitController NewUnit(WorldClient worldClient)
+        {
+            var gameObject = new GameObject("remote");
+            gameObject.transform.SetParent(units.transform);
+            var unit = gameObject.AddComponent<WorldRemotePlayerUnitController>();
+            unit.InitDataViewerUnitRemotePlayer(globalGameData, worldClient);
+            ClientTestHost.RunFrames(1, SegmentSeconds);
+            return unit;
+        }
+
+        /// <summary>
+        /// Frames of a walk along x, a unit a frame, up to the server's frame.
+        /// </summary>
+        private static void AddFrames(WorldRemotePlayerUnitController unit, int from, int to)
+        {
+            for (int frame = from; frame <= to; frame++)
+            {
+                unit.AddMovementFrame(frame, new FixVec2((Fix)frame, (Fix)0), (Fix)0, true);
+            }
+            unit.SetSimFrameSet(to);
+        }
+
+        [Fact]
+        public void MovementFramesMoveTheUnitInLateUpdateAndABufferAheadSpeedsItUp()
+        {
+            WorldRemotePlayerUnitController steady = NewUnit(new WorldClient());
+            WorldRemotePlayerUnitController behind = NewUnit(new WorldClient());
+            AddFrames(steady, 1, 5);
+            AddFrames(behind, 1, 5);
+
+            ClientTestHost.RunFrames(1, SegmentSeconds);
+
+            Assert.Equal(2f, steady.transform.position.x, 3);
+            Assert.True(steady.IsMoving());
+
+            AddFrames(steady, 6, 6);
+            AddFrames(behind, 6, 9);
+            ClientTestHost.RunFrames(1, SegmentSeconds);
+
+            Assert.Equal(3f, steady.transform.position.x, 3);
+            Assert.Equal(3.2f, behind.transform.position.x, 3);
+        }
+
+        public void Dispose()
+        {
+            UnityEngine.Object.Destroy(units);
+            Directory.Delete(folder, true);
+        }
+    }
+}
