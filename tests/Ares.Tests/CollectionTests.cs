@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using LansaLix;
 using LansaLix.Ares;
@@ -24,16 +23,8 @@ namespace Ares.Tests
 
         private static List<EquipmentData> LoadVestiges()
         {
-            string folder = Path.Combine(Path.GetTempPath(), "ares-tests", Path.GetRandomFileName());
-            Directory.CreateDirectory(folder);
-            for (int i = 0; i < Vestiges.Length; i++)
-            {
-                File.WriteAllText(Path.Combine(folder, $"vestige{i}.json"),
-                    $"{{\"type\":\"LansaLix.Ares.EquipmentData\",\"name\":\"v{i}\",\"fields\":{{\"equipmentName\":\"{Vestiges[i].name}\",\"rarity\":\"{Vestiges[i].rarity}\"}}}}");
-            }
-            var assetLibrary = new AssetLibrary(folder);
-            Directory.Delete(folder, true);
-            return Enumerable.Range(0, Vestiges.Length).Select(i => { assetLibrary.TryGetData($"vestige{i}", out EquipmentData data); return data; }).ToList();
+            AssetLibrary assetLibrary = TestData.Load(Vestiges.Select((v, i) => ($"vestige{i}", "EquipmentData", (object)new { equipmentName = v.name, rarity = v.rarity })).ToArray());
+            return Enumerable.Range(0, Vestiges.Length).Select(i => assetLibrary.Get<EquipmentData>($"vestige{i}")).ToList();
         }
 
         /// <summary>
@@ -86,6 +77,57 @@ namespace Ares.Tests
             ClientTestHost.RunFrames(1);
             Assert.Equal(new[] { "Gloves of ASH" }, ShownNames(panel));
             Assert.EndsWith("page=2 pages=2", UiKit.Text(UiKit.Get<LocalizeStringEvent>(panel, "paginationLocEvent")));
+        }
+    
+        [Fact]
+        public void InAbilityModeTheClassFilterNarrowsTheAbilitiesAndTheRarityFilterIsOff()
+        {
+            using var ui = new UiKit();
+            AssetLibrary assetLibrary = TestData.Load(
+                ("bolt", "AbilityData", new { abilityName = "Bolt", characterClassType = "C01" }),
+                ("frost", "AbilityData", new { abilityName = "Frost", characterClassType = "C02" }),
+                ("gale", "AbilityData", new { abilityName = "Gale", characterClassType = "C02" }));
+            CollectionInnerAreaUI panel = ui.Build<CollectionInnerAreaUI>();
+            var abilityItems = UiKit.Get<List<AbilityCollectionItemUI>>(panel, "abilityCollectionItems");
+            abilityItems.Add(ui.Build<AbilityCollectionItemUI>());
+            abilityItems.Add(ui.Build<AbilityCollectionItemUI>());
+            UiKit.Get<List<CollectionItemUI>>(panel, "collectionItems").Add(ui.Build<CollectionItemUI>());
+            var wrapper = new PlayerCollectionsWrapper();
+            var localization = new LocalizationSystem.State();
+            wrapper.abilityWrappers.AddRange(new[] { "bolt", "frost", "gale" }.Select(guid => new PlayerCollectionsWrapper.AbilityWrapper(assetLibrary.Get<AbilityData>(guid), localization)));
+            panel.Initialize(new EntityHandle(1), wrapper, new List<CharacterClassData>(), new ClientAssetDB(), new EventDB(), localization);
+
+            UiKit.Get<ArtemisDropdown>(panel, "modeFilterDropdown").SetCurrentOption((int)CollectionInnerAreaUI.Mode.Ability);
+            var classTypes = UiKit.Get<List<CharacterClassType>>(panel, "characterClassFilterTypes");
+            UiKit.Get<ArtemisDropdown>(panel, "characterClassFilterDropdown").SetCurrentOption(classTypes.IndexOf(CharacterClassType.C02));
+            ClientTestHost.RunFrames(1);
+
+            Assert.DoesNotContain(CharacterClassType.C06_StarterClass, classTypes);
+            Assert.Equal(new[] { "Frost", "Gale" }, abilityItems.Where(item => item.gameObject.activeSelf).Select(item => item.DefaultAbilityItem.AbilityData.NameKey));
+            Assert.Equal(GameUIButton.StateType.Disabled, UiKit.Get<ArtemisDropdown>(panel, "rarityFilterDropdown").State);
+        }
+
+        [Fact]
+        public void TheSearchCacheMatchesNameDescriptionAndSetsWithoutCaseAndKeepsAnItemsTextUntilCleared()
+        {
+            var localization = new LocalizationSystem.State();
+            AssetLibrary assetLibrary = TestData.Load(
+                ("set-help", "HelperData", new { titleKey = "Emberfall Set" }),
+                ("set", "VestigeSetData", new { helperData = "set-help" }),
+                ("ring", "EquipmentData", new { equipmentName = "Ring", description = "Glows warm", vestigeSetDatas = new[] { "set" } }));
+            AssetLibrary renamed = TestData.Load(("ring", "EquipmentData", new { equipmentName = "Band" }));
+            var cache = new CollectionSearchCache();
+            EquipmentData ring = assetLibrary.Get<EquipmentData>("ring");
+
+            Assert.True(cache.HasSearchTerm(ring, "ring", localization));
+            Assert.True(cache.HasSearchTerm(ring, "WARM", localization));
+            Assert.True(cache.HasSearchTerm(ring, "emberfall", localization));
+            Assert.False(cache.HasSearchTerm(ring, "frost", localization));
+
+            EquipmentData band = renamed.Get<EquipmentData>("ring");
+            Assert.False(cache.HasSearchTerm(band, "band", localization));
+            cache.Clear();
+            Assert.True(cache.HasSearchTerm(band, "band", localization));
         }
     }
 }
