@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Object.Instantiate (the engine is not rebuilt): copies a game object with its children and components as Unity copies a prefab. Serialized fields (public or SerializeField, not NonSerialized) are copied; those that name an object inside the copied hierarchy name its copy, others (assets) stay shared; lists and serializable classes are copied the same way; other fields keep their initial values. The copies' Awake runs once all are in place.
+// Stand-in for UnityEngine.Object.Instantiate (the engine is not rebuilt): copies a game object with its children and components as Unity copies a prefab. Serialized fields are copied (a script's public or SerializeField ones, not NonSerialized; all of an engine component's); those that name an object inside the copied hierarchy name its copy, others (assets) stay shared; lists and serializable classes are copied the same way; other fields keep their initial values. The copies' Awake runs once all are in place.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -59,11 +59,12 @@ namespace UnityEngine
 
         private static void CopySerializedFields(object from, object to, Type type, Type stopAt, Dictionary<object, object> copies)
         {
-            for (Type t = type; t != null && t != stopAt && t != typeof(object); t = t.BaseType)
+            for (Type t = type; t != null && t != stopAt && t != typeof(object) && t != typeof(Transform); t = t.BaseType)
             {
+                bool isEngineType = t.Namespace != null && (t.Namespace.StartsWith("UnityEngine") || t.Namespace.StartsWith("TMPro"));
                 foreach (FieldInfo field in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
-                    bool serialized = (field.IsPublic || field.IsDefined(typeof(SerializeField))) && (field.Attributes & FieldAttributes.NotSerialized) == 0 && !typeof(Delegate).IsAssignableFrom(field.FieldType);
+                    bool serialized = (isEngineType || field.IsPublic || field.IsDefined(typeof(SerializeField))) && (field.Attributes & FieldAttributes.NotSerialized) == 0 && !typeof(Delegate).IsAssignableFrom(field.FieldType);
                     if (serialized)
                     {
                         field.SetValue(to, CopyValue(field.GetValue(from), copies));
