@@ -129,5 +129,27 @@ namespace Ares.Tests
             cache.Clear();
             Assert.True(cache.HasSearchTerm(band, "band", localization));
         }
+    
+        [Fact]
+        public void TheEndOfRunRevealTurnsToThePagesOfTheMasteredVestigesAndBlocksInputUntilDone()
+        {
+            using var ui = new UiKit();
+            List<EquipmentData> vestiges = LoadVestiges();
+            CollectionInnerAreaUI panel = BuildPanel(ui, vestiges);
+            ClientTestHost.RunFrames(1);
+            var mastered = new List<EquipmentData> { vestiges[5] };
+            bool finished = false;
+
+            Assert.False(panel.ShouldAnimate(new List<EquipmentData>()));
+            Assert.True(panel.ShouldAnimate(mastered));
+            panel.Animate(mastered, () => finished = true);
+
+            Assert.False(panel.ApplyScreenInput(new InputSignal(GameInputName.RTGeneric)));
+            ClientTestHost.RunUntil(() => finished);
+            CollectionItemUI revealed = UiKit.Get<List<CollectionItemUI>>(panel, "collectionItems").Single(item => item.gameObject.activeSelf && item.ItemData == vestiges[5]);
+            Assert.True(UiKit.Get<UnityEngine.UI.Image>(revealed, "masteredEmphasis").gameObject.activeSelf);
+            Assert.True(UiKit.Get<UnityEngine.Playables.PlayableDirector>(revealed, "animationDirector").gameObject.activeSelf);
+            Assert.True(panel.ApplyScreenInput(new InputSignal(GameInputName.RTGeneric)));
+        }
     }
 }

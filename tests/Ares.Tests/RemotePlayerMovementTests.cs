@@ -68,6 +68,47 @@ namespace Ares.Tests
             Assert.Equal(3.2f, behind.transform.position.x, 3);
         }
 
+        private static ResizeableCircularBuffer<WorldRemotePlayerUnitController.FrameMovement> Frames(WorldRemotePlayerUnitController unit)
+        {
+            return UiKit.Get<ResizeableCircularBuffer<WorldRemotePlayerUnitController.FrameMovement>>(unit, "frames");
+        }
+
+        [Fact]
+        public void ASkippedFrameIsIgnoredAndABufferFarAheadOrACutsceneStartsOver()
+        {
+            WorldRemotePlayerUnitController unit = NewUnit(new WorldClient());
+            AddFrames(unit, 1, 5);
+            ClientTestHost.RunFrames(1, SegmentSeconds);
+
+            unit.AddMovementFrame(8, new FixVec2((Fix)8, (Fix)0), (Fix)0, true);
+            Assert.Equal(5, Frames(unit).PeekBack().frame);
+
+            AddFrames(unit, 6, 30);
+            ClientTestHost.RunFrames(1, SegmentSeconds);
+            Assert.True(Frames(unit).IsEmpty);
+            Assert.Equal(2f, unit.transform.position.x, 3);
+
+            AddFrames(unit, 31, 35);
+            unit.CutsceneMode = true;
+            Assert.True(Frames(unit).IsEmpty);
+        }
+
+        [Fact]
+        public void PastItsLastFrameTheUnitGoesOnAlongItsLastStepAtItsRunningSpeed()
+        {
+            WorldRemotePlayerUnitController unit = NewUnit(new WorldClient());
+            AddFrames(unit, 1, 5);
+
+            ClientTestHost.RunFrames(8, SegmentSeconds);
+
+            Assert.True(Frames(unit).PeekBack().hasPredicted);
+            float runningStepPerFrame = globalGameData.GetPlayerNonCombatSpeed() / SimUpdateRate.UpdateRateFixed;
+            WorldRemotePlayerUnitController.FrameMovement last = Frames(unit).PeekBack();
+            WorldRemotePlayerUnitController.FrameMovement beforeLast = Frames(unit)[Frames(unit).Count - 2];
+            Assert.Equal(runningStepPerFrame, last.GetPos().x - beforeLast.GetPos().x, 3);
+            Assert.InRange(unit.transform.position.x, 5f, 5f + 4 * runningStepPerFrame);
+        }
+
         public void Dispose()
         {
             UnityEngine.Object.Destroy(units);
