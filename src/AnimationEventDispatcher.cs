@@ -2,6 +2,7 @@ using UnityEngine;
 using LansaLix;
 using LansaLix.AudioSystem.State;
 using LansaLix.ReplaySystem;
+using UnityTime = LansaLix.ReplaySystem.UnityTime;
 
 [RequireComponent(typeof(Animator))]
 public class AnimationEventDispatcher : MonoBehaviour

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using LansaLix.AudioSystem.State;
 using LansaLix.EcsEventSystem;
 using LansaLix.Loading;
 using LansaLix.SharedDataLoader;
@@ -8,8 +9,8 @@ using UnityEngine;
 namespace LansaLix
 {
     /// <summary>
-    /// The client's start: the component the engine calls. It creates the application state and
-    /// the systems and starts them. Each frame it updates every system with the current state,
+    /// The client's start: the component the engine calls. It creates the application state, binds
+    /// it for scene objects, and creates the systems and starts them. Each frame it updates every system with the current state,
     /// then moves the game-state machine, calling the systems' state hooks when it enters a state,
     /// and ends the frame's events. The client heads for the world once started. The authored data is read
     /// from dataFolder.
@@ -30,6 +31,7 @@ namespace LansaLix
         private void Start()
         {
             AppState = new ClientApplicationState(new AssetLibrary(dataFolder));
+            gameObject.AddComponent<ApplicationBinding>().Bind(new AudioRequestStandIn());
             waitComps.appState = AppState;
             systems = new EcsSystem[] { new NetworkSystem(), new PartySystem(), new OfflineModeSystem(), new ScreenSystem() };
             AppState.PlayerAccount.LogIn(playerId, playerDisplayName, characterId, characterDisplayName);

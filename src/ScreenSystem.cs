@@ -108,7 +108,7 @@ namespace LansaLix
             screen.Initialize(comps.appState, currentGameState, ev.OpenParams as IScreenOpenParams);
 
             var prefab = Resources.Load<GameObject>(screen.GetVisualResourceName());
-            if (prefab == null)
+            if (prefab == null || prefab.GetComponentInChildren<BaseScreenVisual>() == null)
             {
                 Log.Info(LogGroups.UI, $"No visual {screen.GetVisualResourceName()} for the screen {ev.ScreenName}");
                 return;
