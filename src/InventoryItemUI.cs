@@ -28,7 +28,6 @@ namespace LansaLix
 
         public IItemable ItemData { get; private set; }
         public AbilityData AbilityData { get; private set; }
-        public int Count { get; private set; }
 
         public GameUIButton GetGameUIButton()
         {
@@ -55,7 +54,6 @@ namespace LansaLix
         {
             ItemData = null;
             AbilityData = null;
-            Count = 0;
             iconSpriteHelper.Clear();
             iconImage.sprite = null;
             iconImage.color = new Color(1f, 1f, 1f, emptyIconAlpha);
@@ -68,7 +66,6 @@ namespace LansaLix
         {
             ResetItem();
             ItemData = item;
-            Count = count;
             iconSpriteHelper.StartSpriteLoad(ownerEntHandle, item.AssetAddressIcon);
         }
 

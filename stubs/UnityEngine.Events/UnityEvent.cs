@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Events (the engine is not rebuilt): an event calls its listeners in the order they were added.
+// Stand-in for UnityEngine.Events (the engine is not rebuilt): an event calls its listeners (set up with the scene) in order.
 using System.Collections.Generic;
 
 namespace UnityEngine.Events
@@ -9,8 +9,6 @@ namespace UnityEngine.Events
     public partial class UnityEvent<T0>
     {
         [System.NonSerialized] private readonly List<UnityAction<T0>> listeners = new List<UnityAction<T0>>();
-
-        public void AddListener(UnityAction<T0> call) => listeners.Add(call);
 
         public void Invoke(T0 arg0)
         {

@@ -24,8 +24,6 @@ namespace UnityEngine.Localization
             this.tableEntryReference = tableEntryReference;
         }
 
-        public string TableReference => tableReference;
-        public string TableEntryReference => tableEntryReference;
         public IList<object> Arguments { get; set; }
         public bool IsEmpty => string.IsNullOrEmpty(tableEntryReference);
 
@@ -37,12 +35,6 @@ namespace UnityEngine.Localization
                 variables.RemoveAll(variable => variable.Key == name);
                 variables.Add(new KeyValuePair<string, IVariable>(name, value));
             }
-        }
-
-        public bool TryGetValue(string name, out IVariable value)
-        {
-            value = this[name];
-            return value != null;
         }
 
         /// <summary>

@@ -3,8 +3,11 @@ namespace UnityEngine.UI
 {
     public partial class ScrollRect : MonoBehaviour
     {
-        public RectTransform content { get; set; }
-        public RectTransform viewport { get; set; }
+        [SerializeField] private RectTransform m_Content;
+        [SerializeField] private RectTransform m_Viewport;
+
+        public RectTransform content => m_Content;
+        public RectTransform viewport => m_Viewport;
         public float verticalNormalizedPosition { get; set; } = 1f;
     }
 }

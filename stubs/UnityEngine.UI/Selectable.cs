@@ -6,7 +6,7 @@ namespace UnityEngine.UI
         [SerializeField] private Image targetImage;
 
         public bool interactable { get; set; } = true;
-        public Image image { get => targetImage; set => targetImage = value; }
+        public Image image => targetImage;
         public Navigation navigation { get; set; }
     }
 

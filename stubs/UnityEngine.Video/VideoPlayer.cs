@@ -1,4 +1,4 @@
-// Stand-in for Unity's video playback (the engine is not rebuilt): the clip a player plays and whether it is playing, kept as set; no video is decoded, so a clip never reaches its end.
+// Stand-in for Unity's video playback (the engine is not rebuilt): the clip a player plays, kept as set; no video is decoded, so a clip never reaches its end.
 namespace UnityEngine.Video
 {
     public sealed partial class VideoClip : Object
@@ -12,10 +12,9 @@ namespace UnityEngine.Video
         public event EventHandler loopPointReached;
 
         public VideoClip clip { get; set; }
-        public bool isPlaying { get; private set; }
 
-        public void Play() => isPlaying = true;
-
-        public void Stop() => isPlaying = false;
+        public void Play()
+        {
+        }
     }
 }

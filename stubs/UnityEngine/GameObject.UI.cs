@@ -5,10 +5,6 @@ namespace UnityEngine
     {
         private bool isActiveSelf = true;
 
-        public GameObject() : this("New Game Object")
-        {
-        }
-
         public bool activeSelf => isActiveSelf;
 
         public bool activeInHierarchy => isActiveSelf && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
