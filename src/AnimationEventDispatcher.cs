@@ -1,7 +1,7 @@
 using UnityEngine;
 using LansaLix;
-using LansaLix.AudioSystem.State;
-using LansaLix.ReplaySystem;
+using static LansaLix.AudioSystem.State;
+using UnityTime = LansaLix.ReplaySystem.UnityTime;
 
 [RequireComponent(typeof(Animator))]
 public class AnimationEventDispatcher : MonoBehaviour

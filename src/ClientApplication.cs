@@ -31,7 +31,7 @@ namespace LansaLix
         {
             AppState = new ClientApplicationState(new AssetLibrary(dataFolder));
             waitComps.appState = AppState;
-            systems = new EcsSystem[] { new NetworkSystem(), new PartySystem(), new OfflineModeSystem() };
+            systems = new EcsSystem[] { new NetworkSystem(), new RunSimSystem(), new PartySystem(), new OfflineModeSystem(), new VisualEffectsSystem() };
             AppState.PlayerAccount.LogIn(playerId, playerDisplayName, characterId, characterDisplayName);
             GameState gameState = AppState.GameFsm.GetGameStateCur().gameState;
             foreach (EcsSystem system in systems)

@@ -9,7 +9,7 @@ namespace LansaLix
     /// Everything the client's systems share, created once by the client's start. Each system's
     /// components take the parts they use from here.
     /// </summary>
-    public sealed class ClientApplicationState
+    public sealed partial class ClientApplicationState
     {
         public AssetLibrary AssetLibrary { get; }
         public ClientConfig ClientConfig { get; } = new ClientConfig();

@@ -81,7 +81,7 @@ namespace LansaLix
         /// <summary>
         /// Makes to hold the same items as from (the items themselves are shared).
         /// </summary>
-        public static void ShallowCopyTo<T>(this List<T> from, List<T> to)
+        public static void ShallowCopyTo<T>(this IReadOnlyCollection<T> from, List<T> to)
         {
             to.Clear();
             to.AddRange(from);

@@ -15,5 +15,11 @@ namespace LansaLix
         EndRunTransitionOut,
         ShutDownTransitionIn,
         ShutDown,
+        MainMenuTransitionIn,
+        MainMenu,
+        MainMenuTransitionOut,
+        CreditsTransitionIn,
+        Credits,
+        CreditsTransitionOut,
     }
 }

@@ -30,6 +30,8 @@ namespace LansaLix
     /// </summary>
     public static class GenericPools
     {
+        private static readonly ConcurrentDictionary<Type, object> pools = new ConcurrentDictionary<Type, object>();
+
         internal static class Pool<T> where T : class, new()
         {
             public static readonly ConcurrentBag<T> Items = new ConcurrentBag<T>();
@@ -41,6 +43,25 @@ namespace LansaLix
         {
             value = Pool<T>.Take();
             return new UsingGenericPoolObject<T>(value, _ => { });
+        }
+
+        /// <summary>
+        /// The pool of T, made by create the first time it is asked for.
+        /// </summary>
+        public static GenericPool<T> GetPool<T>(Func<GenericPool<T>> create) where T : new()
+        {
+            return (GenericPool<T>)pools.GetOrAdd(typeof(T), _ => create());
+        }
+
+        /// <summary>
+        /// Hands an item back to the pool of its type, if there is one.
+        /// </summary>
+        public static void Release<T>(T item) where T : new()
+        {
+            if (pools.TryGetValue(typeof(T), out object pool))
+            {
+                ((GenericPool<T>)pool).Release(item);
+            }
         }
 
         public static UsingGenericPoolObject<List<T>> GetList<T>(out List<T> list)
@@ -68,8 +89,27 @@ namespace LansaLix
         public static UsingGenericPoolObject<HashSet<T>> GetHashSet<T>(out HashSet<T> set, IEnumerable<T> items)
         {
             UsingGenericPoolObject<HashSet<T>> lent = GetHashSet(out set);
-            set.UnionWith(items);
+            if (items != null)
+            {
+                set.UnionWith(items);
+            }
             return lent;
         }
+    }
+}
+
+namespace LansaLix
+{
+    /// <summary>
+    /// Items of one type kept for reuse; Get makes a new one when none is kept. Safe across
+    /// threads.
+    /// </summary>
+    public sealed class GenericPool<T> where T : new()
+    {
+        private readonly ConcurrentBag<T> items = new ConcurrentBag<T>();
+
+        public T Get() => items.TryTake(out T item) ? item : new T();
+
+        public void Release(T item) => items.Add(item);
     }
 }

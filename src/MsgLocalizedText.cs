@@ -23,6 +23,7 @@ namespace LansaLix
         PartyRenamed,
         PlayerNotFound,
         PlayerNotInParty,
+        PlayerPings,
         RemovingAPlayerOnlyByLeader,
         RemovingAPlayerOnlyInParty,
         TierCantBeSet,
@@ -40,6 +41,7 @@ namespace LansaLix
         OtherPlayerName,
         PartyName,
         DifficultyName,
+        AbilityName,
     }
 
     public static class MsgLocExtensions

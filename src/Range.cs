@@ -25,6 +25,8 @@ namespace LansaLix
 
         public interface IReadonly
         {
+            Fix GetMinRange();
+            Fix GetMaxRange();
         }
     }
 }

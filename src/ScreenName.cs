@@ -5,5 +5,6 @@ namespace LansaLix
         ErrorDialog,
         GeneralDialog,
         PartyMatchmakingDialog,
+        Loading,
     }
 }

@@ -3,9 +3,9 @@ namespace LansaLix
     /// <summary>
     /// The screens: opened and closed through the screen events.
     /// </summary>
-    public static class ScreenSystem
+    public static partial class ScreenSystem
     {
-        public sealed class State
+        public sealed partial class State
         {
         }
     }

@@ -2,20 +2,14 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
 using System.Text;
-using AresEnhancement;
-using DG.Tweening;
 using FixedPointy;
 using JetBrains.Annotations;
 using LansaLix;
 using LansaLix.Ares;
 using LansaLix.Ares.SharedSOs;
-using LansaLix.Ecs;
-using LansaLix.Extensions;
+using LansaLix.EcsEventSystem;
 using LansaLix.ReplaySystem;
-using LansaLix.SerializedData;
 using UnityEngine;
-using UnityEngine.Rendering;
-using Component = LansaLix.Ares.Component;
 using Transform = UnityEngine.Transform;
 
 namespace LansaLix
@@ -289,7 +283,7 @@ namespace LansaLix
             if (comps.vfxState.TrySpawnAbilityFx(abilityFxGuidHandle, predictionId, out FxHandle fxHandle, out FxAbilityCast targetFxInstance))
             {
                 // Some ability fx may be configured with triggers -- in such cases, there's no guarantee they will be played. Shouldn't setup tracking info for them. 
-                if (abilityPlayed.wasPlayedFromActionNode && targetFxInstance.AbilityFxTriggerMode == FxAbilityCast.FxPlayTriggerRule.DoesNotPlayFromActionQueue)
+                if (abilityPlayed.wasPlayedFromActionNode && targetFxInstance.AbilityFxTriggerMode == FxAbilityCast.FxTriggerMode.PlayedByInstigatorUnitOnly)
                 {
                     comps.vfxState.ReleaseFxInstance(targetFxInstance);
                     return false; // not playing this ability fx. 

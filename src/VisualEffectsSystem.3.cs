@@ -1,6 +1,7 @@
 using System;
 using LansaLix.Ares;
 using LansaLix.Ares.SharedSOs;
+using LansaLix.EcsEventSystem;
 using UnityEngine;
 using Object = UnityEngine.Object;
 

@@ -6,9 +6,7 @@ using System.Runtime.CompilerServices;
 using UnityEngine;
 using UnityEngine.AddressableAssets;
 using UnityEngine.ResourceManagement.AsyncOperations;
-using UnityEngine.ResourceManagement.ResourceProviders;
 
-using DG.Tweening;
 
 using FixedPointy;
 
@@ -188,13 +186,13 @@ namespace LansaLix
 
 
 				bool TrySpawnCosmeticFx(WorldUnitController unitController,
-					SharedSOs.CosmeticData cosmeticData,
+					Ares.SharedSOs.CosmeticData cosmeticData,
 					PredictionId predictionId,
 					out FxHandle handle,
 					out FxStateCosmetic fxCosmeticInstance);
 
 
-				void KillCosmeticFx(SharedSOs.CosmeticData cosmeticData, ref FxHandle handle);
+				void KillCosmeticFx(Ares.SharedSOs.CosmeticData cosmeticData, ref FxHandle handle);
 
 
 				void KillAllCosmeticFx(WorldUnitController unitController);
@@ -293,7 +291,7 @@ namespace LansaLix
 
 				bool TryGetTrackedAbilityScheduledWaitDuration(
 					EntityHandle unitHandle, 
-					SharedSOs.AbilityData abilityData, 
+					AbilityData abilityData, 
 					float animImpactTime, 
 					out float waitTime);
 
@@ -697,8 +695,8 @@ namespace LansaLix
 			public Status status;
 
 			public EntityHandle caster;
-			public SharedSOs.AbilityData abilityData;
-			public SharedSOs.StatusEffectData statusEffectData;
+			public AbilityData abilityData;
+			public StatusEffectData statusEffectData;
 
 			public Guid128Handle assetGuidDamageFx;
 			public Guid128Handle assetGuidStatusEffectFx;
@@ -817,7 +815,7 @@ namespace LansaLix
 				targets = new List<TargetUnitInfo>(12);
 			}
 			
-			public AbilityPlayedInfo(SharedSOs.AbilityData ability, bool wasPlayedFromActionNode)
+			public AbilityPlayedInfo(AbilityData ability, bool wasPlayedFromActionNode)
 			{
 				// Starts in StartedPrep, while the parameterless form starts Unused. caster is
 				// left at its default here.
@@ -866,14 +864,14 @@ namespace LansaLix
                 status = setStatus;
             }
 
-			public void SetAbilityInfo(EntityHandle unitHandle, SharedSOs.AbilityData ability, bool wasPlayedFromActionNode, Vector3 targetPosition)
+			public void SetAbilityInfo(EntityHandle unitHandle, AbilityData ability, bool wasPlayedFromActionNode, Vector3 targetPosition)
 			{
 				caster = unitHandle;
 				abilityData = ability;
 				this.wasPlayedFromActionNode = wasPlayedFromActionNode;
 				this.targetPosition = targetPosition;
 			}
-			public void SetStatusEffectInfo(EntityHandle unitHandle, SharedSOs.StatusEffectData statusEffect)
+			public void SetStatusEffectInfo(EntityHandle unitHandle, StatusEffectData statusEffect)
 			{
 				caster = unitHandle;
 				statusEffectData = statusEffect;
@@ -974,7 +972,7 @@ namespace LansaLix
 				return false;
 			}
 			
-			public bool Matches(SharedSOs.AbilityData abilityDataQuery)
+			public bool Matches(AbilityData abilityDataQuery)
             {
                 // Matching is by Guid, not by reference, so two data objects with the same Guid
                 // match. A null on either side never matches.
@@ -985,7 +983,7 @@ namespace LansaLix
                 return false;
             }	
 			
-			public bool Matches(SharedSOs.StatusEffectData statusEffectDataQuery)
+			public bool Matches(StatusEffectData statusEffectDataQuery)
             {
                 // Same rule as the ability overload: Guid equality, and null on either side never
                 // matches.

@@ -233,15 +233,15 @@ namespace LansaLix
 			public bool IsVfxSystemLoading()
 			{
 				// Relies on UpdateMode's ordering: every value from Initializing through
-				// StartingFxAssetLoad counts as loading, and Running or anything after it counts
+				// Loading counts as loading, and Gameplay or anything after it counts
 				// as initialized.
 				return updateMode >= UpdateMode.Initializing
-					&& updateMode <= UpdateMode.StartingFxAssetLoad;
+					&& updateMode <= UpdateMode.Loading;
 			}
 
 			public bool IsVfxSystemInitialized()
 			{
-				return updateMode >= UpdateMode.Running;
+				return updateMode >= UpdateMode.Gameplay;
 			}
 
 			/// <summary>

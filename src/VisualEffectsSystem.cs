@@ -567,7 +567,7 @@ namespace LansaLix
                     // A damaged unit with no world controller adds no target.
                     if (unitController != null)
                     {
-                        abilityToAddTarget.AddTargetUnit(unitController);
+                        abilityToAddTarget.AddTargetUnit(unitController, VisualEffectsSystem.AbilityPlayedInfo.DAMAGE);
                     }
                 }
                 else if (wsc is WorldStateChangeUnitAdded wscUnitAdded)
@@ -577,7 +577,7 @@ namespace LansaLix
                     {
                         // A unit added while an ability with ability data is in prep is treated as
                         // that ability's target, at its world position.
-                        lastTrackedAbility.AddTargetUnit(wscUnitAdded.EntityHandle, wscUnitAdded.WorldPosition);
+                        lastTrackedAbility.AddTargetUnit(wscUnitAdded.EntityHandle, wscUnitAdded.WorldPosition, VisualEffectsSystem.AbilityPlayedInfo.SPAWN);
                     }
                 }
                 else if (wsc is WorldStateChangeTeleportUnit wscUnitTeleported)

@@ -7,6 +7,7 @@ namespace LansaLix.Ares
     [Serializable] public sealed class ComponentReferenceFxController : AssetReference { }
     [Serializable] public sealed class ComponentReferenceFxDamageVictim : AssetReference { }
     [Serializable] public sealed class ComponentReferenceFxAbilityCast : AssetReference { }
+    [Serializable] public sealed class ComponentReferenceFxAbilityImpact : AssetReference { }
     [Serializable] public sealed class ComponentReferenceFxStatusEffect : AssetReference { }
     [Serializable] public sealed class ComponentReferenceFxTotemAura : AssetReference { }
 }

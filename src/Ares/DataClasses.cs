@@ -111,7 +111,7 @@ namespace LansaLix.Ares
     /// One action an AI unit may take in an evaluation block.
     /// </summary>
     [Serializable]
-    public sealed class AIAction
+    public sealed partial class AIAction
     {
     }
 

@@ -175,13 +175,13 @@ namespace LansaLix.Ares
     /// </summary>
     public readonly struct AbilityAnimationTypeTag
     {
-        public readonly AbilityAnimationType animationType;
-        public readonly string customTag;
+        public readonly AbilityAnimationType AnimationType;
+        public readonly string CustomAnimationTypeTag;
 
         public AbilityAnimationTypeTag(AbilityAnimationType setAnimationType, string setCustomTag)
         {
-            animationType = setAnimationType;
-            customTag = setCustomTag;
+            AnimationType = setAnimationType;
+            CustomAnimationTypeTag = setCustomTag;
         }
     }
 

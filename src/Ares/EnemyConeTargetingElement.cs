@@ -1,9 +1,7 @@
-using DG.Tweening;
 using FixedPointy;
 using LansaLix.Ares.SharedSOs;
 using LansaLix.FxUtils;
 using UnityEngine;
-using UnityEngine.Rendering;
 
 namespace LansaLix.Ares
 {

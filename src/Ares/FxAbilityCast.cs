@@ -1,6 +1,5 @@
 using System.Collections.Generic;
-using Highlighters;
-using VisualEffectsSystem;
+using static LansaLix.VisualEffectsSystem;
 using UnityEngine;
 using UnityEngine.Serialization;
 using Cinemachine;
@@ -556,8 +555,7 @@ public sealed class FxAbilityCast : FxAbility {
 			
 			// Extra targets each get their own impact effect only when the effect is placed at the
 			// targeted position; other positioning styles spawn once.
-			if (defaultTargetedUnitSpawnPosition == FxAbilityImpact.PositioningOption.AtAbilityTargetedPositionWorldAligned ||
-			    defaultTargetedUnitSpawnPosition == FxAbilityImpact.PositioningOption.AtAbilityTargetedPositionLocalAligned)
+			if (defaultTargetedUnitSpawnPosition == FxAbilityImpact.PositioningOption.AtAbilityTargetedPosition)
 			{
 				for (int i = 1; i < abilityPlayedInfo.targets.Count; i++)
 				{
@@ -1104,7 +1102,7 @@ public sealed class FxAbilityCast : FxAbility {
 		{
 			if (abilityPlayedInfo.HasValidAbilityData && !abilityPlayedInfo.HasTarget(targetUnitController))
 			{
-				abilityPlayedInfo.AddTargetUnit(targetUnitController);
+				abilityPlayedInfo.AddTargetUnit(targetUnitController, AbilityPlayedInfo.STATUS_EFFECT);
 			}
 			
 			RebindCurrentAbilityTargetParams();

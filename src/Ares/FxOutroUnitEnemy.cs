@@ -2,8 +2,8 @@ using System;
 using UnityEngine;
 using UnityEngine.Playables;
 using LansaLix.ReplaySystem;
-using static LansaLix.Ares.VisualEffectsSystem;
-using VFXSys = LansaLix.Ares.VisualEffectsSystem;
+using static LansaLix.VisualEffectsSystem;
+using VFXSys = LansaLix.VisualEffectsSystem;
 
 namespace LansaLix.Ares
 {

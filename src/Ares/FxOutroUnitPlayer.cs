@@ -1,6 +1,6 @@
 using UnityEngine;
 using UnityEngine.Playables;
-using VFXSys = LansaLix.Ares.VisualEffectsSystem;
+using VFXSys = LansaLix.VisualEffectsSystem;
 
 namespace LansaLix.Ares
 {

@@ -2,8 +2,8 @@ using UnityEngine;
 using UnityEngine.Playables;
 using UnityEngine.Timeline;
 using LansaLix.Playables;
-using static LansaLix.Ares.VisualEffectsSystem;
-using VFXSys = LansaLix.Ares.VisualEffectsSystem;
+using static LansaLix.VisualEffectsSystem;
+using VFXSys = LansaLix.VisualEffectsSystem;
 using System.Collections.Generic;
 
 namespace LansaLix.Ares

@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.Timeline;
-using FMOD.Studio;
 
 namespace LansaLix.Ares
 {

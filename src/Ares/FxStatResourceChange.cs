@@ -4,8 +4,7 @@ using UnityEngine;
 namespace LansaLix.Ares
 {
     using FixedPointy;
-    using Galaxy.IAP;
-    using Sirenix.OdinInspector;
+    using LansaLix.Ares.SharedSOs;
 
     [AddComponentMenu("FxStatResource Change")]
     public class FxStatResourceChange : FxController

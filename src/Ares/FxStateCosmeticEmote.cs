@@ -1,7 +1,4 @@
 using FixedPointy;
-using Galaxy.Narrative;
-using Hermeslog;
-using Sirenix.OdinInspector;
 using UnityEngine;
 using UnityEngine.Playables;
 using LansaLix.Playables;

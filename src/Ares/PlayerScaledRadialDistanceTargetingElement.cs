@@ -1,8 +1,8 @@
 using FixedPointy;
-using LansaLix.Ares.SharedSOs.TargetInfo;
+using static LansaLix.Ares.TargetInfo;
 using System.Collections.Generic;
 using UnityEngine;
-using static LansaLix.Ares.VisualEffectsSystem;
+using static LansaLix.VisualEffectsSystem;
 
 namespace LansaLix.Ares
 {

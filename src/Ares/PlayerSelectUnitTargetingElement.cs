@@ -2,7 +2,7 @@ using FixedPointy;
 using LansaLix.FxUtils;
 using System.Collections.Generic;
 using UnityEngine;
-using static LansaLix.Ares.VisualEffectsSystem;
+using static LansaLix.VisualEffectsSystem;
 
 namespace LansaLix.Ares
 {

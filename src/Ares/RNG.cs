@@ -20,6 +20,11 @@ namespace LansaLix.Ares
     {
         private ulong state;
 
+        /// <summary>
+        /// A seed that differs from run to run, for randomness that need not be replayed.
+        /// </summary>
+        public static int GetRandomSeed() => System.Environment.TickCount;
+
         public RNG(int seed)
         {
             Reset(seed);

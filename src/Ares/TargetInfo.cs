@@ -39,13 +39,13 @@ namespace LansaLix.Ares
     /// How an ability or action picks its targets.
     /// </summary>
     [Serializable]
-    public sealed class TargetInfo : TargetInfo.IReadonly
+    public sealed partial class TargetInfo : TargetInfo.IReadonly
     {
         [SerializeField] private RangeMode rangeMode;
 
         public RangeMode GetRangeMode() => rangeMode;
 
-        public interface IReadonly
+        public partial interface IReadonly
         {
             RangeMode GetRangeMode();
         }

@@ -21,6 +21,14 @@ namespace LansaLix.EcsEventSystem
             }
         }
 
+        public void Clear()
+        {
+            lock (callbacksLock)
+            {
+                callbacks.Clear();
+            }
+        }
+
         public void InvokeAll(TComps comps)
         {
             List<Action<TComps>> toInvoke;

@@ -16,6 +16,14 @@ namespace LansaLix.EcsEventSystem
             events.Add(ev);
         }
 
+        /// <summary>
+        /// The events in the DB the system has not handled yet, as they are now.
+        /// </summary>
+        public List<Event> GetUnhandledEventsForSystem(SystemId systemId, EventSystemState events)
+        {
+            return this.events.FindAll(ev => !ev.IsHandledBy(systemId));
+        }
+
         public int GetNumEvents()
         {
             return events.Count;

@@ -94,6 +94,14 @@ namespace LansaLix.EcsEventSystem
         }
 
         /// <summary>
+        /// Keeps an event to be handed over, with wasQueued set, at the next HandleEvents.
+        /// </summary>
+        public void QueueSingleEvent(Event ev)
+        {
+            queuedEvents.Add(ev);
+        }
+
+        /// <summary>
         /// Marks every event this system has not handled as handled, without handling it.
         /// </summary>
         public void DiscardEvents(EventSystemState events)

@@ -7,5 +7,6 @@ namespace LansaLix.EcsEventSystem
     {
         PartySystem,
         OfflineModeSystem,
+        VisualEffects,
     }
 }

@@ -85,21 +85,21 @@ namespace LansaLix.Playables
       {
         if (!interactableFxStateController.HasFxState(input.interactionState.GetHandle()))
         {
-          LansaLix.Log.Log.Warning(LogGroups.Gameplay, $"[EntityFxStateTimeline] Bound InteractableFxStateController does not have '{input.interactionState}' slotted for Clip[{index}]:  {((Component) this.trackBinding).gameObject.name} (objID: {((UnityEngine.Object) ((Component) this.trackBinding).gameObject).GetInstanceID()})");
+          LansaLix.Log.Warning(LogGroups.Gameplay, $"[EntityFxStateTimeline] Bound InteractableFxStateController does not have '{input.interactionState}' slotted for Clip[{index}]:  {((Component) this.trackBinding).gameObject.name} (objID: {((UnityEngine.Object) ((Component) this.trackBinding).gameObject).GetInstanceID()})");
           return;
         }
         if ((UnityEngine.Object) interactableFxStateController.InteractableController != (UnityEngine.Object) null)
           interactableFxStateController.InteractableController.SetVisualOverrideState(input.interactionState.GetHandle());
         return;
       }
-      if (input.FxState == FxState.INVALID)
+      if (input.FxState == FxState.Invalid)
       {
-        LansaLix.Log.Log.Warning(LogGroups.Gameplay, $"[EntityFxStateTimeline] Clip[{index}] has an invalid FxState param:  {((Component) this.trackBinding).gameObject.name} (objID: {((UnityEngine.Object) ((Component) this.trackBinding).gameObject).GetInstanceID()})");
+        LansaLix.Log.Warning(LogGroups.Gameplay, $"[EntityFxStateTimeline] Clip[{index}] has an invalid FxState param:  {((Component) this.trackBinding).gameObject.name} (objID: {((UnityEngine.Object) ((Component) this.trackBinding).gameObject).GetInstanceID()})");
         return;
       }
       if (!this.trackBinding.HasFxState(input.FxState))
       {
-        LansaLix.Log.Log.Warning(LogGroups.Gameplay, $"[EntityFxStateTimeline] Bound FxStateController does not have '{input.fxStateName}' slotted for Clip[{index}]:  {((Component) this.trackBinding).gameObject.name} (objID: {((UnityEngine.Object) ((Component) this.trackBinding).gameObject).GetInstanceID()})");
+        LansaLix.Log.Warning(LogGroups.Gameplay, $"[EntityFxStateTimeline] Bound FxStateController does not have '{input.fxStateName}' slotted for Clip[{index}]:  {((Component) this.trackBinding).gameObject.name} (objID: {((UnityEngine.Object) ((Component) this.trackBinding).gameObject).GetInstanceID()})");
         return;
       }
       this.trackBinding.ActivateFxState(input.FxState, PredictionId.Invalid, FxStateOption.PersistentActivation | FxStateOption.ExclusiveActivation);

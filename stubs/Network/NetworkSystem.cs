@@ -54,6 +54,7 @@ namespace LansaLix
                 NetworkMode CurrentNetworkMode { get; }
                 EntityHandle LocalEntityHandle { get; }
                 EntityHandle LocalEntityHandleInWorld { get; }
+                bool FullySynced { get; }
             }
         }
 

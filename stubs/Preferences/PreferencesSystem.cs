@@ -8,6 +8,7 @@ namespace LansaLix
             public const int SOLO_RANK_OVERRIDE_NOT_SET = -1;
 
             public int SoloRankOverride { get; set; } = SOLO_RANK_OVERRIDE_NOT_SET;
+            public AccessibilitySettings AccessibilitySettings { get; set; } = new AccessibilitySettings();
         }
     }
 }

@@ -43,7 +43,7 @@ namespace Unity.Mathematics
     }
 
     [Serializable]
-    public struct float3
+    public partial struct float3
     {
         public float x;
         public float y;

@@ -29,6 +29,7 @@ namespace UnityEngine
         public static void RunFrame(float deltaTime)
         {
             Time.time += deltaTime;
+            Time.deltaTime = deltaTime;
             WithMainThreadContext(() =>
             {
                 MonoBehaviour[] toStart = notStarted.ToArray();

@@ -11,6 +11,8 @@ namespace LansaLix.Ares
     {
         None,
         OnNextTurn,
+        OnNextTurnDirectAttack,
+        Ability,
     }
 
     public enum AIActionIntentType

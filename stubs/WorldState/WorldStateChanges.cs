@@ -16,7 +16,7 @@ namespace LansaLix.Ares
 
     public abstract record WorldStateChange;
 
-    public sealed record WorldStateChangeUnitAdded(UnitData UnitData, EntityHandle Unit, EntityHandle CombatZone, CharacterClassType CharacterClassType, Team Team,
+    public sealed partial record WorldStateChangeUnitAdded(UnitData UnitData, EntityHandle Unit, EntityHandle CombatZone, CharacterClassType CharacterClassType, Team Team,
         FixVec2 SpawnPosition, FixVec2 InitialPosition, Fix Rotation, Fix TargetingRadius, Fix MovementRadius, string AIState, HpEnergyShield HpEnergyShield,
         FixColor3 BodyTint, HairTints HairTints, IEnumerable<CharacterFaceDecalPlacement> FaceDecals, bool IsInitialWave, bool Prespawn) : WorldStateChange;
     public sealed record WorldStateChangeUnitRespawned(EntityHandle Unit, EntityHandle CombatZone, Team Team, bool IsInActiveCombat, CharacterClassType CharacterClassType,

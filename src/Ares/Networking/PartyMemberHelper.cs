@@ -9,14 +9,22 @@ namespace LansaLix.Ares.Networking
         /// </summary>
         public static bool Contains(PartyMember[] members, EntityHandle handle, UnitCombatDB.IReadonly unitCombatDbRo)
         {
+            return Find(members, handle, unitCombatDbRo) != null;
+        }
+
+        /// <summary>
+        /// The member whose unit is handle; null when none is.
+        /// </summary>
+        public static PartyMember Find(PartyMember[] members, EntityHandle handle, UnitCombatDB.IReadonly unitCombatDbRo)
+        {
             foreach (PartyMember member in members)
             {
                 if (unitCombatDbRo.GetEntityHandleByPlayerIdCharacterId(member.playerId, member.characterId) == handle)
                 {
-                    return true;
+                    return member;
                 }
             }
-            return false;
+            return null;
         }
     }
 }

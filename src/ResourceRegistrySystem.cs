@@ -1,0 +1,33 @@
+using System.Collections.Generic;
+
+namespace LansaLix
+{
+    /// <summary>
+    /// Scene objects and assets other systems look up by name, registered when they load.
+    /// </summary>
+    public static partial class ResourceRegistrySystem
+    {
+        public sealed partial class State : State.IReadonly
+        {
+            private readonly Dictionary<string, UnityEngine.Object> resources = new Dictionary<string, UnityEngine.Object>();
+
+            public void RegisterResource(string resourceName, UnityEngine.Object resource)
+            {
+                resources[resourceName] = resource;
+            }
+
+            /// <summary>
+            /// Null when nothing of that type is registered under the name.
+            /// </summary>
+            public T GetResource<T>(string resourceName) where T : UnityEngine.Object
+            {
+                return resources.TryGetValue(resourceName, out UnityEngine.Object resource) ? resource as T : null;
+            }
+
+            public partial interface IReadonly
+            {
+                T GetResource<T>(string resourceName) where T : UnityEngine.Object;
+            }
+        }
+    }
+}

@@ -1,0 +1,111 @@
+using System.Collections.Generic;
+using FixedPointy;
+using LansaLix.Ares;
+using UnityEngine;
+
+namespace LansaLix
+{
+    /// <summary>
+    /// A unit of the world in the scene: its visuals, attachment points and animation, moved by
+    /// the world state or, in cutscenes, by the effects.
+    /// </summary>
+    public partial class WorldUnitController : MonoBehaviour, IDataViewer
+    {
+        private readonly Dictionary<string, FxHandle> cosmeticFx = new Dictionary<string, FxHandle>();
+        private FxHandle channeledVfx;
+
+        public EntityHandle EntityHandle { get; set; }
+        public GenericEntitySize GenericSize { get; set; } = GenericEntitySize.Medium;
+        public CharacterClassType AnimationClassType { get; set; }
+
+        public WorldUnitFxStateController UnitFxStateController => GetComponentInChildren<WorldUnitFxStateController>(true);
+
+        public AnimatorUpdater GetAnimatorUpdater() => GetComponentInChildren<AnimatorUpdater>(true);
+
+        public FixVec3 GetEntityWorldPosition() => transform.position.ToFixVec3();
+
+        /// <summary>
+        /// Attachment points come from the unit's fx state controller; Self and a unit without one
+        /// give the unit's root.
+        /// </summary>
+        public bool TryGetFxConstraintLocation(FxConstraintLocationOption location, out Transform locationTransform)
+        {
+            WorldUnitFxStateController fxStateController = UnitFxStateController;
+            if (location != FxConstraintLocationOption.Self && fxStateController != null)
+            {
+                return fxStateController.TryGetFxConstraintLocation(location, out locationTransform);
+            }
+            locationTransform = transform;
+            return true;
+        }
+
+        /// <summary>
+        /// The time into the ability's animation at which the named animation event fires; false
+        /// when the unit has no animator or the animation has no such event.
+        /// </summary>
+        public bool TryGetAbilityAnimationEventTime(AbilityAnimationTypeTag animationTag, string eventName, out float eventTime)
+        {
+            AnimatorUpdater animatorUpdater = GetAnimatorUpdater();
+            if (animatorUpdater != null)
+            {
+                return animatorUpdater.TryGetAnimationEventTime(animationTag, eventName, out eventTime);
+            }
+            eventTime = 0f;
+            return false;
+        }
+
+        /// <summary>
+        /// One channeled effect at a time: a new one replaces the last.
+        /// </summary>
+        public void RegisterChanneledVfx(FxHandle handle) => channeledVfx = handle;
+
+        public void UnregisterChanneledVfx() => channeledVfx.Invalidate();
+
+        public void RegisterCosmeticFx(Ares.SharedSOs.CosmeticData cosmeticData, FxHandle handle) => cosmeticFx[cosmeticData.Guid] = handle;
+
+        public void UnregisterCosmeticFx(Ares.SharedSOs.CosmeticData cosmeticData)
+        {
+            if (cosmeticData != null)
+            {
+                cosmeticFx.Remove(cosmeticData.Guid);
+            }
+        }
+
+        /// <summary>
+        /// The unit's visuals keep nothing per ability, so an upgrade changes nothing here.
+        /// </summary>
+        public void UpgradeAbility(string fromAbilityDataId)
+        {
+        }
+
+        public void SetUnitWorldPositionForCutscene(FixVec2 worldPosition, bool isCutscene)
+        {
+            transform.position = worldPosition.FixVec2ToVector3();
+        }
+
+        /// <summary>
+        /// Turns the unit about the vertical axis to face the position.
+        /// </summary>
+        public void SetUnitRotationToFaceForCutscene(Vector3 facePosition, bool isCutscene)
+        {
+            Vector3 direction = facePosition - transform.position;
+            direction.y = 0f;
+            if (direction != Vector3.zero)
+            {
+                transform.rotation = Quaternion.LookRotation(direction, Vector3.up);
+            }
+        }
+    }
+
+    public partial class WorldAIUnitController : WorldUnitController
+    {
+    }
+
+    /// <summary>
+    /// The unit the local player controls.
+    /// </summary>
+    public partial class WorldLocalPlayerUnitController : WorldPlayerUnitController, IDataViewerUnitPlayer
+    {
+        public bool CutsceneMode { get; set; }
+    }
+}

@@ -1,0 +1,29 @@
+// Stand-in for UnityEngine (the engine is not rebuilt): the component and colour-field attributes the effects carry.
+using System;
+
+namespace UnityEngine
+{
+    [AttributeUsage(AttributeTargets.Class)]
+    public sealed partial class AddComponentMenu : Attribute
+    {
+        public AddComponentMenu(string menuName, int order = 0)
+        {
+        }
+    }
+
+    [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
+    public sealed partial class RequireComponent : Attribute
+    {
+        public RequireComponent(Type requiredComponent)
+        {
+        }
+    }
+
+    [AttributeUsage(AttributeTargets.Field)]
+    public sealed partial class ColorUsageAttribute : PropertyAttribute
+    {
+        public ColorUsageAttribute(bool showAlpha, bool hdr)
+        {
+        }
+    }
+}
