@@ -30,11 +30,6 @@ namespace LansaLix
             }
         }
 
-        public void UnregisterViewer(IDataViewer viewer)
-        {
-            viewers.Remove(viewer);
-        }
-
         /// <summary>
         /// The first viewer of the entity that is a T.
         /// </summary>

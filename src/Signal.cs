@@ -12,8 +12,6 @@ namespace LansaLix
 
         public int Count => listeners.Count;
 
-        public void AddListener(Action<T> listener) => listeners.Add(listener);
-
         public void RemoveAllListeners() => listeners.Clear();
 
         public void Dispatch(T value)

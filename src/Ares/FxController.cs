@@ -43,7 +43,7 @@ namespace LansaLix.Ares
     /// versions for the shared work.
     /// </summary>
     [AddComponentMenu("")]
-    public class FxController : MonoBehaviour, IFxController, IHasUnityObjectNullCheck
+    public class FxController : MonoBehaviour, IFxController, IHasUnityObjectNullCheck, INotificationReceiver
     {
         [SerializeField] private PlayableDirector timeline;
         [SerializeField] private FxDespawnMode defaultDespawnMode = FxDespawnMode.AutoRelease;
@@ -253,14 +253,7 @@ namespace LansaLix.Ares
         /// </summary>
         protected void VfxSystemUpdateControllerInternal(VisualEffectsSystem.Components comps, float deltaTime)
         {
-            if (IsWaitingToPlay && playDelayTimer.IsTimerExpired())
-            {
-                Play();
-            }
-            if (FxControllerAttachmentTransform != null)
-            {
-                SetFxPosition(FxControllerAttachmentTransform.position + offsetRoot);
-            }
+            UpdateControllerInternal();
         }
 
         public virtual void ViewsSystemUpdateController(ViewsSystem.Components comps, float deltaTime)
@@ -270,6 +263,19 @@ namespace LansaLix.Ares
 
         protected void ViewsSystemUpdateControllerInternal(ViewsSystem.Components comps, float deltaTime)
         {
+            UpdateControllerInternal();
+        }
+
+        private void UpdateControllerInternal()
+        {
+            if (IsWaitingToPlay && playDelayTimer.IsTimerExpired())
+            {
+                Play();
+            }
+            if (FxControllerAttachmentTransform != null)
+            {
+                SetFxPosition(FxControllerAttachmentTransform.position + offsetRoot);
+            }
         }
 
         #endregion
@@ -503,8 +509,10 @@ namespace LansaLix.Ares
 
         public void ResetPlaybackSpeed(PlayableDirector director) => SetPlaybackSpeed(director, 1.0);
 
+        public void OnNotify(Playable origin, INotification notification, object context) => OnNotifyTimelineMarker(origin, notification, context);
+
         /// <summary>
-        /// Called by the timeline for its notification markers.
+        /// Told of the notification markers the effect's timeline passes.
         /// </summary>
         public virtual void OnNotifyTimelineMarker(Playable origin, INotification notification, object context)
         {

@@ -238,6 +238,14 @@ namespace UnityEngine.Playables
     {
     }
 
+    /// <summary>
+    /// A component told of the notification markers its timeline passes.
+    /// </summary>
+    public partial interface INotificationReceiver
+    {
+        void OnNotify(Playable origin, INotification notification, object context);
+    }
+
     public partial interface IPropertyCollector
     {
         void AddFromName(Component component, string propertyName);

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Playables.PlayableDirector (the engine is not rebuilt): plays a timeline asset. Play builds the graph (a mixer per output track with its clips as inputs, the track's binding as the output's data); each frame of play advances the time (at the speed of the graph's root playable) and evaluates the graph: a clip has weight 1 from its start to its end and 0 outside, its local time is the director's time less its start; at the end of the timeline the director stops (no looping), raising stopped.
+// Stand-in for UnityEngine.Playables.PlayableDirector (the engine is not rebuilt): plays a timeline asset. Play builds the graph (a mixer per output track with its clips as inputs, the track's binding as the output's data); each frame of play advances the time (at the speed of the graph's root playable) and evaluates the graph: a clip has weight 1 from its start to its end and 0 outside, its local time is the director's time less its start; the components on its object that receive notifications are told of the notification markers passed; at the end of the timeline the director stops (no looping), raising stopped.
 using System;
 using System.Collections.Generic;
 using UnityEngine.Timeline;
@@ -107,8 +107,10 @@ namespace UnityEngine.Playables
             {
                 return;
             }
+            double previousTime = time;
             time = Math.Min(time + Time.deltaTime * playableGraph.GetRootPlayable(0).GetSpeed(), duration);
             Evaluate(Time.deltaTime);
+            NotifyMarkersPassed(previousTime);
             if (time >= duration)
             {
                 Stop();
@@ -141,6 +143,35 @@ namespace UnityEngine.Playables
                     }
                 }
                 mixer.behaviour?.ProcessFrame(output.mixer, info, playerData);
+            }
+        }
+
+        /// <summary>
+        /// The receivers on the director's object are told of each notification marker from just
+        /// after the previous time up to the current one.
+        /// </summary>
+        private void NotifyMarkersPassed(double previousTime)
+        {
+            var receivers = new List<INotificationReceiver>();
+            foreach (Component component in gameObject.Components)
+            {
+                if (component is INotificationReceiver receiver)
+                {
+                    receivers.Add(receiver);
+                }
+            }
+            foreach ((ScriptPlayableOutput output, TrackAsset track) in outputs)
+            {
+                foreach (IMarker marker in track.GetMarkers())
+                {
+                    if (marker is INotification notification && marker.time > previousTime && marker.time <= time)
+                    {
+                        foreach (INotificationReceiver receiver in receivers)
+                        {
+                            receiver.OnNotify(output.mixer, notification, null);
+                        }
+                    }
+                }
             }
         }
 
