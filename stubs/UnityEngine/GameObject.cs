@@ -1,6 +1,6 @@
 // Stand-in for UnityEngine.GameObject (the engine is not rebuilt): holds components, a transform
 // first; adding a script component calls its Awake, as Unity does for an active object; destroying
-// the object ends them.
+// the object ends them and its children.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -38,6 +38,8 @@ namespace UnityEngine
 
         internal void DestroyComponents()
         {
+            foreach (Transform child in transform.children.ToArray())
+                child.gameObject.DestroyComponents();
             foreach (Component component in components)
             {
                 if (component is MonoBehaviour behaviour)
