@@ -33,7 +33,7 @@ namespace LansaLix
             AppState = new ClientApplicationState(new AssetLibrary(dataFolder));
             gameObject.AddComponent<ApplicationBinding>().Bind(new AudioRequestStandIn());
             waitComps.appState = AppState;
-            systems = new EcsSystem[] { new NetworkSystem(), new PartySystem(), new OfflineModeSystem(), new ScreenSystem() };
+            systems = new EcsSystem[] { new NetworkSystem(), new RunSimSystem(), new PartySystem(), new OfflineModeSystem(), new ScreenSystem(), new VisualEffectsSystem() };
             AppState.PlayerAccount.LogIn(playerId, playerDisplayName, characterId, characterDisplayName);
             GameState gameState = AppState.GameFsm.GetGameStateCur().gameState;
             foreach (EcsSystem system in systems)

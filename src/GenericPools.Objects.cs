@@ -30,7 +30,7 @@ namespace LansaLix
         /// </summary>
         public static T Get<T>() where T : class, new()
         {
-            T item = Pool<T>.Take();
+            T item = GetPool(() => new GenericPool<T>()).Get();
             int count = Interlocked.Increment(ref OutCount<T>.count);
             if (item is IGenericPoolObjectMaxExpectedSize sized && count > sized.GetGenericPoolMaxExpectedSize())
             {
@@ -51,12 +51,6 @@ namespace LansaLix
         {
             stringBuilder = Pool<StringBuilder>.Take();
             return new UsingGenericPoolObject<StringBuilder>(stringBuilder, sb => sb.Clear());
-        }
-
-        public static void Release<T>(T item) where T : class, new()
-        {
-            Interlocked.Decrement(ref OutCount<T>.count);
-            Pool<T>.Items.Add(item);
         }
     }
 }

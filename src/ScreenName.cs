@@ -20,5 +20,6 @@ namespace LansaLix
         Chat,
         DragDrop,
         NpcDialogue,
+        Loading,
     }
 }

@@ -39,6 +39,15 @@ namespace LansaLix
             }
 
             /// <summary>
+            /// The screen, when it is open and its visual is shown.
+            /// </summary>
+            public bool IsScreenOpenAndVisible(ScreenName screenName, out BaseScreen screen)
+            {
+                screen = FindScreen(screenName);
+                return screen != null && screen.IsOpen() && screen.GetVisual() != null && screen.GetVisual().IsVisible();
+            }
+
+            /// <summary>
             /// Hands an input to the open screens, the newest first, until one uses it.
             /// </summary>
             public bool ApplyScreenInput(InputSignal inputSignal)
@@ -108,13 +117,13 @@ namespace LansaLix
             screen.Initialize(comps.appState, currentGameState, ev.OpenParams as IScreenOpenParams);
 
             var prefab = Resources.Load<GameObject>(screen.GetVisualResourceName());
-            if (prefab == null || prefab.GetComponentInChildren<BaseScreenVisual>() == null)
+            if (prefab == null || prefab.GetComponentInChildren<BaseScreenVisual>(true) == null)
             {
                 Log.Info(LogGroups.UI, $"No visual {screen.GetVisualResourceName()} for the screen {ev.ScreenName}");
                 return;
             }
             GameObject instance = UnityEngine.Object.Instantiate(prefab);
-            screen.RegisterVisual(instance.GetComponentInChildren<BaseScreenVisual>());
+            screen.RegisterVisual(instance.GetComponentInChildren<BaseScreenVisual>(true));
         }
 
         private void HandleEventScreenClose(EventScreenClose ev, bool wasQueued, Components comps)

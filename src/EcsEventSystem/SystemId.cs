@@ -14,5 +14,6 @@ namespace LansaLix.EcsEventSystem
         RadialMenuScreen,
         ChatScreen,
         HudRunInfoScreen,
+        VisualEffects,
     }
 }

@@ -1,4 +1,4 @@
-// Stand-in for Unity Addressables' loading (the game's addressable assets are not in the tree): a load completes at once with the asset the host has added under that address, or fails.
+// Stand-in for Unity's Addressables package (not served by a registry): assets loaded by their key (an address or asset guid) from the content catalog the build made; here the host puts the content in the catalog. A load completes at once, and fails for a key the catalog lacks.
 using System;
 using System.Collections.Generic;
 using UnityEngine.ResourceManagement.AsyncOperations;
@@ -7,15 +7,30 @@ namespace UnityEngine.AddressableAssets
 {
     public static partial class Addressables
     {
-        private static readonly Dictionary<string, Object> assets = new Dictionary<string, Object>();
+        private static readonly Dictionary<string, Object> catalog = new Dictionary<string, Object>();
 
-        public static void Add(string address, Object asset) => assets[address] = asset;
+        public static void AddToCatalog(string key, Object asset)
+        {
+            lock (catalog)
+            {
+                catalog[key] = asset;
+            }
+        }
 
+        /// <summary>
+        /// The catalog is in memory, so the load completes at once.
+        /// </summary>
         public static AsyncOperationHandle<T> LoadAssetAsync<T>(object key) where T : Object
         {
-            return assets.TryGetValue(key.ToString(), out Object asset) && asset is T result
-                ? new AsyncOperationHandle<T>(AsyncOperationStatus.Succeeded, result)
-                : new AsyncOperationHandle<T>(AsyncOperationStatus.Failed, null);
+            lock (catalog)
+            {
+                catalog.TryGetValue(key as string ?? string.Empty, out Object asset);
+                return new AsyncOperationHandle<T>(asset as T);
+            }
+        }
+
+        public static void Release<T>(AsyncOperationHandle<T> handle)
+        {
         }
     }
 }
@@ -31,18 +46,20 @@ namespace UnityEngine.ResourceManagement.AsyncOperations
     /// <summary>
     /// A finished load: Completed calls a handler at once.
     /// </summary>
-    public partial struct AsyncOperationHandle<TObject>
+    public partial struct AsyncOperationHandle<T>
     {
-        public AsyncOperationHandle(AsyncOperationStatus status, TObject result)
+        public AsyncOperationHandle(T result)
         {
-            Status = status;
             Result = result;
+            Status = result != null ? AsyncOperationStatus.Succeeded : AsyncOperationStatus.Failed;
         }
 
+        public T Result { get; }
         public AsyncOperationStatus Status { get; }
-        public TObject Result { get; }
 
-        public event Action<AsyncOperationHandle<TObject>> Completed
+        public T WaitForCompletion() => Result;
+
+        public event Action<AsyncOperationHandle<T>> Completed
         {
             add => value(this);
             remove { }

@@ -1,4 +1,4 @@
-// Stand-in for Unity Localization's settings and string database (the game's string tables are Unity Localization assets, not in the tree): the text of an entry is its key, followed by the values it fills in.
+// Stand-in for Unity Localization's settings and string database (the game's string tables are Unity Localization assets, not in the tree): the text of an entry is its key, followed by the values it fills in; a locale is selected from the start.
 using System.Collections.Generic;
 using System.Linq;
 
@@ -7,6 +7,8 @@ namespace UnityEngine.Localization.Settings
     public static partial class LocalizationSettings
     {
         public static LocalizedStringDatabase StringDatabase { get; } = new LocalizedStringDatabase();
+
+        public static Locale SelectedLocale { get; set; } = new Locale { name = "en" };
     }
 
     public partial class LocalizedStringDatabase
@@ -22,5 +24,12 @@ namespace UnityEngine.Localization.Settings
             }
             return tableEntryReference + " " + string.Join(" ", arguments.Select(argument => argument?.ToString()));
         }
+    }
+}
+
+namespace UnityEngine.Localization
+{
+    public partial class Locale : ScriptableObject
+    {
     }
 }

@@ -14,19 +14,6 @@ namespace UnityEngine
             isActiveSelf = value;
         }
 
-        /// <summary>
-        /// The first component of type T on this object or, depth first, on its children.
-        /// </summary>
-        public T GetComponentInChildren<T>() where T : class
-        {
-            T found = GetComponent<T>();
-            for (int i = 0; found == null && i < transform.childCount; i++)
-            {
-                found = transform.GetChild(i).gameObject.GetComponentInChildren<T>();
-            }
-            return found;
-        }
-
         internal void AddCopiedComponent(Component component)
         {
             component.gameObject = this;

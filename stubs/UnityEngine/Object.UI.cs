@@ -41,6 +41,8 @@ namespace UnityEngine
             copy.transform.position = original.transform.position;
             copy.transform.rotation = original.transform.rotation;
             copy.transform.localScale = original.transform.localScale;
+            copy.transform.localPosition = original.transform.localPosition;
+            copy.transform.localRotation = original.transform.localRotation;
             foreach (Component component in original.GetAllComponents())
             {
                 if (component == original.transform)

@@ -104,7 +104,7 @@ namespace LansaLix.Ares
     public static partial class TargetSelector
     {
         /// <summary>Line limits are the simulation's targeting; the position stands.</summary>
-        public static FixVec2 FindTargetLimitTargetPosition(EntityHandle caster, TargetInfo.IReadonly targetInfo, FixVec2 targetPosition, WorldState worldState,
+        public static FixVec2 FindTargetLimitTargetPosition(EntityHandle caster, TargetInfo.IReadonly targetInfo, FixVec2 targetPosition, WorldState.IReadonly worldState,
             WorldBoardDB.IReadonly worldBoardDB, TotemDB.IReadonly totemDB, out EntityHandle hitEntity)
         {
             hitEntity = EntityHandle.InvalidEntity;

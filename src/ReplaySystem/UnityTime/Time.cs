@@ -6,26 +6,36 @@ namespace LansaLix.ReplaySystem.UnityTime
     /// </summary>
     public static class Time
     {
-        private static float timePrev;
         private static float deltaTimePrev;
-
-        public static float time
-        {
-            get
-            {
-                float value = UnityEngine.Time.time;
-                ReplayHelper.Replay.RecPlayUnityTime(ref value, ref timePrev);
-                return value;
-            }
-        }
+        private static float timePrev;
 
         public static float deltaTime
         {
             get
             {
-                float value = UnityEngine.Time.deltaTime;
-                ReplayHelper.Replay.RecPlayUnityDeltaTime(ref value, ref deltaTimePrev);
-                return value;
+                float result = UnityEngine.Time.deltaTime;
+                ReplayHelper.Replay.RecPlayUnityDeltaTime(ref result, ref deltaTimePrev);
+                return result;
+            }
+        }
+
+        public static float time
+        {
+            get
+            {
+                float result = UnityEngine.Time.time;
+                ReplayHelper.Replay.RecPlayUnityTime(ref result, ref timePrev);
+                return result;
+            }
+        }
+
+        public static float realtimeSinceStartup
+        {
+            get
+            {
+                float result = UnityEngine.Time.realtimeSinceStartup;
+                ReplayHelper.Replay.RecPlayUnityRealtimeSinceStartup(ref result);
+                return result;
             }
         }
     }
