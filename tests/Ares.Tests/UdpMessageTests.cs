@@ -8,7 +8,7 @@ using Xunit;
 
 namespace Ares.Tests
 {
-    [Collection("MaliciousBytesHandler")]
+    [Collection("ReplayHelper")]
     public class UdpMessageTests
     {
         private sealed class Handler : IMaliciousBytesHandler
