@@ -1,6 +1,7 @@
 using System;
 using UnityEngine;
 using UnityEngine.Playables;
+using static LansaLix.Ares.FxElement;
 
 namespace LansaLix.Playables
 {

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Playables;
+using static LansaLix.Ares.FxElement;
 using LansaLix.Ares;
 
 namespace LansaLix.Playables {

@@ -132,12 +132,6 @@ namespace LansaLix.Playables
     {
     }
 
-    public enum MaterialPropertyType
-    {
-        Float = 0,
-        Color = 1,
-    }
-
     /// <summary>
     /// A material property set to a value.
     /// </summary>
@@ -145,7 +139,7 @@ namespace LansaLix.Playables
     public class MaterialPropertyItem
     {
         public string name;
-        public MaterialPropertyType type;
+        public LansaLix.Ares.FxElement.MaterialPropertyType type;
         public float floatValue;
         public Color colorValue;
     }
