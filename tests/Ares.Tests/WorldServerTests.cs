@@ -28,7 +28,7 @@ namespace Ares.Tests
             public void RemoveClient(uint clientId, DisconnectReason reason) => removed.Add((clientId, reason));
         }
 
-        internal static AssetLibrary Library() => TestData.LoadWithShipped(("clsWar01", "CharacterClassData", new { }));
+        internal static AssetLibrary Library() => new AssetLibrary(System.IO.Path.Combine(System.AppContext.BaseDirectory, "data"));
 
         /// <summary>
         /// A player the backend knows, whose character plays clsWar01 with a stat of 7, two plain
