@@ -40,7 +40,8 @@ namespace LansaLix.Networking
         {
             clientId = 0;
             bytes = null;
-            if (udp.Available == 0)
+            // a datagram of 0 bytes is taken off the socket like any other
+            if (!udp.Client.Poll(0, SelectMode.SelectRead))
             {
                 return false;
             }

@@ -115,28 +115,36 @@ namespace LansaLix.Networking
 
         private static async Task ConnectClient(WorldServer worldServer, ClientInfo clientInfo, GlobalGameData globalGameData)
         {
-            PartyWrapper party = null;
-            await worldServer.RequestPartyData(string.Empty, result => party = result);
-            int partyMemberIndex = party == null ? 0 : Math.Max(0, Array.FindIndex(party.members, member => member.playerId.Equals(clientInfo.playerId, StringComparison.OrdinalIgnoreCase)));
-            worldServer.AddUnit(clientInfo, party?.members.Length ?? 1, partyMemberIndex, globalGameData, out bool newUnitWasAdded);
+            try
+            {
+                PartyWrapper party = null;
+                await worldServer.RequestPartyData(string.Empty, result => party = result);
+                int partyMemberIndex = party == null ? 0 : Math.Max(0, Array.FindIndex(party.members, member => member.playerId.Equals(clientInfo.playerId, StringComparison.OrdinalIgnoreCase)));
+                worldServer.AddUnit(clientInfo, party?.members.Length ?? 1, partyMemberIndex, globalGameData, out bool newUnitWasAdded);
 
-            PlayerDataWrapper playerData = null;
-            CharacterSheetWrapper characterSheet = null;
-            await worldServer.RequestPlayerData(clientInfo, result => playerData = result);
-            await worldServer.RequestCharacterSheet(clientInfo, result => characterSheet = result);
-            if (playerData == null || characterSheet == null)
-            {
-                return;
-            }
+                PlayerDataWrapper playerData = null;
+                CharacterSheetWrapper characterSheet = null;
+                await worldServer.RequestPlayerData(clientInfo, result => playerData = result);
+                await worldServer.RequestCharacterSheet(clientInfo, result => characterSheet = result);
+                if (playerData == null || characterSheet == null)
+                {
+                    return;
+                }
 
-            if (newUnitWasAdded)
-            {
-                worldServer.LoadCharacter(clientInfo.clientId, characterSheet, playerData);
+                if (newUnitWasAdded)
+                {
+                    worldServer.LoadCharacter(clientInfo.clientId, characterSheet, playerData);
+                }
+                // the server lets go of a client it removes
+                if (clientInfo.clientId != uint.MaxValue)
+                {
+                    clientInfo.state = ClientInfo.State.Connected;
+                }
             }
-            // the server lets go of a client it removes
-            if (clientInfo.clientId != uint.MaxValue)
+            catch (Exception e)
             {
-                clientInfo.state = ClientInfo.State.Connected;
+                Log.Error(LogGroups.Networking, $"Connecting client {clientInfo.clientId} (player {clientInfo.playerId}) failed: {e}");
+                worldServer.RemoveUnit(clientInfo, evaluateCombatZoneTurnEnd: false, isCleanDisconnect: true, DisconnectReason.LoadCharacterFailed);
             }
         }
 

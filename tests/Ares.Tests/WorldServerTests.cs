@@ -169,6 +169,42 @@ namespace Ares.Tests
         }
 
         [Fact]
+        public void TheHostTakesAnEmptyDatagramOffTheSocketAndReadsTheNextOne()
+        {
+            using var host = new UdpWorldServerHost(0);
+            using var client = new System.Net.Sockets.UdpClient(new System.Net.IPEndPoint(System.Net.IPAddress.Loopback, 0));
+            var to = new System.Net.IPEndPoint(System.Net.IPAddress.Loopback, host.Port);
+            client.Send(new byte[0], 0, to);
+            client.Send(new byte[] { 1, 2 }, 2, to);
+
+            var received = new List<byte[]>();
+            for (int i = 0; i < 100 && received.Count < 2; i++)
+            {
+                host.WaitForData(10);
+                while (host.TryReceive(out _, out byte[] bytes))
+                    received.Add(bytes);
+            }
+
+            Assert.Equal(new[] { 0, 2 }, received.Select(bytes => bytes.Length));
+        }
+
+        [Fact]
+        public void AClientWhoseSavedSheetFailsToLoadIsRemovedAndTheNextOneJoins()
+        {
+            AddPlayerToBackend("ws-broken");
+            BackendStore.CharacterSheets[("ws-broken", "ws-broken-c")].characterClassJson = "not json";
+            AddPlayerToBackend("ws-after");
+            var session = new Session();
+
+            session.Tick(0.05f, 1, ClientPropsBytes("ws-broken", "100"));
+            session.Tick(0.05f, 2, ClientPropsBytes("ws-after", "100"));
+
+            Assert.Equal(new[] { (1u, DisconnectReason.LoadCharacterFailed) }, session.host.removed);
+            Assert.Null(session.Client("ws-broken"));
+            Assert.Equal(ClientInfo.State.Connected, session.Client("ws-after").state);
+        }
+
+        [Fact]
         public void APlayerTheBackendLacksIsRemovedAsABackendFailure()
         {
             var session = new Session();
