@@ -13,7 +13,7 @@ namespace LansaLix.Networking
     /// The world server's start. Settings, each as "--name value": port (0, the default, takes any
     /// free port), server-type (Local or Cloud; Local by default), version (the server's version;
     /// "unknown" by default, which takes any client), backend-store (a JSON file of the backend's
-    /// player data and character sheets, read at the start and written back at the end), and any
+    /// player data, character sheets and parties, read at the start and written back at the end), and any
     /// game parameter by its key's name: World ("hub" by default; a hub world makes the session a
     /// hub), MaxPlayerCount (1 by default), WorldStageOverride, ChallengeRating, WorldSeedOverride,
     /// PartyId, IsRanked and the others of GameParameterKey. It loads the shipped data, creates the
@@ -74,6 +74,7 @@ namespace LansaLix.Networking
                         worldServer.DataReceived(bytes, clientId);
                     }
                     ConnectNextClient(worldServer, globalGameData);
+                    BackendStore.DeliverAnswers();
 
                     double nowSecs = clock.Elapsed.TotalSeconds;
                     worldServer.Update((float)(nowSecs - lastTickSecs));
@@ -117,25 +118,30 @@ namespace LansaLix.Networking
         {
             try
             {
-                PartyWrapper party = null;
-                await worldServer.RequestPartyData(string.Empty, result => party = result);
-                int partyMemberIndex = party == null ? 0 : Math.Max(0, Array.FindIndex(party.members, member => member.playerId.Equals(clientInfo.playerId, StringComparison.OrdinalIgnoreCase)));
-                worldServer.AddUnit(clientInfo, party?.members.Length ?? 1, partyMemberIndex, globalGameData, out bool newUnitWasAdded);
-
-                PlayerDataWrapper playerData = null;
-                CharacterSheetWrapper characterSheet = null;
-                await worldServer.RequestPlayerData(clientInfo, result => playerData = result);
-                await worldServer.RequestCharacterSheet(clientInfo, result => characterSheet = result);
-                if (playerData == null || characterSheet == null)
+                // the backend answers on a later tick: the unit is added once every answer has come,
+                // in the tick the client is connected in
+                var partyAnswer = new TaskCompletionSource<PartyWrapper>();
+                var playerDataAnswer = new TaskCompletionSource<PlayerDataWrapper>();
+                var characterSheetAnswer = new TaskCompletionSource<CharacterSheetWrapper>();
+                await worldServer.RequestPartyData(string.Empty, partyAnswer.SetResult);
+                await worldServer.RequestPlayerData(clientInfo, playerDataAnswer.SetResult);
+                await worldServer.RequestCharacterSheet(clientInfo, characterSheetAnswer.SetResult);
+                PartyWrapper party = await partyAnswer.Task;
+                PlayerDataWrapper playerData = await playerDataAnswer.Task;
+                CharacterSheetWrapper characterSheet = await characterSheetAnswer.Task;
+                // the server lets go of a client it removes
+                if (playerData == null || characterSheet == null || clientInfo.clientId == uint.MaxValue)
                 {
                     return;
                 }
+
+                int partyMemberIndex = party == null ? 0 : Math.Max(0, Array.FindIndex(party.members, member => member.playerId.Equals(clientInfo.playerId, StringComparison.OrdinalIgnoreCase)));
+                worldServer.AddUnit(clientInfo, party?.members.Length ?? 1, partyMemberIndex, globalGameData, out bool newUnitWasAdded);
 
                 if (newUnitWasAdded)
                 {
                     worldServer.LoadCharacter(clientInfo.clientId, characterSheet, playerData);
                 }
-                // the server lets go of a client it removes
                 if (clientInfo.clientId != uint.MaxValue)
                 {
                     clientInfo.state = ClientInfo.State.Connected;

@@ -1,4 +1,4 @@
-// Stand-in for the backend's party service (the backend is not here): it keeps the parties, the matchmaking entries, pings and responses in the backend store and answers at once. A created party has its creator as leader; changing to no party creates a new one for the player.
+// Stand-in for the backend's party service (the backend is not here): it keeps the parties, the matchmaking entries, pings and responses in the backend store and answers at once, but a party asked for on a later tick. A created party has its creator as leader; changing to no party creates a new one for the player.
 using System;
 using System.Linq;
 using LansaLix.Ares.Networking;
@@ -68,10 +68,11 @@ namespace LansaLix
         {
             if (!BackendStore.Parties.TryGetValue(data.partyId ?? string.Empty, out PartyWrapper party))
             {
-                callback(NotFound(data.partyId), null);
+                BackendStore.Answer(() => callback(NotFound(data.partyId), null));
                 return;
             }
-            callback(RequestResult.Ok(), Copy(party));
+            PartyWrapper reply = Copy(party);
+            BackendStore.Answer(() => callback(RequestResult.Ok(), reply));
         }
 
         public void CreateParty(PartyRequestData data, Action<RequestResult, PartyWrapper> callback)

@@ -1,4 +1,4 @@
-// Stand-in for the backend's player service (the backend is not here): it answers loads of player data and character sheets from the backend store, at once.
+// Stand-in for the backend's player service (the backend is not here): it answers loads of player data and character sheets from the backend store: character sheets at once, player data on a later tick.
 using System;
 using System.Linq;
 using LansaLix.Ares.Networking;
@@ -24,10 +24,11 @@ namespace LansaLix
         {
             if (!BackendStore.PlayerData.TryGetValue(data.playerId, out PlayerDataWrapper playerData))
             {
-                callback(RequestResult.Failed(TransactionErrorCode.DATA_NOT_FOUND, $"No player {data.playerId}"), null, DisconnectReason.BackendFailure);
+                BackendStore.Answer(() => callback(RequestResult.Failed(TransactionErrorCode.DATA_NOT_FOUND, $"No player {data.playerId}"), null, DisconnectReason.BackendFailure));
                 return;
             }
-            callback(RequestResult.Ok(), JsonSerializerShared.Deserialize<PlayerDataWrapper>(JsonSerializerShared.Serialize(playerData, false)), DisconnectReason.Unknown);
+            PlayerDataWrapper reply = JsonSerializerShared.Deserialize<PlayerDataWrapper>(JsonSerializerShared.Serialize(playerData, false));
+            BackendStore.Answer(() => callback(RequestResult.Ok(), reply, DisconnectReason.Unknown));
         }
 
         /// <summary>

@@ -38,17 +38,18 @@ namespace LansaLix
         public static List<BackendChallengeService.SaveDailyChallengeLeaderboardScoreRequestData> DailyChallengeScores { get; } = new List<BackendChallengeService.SaveDailyChallengeLeaderboardScoreRequestData>();
 
         /// <summary>
-        /// The player data and character sheets as a file keeps them.
+        /// The player data, character sheets and parties as a file keeps them.
         /// </summary>
         private sealed class StoreFile
         {
             public Dictionary<string, PlayerDataWrapper> playerData = new Dictionary<string, PlayerDataWrapper>();
             public CharacterSheetWrapper[] characterSheets = new CharacterSheetWrapper[0];
+            public PartyWrapper[] parties = new PartyWrapper[0];
         }
 
         /// <summary>
-        /// Takes in the player data and character sheets of a JSON file:
-        /// { "playerData": { "player id": {...} }, "characterSheets": [ {...} ] }.
+        /// Takes in the player data, character sheets and parties of a JSON file:
+        /// { "playerData": { "player id": {...} }, "characterSheets": [ {...} ], "parties": [ {...} ] }.
         /// </summary>
         public static void Load(string path)
         {
@@ -57,11 +58,13 @@ namespace LansaLix
                 PlayerData[playerId] = playerData;
             foreach (CharacterSheetWrapper sheet in file.characterSheets)
                 CharacterSheets[(sheet.playerId, sheet.characterId)] = sheet;
+            foreach (PartyWrapper party in file.parties)
+                Parties[party.partyId] = party;
         }
 
         public static void Save(string path)
         {
-            var file = new StoreFile { playerData = new Dictionary<string, PlayerDataWrapper>(PlayerData), characterSheets = CharacterSheets.Values.ToArray() };
+            var file = new StoreFile { playerData = new Dictionary<string, PlayerDataWrapper>(PlayerData), characterSheets = CharacterSheets.Values.ToArray(), parties = Parties.Values.ToArray() };
             File.WriteAllText(path, JsonSerializerShared.Serialize(file, true));
         }
 

@@ -1,4 +1,4 @@
-// Stand-in for the client's network layer (no world server here): the connection state the systems read, the backend services it holds, and the main-loop callbacks of its requests. On entering a world it joins the stand-in world as the logged-in player, and while in it receives one server world-state frame a frame.
+// Stand-in for the client's network layer (no world server here): the connection state the systems read, the backend services it holds, and the main-loop callbacks of its requests and the backend's answers. On entering a world it joins the stand-in world as the logged-in player, and while in it receives one server world-state frame a frame.
 using LansaLix.Ares;
 using LansaLix.Ares.Networking;
 using LansaLix.EcsEventSystem;
@@ -74,6 +74,7 @@ namespace LansaLix
                 comps.worldClient.ReceiveServerWorldStateFrame();
             }
             comps.network.DeferredCallbacks.InvokeAll(comps);
+            BackendStore.DeliverAnswers();
         }
     }
 }

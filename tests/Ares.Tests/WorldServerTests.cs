@@ -73,28 +73,32 @@ namespace Ares.Tests
             public readonly LocalDeployServer deployServer = new LocalDeployServer(isHub: false);
             public readonly WorldServer server;
 
-            public Session(ServerConfig.ServerType serverType = ServerConfig.ServerType.Local, string serverVersion = "100")
+            public Session(ServerConfig.ServerType serverType = ServerConfig.ServerType.Local, string serverVersion = "100", params GameParameter[] gameParameters)
             {
                 var request = new BackendHttpRequest();
                 server = new WorldServer(request, request, request, null, deployServer, serverVersion, "instance", "local", "run", serverType,
                     OfflineType.None, new AnalyticsIdentity(), host);
                 server.BindAssetLibrary(library);
-                server.InitWorld(new[] { new GameParameter(GameParameterKey.MaxPlayerCount, "1") }, string.Empty);
+                server.InitWorld(gameParameters.Length > 0 ? gameParameters : new[] { new GameParameter(GameParameterKey.MaxPlayerCount, "1") }, string.Empty);
                 server.Update(0.05f);
             }
 
             /// <summary>
-            /// A tick of the start: the datagram, the connection step, then the update.
+            /// A tick of the start: the datagram, the connection step, the backend's answers, then
+            /// the update.
             /// </summary>
             public void Tick(float dt, uint clientId = 0, byte[] bytes = null)
             {
                 if (bytes != null)
                     server.DataReceived(bytes, clientId);
                 WorldServerProgram.ConnectNextClient(server, library.GetOrLoadGlobalGameData());
+                BackendStore.DeliverAnswers();
                 server.Update(dt);
             }
 
             public ClientInfo Client(string playerId) => server.GetClientInfoFromPlayerId(playerId);
+
+            public WorldState World => (WorldState)typeof(WorldServer).GetField("worldState", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(server);
         }
 
         [Fact]
@@ -202,6 +206,37 @@ namespace Ares.Tests
             Assert.Equal(new[] { (1u, DisconnectReason.LoadCharacterFailed) }, session.host.removed);
             Assert.Null(session.Client("ws-broken"));
             Assert.Equal(ClientInfo.State.Connected, session.Client("ws-after").state);
+        }
+
+        /// <summary>
+        /// The backend answers on a later tick, so the party's ranks are read once InitWorld has
+        /// marked the run ranked.
+        /// </summary>
+        [Fact]
+        public void ARankedPartyRunTakesItsHighestRankAndEachMemberJoinsWithTheirClass()
+        {
+            var party = new PartyWrapper { partyId = "ws-party" };
+            foreach (var (playerId, rank) in new[] { ("ws-rank-a", 120), ("ws-rank-b", 260) })
+            {
+                AddPlayerToBackend(playerId);
+                BackendStore.PlayerData[playerId].statsJson = JsonSerializerShared.Serialize(new StatsWrapper(3, new[] { new Stat { statDataGuid = "rnkDif02", value = rank } }), false);
+                party.members = party.members.Append(new PartyMember { playerId = playerId, isLeader = rank == 120 }).ToArray();
+            }
+            BackendStore.Parties[party.partyId] = party;
+            var session = new Session(gameParameters: new[] { new GameParameter(GameParameterKey.MaxPlayerCount, "2"), new GameParameter(GameParameterKey.PartyId, "ws-party"), new GameParameter(GameParameterKey.IsRanked, "true") });
+
+            session.Tick(0.05f);
+            session.Tick(0.05f);
+            session.Tick(0.05f, 1, ClientPropsBytes("ws-rank-a", "100"));
+            session.Tick(0.05f, 2, ClientPropsBytes("ws-rank-b", "100"));
+
+            Assert.Equal(260, session.World.GetWorldGenerationDBRo().GetRunDifficultyLevel());
+            foreach (string playerId in new[] { "ws-rank-a", "ws-rank-b" })
+            {
+                Assert.Equal(ClientInfo.State.Connected, session.Client(playerId).state);
+                Assert.True(session.World.GetCharacterClassDBRo().TryGetCharacterClassDataId(session.Client(playerId).entHandle, out string classId));
+                Assert.Equal("clsWar01", classId);
+            }
         }
 
         [Fact]
