@@ -13,9 +13,10 @@ namespace LansaLix.Networking
     /// The world server's start. Settings, each as "--name value": port (0, the default, takes any
     /// free port), server-type (Local or Cloud; Local by default), version (the server's version;
     /// "unknown" by default, which takes any client), backend-store (a JSON file of the backend's
-    /// player data, character sheets and parties, read at the start and written back at the end), and any
-    /// game parameter by its key's name: World ("hub" by default; a hub world makes the session a
-    /// hub), MaxPlayerCount (1 by default), WorldStageOverride, ChallengeRating, WorldSeedOverride,
+    /// player data, character sheets and parties, read at the start and written back at the end),
+    /// and any game parameter by its key's name: World ("hub" by default; a hub world makes the
+    /// session a hub, which builds the hub's stage unless WorldStageOverride names another),
+    /// MaxPlayerCount (1 by default), WorldStageOverride, ChallengeRating, WorldSeedOverride,
     /// PartyId, IsRanked and the others of GameParameterKey. It loads the shipped data, creates the
     /// world server on a UDP host on 127.0.0.1 and runs it until the server terminates.
     /// </summary>
@@ -36,6 +37,11 @@ namespace LansaLix.Networking
                 {
                     gameParameters[key] = value;
                 }
+            }
+            // a hub session builds the hub's stage
+            if (gameParameters[GameParameterKey.World] == "hub")
+            {
+                gameParameters.TryAdd(GameParameterKey.WorldStageOverride, WorldGenerationHelper.HubStageGuid);
             }
             var parameters = new List<GameParameter>();
             foreach (var (key, value) in gameParameters)

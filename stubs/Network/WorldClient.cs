@@ -29,10 +29,12 @@ namespace LansaLix.Ares
         }
 
         /// <summary>
-        /// The server adds the player's unit to the world; its handle is returned.
+        /// The server adds the player's unit to the world, the hub, which has the hub's stage; the
+        /// unit's handle is returned.
         /// </summary>
         public EntityHandle JoinWorld(string playerId, string characterId, string displayName)
         {
+            worldState.GetWorldGenerationDB().SetStageGuid(WorldGenerationHelper.HubStageGuid);
             return worldState.GetUnitCombatDB().AddPlayerUnit(playerId, characterId, displayName);
         }
 

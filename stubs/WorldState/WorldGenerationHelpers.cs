@@ -10,8 +10,13 @@ namespace LansaLix.Ares
 {
     public static partial class WorldGenerationHelper
     {
-        /// <summary>The hub is the world before any stage is generated.</summary>
-        public static bool IsCurrentWorldHub(WorldGenerationDB.IReadonly worldGenerationDB) => string.IsNullOrEmpty(worldGenerationDB.GetStageGuid());
+        /// <summary>
+        /// The stage a hub session builds (shipped in data/Stage).
+        /// </summary>
+        public const string HubStageGuid = "hubStg01";
+
+        /// <summary>The world is the hub while its stage is the hub's.</summary>
+        public static bool IsCurrentWorldHub(WorldGenerationDB.IReadonly worldGenerationDB) => worldGenerationDB.GetStageGuid() == HubStageGuid;
 
         public static bool IsCurrentWorldIntroStage(WorldGenerationDB.IReadonly worldGenerationDB, GlobalGameData globalGameData) =>
             globalGameData.GetWorldGenFirstRunStage() != null && worldGenerationDB.GetStageGuid() == globalGameData.GetWorldGenFirstRunStage().Guid;

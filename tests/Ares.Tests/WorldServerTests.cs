@@ -394,40 +394,82 @@ namespace Ares.Tests
     public class WorldServerStartTests
     {
         /// <summary>
-        /// The server's start runs in a process of its own, with a backend store file that knows
-        /// the player; a ClientProps datagram from here is answered with world-state packages.
+        /// Starts the server's start in a process of its own, with a backend store file that knows
+        /// the player, and gives its port.
         /// </summary>
-        [Fact]
-        public void TheStartedServerAnswersAClientsPropsWithWorldStatePackages()
+        private static System.Diagnostics.Process StartServer(string playerId, string settings, out int port)
         {
             string store = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "ares-tests", System.IO.Path.GetRandomFileName() + ".json");
             System.IO.Directory.CreateDirectory(System.IO.Path.GetDirectoryName(store));
-            var (playerData, characterSheet) = WorldServerTests.SavedPlayer("start-1");
-            System.IO.File.WriteAllText(store, JsonSerializerShared.Serialize(new { playerData = new Dictionary<string, PlayerDataWrapper> { ["start-1"] = playerData }, characterSheets = new[] { characterSheet } }, false));
+            var (playerData, characterSheet) = WorldServerTests.SavedPlayer(playerId);
+            System.IO.File.WriteAllText(store, JsonSerializerShared.Serialize(new { playerData = new Dictionary<string, PlayerDataWrapper> { [playerId] = playerData }, characterSheets = new[] { characterSheet } }, false));
 
-            var startInfo = new System.Diagnostics.ProcessStartInfo("dotnet", $"Ares.dll --version 100 --World run --backend-store \"{store}\"")
+            var startInfo = new System.Diagnostics.ProcessStartInfo("dotnet", $"Ares.dll {settings} --backend-store \"{store}\"")
             {
                 WorkingDirectory = System.AppContext.BaseDirectory,
                 RedirectStandardOutput = true,
             };
-            using var server = System.Diagnostics.Process.Start(startInfo);
+            var server = System.Diagnostics.Process.Start(startInfo);
+            string line;
+            while ((line = server.StandardOutput.ReadLine()) != null && !line.StartsWith("World server listening on 127.0.0.1:"))
+            {
+            }
+            Assert.NotNull(line);
+            port = int.Parse(line.Substring(line.LastIndexOf(':') + 1));
+            return server;
+        }
+
+        /// <summary>
+        /// Sends the player's ClientProps from a new client and gives the unit the first world-state
+        /// package names.
+        /// </summary>
+        private static int Join(System.Net.Sockets.UdpClient client, string playerId, int port)
+        {
+            byte[] props = WorldServerTests.ClientPropsBytes(playerId, "100");
+            client.Send(props, props.Length, new System.Net.IPEndPoint(System.Net.IPAddress.Loopback, port));
+            client.Client.ReceiveTimeout = 20000;
+            System.Net.IPEndPoint from = null;
+            byte[] reply = client.Receive(ref from);
+            Assert.Equal(UdpMessageType.WorldStateFramePackage, UdpMessage.GetMessageType(reply));
+            return System.BitConverter.ToInt32(reply, 2);
+        }
+
+        [Fact]
+        public void TheStartedServerAnswersAClientsPropsWithWorldStatePackages()
+        {
+            using var server = StartServer("start-1", "--version 100 --World run", out int port);
             try
             {
-                string line;
-                while ((line = server.StandardOutput.ReadLine()) != null && !line.StartsWith("World server listening on 127.0.0.1:"))
-                {
-                }
-                Assert.NotNull(line);
-                int port = int.Parse(line.Substring(line.LastIndexOf(':') + 1));
-
                 using var client = new System.Net.Sockets.UdpClient(new System.Net.IPEndPoint(System.Net.IPAddress.Loopback, 0));
-                byte[] props = WorldServerTests.ClientPropsBytes("start-1", "100");
-                client.Send(props, props.Length, new System.Net.IPEndPoint(System.Net.IPAddress.Loopback, port));
-                client.Client.ReceiveTimeout = 20000;
-                System.Net.IPEndPoint from = null;
-                byte[] reply = client.Receive(ref from);
+                Join(client, "start-1", port);
+            }
+            finally
+            {
+                server.Kill();
+            }
+        }
 
-                Assert.Equal(UdpMessageType.WorldStateFramePackage, UdpMessage.GetMessageType(reply));
+        /// <summary>
+        /// A hub session builds the hub's stage, so a player who leaves (here, sent away for bad
+        /// data) loses their unit rather than having it kept for their return.
+        /// </summary>
+        [Fact]
+        public void AStartedHubRemovesTheUnitOfAPlayerWhoLeaves()
+        {
+            using var server = StartServer("start-hub", "--version 100 --World hub --server-type Cloud", out int port);
+            try
+            {
+                using var first = new System.Net.Sockets.UdpClient(new System.Net.IPEndPoint(System.Net.IPAddress.Loopback, 0));
+                int firstUnit = Join(first, "start-hub", port);
+                for (int i = 0; i < 21; i++)
+                    first.Send(new byte[] { UdpMessage.HeaderMagicNumber, 99 }, 2, new System.Net.IPEndPoint(System.Net.IPAddress.Loopback, port));
+                // packages stop coming once the server has removed the client
+                first.Client.ReceiveTimeout = 500;
+                System.Net.IPEndPoint from = null;
+                Assert.Throws<System.Net.Sockets.SocketException>((System.Action)(() => { while (true) first.Receive(ref from); }));
+
+                using var second = new System.Net.Sockets.UdpClient(new System.Net.IPEndPoint(System.Net.IPAddress.Loopback, 0));
+                Assert.NotEqual(firstUnit, Join(second, "start-hub", port));
             }
             finally
             {
