@@ -341,8 +341,8 @@ namespace LansaLix
                 System.Collections.Generic.List<string> rarityOptions = new System.Collections.Generic.List<string>();
 
                 // Every RarityType value gets an option, A00_None included, which shows as the
-                // "All" entry and is selected below. If no name key exists, the entry is an empty
-                // label.
+                // "All" entry. Option 0 is selected below, so this relies on A00_None being the
+                // first enum value. If no name key exists, the entry is an empty label.
                 foreach (RarityType rarityType in System.Enum.GetValues(typeof(RarityType)))
                 {
                     rarityFilterTypes.Add(rarityType);
@@ -358,7 +358,7 @@ namespace LansaLix
                 }
 
                 rarityFilterDropdown.SetOptions(rarityOptions);
-                rarityFilterDropdown.SetCurrentOption(rarityFilterTypes.IndexOf(RarityType.A00_None));
+                rarityFilterDropdown.SetCurrentOption(0);
                 rarityFilterDropdown.Close();
 
                 characterClassFilterTypes.Clear();

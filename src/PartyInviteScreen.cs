@@ -150,7 +150,7 @@ namespace LansaLix
             // The hash covers only the member count, so other party changes do not refresh this
             // area.
             int numPartyMembers = comps.party.GetNumPartyMembers();
-            VerifyHash verifyHash = new VerifyHash();
+            VerifyHash verifyHash = new VerifyHash(null, null);
             verifyHash.Advance(numPartyMembers);
             int hash = verifyHash.hash;
             if (lastPartyHash != hash || isForceUpdate)

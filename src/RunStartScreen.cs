@@ -66,12 +66,13 @@ namespace LansaLix
 
         protected override void InitializeInternal(Components comps, IScreenOpenParams screenParams = null)
         {
-            // keepUntilHandled, so a close request raised before the handler can run is kept and
-            // not lost.
+            // queueAllowed is true and dropAllowed is false, so a close request raised before the
+            // handler can run is queued and not lost.
             EventHandlers.Subscribe<EventCloseRunStartScreen>(
                 comps.events,
                 HandleEventCloseRunStartScreen,
-                keepUntilHandled: true);
+                queueAllowed: true,
+                dropAllowed: false);
 
             // Closing is the screen's own job: the close handler does the fade, the scene unload
             // and the destroy.

@@ -1,5 +1,6 @@
 using System;
 using UnityEngine;
+using LansaLix.Ares.SharedSOs;
 
 namespace LansaLix.Ares
 {

@@ -1,13 +1,17 @@
 namespace LansaLix.Ares
 {
+    /// <summary>
+    /// A00_None is the first value: the logbook's rarity filter offers every value in order and
+    /// selects the first as "All".
+    /// </summary>
     public enum RarityType
     {
-        Invalid = 0,
-        A00_None = 1,
-        None = A00_None,
-        Common = 2,
-        COMMON = Common,
-        Legendary = 3,
+        A00_None,
+        Common,
+        Legendary,
+        None,
+        COMMON,
+        Invalid,
     }
 
     public enum CharacterClassType

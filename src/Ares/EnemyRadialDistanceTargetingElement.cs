@@ -53,7 +53,7 @@ namespace LansaLix.Ares {
         public override void SetActive(bool setIsActive) {
             gameObject.SetActive(setIsActive);
         }
-        private void GenerateTargetingAssets(TargetInfo.IReadonly targetingInfo, string abilityId) {
+        private void GenerateTargetingAssets(SharedSOs.TargetInfo.IReadonly targetingInfo, string abilityId) {
             // Radial Filigree
             maxRange = targetingInfo.GetWidth().ToFloat();
             targetAssets.CreateRadialFiligrees(abilityId, 360f, 0, maxRange);

@@ -77,7 +77,7 @@ namespace LansaLix.Ares {
             gameObject.SetActive(setIsActive);
         }
 
-        private void GenerateTargetingAssets(TargetInfo.IReadonly targetingInfo, string abilityId) {
+        private void GenerateTargetingAssets(SharedSOs.TargetInfo.IReadonly targetingInfo, string abilityId) {
             maxRange = targetingInfo.GetWidth().ToFloat();
             radialFiligrees.CreateRadialFiligrees(abilityId, 360f, 0, maxRange);
 
@@ -114,7 +114,7 @@ namespace LansaLix.Ares {
             }
         }
 
-        private void CreateRings(TargetInfo.IReadonly targetingInfo, string abilityId) {
+        private void CreateRings(SharedSOs.TargetInfo.IReadonly targetingInfo, string abilityId) {
             // width is stored here and reused by SetInitialPositionsAndRotations. That method
             // reads width, so ring positions rely on this running first.
             width = targetingInfo.GetWidth().ToFloat();

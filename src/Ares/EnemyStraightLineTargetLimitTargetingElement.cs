@@ -115,7 +115,7 @@ namespace LansaLix.Ares {
             gameObject.SetActive(setIsActive);
         }
 
-        private void GenerateTargetingAssets(TargetInfo.IReadonly targetingInfo, string abilityId) {
+        private void GenerateTargetingAssets(SharedSOs.TargetInfo.IReadonly targetingInfo, string abilityId) {
             float startingLength = 1;
             var width = targetingInfo.GetWidth().ToFloat();
             // A unit mesh is built first and then resized, the same AdjustSize path used every

@@ -70,7 +70,7 @@ namespace LansaLix.Ares {
             gameObject.SetActive(setIsActive);
         }
 
-        private void GenerateTargetingAssets(TargetInfo.IReadonly targetingInfo, float maxRange, string abilityId) {
+        private void GenerateTargetingAssets(SharedSOs.TargetInfo.IReadonly targetingInfo, float maxRange, string abilityId) {
             float minRange = targetingInfo.GetRangeRo().GetMinRange().ToFloat();
             // The mesh starts after startOffset and also drops minRange. For example, max 8, min 1
             // and offset 0.5 give 6.5.

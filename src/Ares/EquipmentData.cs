@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.AddressableAssets;
 using UnityEngine.Serialization;
+using LansaLix.Ares.SharedSOs;
 
 namespace LansaLix.Ares
 {

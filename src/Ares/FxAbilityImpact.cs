@@ -26,7 +26,7 @@ namespace LansaLix.Ares
         /// <summary>
         /// Overriden to internally handle spawn specific details of this class
         /// </summary>
-        public override void BindAbilityTargetParams(Vector3 abilityOriginPosition, Vector3 abilityTargetPosition, LansaLix.Ares.TargetInfo.IReadonly targetInfo, VisualEffectsSystem.AbilityPlayedInfo.TargetUnitInfo targetedUnitData)
+        public override void BindAbilityTargetParams(Vector3 abilityOriginPosition, Vector3 abilityTargetPosition, LansaLix.Ares.SharedSOs.TargetInfo.IReadonly targetInfo, VisualEffectsSystem.AbilityPlayedInfo.TargetUnitInfo targetedUnitData)
         {
             // The impact is placed in world space, not attached to a transform.
             FxControllerAttachmentTransform = null;

@@ -5,6 +5,7 @@ using LansaLix.SharedDataLoader;
 using UnityEngine;
 using UnityEngine.Playables;
 using UnityEngine.Timeline;
+using LansaLix.Ares.SharedSOs;
 
 namespace LansaLix.Ares
 {

@@ -1,6 +1,7 @@
 using Cinemachine;
 using FixedPointy;
 using UnityEngine;
+using LansaLix.Ares.SharedSOs;
 
 namespace LansaLix.Ares
 {

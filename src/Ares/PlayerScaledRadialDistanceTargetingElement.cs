@@ -1,5 +1,5 @@
 using FixedPointy;
-using static LansaLix.Ares.TargetInfo;
+using static LansaLix.Ares.SharedSOs.TargetInfo;
 using System.Collections.Generic;
 using UnityEngine;
 using static LansaLix.VisualEffectsSystem;

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 
-namespace LansaLix.Ares
+namespace LansaLix.Ares.SharedSOs
 {
     /// <summary>
     /// The reach and shape of the targeting: its range, its width (a cone's angle in degrees, a

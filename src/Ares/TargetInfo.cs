@@ -34,7 +34,10 @@ namespace LansaLix.Ares
         Totem,
         TotemRadialDistance,
     }
+}
 
+namespace LansaLix.Ares.SharedSOs
+{
     /// <summary>
     /// How an ability or action picks its targets.
     /// </summary>

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using LansaLix.Loading;
 using UnityEngine;
-using TargetInfo = LansaLix.Ares.TargetInfo;
+using TargetInfo = LansaLix.Ares.SharedSOs.TargetInfo;
 
 
 namespace LansaLix.Ares

@@ -26,13 +26,13 @@ namespace LansaLix.Ares
         }
 
         /// <summary>
-        /// A hash that starts from salt, so it differs from the plain hash of the same state. With a
-        /// debug log, each value advanced is written to it.
+        /// A hash that starts from salt, so it differs from the plain hash of the same state; with no
+        /// salt it starts as the plain hash does. With a debug log, each value advanced is written to it.
         /// </summary>
-        public VerifyHash(TextWriter debugLog, int salt)
+        public VerifyHash(TextWriter debugLog, int? salt)
         {
             this.debugLog = debugLog;
-            hash = salt;
+            hash = salt ?? 0;
         }
 
         public void Advance(int value)

@@ -35,22 +35,22 @@ namespace LansaLix.EcsEventSystem
         }
 
         /// <summary>
-        /// keepUntilHandled holds events of this type in the DB until this system has handled
-        /// them, however many frames that takes.
+        /// With queueAllowed and not dropAllowed, events of this type are held in the DB until this
+        /// system has handled them, however many frames that takes.
         /// </summary>
-        public void Subscribe<T>(EventSystemState events, Action<T, bool, TComps> handler, bool keepUntilHandled = false) where T : Event
+        public void Subscribe<T>(EventSystemState events, Action<T, bool, TComps> handler, bool queueAllowed = false, bool dropAllowed = true) where T : Event
         {
             Subscribe<T>(events, (ev, wasQueued, comps) =>
             {
                 handler(ev, wasQueued, comps);
                 return HandlerResult.Success;
-            }, keepUntilHandled);
+            }, queueAllowed, dropAllowed);
         }
 
-        public void Subscribe<T>(EventSystemState events, Func<T, bool, TComps, HandlerResult> handler, bool keepUntilHandled = false) where T : Event
+        public void Subscribe<T>(EventSystemState events, Func<T, bool, TComps, HandlerResult> handler, bool queueAllowed = false, bool dropAllowed = true) where T : Event
         {
             handlers[typeof(T)] = (ev, wasQueued, comps) => handler((T)ev, wasQueued, comps);
-            if (keepUntilHandled)
+            if (queueAllowed && !dropAllowed)
             {
                 events.AddHolder(typeof(T), systemId);
             }

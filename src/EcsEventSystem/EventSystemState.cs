@@ -6,8 +6,8 @@ namespace LansaLix.EcsEventSystem
     /// <summary>
     /// The client's shared events. An event raised in one frame is seen by every system in its
     /// next update: it leaves the DB at the second end of frame it lives through. A system that
-    /// subscribed to the event's type with keepUntilHandled holds it in the DB until that system
-    /// has handled it.
+    /// subscribed to the event's type with queueAllowed and not dropAllowed holds it in the DB until
+    /// that system has handled it.
     /// </summary>
     public sealed class EventSystemState
     {

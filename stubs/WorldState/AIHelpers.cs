@@ -4,6 +4,7 @@
 using System.Collections.Generic;
 using FixedPointy;
 using LansaLix.SharedDataLoader;
+using LansaLix.Ares.SharedSOs;
 
 namespace LansaLix.Ares
 {

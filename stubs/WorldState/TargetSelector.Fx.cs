@@ -1,6 +1,7 @@
 // Stand-in for the simulation's targeting (not rebuilt here), as the targeting guides and effects read it: a position stands as aimed, and no unit is found or contained, since finding targets is the simulation's rule.
 using System.Collections.Generic;
 using FixedPointy;
+using LansaLix.Ares.SharedSOs;
 
 namespace LansaLix.Ares
 {

@@ -347,7 +347,7 @@ namespace Ares.Tests
                 c.handled.Add("refresh" + (wasQueued ? " queued" : ""));
                 return ++refreshAttempts < 3 ? HandlerResult.QueueEvent : HandlerResult.Success;
             });
-            holding.Subscribe<EventPartyLeave>(events, (ev, wasQueued, c) => c.handled.Add("leave"), keepUntilHandled: true);
+            holding.Subscribe<EventPartyLeave>(events, (ev, wasQueued, c) => c.handled.Add("leave"), queueAllowed: true, dropAllowed: false);
 
             early.HandleEvents(events, earlyComps);
             events.AddEvent(EventPartyLeave.Create());

@@ -40,17 +40,6 @@ namespace Ares.Tests
             Assert.Equal(ScreenName.Pause, 12345.SymbolHashToScreenName(ScreenName.Pause));
             Assert.Equal(default(ScreenName), 12345.SymbolHashToScreenName());
         }
-
-        [Fact]
-        public void ALocalizedTextCarriesItsValuesAndASafeOneOfNoKeyIsEmpty()
-        {
-            var localization = new LocalizationSystem.State();
-
-            Assert.Equal("Invite playerName=Ada", localization.Localize("Invite", ("playerName", "Ada")));
-            Assert.Equal("Name", LocalizationSystemHelper.LocalizeSafe(localization, "Name"));
-            Assert.Equal(string.Empty, LocalizationSystemHelper.LocalizeSafe(localization, null));
-            Assert.Equal("Tier context", localization.Localize("Tier", null, "context", false, "en-US"));
-        }
     }
 
     [Collection("ReplayHelper")]

@@ -69,6 +69,9 @@ namespace Ares.Tests
             CollectionInnerAreaUI panel = BuildPanel(ui, LoadVestiges());
             ClientTestHost.RunFrames(1);
             Assert.Equal(new[] { "Ash Blade", "Iron Helm", "Ashen Ring", "Cloak of Ash" }, ShownNames(panel));
+            var rarityTypes = UiKit.Get<List<RarityType>>(panel, "rarityFilterTypes");
+            Assert.Equal(rarityTypes.Distinct(), rarityTypes);
+            Assert.Equal(RarityType.A00_None, rarityTypes[UiKit.Get<ArtemisDropdown>(panel, "rarityFilterDropdown").CurrentOptionIndex]);
 
             Filter(panel, " ASH ", RarityType.Legendary);
 

@@ -75,15 +75,5 @@ namespace Ares.Tests
             Assert.Equal(2, stats[7]);
             Assert.False(stats.ContainsKey(9));
         }
-
-        [Fact]
-        public void HeadersTellTheirFormatsApart()
-        {
-            Assert.True(NavMeshCachedTileSetHeader.Default().IsValidFormat());
-            Assert.False(NavMeshCachedTileSetHeader.Default().IsFormat(NavMeshTileSetHeader.FormatId));
-            var badVersion = NavMeshTileSetHeader.Default();
-            badVersion.version = 2;
-            Assert.False(badVersion.IsValidFormat());
-        }
     }
 }

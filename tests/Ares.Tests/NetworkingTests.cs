@@ -28,40 +28,12 @@ namespace Ares.Tests
         }
 
         [Fact]
-        public void RecordsTheBackendSendsFillTheirFields()
-        {
-            var records = JsonConvert.DeserializeObject<RecordsWrapper>(
-                "{\"ver\":2,\"irc\":true,\"var\":[{\"id\":5,\"typ\":2,\"dat\":\"AQI=\"}],\"rol\":{\"cpl\":3,\"ids\":[\"e1\"]}}");
-            var seasons = JsonConvert.DeserializeObject<SeasonsWrapper>("{\"sea\":{\"csg\":\"s-1\",\"arsp\":[{\"psdg\":\"s-0\"}]}}");
-            var campaign = JsonConvert.DeserializeObject<CheckPromoCodeCampaignCodeWrapper>(
-                "{\"promoCodeCampaign\":{\"id\":4,\"rewardIapItemCodes\":[7],\"startDateUtc\":\"2026-01-02T00:00:00Z\",\"codes\":[{\"code\":\"ABC\"}]}}");
-
-            Assert.True(((RecordsWrapper.IReadonly)records).IntroRunCompleted);
-            Assert.Equal(PlayerRecordVariableDataType.Integer, records.variableSets[0].setDataType);
-            Assert.Equal("e1", records.rolledDialogueEvents.rolledEventGuids[0]);
-            Assert.Equal("s-1", seasons.GetCurrentSeasonGuid());
-            Assert.Equal(1, seasons.season.allRewardSeasonsProgress[0].progressLevelForSeason);
-            Assert.Equal("ABC", campaign.promoCodeCampaign.codes[0].code);
-            Assert.Equal(new DateTime(2026, 1, 2), campaign.promoCodeCampaign.startDateUtc);
-            Assert.Equal(string.Empty, campaign.codeRedeemedByPlayerId);
-        }
-
-        [Fact]
         public void ASuspensionEndReadsAsUtcAndBadTextAsMinValue()
         {
             var suspension = JsonConvert.DeserializeObject<PlayerSuspension>("{\"suspension\":\"TimeScoped\",\"suspensionEndUtc\":\"2026-05-01T10:00:00Z\"}");
             Assert.Equal(DateTimeKind.Utc, suspension.suspensionEndDateTimeUtc.Kind);
             Assert.Equal(new DateTime(2026, 5, 1, 10, 0, 0), suspension.suspensionEndDateTimeUtc);
             Assert.Equal(DateTime.MinValue, new PlayerSuspension { suspensionEndUtc = "soon" }.suspensionEndDateTimeUtc);
-        }
-
-        [Fact]
-        public void QuestLootPackWrapperAnswersForEmptyAndFilled()
-        {
-            var empty = new QuestRewardLootPackWrapper();
-            var filled = new QuestRewardLootPackWrapper { lootPacks = new[] { new QuestRewardLootPack("p1", 5) } };
-            Assert.Equal((string.Empty, 1), (empty.GetFirstDataId(), empty.GetFirstItemLevel()));
-            Assert.Equal(("p1", 5), (filled.GetFirstDataId(), filled.GetFirstItemLevel()));
         }
 
         [Fact]

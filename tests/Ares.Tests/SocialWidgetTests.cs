@@ -57,7 +57,7 @@ namespace Ares.Tests
         }
 
         [Fact]
-        public void APartyEntryShowsItsSizeLeaderAndRank()
+        public void APartyEntryShowsItsSizeTheLastLeaderListedAndTheRankItsOverrideOrLeaderGives()
         {
             using var host = new ClientTestHost();
             using var ui = new UiKit();
@@ -74,16 +74,26 @@ namespace Ares.Tests
                 {
                     new PartyMember { characterDisplayName = "Mo", rankedModeDifficultyLevel = 250 },
                     new PartyMember { characterDisplayName = "Lee", isLeader = true, rankedModeDifficultyLevel = 150 },
+                    new PartyMember { characterDisplayName = "Ray", isLeader = true, rankedModeDifficultyLevel = 150 },
                 },
             };
 
             entry.Set(party, assetLibrary.GetOrLoadGlobalGameData());
-
             Assert.Equal("party-1", entry.PartyId);
-            Assert.EndsWith("partySize=2 maxSize=4", UiKit.Text(UiKit.Get<LocalizeStringEvent>(entry, "partySizeLabelLocEvent")));
-            Assert.Equal("Lee", UiKit.Get<TextMeshProUGUI>(entry, "partyLeaderLabel").text);
+            Assert.EndsWith("partySize=3 maxSize=4", UiKit.Text(UiKit.Get<LocalizeStringEvent>(entry, "partySizeLabelLocEvent")));
+            Assert.Equal("Ray", UiKit.Get<TextMeshProUGUI>(entry, "partyLeaderLabel").text);
             tierVisuals.TryGetEntryForDifficultyTier("tier1", out DifficultyTierVisualEntry tier1);
             Assert.Same(tier1.partyIconSprite, UiKit.Get<Image>(rankIcon, "icon").sprite);
+
+            party.rankedModeDifficultyLevelOverride = 220;
+            entry.Set(party, assetLibrary.GetOrLoadGlobalGameData());
+            tierVisuals.TryGetEntryForDifficultyTier("tier2", out DifficultyTierVisualEntry tier2);
+            Assert.Same(tier2.partyIconSprite, UiKit.Get<Image>(rankIcon, "icon").sprite);
+
+            party.members = new[] { new PartyMember { characterDisplayName = "Member" } };
+            entry.Set(party, assetLibrary.GetOrLoadGlobalGameData());
+            Assert.Equal(string.Empty, UiKit.Get<TextMeshProUGUI>(entry, "partyLeaderLabel").text);
+            Assert.False(rankIcon.gameObject.activeSelf);
         }
     
         [Fact]
@@ -130,38 +140,6 @@ namespace Ares.Tests
             Assert.Equal(GameUIButton.StateType.Disabled, search.State);
             Assert.False(partiesArea.ApplyScreenInput(new InputSignal(GameInputName.PointerClick, search)));
             Assert.Single(requests);
-        }
-
-        [Fact]
-        public void APartyOverrideOutranksTheLeadersLevelAndTheLastLeaderListedIsShown()
-        {
-            using var host = new ClientTestHost();
-            using var ui = new UiKit();
-            var assetLibrary = new AssetLibrary(ScreenTestData.Write(host.Folder));
-            PartyEntryUI entry = ui.Build<PartyEntryUI>();
-            PartyRankIconUI rankIcon = UiKit.Get<PartyRankIconUI>(entry, "partyRankIcon");
-            DifficultyTierVisualData tierVisuals = UiKit.TierVisuals(assetLibrary);
-            UiKit.Set(rankIcon, "difficultyTierVisualData", tierVisuals);
-            var party = new PartyWrapper
-            {
-                maxSize = 4,
-                rankedModeDifficultyLevelOverride = 220,
-                members = new[]
-                {
-                    new PartyMember { characterDisplayName = "First", isLeader = true, rankedModeDifficultyLevel = 0 },
-                    new PartyMember { characterDisplayName = "Second", isLeader = true, rankedModeDifficultyLevel = 0 },
-                },
-            };
-
-            entry.Set(party, assetLibrary.GetOrLoadGlobalGameData());
-            Assert.Equal("Second", UiKit.Get<TextMeshProUGUI>(entry, "partyLeaderLabel").text);
-            tierVisuals.TryGetEntryForDifficultyTier("tier2", out DifficultyTierVisualEntry tier2);
-            Assert.Same(tier2.partyIconSprite, UiKit.Get<Image>(rankIcon, "icon").sprite);
-
-            party.members = new[] { new PartyMember { characterDisplayName = "Member" } };
-            entry.Set(party, assetLibrary.GetOrLoadGlobalGameData());
-            Assert.Equal(string.Empty, UiKit.Get<TextMeshProUGUI>(entry, "partyLeaderLabel").text);
-            Assert.False(rankIcon.gameObject.activeSelf);
         }
 
         [Fact]

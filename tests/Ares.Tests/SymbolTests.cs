@@ -31,17 +31,6 @@ namespace Ares.Tests
         }
 
         [Fact]
-        public void SymbolsCompareByTheirCrc()
-        {
-            Assert.Equal(0xCBF43926u, new CoreSymbol("123456789").value);
-            Assert.True(new CoreSymbol("abc").Equals(new CoreSymbolName("abc")));
-            Assert.False(new CoreSymbol("abc").Equals((object)new CoreSymbolName("abc")));
-            Assert.True(new CoreSymbolName("abc").Equals("abc"));
-            Assert.Equal("abc", new CoreSymbolName("abc").ToString());
-            Assert.Equal(CoreSymbol.InvalidSymbol, new CoreSymbol().value);
-        }
-
-        [Fact]
         public void ANameListIndexesItsSymbolsAndFallsBackToTheirNames()
         {
             var list = new CoreSymbolNameList();

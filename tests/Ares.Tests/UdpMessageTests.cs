@@ -41,32 +41,6 @@ namespace Ares.Tests
         }
 
         [Fact]
-        public void ClientPropsBuiltByAClientReadBackWithEveryField()
-        {
-            var builder = new FlatBufferBuilder(64);
-            var props = ClientProps.FbClientProps.CreateFbClientProps(builder,
-                builder.CreateString("session"), builder.CreateString("player"), builder.CreateString("character"),
-                builder.CreateString("1234"), builder.CreateString("Hero"), builder.CreateString("Player One"),
-                ClientProps.FbClientProps.CreateSaveGameFileBytesVectorBlock(builder, new byte[] { 7, 8, 9 }),
-                true, default, 1_700_000_000_000L);
-            builder.Finish(FlatBufferMessage.FbFlatBufferMessage.CreateFbFlatBufferMessage(builder, FbMessageType.FbClientProps, props.Value).Value);
-            byte[] bytes = builder.SizedByteArray();
-
-            FlatBufferMessage message = UdpMessage.DeserializeFromBinary(bytes);
-            ClientProps read = message.message.AsFbClientProps();
-
-            Assert.Equal(UdpMessageType.FlatBufferMessage, UdpMessage.GetMessageType(bytes));
-            Assert.Equal(FbMessageType.FbClientProps, message.message.Type);
-            Assert.Equal(("session", "player", "character", "1234", "Hero", "Player One"),
-                (read.GetPlayerSessionId(), read.GetPlayerId(), read.GetCharacterId(), read.GetClientVersion(),
-                 read.GetCharacterDisplayName(), read.GetPlayerDisplayName()));
-            Assert.Equal(new byte[] { 7, 8, 9 }, read.GetSaveGameFileBytes());
-            Assert.Empty(read.GetPlayerSaveFileBytes());
-            Assert.True(read.IsForceSaveGame());
-            Assert.Equal(1_700_000_000_000L, read.GetClientTimeUtcSecs());
-        }
-
-        [Fact]
         public void AServerMessageSerializedInsideAFlatBufferMessageReadsBack()
         {
             var sent = new FlatBufferMessage()

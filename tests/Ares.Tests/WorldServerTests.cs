@@ -273,11 +273,11 @@ namespace Ares.Tests
             var timer = new SimpleSecsExpirationTimer(false, ReplayEntryType.ShutdownTimerIsExpired, ReplayEntryType.ShutdownTimerStopTime);
             Assert.False(timer.IsExpired());
 
-            timer.Restart(60);
+            timer.Restart(1);
             Assert.True(timer.IsRunning());
             Assert.False(timer.IsExpired());
 
-            timer.SetExpired();
+            System.Threading.Thread.Sleep(1000);
             Assert.True(timer.IsExpired());
 
             timer.Clear();

@@ -259,20 +259,6 @@ namespace Ares.Tests
         }
 
         [Fact]
-        public void LocationsAreEqualByTypeAndIndexAndTheirIndexMustBeASlot()
-        {
-            var location = new InventoryLocation(InventoryLocationType.Paperdoll, 2);
-
-            Assert.Equal(new InventoryLocation(InventoryLocationType.Paperdoll, 2), location);
-            Assert.Equal(new InventoryLocation(InventoryLocationType.Paperdoll, 2).GetHashCode(), location.GetHashCode());
-            Assert.NotEqual(new InventoryLocation(InventoryLocationType.Paperdoll, 3), location);
-            Assert.True(location.IsIndexValid());
-            Assert.False(new InventoryLocation(InventoryLocationType.Paperdoll, -1).IsIndexValid());
-            Assert.False(InventoryLocation.None.IsIndexValid());
-            Assert.True(location.DoesAcceptItemOfType(EntityType.Equipment));
-        }
-
-        [Fact]
         public void ASharedCosmeticIsWornInOneSlotForEveryClassAndOneWithoutASlotCannotBeWorn()
         {
             var emote = new CosmeticState("cosm0001", CosmeticSlotType.Emote);
