@@ -7,6 +7,8 @@ using LansaLix.Ares;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Newtonsoft.Json.Serialization;
+using UnityEngine;
+using UnityEngine.AddressableAssets;
 
 namespace LansaLix.SharedDataLoader
 {
@@ -17,22 +19,33 @@ namespace LansaLix.SharedDataLoader
     /// of the type, under their names (or a FormerlySerializedAs name); a field the file leaves
     /// out keeps its initial value. A field that holds another data object holds its guid, and a
     /// fixed-point number is written as a decimal number.
+    /// A <c>UnityEngine.GameObject</c> object is a prefab: its "active" flag, its "components"
+    /// (each a type and its fields) and its "children" (each a name, an active flag, components
+    /// and children). A prefab's field that holds a game object or component may name one inside
+    /// the prefab by its path of child names ("." for the root), or another prefab by its guid. A
+    /// prefab's components are not started; its instances are. The loaded objects are the engine's
+    /// shipped content: each is in the Addressables catalog under its guid, and those under a
+    /// "Resources" folder are what Resources.Load finds by their path inside it.
     /// </summary>
     public sealed class AssetLibrary
     {
         private readonly Dictionary<string, global::UnityEngine.Object> dataByGuid = new Dictionary<string, global::UnityEngine.Object>();
         private GlobalGameData globalGameData;
+        private GameObject prefabRoot;
 
         public AssetLibrary(string dataFolder)
         {
             var files = Directory.GetFiles(dataFolder, "*.json", SearchOption.AllDirectories).OrderBy(f => f, StringComparer.Ordinal).ToList();
             var fieldsByGuid = new Dictionary<string, JObject>();
+            var prefabComponents = new List<(Component component, JObject fields, GameObject root)>();
             foreach (string file in files)
             {
                 string guid = Path.GetFileNameWithoutExtension(file);
                 JObject json = JObject.Parse(File.ReadAllText(file));
-                Type type = typeof(AssetLibrary).Assembly.GetType((string)json["type"], true);
-                var data = (global::UnityEngine.Object)Activator.CreateInstance(type, true);
+                Type type = FindType((string)json["type"]);
+                var data = type == typeof(GameObject)
+                    ? BuildPrefabObject(json, null, null, prefabComponents)
+                    : (global::UnityEngine.Object)Activator.CreateInstance(type, true);
                 data.name = (string)json["name"] ?? guid;
                 if (data is BaseData baseData)
                     baseData.Guid = guid;
@@ -51,6 +64,45 @@ namespace LansaLix.SharedDataLoader
                 using var reader = pair.Value.CreateReader();
                 serializer.Populate(reader, dataByGuid[pair.Key]);
             }
+            foreach (var (component, fields, root) in prefabComponents)
+            {
+                prefabRoot = root;
+                using var reader = fields.CreateReader();
+                serializer.Populate(reader, component);
+            }
+            prefabRoot = null;
+
+            string resourcesFolder = Path.Combine(dataFolder, "Resources");
+            foreach (string file in files)
+            {
+                string guid = Path.GetFileNameWithoutExtension(file);
+                Addressables.AddToCatalog(guid, dataByGuid[guid]);
+                if (file.StartsWith(resourcesFolder + Path.DirectorySeparatorChar, StringComparison.Ordinal))
+                    Resources.Add(Path.ChangeExtension(Path.GetRelativePath(resourcesFolder, file), null).Replace(Path.DirectorySeparatorChar, '/'), dataByGuid[guid]);
+            }
+        }
+
+        private static Type FindType(string typeName) => typeof(AssetLibrary).Assembly.GetType(typeName, true);
+
+        /// <summary>
+        /// A prefab's object with its children; its components are held for their fields, which
+        /// are read once every object is in place.
+        /// </summary>
+        private static GameObject BuildPrefabObject(JObject json, Transform parent, GameObject root, List<(Component, JObject, GameObject)> prefabComponents)
+        {
+            var gameObject = new GameObject((string)json["name"] ?? string.Empty);
+            gameObject.transform.SetParent(parent);
+            gameObject.SetActive((bool?)json["active"] ?? true);
+            root ??= gameObject;
+            foreach (JObject componentJson in json["components"] ?? new JArray())
+            {
+                var component = (Component)Activator.CreateInstance(FindType((string)componentJson["type"]), true);
+                gameObject.AddCopiedComponent(component);
+                prefabComponents.Add((component, (JObject)componentJson["fields"] ?? new JObject(), root));
+            }
+            foreach (JObject child in json["children"] ?? new JArray())
+                BuildPrefabObject(child, gameObject.transform, root, prefabComponents);
+            return gameObject;
         }
 
         public bool TryGetData<T>(string guid, out T data, bool expectToFind = true) where T : class
@@ -187,10 +239,28 @@ namespace LansaLix.SharedDataLoader
                 string guid = reader.Value as string;
                 if (string.IsNullOrEmpty(guid))
                     return null;
+                if (library.prefabRoot != null && FindInPrefab(library.prefabRoot, guid) is GameObject inPrefab)
+                    return objectType == typeof(GameObject) ? inPrefab : inPrefab.GetComponent(objectType);
                 if (library.dataByGuid.TryGetValue(guid, out var data) && objectType.IsInstanceOfType(data))
                     return data;
+                if (data is GameObject prefab && typeof(Component).IsAssignableFrom(objectType))
+                    return prefab.GetComponent(objectType);
                 Log.Error(LogGroups.GameData, $"Reference to a missing {objectType.Name} '{guid}'");
                 return null;
+            }
+
+            private static GameObject FindInPrefab(GameObject root, string path)
+            {
+                if (path == ".")
+                    return root;
+                Transform current = root.transform;
+                foreach (string childName in path.Split('/'))
+                {
+                    current = Enumerable.Range(0, current.childCount).Select(current.GetChild).FirstOrDefault(child => child.gameObject.name == childName);
+                    if (current == null)
+                        return null;
+                }
+                return current.gameObject;
             }
 
             public override void WriteJson(JsonWriter writer, object value, JsonSerializer serializer)

@@ -1,4 +1,4 @@
-// Stand-in for Unity's Addressables package (not served by a registry): assets loaded by their key (an address or asset guid) from the content catalog the build made; here the host puts the content in the catalog. A load completes at once, and fails for a key the catalog lacks.
+// Stand-in for Unity's Addressables package (not served by a registry): assets loaded by their key (an address or asset guid) from the content catalog the build made; here the shipped content (the data loader) and the host put assets in the catalog. A load completes at once, and fails for a key the catalog lacks.
 using System;
 using System.Collections.Generic;
 using UnityEngine.ResourceManagement.AsyncOperations;

@@ -36,6 +36,8 @@ namespace UnityEngine
             return null;
         }
 
+        public Component GetComponent(System.Type type) => components.Find(type.IsInstanceOfType);
+
         internal void DestroyComponents()
         {
             foreach (Component component in components)

@@ -7,12 +7,38 @@ using LansaLix;
 using LansaLix.Ares;
 using LansaLix.Ares.SharedSOs;
 using LansaLix.SharedDataLoader;
+using UnityEngine;
 using Xunit;
 
 namespace Ares.Tests
 {
     public class DataTests
     {
+        [Fact]
+        public void APrefabsFieldsNameItsOwnChildrenAndDataAndItIsFoundByItsResourcePathAndGuid()
+        {
+            string folder = Path.Combine(Path.GetTempPath(), "ares-tests", Path.GetRandomFileName());
+            Directory.CreateDirectory(Path.Combine(folder, "Resources", "UI"));
+            void Write(string file, string json) => File.WriteAllText(Path.Combine(folder, file + ".json"), json);
+            Write("tier", "{\"type\":\"LansaLix.Ares.SharedSOs.DifficultyTierData\",\"fields\":{\"tierNumber\":1}}");
+            Write("blank", "{\"type\":\"UnityEngine.Sprite\"}");
+            Write("visuals", "{\"type\":\"LansaLix.DifficultyTierVisualData\",\"fields\":{\"entries\":[{\"difficultyTier\":\"tier\",\"partyIconSprite\":\"blank\"}]}}");
+            Write("Resources/UI/RankIcon", "{\"type\":\"UnityEngine.GameObject\",\"name\":\"RankIcon\",\"components\":[{\"type\":\"LansaLix.PartyRankIconUI\","
+                + "\"fields\":{\"icon\":\"Frame/Icon\",\"difficultyTierVisualData\":\"visuals\"}}],"
+                + "\"children\":[{\"name\":\"Frame\",\"children\":[{\"name\":\"Icon\",\"components\":[{\"type\":\"UnityEngine.UI.Image\"}]}]}]}");
+            var library = new AssetLibrary(folder);
+
+            GameObject prefab = UnityEngine.Resources.Load<GameObject>("UI/RankIcon");
+            Assert.Same(library.Get<GameObject>("RankIcon"), prefab);
+            Assert.Same(library.Get<Sprite>("blank"), UnityEngine.AddressableAssets.Addressables.LoadAssetAsync<Sprite>("blank").Result);
+
+            GameObject instance = UnityEngine.Object.Instantiate(prefab);
+            instance.GetComponent<PartyRankIconUI>().Set(library.Get<DifficultyTierData>("tier"));
+            Assert.Same(library.Get<Sprite>("blank"), instance.transform.GetChild(0).GetChild(0).gameObject.GetComponent<UnityEngine.UI.Image>().sprite);
+            Assert.Null(prefab.transform.GetChild(0).GetChild(0).gameObject.GetComponent<UnityEngine.UI.Image>().sprite);
+            UnityEngine.Object.Destroy(instance);
+        }
+
         [Fact]
         public void TheShippedDataLoadsAndAnswersLookupsByGuidAndType()
         {
