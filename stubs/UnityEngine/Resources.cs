@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Resources (the game's resource assets are not in the tree): Load returns the asset the host has added under that path, or null.
+// Stand-in for UnityEngine.Resources (the engine is not rebuilt): Load returns the asset added under that path (the shipped content under data/Resources, or one the host adds), or null.
 using System.Collections.Generic;
 
 namespace UnityEngine
