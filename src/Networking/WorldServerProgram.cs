@@ -1,10 +1,12 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Security.Cryptography;
 using System.Threading.Tasks;
 using LansaLix.AnalyticsTracking;
 using LansaLix.Ares;
 using LansaLix.Ares.Networking;
+using LansaLix.ReplaySystem;
 using LansaLix.SharedDataLoader;
 
 namespace LansaLix.Networking
@@ -16,17 +18,34 @@ namespace LansaLix.Networking
     /// player data and character sheets, read at the start and written back at the end), and any
     /// game parameter by its key's name: World ("hub" by default; a hub world makes the session a
     /// hub), MaxPlayerCount (1 by default), WorldStageOverride, ChallengeRating, WorldSeedOverride,
-    /// PartyId, IsRanked and the others of GameParameterKey. It loads the shipped data, creates the
-    /// world server on a UDP host on 127.0.0.1 and runs it until the server terminates.
+    /// PartyId, IsRanked and the others of GameParameterKey; record-replay (a file the session is
+    /// recorded to) or play-replay (a recorded file the session is played back from, with no
+    /// clients: the recorded command line, datagrams, clocks and store file stand in for the live
+    /// ones); and the flag -trace, which starts the trace, whose profile records go to the replay.
+    /// It loads the shipped data, creates the world server on a UDP host on 127.0.0.1 and runs it
+    /// until the server terminates, then prints how many packages it sent and their digest.
     /// </summary>
     public static class WorldServerProgram
     {
         public static int Main(string[] args)
         {
-            var settings = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
-            for (int i = 0; i + 1 < args.Length; i += 2)
+            Replay replay = ReplayHelper.Replay;
+            var cmdLineArgs = new CommandLineArgs { args = args };
+            Dictionary<string, string> settings = ReadSettings(args);
+            if (settings.TryGetValue("play-replay", out string playReplayPath))
             {
-                settings[args[i].TrimStart('-')] = args[i + 1];
+                replay.StartPlaying(playReplayPath, offlinePlayback: true);
+            }
+            else if (settings.TryGetValue("record-replay", out string recordReplayPath))
+            {
+                replay.StartRecording(recordReplayPath, new ReplayHeader { AppType = ReplayAppType.Server }, int.MaxValue);
+            }
+            // a playback runs with the command line it recorded
+            replay.RecPlayCmdLineArgs(cmdLineArgs);
+            settings = ReadSettings(cmdLineArgs.args);
+            if (Array.IndexOf(cmdLineArgs.args, Trace.TraceCmdLineArg) >= 0)
+            {
+                Trace.Start();
             }
 
             var gameParameters = new Dictionary<GameParameterKey, string> { [GameParameterKey.World] = "hub", [GameParameterKey.MaxPlayerCount] = "1" };
@@ -62,24 +81,45 @@ namespace LansaLix.Networking
             Console.WriteLine($"World server listening on 127.0.0.1:{host.Port}");
 
             GlobalGameData globalGameData = assetLibrary.GetOrLoadGlobalGameData();
-            var clock = System.Diagnostics.Stopwatch.StartNew();
-            double lastTickSecs = 0;
+            var clock = new LansaLix.ReplaySystem.SystemTime.Stopwatch();
+            clock.Start();
+            float lastTickSecs = 0;
+            bool receivedPrev = false;
+            bool idle = true;
+            int numPackagesSent = 0;
+            using var sentDigest = IncrementalHash.CreateHash(HashAlgorithmName.SHA256);
+            void Send(uint clientId, byte[] bytes)
+            {
+                host.Send(clientId, bytes);
+                numPackagesSent++;
+                sentDigest.AppendData(BitConverter.GetBytes(clientId));
+                sentDigest.AppendData(bytes);
+            }
             try
             {
-                while (worldServer.GetWorldServerState() != WorldServer.WorldServerState.Terminated)
+                while (worldServer.GetWorldServerState() != WorldServer.WorldServerState.Terminated && !replay.WasPlaying())
                 {
-                    host.WaitForData(worldServer.FigureEnetWaitTime());
-                    while (host.TryReceive(out uint clientId, out byte[] bytes))
+                    if (!replay.IsPlaying())
                     {
-                        worldServer.DataReceived(bytes, clientId);
+                        host.WaitForData(worldServer.FigureEnetWaitTime());
+                    }
+                    while (TryReceive(replay, host, ref receivedPrev, out ClientEvent received))
+                    {
+                        worldServer.DataReceived(received.Data, received.ClientId);
                     }
                     ConnectNextClient(worldServer, globalGameData);
 
-                    double nowSecs = clock.Elapsed.TotalSeconds;
-                    worldServer.Update((float)(nowSecs - lastTickSecs));
+                    float nowSecs = clock.ElapsedTotalSecondsFloat;
+                    if (idle && worldServer.GetWorldServerState() != WorldServer.WorldServerState.WaitingForFirstPlayer)
+                    {
+                        idle = false;
+                        replay.SetIdleMode(false);
+                    }
+                    replay.RecPlayServerUpdate();
+                    worldServer.Update(nowSecs - lastTickSecs);
                     lastTickSecs = nowSecs;
 
-                    SendQueued(worldServer, host.Send);
+                    SendQueued(worldServer, Send);
                     deployServer.NetworkStats = new NetworkStats(host.NumBytesSent, host.NumBytesReceived);
                 }
             }
@@ -91,12 +131,50 @@ namespace LansaLix.Networking
             }
             finally
             {
-                if (backendStorePath != null)
+                // a playback leaves the store file as it is
+                if (backendStorePath != null && replay.GetSessionMode() != Replay.Mode.Playing)
                 {
                     BackendStore.Save(backendStorePath);
                 }
+                if (!replay.IsOff())
+                {
+                    replay.OnShutdown();
+                }
+                if (replay.WasPlaying())
+                {
+                    Console.WriteLine(replay.GetRuntimeDisplay());
+                }
+                Console.WriteLine($"Sent {numPackagesSent} packages, SHA-256 {Convert.ToHexString(sentDigest.GetHashAndReset())}");
             }
             return 0;
+        }
+
+        /// <summary>
+        /// Each setting as "--name value"; the trace flag stands alone.
+        /// </summary>
+        private static Dictionary<string, string> ReadSettings(string[] args)
+        {
+            string[] settingArgs = Array.FindAll(args, arg => arg != Trace.TraceCmdLineArg);
+            var settings = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
+            for (int i = 0; i + 1 < settingArgs.Length; i += 2)
+            {
+                settings[settingArgs[i].TrimStart('-')] = settingArgs[i + 1];
+            }
+            return settings;
+        }
+
+        /// <summary>
+        /// Takes the next datagram the host received; its arrival and bytes go through the replay,
+        /// so a playback takes the recorded ones instead of the socket's.
+        /// </summary>
+        private static bool TryReceive(Replay replay, UdpWorldServerHost host, ref bool receivedPrev, out ClientEvent received)
+        {
+            uint clientId = 0;
+            byte[] bytes = null;
+            bool isReceived = !replay.IsPlaying() && host.TryReceive(out clientId, out bytes);
+            received = new ClientEvent { NetworkEvent = NetworkEvent.Data, ClientId = clientId, Data = bytes ?? Array.Empty<byte>() };
+            replay.RecPlayUdpServerPoll(ref isReceived, ref receivedPrev, received);
+            return isReceived;
         }
 
         /// <summary>

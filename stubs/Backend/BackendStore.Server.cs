@@ -48,11 +48,12 @@ namespace LansaLix
 
         /// <summary>
         /// Takes in the player data and character sheets of a JSON file:
-        /// { "playerData": { "player id": {...} }, "characterSheets": [ {...} ] }.
+        /// { "playerData": { "player id": {...} }, "characterSheets": [ {...} ] }. The file is read
+        /// through the replay, so a playback takes in the recorded contents.
         /// </summary>
         public static void Load(string path)
         {
-            var file = JsonSerializerShared.Deserialize<StoreFile>(File.ReadAllText(path));
+            var file = JsonSerializerShared.Deserialize<StoreFile>(System.Text.Encoding.UTF8.GetString(LansaLix.ReplaySystem.IO.File.ReadAllBytes(path)));
             foreach (var (playerId, playerData) in file.playerData)
                 PlayerData[playerId] = playerData;
             foreach (CharacterSheetWrapper sheet in file.characterSheets)
