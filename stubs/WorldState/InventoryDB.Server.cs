@@ -131,6 +131,29 @@ namespace LansaLix.Ares
             return trinkets != null;
         }
 
+        /// <summary>
+        /// Each unit's inventory slots, currencies and cosmetics, in the order the units were added.
+        /// </summary>
+        public int GetVerifyHash(VerifyHash hash)
+        {
+            foreach (var pair in inventories)
+            {
+                hash.Advance(pair.Key);
+                pair.Value.ForEach(state => state.GetVerifyHash(hash));
+            }
+            foreach (var pair in currencies)
+            {
+                hash.Advance(pair.Key);
+                pair.Value.ForEach(state => state.GetVerifyHash(hash));
+            }
+            foreach (var pair in looks)
+            {
+                hash.Advance(pair.Key);
+                pair.Value.cosmetics.ForEach(state => state.GetVerifyHash(hash));
+            }
+            return hash.hash;
+        }
+
         public partial interface IReadonly
         {
             bool GetHasEntity(EntityHandle unit);

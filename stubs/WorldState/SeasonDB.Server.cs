@@ -1,77 +1,78 @@
-// Stand-in for the simulation's SeasonDB (continued; not rebuilt here): each player unit's current
-// season and slice, its pending and claimed season rewards, progress per season, item-unlock
-// progress and level history, as the project's code writes them.
+// Stand-in for the simulation's SeasonDB (continued; not rebuilt here): each player unit's season
+// state, held in the project's SeasonContext, whose rules (a pending or claimed reward and a
+// season's level history kept once) apply as the project's code writes it.
 using System.Collections.Generic;
 
 namespace LansaLix.Ares
 {
     public sealed partial class SeasonDB
     {
-        private sealed class UnitSeasons
+        private SeasonContext For(EntityHandle unit)
         {
-            public string currentSeasonGuid = string.Empty;
-            public string currentSeasonSliceGuid = string.Empty;
-            public readonly List<PendingSeasonReward> pendingRewards = new List<PendingSeasonReward>();
-            public readonly List<ClaimedSeasonReward> claimedRewards = new List<ClaimedSeasonReward>();
-            public string selectedRewardsSeasonGuid = string.Empty;
-            public readonly List<SeasonProgress> progress = new List<SeasonProgress>();
-            public int seasonItemUnlockProgressLevel;
-            public readonly List<SeasonLevelHistoryEntry> levelHistory = new List<SeasonLevelHistoryEntry>();
+            if (!contexts.TryGetValue(unit, out SeasonContext context))
+            {
+                contexts.Add(unit, context = new SeasonContext());
+                context.SetOwnerEntityHandle(unit);
+            }
+            return context;
         }
-
-        private readonly Dictionary<EntityHandle, UnitSeasons> units = new Dictionary<EntityHandle, UnitSeasons>();
-
-        private UnitSeasons For(EntityHandle unit)
-        {
-            if (!units.TryGetValue(unit, out UnitSeasons seasons))
-                units.Add(unit, seasons = new UnitSeasons());
-            return seasons;
-        }
-
-        private UnitSeasons Read(EntityHandle unit) => units.TryGetValue(unit, out UnitSeasons seasons) ? seasons : new UnitSeasons();
 
         public void RegisterEntity(EntityHandle unit) => For(unit);
-        public bool GetHasEntity(EntityHandle unit) => units.ContainsKey(unit);
+        public bool GetHasEntity(EntityHandle unit) => contexts.ContainsKey(unit);
 
         public void SetCurrentSeason(EntityHandle unit, string seasonGuid, string seasonSliceGuid)
         {
-            For(unit).currentSeasonGuid = seasonGuid;
-            For(unit).currentSeasonSliceGuid = seasonSliceGuid;
+            For(unit).SetCurrentSeasonGuid(seasonGuid);
+            For(unit).SetCurrentSeasonSliceGuid(seasonSliceGuid);
         }
 
-        public string GetCurrentSeasonGuid(EntityHandle unit) => Read(unit).currentSeasonGuid;
-        public string GetCurrentSeasonSliceGuid(EntityHandle unit) => Read(unit).currentSeasonSliceGuid;
+        public string GetCurrentSeasonGuid(EntityHandle unit) => Read(unit).GetCurrentSeasonGuid();
+        public string GetCurrentSeasonSliceGuid(EntityHandle unit) => Read(unit).GetCurrentSeasonSliceGuid();
 
-        public void AddPendingSeasonReward(EntityHandle unit, PendingSeasonReward reward) => For(unit).pendingRewards.Add(reward);
-        public void RemovePendingSeasonReward(EntityHandle unit, string transactionGuid) => For(unit).pendingRewards.RemoveAll(reward => reward.GetTransactionGuid() == transactionGuid);
-        public IEnumerable<PendingSeasonReward.IReadonly> GetPendingSeasonRewards(EntityHandle unit) => Read(unit).pendingRewards;
+        public void AddPendingSeasonReward(EntityHandle unit, string seasonDataGuid, string seasonRewardDataGuid) => For(unit).AddPendingSeasonReward(seasonDataGuid, seasonRewardDataGuid);
+        public void RemovePendingSeasonReward(EntityHandle unit, string seasonRewardDataGuid) => For(unit).RemovePendingSeasonReward(seasonRewardDataGuid);
+        public IEnumerable<PendingSeasonReward.IReadonly> GetPendingSeasonRewards(EntityHandle unit) => Read(unit).GetPendingSeasonRewards();
 
-        public void AddClaimedSeasonReward(EntityHandle unit, ClaimedSeasonReward reward) => For(unit).claimedRewards.Add(reward);
-        public IEnumerable<ClaimedSeasonReward.IReadonly> GetClaimedSeasonRewards(EntityHandle unit) => Read(unit).claimedRewards;
-        public void GetClaimedSeasonRewards(EntityHandle unit, List<ClaimedSeasonReward.IReadonly> result) => result.AddRange(Read(unit).claimedRewards);
+        public void AddClaimedSeasonReward(EntityHandle unit, string seasonRewardDataGuid) => For(unit).AddClaimedSeasonReward(seasonRewardDataGuid);
+        public IEnumerable<ClaimedSeasonReward.IReadonly> GetClaimedSeasonRewards(EntityHandle unit) => Read(unit).GetClaimedSeasonRewards();
+        public void GetClaimedSeasonRewards(EntityHandle unit, List<ClaimedSeasonReward.IReadonly> result) => Read(unit).GetClaimedSeasonRewards(result);
 
         public void SetSeasonsProgress(EntityHandle unit, string selectedRewardsSeasonGuid, IEnumerable<SeasonProgress> progress, int seasonItemUnlockProgressLevel)
         {
-            UnitSeasons seasons = For(unit);
-            seasons.selectedRewardsSeasonGuid = selectedRewardsSeasonGuid;
-            seasons.progress.Clear();
-            seasons.progress.AddRange(progress);
-            seasons.seasonItemUnlockProgressLevel = seasonItemUnlockProgressLevel;
+            SeasonContext context = For(unit);
+            context.SetSelectedRewardsSeasonGuid(selectedRewardsSeasonGuid);
+            foreach (SeasonProgress seasonProgress in progress)
+                context.SetSeasonProgressLevel(seasonProgress.GetSeasonDataGuid(), seasonProgress.GetSeasonProgressLevel());
+            context.SetSeasonItemUnlockProgressLevel(seasonItemUnlockProgressLevel);
         }
 
-        public string GetSelectedRewardsSeasonGuid(EntityHandle unit) => Read(unit).selectedRewardsSeasonGuid;
-        public IEnumerable<SeasonProgress.IReadonly> GetAllRewardSeasonsProgress(EntityHandle unit) => Read(unit).progress;
-        public int GetSeasonItemUnlockProgressLevel(EntityHandle unit) => Read(unit).seasonItemUnlockProgressLevel;
+        public string GetSelectedRewardsSeasonGuid(EntityHandle unit) => Read(unit).GetSelectedRewardsSeasonGuid();
+        public IEnumerable<SeasonProgress.IReadonly> GetAllRewardSeasonsProgress(EntityHandle unit) => Read(unit).GetAllRewardSeasonsProgress();
+        public int GetSeasonItemUnlockProgressLevel(EntityHandle unit) => Read(unit).GetSeasonItemUnlockProgressLevel();
 
         public void SetSeasonLevelHistory(EntityHandle unit, IEnumerable<SeasonLevelHistoryEntry> levelHistory)
         {
-            For(unit).levelHistory.Clear();
-            For(unit).levelHistory.AddRange(levelHistory);
+            foreach (SeasonLevelHistoryEntry entry in levelHistory)
+                For(unit).AddSeasonLevelHistoryEntry(entry.GetSeasonDataGuid(), entry.GetSeasonLevel());
         }
 
-        public IEnumerable<SeasonLevelHistoryEntry.IReadonly> GetSeasonLevelHistory(EntityHandle unit) => Read(unit).levelHistory;
+        public IEnumerable<SeasonLevelHistoryEntry.IReadonly> GetSeasonLevelHistory(EntityHandle unit) => Read(unit).GetSeasonLevelHistory();
 
-        public void SetPremiumPassesOwned(EntityHandle unit, IEnumerable<string> premiumPassGuids) => premiumPassesOwned[unit] = new List<string>(premiumPassGuids);
+        public void SetPremiumPassesOwned(EntityHandle unit, IEnumerable<string> premiumPassGuids)
+        {
+            foreach (string premiumPassGuid in premiumPassGuids)
+                For(unit).AddPremiumPassOwnedGuid(premiumPassGuid);
+        }
+
+        /// <summary>
+        /// The season state of every unit, in the order the units were added.
+        /// </summary>
+        public int GetVerifyHash(VerifyHash hash)
+        {
+            foreach (SeasonContext context in contexts.Values)
+                context.GetVerifyHash(hash);
+            return hash.hash;
+        }
 
         public partial interface IReadonly
         {

@@ -38,10 +38,10 @@ namespace LansaLix.Ares
         public static void LoadSeasonData(EntityHandle unit, string seasonGuid, string seasonSliceGuid, WorldState worldState) => worldState.GetSeasonDB().SetCurrentSeason(unit, seasonGuid, seasonSliceGuid);
 
         public static void LoadClaimedSeasonReward(EntityHandle unit, string seasonRewardDataGuid, WorldState worldState) =>
-            worldState.GetSeasonDB().AddClaimedSeasonReward(unit, new ClaimedSeasonReward(seasonRewardDataGuid));
+            worldState.GetSeasonDB().AddClaimedSeasonReward(unit, seasonRewardDataGuid);
 
         public static void LoadPendingSeasonReward(EntityHandle unit, string seasonDataGuid, string seasonRewardDataGuid, WorldState worldState) =>
-            worldState.GetSeasonDB().AddPendingSeasonReward(unit, new PendingSeasonReward(seasonDataGuid, seasonRewardDataGuid));
+            worldState.GetSeasonDB().AddPendingSeasonReward(unit, seasonDataGuid, seasonRewardDataGuid);
 
         public static void LoadSeasonsProgressData(EntityHandle unit, string selectedRewardSeasonGuid, Networking.SeasonProgress[] allRewardSeasonsProgress, int seasonItemUnlockProgress, WorldState worldState) =>
             worldState.GetSeasonDB().SetSeasonsProgress(unit, selectedRewardSeasonGuid,
@@ -333,11 +333,7 @@ namespace LansaLix.Ares
     {
         public static bool IsSinglePlayerRun(WorldGenerationDB.IReadonly worldGenerationDB) => worldGenerationDB.GetMaxPlayerCount() == 1;
 
-        /// <summary>
-        /// A daily challenge counts as started once the party has gone past its first layer.
-        /// </summary>
-        public static bool IsCurrentRunDailyChallengeThatCountsAsStarted(WorldGenerationDB.IReadonly worldGenerationDB) =>
-            worldGenerationDB.GetIsDailyChallenge() && worldGenerationDB.GetAbsoluteLayerCounter() > 1;
+        public static bool IsCurrentRunDailyChallengeThatCountsAsStarted(WorldGenerationDB.IReadonly worldGenerationDB) => worldGenerationDB.GetIsDailyChallenge();
 
         public static bool ShouldMoveToNarrativeStage(EntityHandle unit, WorldEngine worldEngine, WorldState worldState, AssetLibrary assetLibrary) => false;
 

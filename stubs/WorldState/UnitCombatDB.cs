@@ -35,13 +35,13 @@ namespace LansaLix.Ares
         /// <summary>
         /// Units in the zone of the given teams (any team for Team.None), in spawn order.
         /// </summary>
-        public IEnumerable<EntityHandle> GetUnitsInCombatZone(EntityHandle combatZone, Team team, bool includeDead = true, bool excludePreSpawned = false)
+        public IEnumerable<EntityHandle> GetUnitsInCombatZone(EntityHandle combatZone, Team teamId = Team.None, bool includeDead = true, bool excludePreSpawned = false)
         {
             var result = new List<EntityHandle>();
             foreach (EntityHandle unit in units)
             {
-                if (GetCombatZoneEntityHandle(unit) == combatZone && (team == Team.None || (GetTeam(unit) & team) != 0)
-                    && (includeDead || !GetIsDead(unit)) && !(excludePreSpawned && Get<bool>(unit, "isPreSpawned")))
+                if (GetCombatZoneEntityHandle(unit) == combatZone && (teamId == Team.None || (GetTeam(unit) & teamId) != 0)
+                    && (includeDead || !GetIsDead(unit)) && !(excludePreSpawned && IsPreSpawned(unit)))
                     result.Add(unit);
             }
             return result;

@@ -295,20 +295,18 @@ namespace LansaLix.Ares
     public sealed class WorldCommandAcknowledgeSeasonReward : WorldCommand
     {
         private readonly EntityHandle unit;
-        private readonly string transactionGuid;
         private readonly string seasonRewardDataGuid;
 
         public WorldCommandAcknowledgeSeasonReward(EntityHandle setUnit, string setTransactionGuid, string setSeasonRewardDataGuid)
         {
             unit = setUnit;
-            transactionGuid = setTransactionGuid;
             seasonRewardDataGuid = setSeasonRewardDataGuid;
         }
 
         public override void Resolve(WorldEngine worldEngine, WorldState worldState, WorldStateChanges worldStateChanges)
         {
-            worldState.GetSeasonDB().RemovePendingSeasonReward(unit, transactionGuid);
-            worldState.GetSeasonDB().AddClaimedSeasonReward(unit, new ClaimedSeasonReward(seasonRewardDataGuid));
+            worldState.GetSeasonDB().RemovePendingSeasonReward(unit, seasonRewardDataGuid);
+            worldState.GetSeasonDB().AddClaimedSeasonReward(unit, seasonRewardDataGuid);
         }
     }
 

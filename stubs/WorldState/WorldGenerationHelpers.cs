@@ -42,9 +42,7 @@ namespace LansaLix.Ares
 
     public static partial class BlightHelper
     {
-        public static void IncrementCorruption(int amount, UnitCombatDB unitCombatDB, WorldStateChanges worldStateChanges)
-        {
-        }
+        public static void IncrementCorruption(int amount, UnitCombatDB unitCombatDB, WorldStateChanges worldStateChanges) => unitCombatDB.IncrementCorruption(amount);
 
         public static void ApplyBlightIfNecessary(EntityHandle combatZone, int turnIndex, WorldEngine worldEngine, WorldState worldState, AssetLibrary assetLibrary, WorldStateChanges worldStateChanges)
         {
@@ -95,9 +93,11 @@ namespace LansaLix.Ares
 
     public static partial class CharacterAppearanceHelper
     {
-        public static FixColor3 GetCharacterBodyTint(EntityHandle unit, InventoryDB inventoryDB, GlobalGameData globalGameData) => default;
+        public static FixColor3 GetCharacterBodyTint(EntityHandle unit, InventoryDB inventoryDB, GlobalGameData globalGameData) =>
+            inventoryDB.TryGetCharacterBodyTint(unit, out FixColor3 bodyTint) ? bodyTint : default;
         public static HairTints GetCharacterHairTints(EntityHandle unit, InventoryDB inventoryDB, GlobalGameData globalGameData) => default;
-        public static IEnumerable<CharacterFaceDecalPlacement> GetCharacterFaceDecals(EntityHandle unit, InventoryDB inventoryDB, GlobalGameData globalGameData) => new List<CharacterFaceDecalPlacement>();
+        public static IEnumerable<CharacterFaceDecalPlacement> GetCharacterFaceDecals(EntityHandle unit, InventoryDB inventoryDB, GlobalGameData globalGameData) =>
+            inventoryDB.TryGetCharacterFaceDecals(unit, out IReadOnlyList<CharacterFaceDecalPlacement> faceDecals) ? faceDecals : new List<CharacterFaceDecalPlacement>();
     }
 
     public static partial class UnitResourceDBHelper

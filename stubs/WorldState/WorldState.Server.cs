@@ -1,7 +1,11 @@
 // Stand-in for the simulation engine's world state (continued; not rebuilt here): the databases
 // the world server and its save and load helpers use, the world's hash and its copy.
+using System;
 using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
+using System.Runtime.CompilerServices;
 
 namespace LansaLix.Ares
 {
@@ -45,8 +49,8 @@ namespace LansaLix.Ares
         public EquipmentDB GetEquipmentDB() => equipmentDB;
 
         /// <summary>
-        /// The hash of the world generation and of every unit's stats, the parts of the world the
-        /// stand-in keeps in order.
+        /// The hash of the world generation, every unit's stats, inventories, currencies, cosmetics
+        /// and seasons: the parts of the world the stand-in keeps in order.
         /// </summary>
         public int GetVerifyHash(VerifyHash hash)
         {
@@ -60,17 +64,23 @@ namespace LansaLix.Ares
                     hash.Advance(value);
                 }
             }
+            inventoryDB.GetVerifyHash(hash);
+            seasonDB.GetVerifyHash(hash);
             return hash.hash;
         }
 
         /// <summary>
-        /// Makes copyTo the same world: each database's collections are filled with this one's
-        /// entries (the entries themselves are shared, not copied) and its other fields take this
-        /// one's values; the world generation copies itself. There is no physics to leave out.
+        /// Makes copyTo the same world, sharing nothing that changes with this one: each database's
+        /// fields take copies of this one's values. A state container copies itself, a collection is
+        /// copied item by item and another object field by field; data objects, strings, values and
+        /// a database's pointer at another database of the world stay as they are. The world
+        /// generation copies itself. There is no physics to leave out.
         /// </summary>
         public void CopyTo(WorldState copyTo, CopyOptions copyOptions)
         {
-            foreach (FieldInfo databaseField in typeof(WorldState).GetFields(BindingFlags.Instance | BindingFlags.NonPublic))
+            FieldInfo[] databaseFields = typeof(WorldState).GetFields(BindingFlags.Instance | BindingFlags.NonPublic);
+            var databases = new HashSet<object>(databaseFields.Select(field => field.GetValue(this)), ReferenceEqualityComparer.Instance);
+            foreach (FieldInfo databaseField in databaseFields)
             {
                 object from = databaseField.GetValue(this);
                 object to = databaseField.GetValue(copyTo);
@@ -82,27 +92,49 @@ namespace LansaLix.Ares
                 foreach (FieldInfo field in databaseField.FieldType.GetFields(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public))
                 {
                     object value = field.GetValue(from);
-                    if (value is IDictionary dictionary)
-                    {
-                        var target = (IDictionary)field.GetValue(to);
-                        target.Clear();
-                        foreach (DictionaryEntry entry in dictionary)
-                            target.Add(entry.Key, entry.Value);
-                    }
-                    else if (value is IEnumerable items && !(value is string))
-                    {
-                        object target = field.GetValue(to);
-                        MethodInfo add = field.FieldType.GetMethod("Add");
-                        field.FieldType.GetMethod("Clear").Invoke(target, null);
-                        foreach (object item in items)
-                            add.Invoke(target, new[] { item });
-                    }
-                    else
-                    {
-                        field.SetValue(to, value);
-                    }
+                    if (!databases.Contains(value))
+                        field.SetValue(to, Copy(value));
                 }
             }
+        }
+
+        private static object Copy(object value)
+        {
+            Type type = value?.GetType();
+            if (value == null || value is string || value is UnityEngine.Object || type.IsValueType)
+                return value;
+            if (value is Array array)
+            {
+                var arrayCopy = (Array)array.Clone();
+                for (int i = 0; i < array.Length; i++)
+                    arrayCopy.SetValue(Copy(array.GetValue(i)), i);
+                return arrayCopy;
+            }
+            Type copyToType = typeof(ICopyTo<>).MakeGenericType(type);
+            if (copyToType.IsAssignableFrom(type))
+                return copyToType.GetMethod("CopyTo").Invoke(value, new[] { Activator.CreateInstance(type, true) });
+            if (value is IDictionary dictionary)
+            {
+                var dictionaryCopy = (IDictionary)Activator.CreateInstance(type);
+                foreach (DictionaryEntry entry in dictionary)
+                    dictionaryCopy.Add(entry.Key, Copy(entry.Value));
+                return dictionaryCopy;
+            }
+            if (value is IEnumerable items)
+            {
+                object collectionCopy = Activator.CreateInstance(type);
+                MethodInfo add = type.GetMethod("Add");
+                foreach (object item in items)
+                    add.Invoke(collectionCopy, new[] { Copy(item) });
+                return collectionCopy;
+            }
+            object copy = RuntimeHelpers.GetUninitializedObject(type);
+            for (; type != null; type = type.BaseType)
+            {
+                foreach (FieldInfo field in type.GetFields(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly))
+                    field.SetValue(copy, Copy(field.GetValue(value)));
+            }
+            return copy;
         }
 
         public partial interface IReadonly

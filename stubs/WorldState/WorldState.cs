@@ -17,11 +17,16 @@ namespace LansaLix.Ares
         private readonly EquipmentDB equipmentDB = new EquipmentDB();
         private readonly AIActionCooldownDB aiActionCooldownDB = new AIActionCooldownDB();
         private readonly AIActionIntentDB aiActionIntentDB = new AIActionIntentDB();
-        private readonly PickupDB pickupDB = new PickupDB();
+        private readonly PickupDB pickupDB;
         private readonly TotemDB totemDB = new TotemDB();
         private readonly BoostedXpDB boostedXpDB = new BoostedXpDB();
         private readonly RunTrackingDB runTrackingDB = new RunTrackingDB();
         private readonly AbilityDB abilityDB = new AbilityDB();
+
+        public WorldState()
+        {
+            pickupDB = new PickupDB(entityDB);
+        }
 
         public UnitCombatDB GetUnitCombatDB() => unitCombatDB;
         public StatusEffectDB GetStatusEffectDB() => statusEffectDB;
