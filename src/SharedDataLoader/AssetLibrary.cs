@@ -16,7 +16,8 @@ namespace LansaLix.SharedDataLoader
     /// The file name, without ".json", is the object's guid. The fields are the serialized fields
     /// of the type, under their names (or a FormerlySerializedAs name); a field the file leaves
     /// out keeps its initial value. A field that holds another data object holds its guid, and a
-    /// fixed-point number is written as a decimal number.
+    /// fixed-point number is written as a decimal number. Once all are loaded, each object that
+    /// asks to be told is, as Unity does.
     /// </summary>
     public sealed class AssetLibrary
     {
@@ -51,6 +52,8 @@ namespace LansaLix.SharedDataLoader
                 using var reader = pair.Value.CreateReader();
                 serializer.Populate(reader, dataByGuid[pair.Key]);
             }
+            foreach (var loaded in dataByGuid.Values.OfType<global::UnityEngine.ISerializationCallbackReceiver>())
+                loaded.OnAfterDeserialize();
         }
 
         public bool TryGetData<T>(string guid, out T data, bool expectToFind = true) where T : class

@@ -1,5 +1,7 @@
 // Stand-in for the simulation's AIActionIntentDB (not rebuilt here): the intents AI units set up for
-// their next turn. Only the AI, which is not rebuilt, writes intents, so this one holds none.
+// their next turn. Only the AI, which is not rebuilt, writes intents: the direct attacks it sets are
+// kept; its other intents are not, so this one holds none of them.
+using System.Collections.Generic;
 using FixedPointy;
 
 namespace LansaLix.Ares
@@ -43,24 +45,51 @@ namespace LansaLix.Ares
             return false;
         }
 
+        /// <summary>
+        /// A direct attack an AI unit is set to make at its direct target on its next turn.
+        /// </summary>
+        public struct DirectAttackIntent
+        {
+            public AIActionIntentType intentType;
+            public string abilityGuid;
+            public Team team;
+            public TargetFilterMode targetFilterMode;
+            public bool hasInterrupted;
+            public bool didHitUnit;
+            public Fix chargeDistance;
+            public Fix chargeMinRange;
+            public Fix chargeMaxRange;
+            public int cooldown;
+            public bool forceMovement;
+            public string transitionToStateName;
+            public int hitTargetUnitCooldown;
+        }
+
+        private readonly Dictionary<EntityHandle, DirectAttackIntent> directAttackIntents = new Dictionary<EntityHandle, DirectAttackIntent>();
+
+        public void SetDirectAttackIntent(EntityHandle unit, DirectAttackIntent intent) => directAttackIntents[unit] = intent;
+
+        public void RemoveDirectAttackIntent(EntityHandle unit) => directAttackIntents.Remove(unit);
+
         public bool TryGetDirectAttackIntent(EntityHandle unit, out AIActionIntentType intentType, out string abilityGuid, out Team team,
             out TargetFilterMode targetFilterMode, out bool hasInterrupted, out bool didHitUnit, out Fix chargeDistance, out Fix chargeMinRange,
             out Fix chargeMaxRange, out int cooldown, out bool forceMovement, out string transitionToStateName, out int hitTargetUnitCooldown)
         {
-            intentType = default;
-            abilityGuid = null;
-            team = Team.None;
-            targetFilterMode = default;
-            hasInterrupted = false;
-            didHitUnit = false;
-            chargeDistance = Fix.Zero;
-            chargeMinRange = Fix.Zero;
-            chargeMaxRange = Fix.Zero;
-            cooldown = 0;
-            forceMovement = false;
-            transitionToStateName = null;
-            hitTargetUnitCooldown = 0;
-            return false;
+            bool found = directAttackIntents.TryGetValue(unit, out DirectAttackIntent intent);
+            intentType = intent.intentType;
+            abilityGuid = intent.abilityGuid;
+            team = intent.team;
+            targetFilterMode = intent.targetFilterMode;
+            hasInterrupted = intent.hasInterrupted;
+            didHitUnit = intent.didHitUnit;
+            chargeDistance = intent.chargeDistance;
+            chargeMinRange = intent.chargeMinRange;
+            chargeMaxRange = intent.chargeMaxRange;
+            cooldown = intent.cooldown;
+            forceMovement = intent.forceMovement;
+            transitionToStateName = intent.transitionToStateName;
+            hitTargetUnitCooldown = intent.hitTargetUnitCooldown;
+            return found;
         }
 
         public partial interface IReadonly

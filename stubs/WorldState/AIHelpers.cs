@@ -1,6 +1,7 @@
 // Stand-ins for the simulation's AI and ability helpers (not rebuilt here), and the rest of
-// CombatEngineHelper: the AI's choices, moves and abilities are the simulation's, so these only
-// read the stand-in databases and change nothing of their own.
+// CombatEngineHelper: the AI's choices and moves are the simulation's, so these only read the
+// stand-in databases and change nothing of their own; an ability played hands its actions to the
+// engine.
 using System.Collections.Generic;
 using FixedPointy;
 using LansaLix.SharedDataLoader;
@@ -87,17 +88,23 @@ namespace LansaLix.Ares
         {
         }
 
-        public static void RemoveAIUnitDirectAttackIntents(AIActionIntentDB aiActionIntentDB, EntityHandle unit, WorldStateChanges worldStateChanges)
-        {
-        }
+        public static void RemoveAIUnitDirectAttackIntents(AIActionIntentDB aiActionIntentDB, EntityHandle unit, WorldStateChanges worldStateChanges) =>
+            aiActionIntentDB.RemoveDirectAttackIntent(unit);
     }
 
     public static partial class AbilityDBHelper
     {
+        /// <summary>
+        /// Queues each of the ability's actions on the engine's action stack, cast by the caster at
+        /// the target and its position; the actions' target filters are the simulation's targeting
+        /// and are not applied here.
+        /// </summary>
         public static void PlayAbilityWithoutCost(EntityHandle caster, AbilityData abilityData, AbilityInUseHandle abilityInUse, object sourceAction, object targets,
             FixVec2 targetPosition, EntityHandle? targetEntity, bool playAnimationIfNoTargetsHit, bool isPrediction, WorldEngine worldEngine, WorldState worldState,
             AssetLibrary assetLibrary, WorldStateChanges worldStateChanges)
         {
+            foreach (ActionDataWrapper actionDataWrapper in abilityData.GetActionDataWrappers())
+                worldEngine.QueueAction(new ActionState(caster, targetEntity ?? EntityHandle.InvalidEntity, targetPosition, abilityData, null), actionDataWrapper.GetAction());
         }
     }
 

@@ -1,22 +1,24 @@
-// Stand-in for the combat arena's geometry in the simulation engine's combat helpers (not rebuilt
-// here): the arena's arcs and the overlap of two rings are not known here, so no position is found.
-using FixedPointy;
+// Stand-in for the simulation engine's part of CombatEngineHelper (not rebuilt here): the engine's
+// call into a combat zone's turn phase, which hands the enemies' turn start and turn to the
+// project's phases.
 using LansaLix.SharedDataLoader;
 
 namespace LansaLix.Ares
 {
     public static partial class CombatEngineHelper
     {
-        public static bool TryGetArcToWorldPosition(WorldState.IReadonly worldStateRo, EntityHandle casterEntityHandle, Fix arcAngle, Fix arcScale, out FixVec2 worldPosition)
+        public static void ExecuteTurnPhase(TurnPhase turnPhase, int turnIndex, WorldEngine worldEngine, WorldState worldState, AssetLibrary assetLibrary,
+            WorldStateChanges worldStateChanges, EntityHandle combatZoneEntityHandle)
         {
-            worldPosition = FixVec2.Zero;
-            return false;
-        }
-
-        public static FixVec2 GetRandomPointBetweenTwoPositions(FixVec2 positionA, FixVec2 rangeA, FixVec2 positionB, FixVec2 rangeB,
-            WorldState worldState, AssetLibrary assetLibrary)
-        {
-            return FixVec2.Zero;
+            switch (turnPhase)
+            {
+                case TurnPhase.EnemyTurnStart:
+                    ExecuteTurnPhaseStartEnemyTurn(turnIndex, worldEngine, worldState, assetLibrary, worldStateChanges, combatZoneEntityHandle);
+                    break;
+                case TurnPhase.EnemyTurn:
+                    ExecuteTurnPhaseEnemyTurn(turnIndex, worldEngine, worldState, assetLibrary, worldStateChanges, combatZoneEntityHandle, assetLibrary.GetOrLoadGlobalGameData());
+                    break;
+            }
         }
     }
 }

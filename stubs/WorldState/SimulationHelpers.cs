@@ -1,6 +1,5 @@
 // Stand-ins for the simulation engine's helpers (not rebuilt here): plain reads and writes of the
 // stand-in databases, with no game rules of their own.
-using System;
 using System.Collections.Generic;
 using FixedPointy;
 using LansaLix.Ares.WorldHandle;
@@ -78,16 +77,13 @@ namespace LansaLix.Ares
         }
 
         /// <summary>
-        /// Adds the multiplied XP; the part above the base reward is taken off the unit's boosted-XP
-        /// pool, as far as the pool reaches, and reported as the boosted bonus.
+        /// Adds the multiplied XP. The deduction of boosted XP is the simulation's rule, so none is
+        /// taken here and there is no boosted bonus.
         /// </summary>
         public static void AddXpWithBoostedDeduction(EntityHandle unit, int xpReward, int multipliedXpReward, LevelingHelper.GrantXpReason reason, GameplayChangeContext context,
             WorldEngine worldEngine, WorldState worldState, AssetLibrary assetLibrary, WorldStateChanges worldStateChanges, out int boostedXpBonus, bool isOffline)
         {
-            BoostedXpDB boostedXpDB = worldState.GetBoostedXpDB();
-            int pool = boostedXpDB.GetBoostedXp(unit);
-            boostedXpBonus = Math.Clamp(multipliedXpReward - xpReward, 0, pool);
-            boostedXpDB.SetBoostedXp(unit, pool - boostedXpBonus);
+            boostedXpBonus = 0;
             ModifyStatDelta(unit, XpStatDataGuid, multipliedXpReward, context, worldEngine, worldState, assetLibrary, worldStateChanges);
         }
     }

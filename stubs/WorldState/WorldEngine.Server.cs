@@ -1,7 +1,8 @@
 // Stand-in for the simulation engine (continued; not rebuilt here): what the world server asks of
-// it. It runs a command frame by resolving the frame's commands in order; the simulation's checks
-// of the commands clients send are not here, so every command is taken and scheduled with its
-// frame.
+// it. It runs a command frame by resolving the frame's commands in order, then the enemies' turn of
+// each combat zone whose turn has passed to them; the simulation's checks of the commands clients
+// send are not here, so every command is taken and scheduled with its frame.
+using System.Linq;
 using LansaLix.AnalyticsTracking;
 using LansaLix.Ares.Networking;
 using LansaLix.Logging;
@@ -63,6 +64,28 @@ namespace LansaLix.Ares
         {
             foreach (WorldCommand worldCommand in commandFrame.GetWorldCommands())
                 ResolveWorldCommand(worldCommand, worldState, worldStateChanges);
+            ExecuteEnemyTurns(worldState, worldStateChanges);
+        }
+
+        /// <summary>
+        /// The turn of each combat zone whose turn has passed to the enemies: the project's turn
+        /// phases run the enemies' turn start and then their turn, in the order of the turn phases,
+        /// and the turn passes back to the players for the next turn.
+        /// </summary>
+        private void ExecuteEnemyTurns(WorldState worldState, WorldStateChanges worldStateChanges)
+        {
+            CombatZoneDB combatZoneDB = worldState.GetCombatZoneDB();
+            foreach (EntityHandle combatZone in combatZoneDB.GetCombatZones().ToList())
+            {
+                if (!combatZoneDB.TryGetCombatStateRo(combatZone, out CombatState.IReadonly combatState)
+                    || combatState.GetTurnPhaseStateMachineRo().GetCurrentTurnPhase() != TurnPhase.EnemyTurnStart)
+                    continue;
+                int turnIndex = combatState.GetTurnPhaseStateMachineRo().GetCurrentTurn();
+                CombatEngineHelper.ExecuteTurnPhase(TurnPhase.EnemyTurnStart, turnIndex, this, worldState, AssetLibrary, worldStateChanges, combatZone);
+                combatZoneDB.SetCombatState(combatZone, new CombatState(TurnPhase.EnemyTurn, turnIndex));
+                CombatEngineHelper.ExecuteTurnPhase(TurnPhase.EnemyTurn, turnIndex, this, worldState, AssetLibrary, worldStateChanges, combatZone);
+                combatZoneDB.SetCombatState(combatZone, new CombatState(TurnPhase.PlayerTurnStart, turnIndex + 1));
+            }
         }
 
         public static bool IsValidCommandFromClientPass1(WorldCommand worldCommand, EntityHandle clientEntHandle) => true;

@@ -1,5 +1,10 @@
 // Stand-in for the simulation engine (not rebuilt here): it resolves the world commands the
-// project's code hands it by applying them to the world state, with no game rules of its own.
+// project's code hands it by applying them to the world state, and the queued actions by running
+// their graphs through the project's nodes, with no game rules of its own.
+using System.Collections.Generic;
+using System.Linq;
+using LansaLix.Ares.SetupNodes;
+
 namespace LansaLix.Ares
 {
     /// <summary>
@@ -50,6 +55,7 @@ namespace LansaLix.Ares
     public sealed partial class WorldEngine
     {
         private WorldStateNavigation navigation = new WorldStateNavigation();
+        private readonly List<(ActionState actionState, ActionData actionData)> actionStack = new List<(ActionState, ActionData)>();
 
         public bool IsOfflineMode { get; set; }
 
@@ -68,10 +74,25 @@ namespace LansaLix.Ares
         }
 
         /// <summary>
-        /// The actions of abilities are the simulation's; none are queued here.
+        /// Queues an action to resolve with the action stack.
+        /// </summary>
+        public void QueueAction(ActionState actionState, ActionData actionData) => actionStack.Add((actionState, actionData));
+
+        /// <summary>
+        /// Resolves the queued actions in the order they were queued, and any they queue: each runs
+        /// its graph from the entry node, node by node as each node's Resolve gives the next.
         /// </summary>
         public void ResolveActionStack(ActionStackResolutionTrigger trigger, WorldState worldState, WorldStateChanges worldStateChanges)
         {
+            for (int i = 0; i < actionStack.Count; i++)
+            {
+                var (actionState, actionData) = actionStack[i];
+                var methodParams = new ActionNodeMethodParameters(actionState, actionData, this, worldState, worldState, AssetLibrary);
+                ActionNodeBase node = actionData.GetActionGraph().nodes.OfType<ActionNodeEntry>().FirstOrDefault();
+                while (node != null)
+                    node = node.Resolve(methodParams, worldStateChanges);
+            }
+            actionStack.Clear();
         }
     }
 }

@@ -106,26 +106,52 @@ namespace Ares.Tests
             Assert.Equal(42, stat.GetInteger("value", Params(library)));
         }
 
+        /// <summary>
+        /// The shipped Strike graph, its nodes and their connections loaded from data/: its damage
+        /// node previews the caster's attack times the action's 150 percent, over 100, rounded down.
+        /// </summary>
         [Fact]
-        public void ADamageNodesPreviewIsTheDamageTheHelperComputesForItsPorts()
+        public void TheShippedGraphsDamagePreviewIsTheAmountItsNodesComputeFromTheCastersStatAndTheActionsPercent()
+        {
+            var library = new AssetLibrary(Path.Combine(AppContext.BaseDirectory, "data"));
+            world.GetUnitCombatDB().SetStat(Caster, "SF1ScOK9", 31);
+
+            Get<DamageFlatAmountActionNode>(library, "strkDmg1").CollectDamage(new ActionState(Caster, Target, FixVec2.Zero, null, null), Get<ActionData>(library, "actStrk1"), true,
+                world, library, out int baseDamage, out int buffedDamage, out int finalDamage, out bool ignoresShield);
+
+            Assert.Equal((46, 46, 46, false), (baseDamage, buffedDamage, finalDamage, ignoresShield));
+        }
+
+        /// <summary>
+        /// A caster at (4, 0) in a zone of radius 10 centred at the origin: 90 degrees from its
+        /// direction to the centre, at half the radius, is (4, -5); a caster in no zone gets zero.
+        /// The random point is drawn from the world's numbers within 4 of the origin and 1 to 3 of (2, 0).
+        /// </summary>
+        [Fact]
+        public void AnArcPointLiesAroundTheCasterInItsZoneAndARandomPointBetweenTwoPositionsIsInRangeOfBoth()
         {
             AssetLibrary library = Load(
-                ("action", "ActionData", new { paramPercent1 = 50 }),
-                ("might", "SharedSOs.StatData", new { }),
-                ("params", "SetupNodes.ActionNodeActionParams", new { }),
-                ("targeting", "SetupNodes.ActionNodeTargeting", new { }),
-                ("damage", "SharedSOs.ActionNodes.DamageActionNode", new { statData = new { value = "might" }, ignoreShields = new { value = true } }));
-            var damage = Get<DamageActionNode>(library, "damage");
-            var targeting = Get<ActionNodeTargeting>(library, "targeting");
-            Connect(Get<ActionNodeActionParams>(library, "params"), "paramPercent1", damage, "percent1");
-            Connect(targeting, "ownerEntityHandle", damage, "ownerEntityHandle");
-            Connect(targeting, "targetEntityHandle", damage, "targetEntityHandle");
-            world.GetUnitCombatDB().SetStat(Caster, "might", 31);
+                ("action", "ActionData", new { }),
+                ("arc", "ConversionNodes.ArcToWorldPositionNode", new { angle = new { value = 90 }, percent = new { value = 0.5 } }),
+                ("random", "MathNodes.RandomPointBetweenTwoPositionsNode", new { maxRangeA = new { value = 4 }, positionB = new { value = new { X = 2, Y = 0 } },
+                    minRangeB = new { value = 1 }, maxRangeB = new { value = 3 } }));
+            var zone = new EntityHandle(9);
+            world.GetCombatZoneDB().AddCombatZone(zone, (Fix)10);
+            world.GetUnitCombatDB().SetCombatZoneEntityHandle(Caster, zone);
+            world.GetWorldBoardDB().SetEntityPosition(Caster, new FixVec2((Fix)4, Fix.Zero));
+            ActionNodeMethodParameters methodParams = Params(library);
+            RNG before = world.GetRNG().CopyTo(new RNG(0));
 
-            damage.CollectDamage(new ActionState(Caster, Target, FixVec2.Zero, null, null), Get<ActionData>(library, "action"), true, world, library,
-                out int baseDamage, out int buffedDamage, out int finalDamage, out bool ignoresShield);
+            FixVec2 arcPoint = Get<ArcToWorldPositionNode>(library, "arc").GetFixVec2("output", methodParams);
+            FixVec2 randomPoint = Get<RandomPointBetweenTwoPositionsNode>(library, "random").GetFixVec2("randomPoint", methodParams);
+            methodParams.casterEntityHandle = Target;
 
-            Assert.Equal((15, 15, 15, true), (baseDamage, buffedDamage, finalDamage, ignoresShield));
+            Assert.Equal((4.0, -5.0), (Math.Round((double)arcPoint.X, 3), Math.Round((double)arcPoint.Y, 3)));
+            Assert.Equal(FixVec2.Zero, Get<ArcToWorldPositionNode>(library, "arc").GetFixVec2("output", methodParams));
+            Assert.InRange((double)randomPoint.GetMagnitude(), 0, 4);
+            Assert.InRange((double)(randomPoint - new FixVec2((Fix)2, Fix.Zero)).GetMagnitude(), 1, 3);
+            before.CopyTo(world.GetRNG());
+            Assert.Equal(randomPoint, Get<RandomPointBetweenTwoPositionsNode>(library, "random").GetFixVec2("randomPoint", methodParams));
         }
 
         [Fact]

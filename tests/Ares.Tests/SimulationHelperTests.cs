@@ -21,8 +21,6 @@ namespace Ares.Tests
         private const string Attack = "SF1ScOK9";
 
         private static AssetLibrary Library() => TestData.LoadWithShipped(
-            ("VOj3zfre", "SharedSOs.StatData", new { }),
-            ("SF1ScOK9", "SharedSOs.StatData", new { }),
             ("grunt001", "UnitData", new { statEntries = new { statEntries = new object[]
             {
                 new { entryStatData = "VOj3zfre", entryValue = 105 },
@@ -179,8 +177,11 @@ namespace Ares.Tests
                 (change.Team, change.IsInActiveCombat, change.HpEnergyShield.hp, change.HpEnergyShield.maxHp, change.HpEnergyShield.energyShield, change.Context));
         }
 
+        /// <summary>
+        /// At run level 120 (Silver) XP is scaled by 1.5: 7 gives 10, the fraction dropped.
+        /// </summary>
         [Fact]
-        public void GrantedXpIsScaledByTheRunsTierAndItsBoostedPartComesOffThePool()
+        public void GrantedXpIsScaledByTheRunsTierWithTheFractionDroppedAndAZeroRewardGrantsNothing()
         {
             AssetLibrary library = Library();
             var engine = new WorldEngine();
@@ -188,15 +189,14 @@ namespace Ares.Tests
             world.GetWorldGenerationDB().SetRunDifficultyLevel(120);
             world.GetWorldGenerationDB().SetMaxPlayerCount(1);
             EntityHandle player = SpawnPlayer("player01", "party001", 120, 1, engine, world, library);
-            world.GetBoostedXpDB().SetBoostedXp(player, 20);
 
-            LevelingHelper.GrantXPWithBoostedDeduction(player, 10, LevelingHelper.GrantXpReason.EnemyKilled, GameplayChangeContext.None,
-                out int multiplied, out int boosted, engine, world, library, new WorldStateChanges());
+            LevelingHelper.GrantXPWithBoostedDeduction(player, 7, LevelingHelper.GrantXpReason.EnemyKilled, GameplayChangeContext.None,
+                out int multiplied, out _, engine, world, library, new WorldStateChanges());
             LevelingHelper.GrantXPWithBoostedDeduction(player, 0, LevelingHelper.GrantXpReason.EnemyKilled, GameplayChangeContext.None,
                 out int none, out int noneBoosted, engine, world, library, new WorldStateChanges());
 
-            Assert.Equal((15, 5, 15), (multiplied, boosted, world.GetBoostedXpDB().GetBoostedXp(player)));
-            Assert.Equal(15, world.GetUnitCombatDB().GetFunctionalStat(player, StatHelper.XpStatDataGuid));
+            Assert.Equal(10, multiplied);
+            Assert.Equal(10, world.GetUnitCombatDB().GetFunctionalStat(player, StatHelper.XpStatDataGuid));
             Assert.Equal((0, 0), (none, noneBoosted));
         }
 

@@ -300,6 +300,72 @@ namespace Ares.Tests
             Assert.Equal("Server health: emitted sim frames 6 times; A 2 B 1 B_Minus 0 C 0 D 1 D_Minus 2", health.GetReport());
         }
 
+        private static T Field<T>(WorldServer server, string name) =>
+            (T)typeof(WorldServer).GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(server);
+
+        /// <summary>
+        /// The simulation's part is done here: a combat zone around the player (max health 50) with
+        /// the shipped Striker in it, set by its AI to strike the player, an action on cooldown and
+        /// no mana, and the turn passed to the enemies. The server's engine then runs the enemies'
+        /// turn start and turn: the Strike graph deals the Striker's attack 12 times its action's 150
+        /// percent, over 100.
+        /// </summary>
+        [Fact]
+        public void AnEnemyTurnRefreshesCooldownsAndManaAndDealsTheDamageTheEnemysAbilityGraphComputes()
+        {
+            var (playerData, characterSheet) = SavedPlayer("ws-combat");
+            characterSheet.statsJson = JsonSerializerShared.Serialize(new StatsWrapper(3, new[] { new Stat { statDataGuid = StatDataGuids.MaxHealth, value = 50 } }), false);
+            (BackendStore.PlayerData["ws-combat"], BackendStore.CharacterSheets[("ws-combat", "ws-combat-c")]) = (playerData, characterSheet);
+            var session = new Session();
+            session.Tick(0.05f, 1, ClientPropsBytes("ws-combat", "100"));
+            EntityHandle player = session.Client("ws-combat").entHandle;
+            var world = Field<WorldState>(session.server, "worldState");
+            EntityHandle zone = world.GetEntityDB().AddEntity();
+            FixVec2 position = world.GetWorldBoardDB().GetEntityPosition(player);
+            world.GetWorldBoardDB().SetEntityPosition(zone, position);
+            world.GetCombatZoneDB().AddCombatZone(zone, (Fix)10);
+            world.GetUnitCombatDB().SetCombatZoneEntityHandle(player, zone);
+            EntityHandle striker = SpawnUnitHelper.SpawnUnit(position, position + new FixVec2((Fix)2, Fix.Zero), Fix.Zero, Team.Enemy, "enmStrk1", false,
+                CombatEncounterEnemyScalingModel.GeneralEnemy, 0, -1, false, false, false, false, Field<WorldEngine>(session.server, "worldEngine"), world, session.library, new WorldStateChanges());
+            world.GetUnitCombatDB().SetCombatZoneEntityHandle(striker, zone);
+            world.GetUnitCombatDB().SetDirectTargetEntityHandle(striker, player);
+            world.GetAIActionIntentDB().SetDirectAttackIntent(striker, new AIActionIntentDB.DirectAttackIntent { abilityGuid = "ablStrk1", chargeDistance = (Fix)5 });
+            world.GetAIActionCooldownDB().SetCooldown(striker, 0, 0, 2);
+            world.GetUnitResourceDB().SetMaxMana(striker, 3);
+            world.GetCombatZoneDB().SetCombatState(zone, new CombatState(TurnPhase.EnemyTurnStart, 1));
+
+            session.Tick(0.05f);
+            Assert.Equal(50 - 12 * 150 / 100, world.GetUnitCombatDB().GetFunctionalStat(player, StatDataGuids.Health));
+            Assert.True(world.GetAIActionCooldownDB().TryGetCooldown(striker, 0, 0, out int cooldown));
+            Assert.Equal((1, 3), (cooldown, world.GetUnitResourceDB().GetMana(striker)));
+            Assert.True(world.GetCombatZoneDB().TryGetCombatStateRo(zone, out CombatState.IReadonly combatState));
+            Assert.Equal((TurnPhase.PlayerTurnStart, 2), (combatState.GetTurnPhaseStateMachineRo().GetCurrentTurnPhase(), combatState.GetTurnPhaseStateMachineRo().GetCurrentTurn()));
+        }
+
+        /// <summary>
+        /// The copy of the world the server keeps of each frame is a copy: a later change to a
+        /// player's currency changes the world's hash but not the copy's.
+        /// </summary>
+        [Fact]
+        public void TheFramesCopyOfTheWorldHashesItsInventoryAsItWasWhenCopied()
+        {
+            AddPlayerToBackend("ws-copy");
+            var session = new Session();
+            session.Tick(0.05f, 1, ClientPropsBytes("ws-copy", "100"));
+            EntityHandle player = session.Client("ws-copy").entHandle;
+            var world = Field<WorldState>(session.server, "worldState");
+            var frameCopy = Field<WorldState>(session.server, "prevSimFrameWorldState");
+            world.GetInventoryDB().SetCurrencyAmount(player, CurrencyType.Trinket, 4);
+            session.Tick(0.05f);
+            int copied = frameCopy.GetVerifyHash(new VerifyHash());
+            Assert.Equal(world.GetVerifyHash(new VerifyHash()), copied);
+
+            world.GetInventoryDB().SetCurrencyAmount(player, CurrencyType.Trinket, 5);
+
+            Assert.NotEqual(copied, world.GetVerifyHash(new VerifyHash()));
+            Assert.Equal(copied, frameCopy.GetVerifyHash(new VerifyHash()));
+        }
+
         [Fact]
         public void AnotherSessionOfTheSamePlayerTakesOverFromTheFirst()
         {
