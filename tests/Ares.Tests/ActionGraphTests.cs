@@ -155,6 +155,27 @@ namespace Ares.Tests
         }
 
         [Fact]
+        public void TheConditionalUnitCountTakesTheActiveZonesLivingEnemiesAndLeavesOutPreSpawnedOnes()
+        {
+            AssetLibrary library = Load(
+                ("action", "ActionData", new { }),
+                ("count", "UnitStatNodes.GetNumConditionalUnitsNode", new { teamId = new { value = "Enemy" } }));
+            var zone = new EntityHandle(9);
+            world.GetCombatZoneDB().AddCombatZone(zone, (Fix)10);
+            world.GetCombatZoneDB().SetCombatState(zone, new CombatState(TurnPhase.PlayerTurn));
+            UnitCombatDB units = world.GetUnitCombatDB();
+            foreach (var (id, team) in new[] { (20, Team.Enemy), (21, Team.Enemy), (22, Team.Enemy), (23, Team.Player), (24, Team.Enemy) })
+            {
+                units.AddUnit(new EntityHandle(id), team);
+                units.SetCombatZoneEntityHandle(new EntityHandle(id), id == 24 ? EntityHandle.InvalidEntity : zone);
+            }
+            units.SetIsPreSpawned(new EntityHandle(21), true);
+            units.SetIsDead(new EntityHandle(22), true);
+
+            Assert.Equal(1, Get<GetNumConditionalUnitsNode>(library, "count").GetInteger("value", Params(library)));
+        }
+
+        [Fact]
         public void UnconnectedPortsGiveTheirBackingValueAndAHandlePortTheInvalidHandle()
         {
             AssetLibrary library = Load(

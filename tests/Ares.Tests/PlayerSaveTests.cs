@@ -65,6 +65,24 @@ namespace Ares.Tests
         }
 
         [Fact]
+        public void ASeasonRewardSavedTwiceIsLoadedOnce()
+        {
+            var (playerData, characterSheet) = WorldServerTests.SavedPlayer("ps-season");
+            var pending = new LansaLix.Ares.Networking.PendingSeasonReward("season01", "reward01");
+            playerData.seasonsJson = JsonSerializerShared.Serialize(new SeasonsWrapper(3, new Season
+            {
+                currentSeasonGuid = "season01",
+                pendingSeasonRewards = new[] { pending, pending },
+                claimedSeasonRewards = new[] { new LansaLix.Ares.Networking.ClaimedSeasonReward("reward00"), new LansaLix.Ares.Networking.ClaimedSeasonReward("reward00") },
+            }), false);
+
+            EntityHandle unit = LoadPlayer(playerData, characterSheet);
+
+            Assert.Equal("reward01", Assert.Single(world.GetSeasonDBRo().GetPendingSeasonRewards(unit)).GetSeasonRewardDataGuid());
+            Assert.Equal("reward00", Assert.Single(world.GetSeasonDBRo().GetClaimedSeasonRewards(unit)).GetSeasonRewardDataGuid());
+        }
+
+        [Fact]
         public void ASaveSendsOnlyThePartsThatChangedAndASecondSaveSendsNone()
         {
             WorldServerTests.AddPlayerToBackend("ps-save");
