@@ -83,6 +83,25 @@ namespace Ares.Tests
         }
 
         [Fact]
+        public void RecordSetsAreSavedWithTheCharacterOrThePlayerAsTheManifestScopesThem()
+        {
+            var (playerData, characterSheet) = WorldServerTests.SavedPlayer("ps-records");
+            string RecordsJson(short setId) => JsonSerializerShared.Serialize(new RecordsWrapper(3, 0, new[] { new RecordVariableSet
+            {
+                setId = setId, setDataType = PlayerRecordVariableDataType.Bool, base64EncodedData = System.Convert.ToBase64String(new byte[PlayerRecordManifestData.MAX_BYTES_PER_SET]),
+            } }, new RolledDialogueEvents(), false), false);
+            characterSheet.recordsJson = RecordsJson(1);
+            playerData.recordsJson = RecordsJson(17);
+
+            EntityHandle unit = LoadPlayer(playerData, characterSheet);
+
+            Assert.True(CreatePlayerSaveDataHelper.TryCreateCharacterRecordSaveData(unit, world, library, out RecordsWrapper characterRecords));
+            Assert.True(CreatePlayerSaveDataHelper.TryCreatePlayerRecordSaveData(unit, world, library, out RecordsWrapper playerRecords));
+            Assert.Equal(new short[] { 1 }, characterRecords.variableSets.Select(set => set.setId));
+            Assert.Equal(new short[] { 17 }, playerRecords.variableSets.Select(set => set.setId));
+        }
+
+        [Fact]
         public void ASaveSendsOnlyThePartsThatChangedAndASecondSaveSendsNone()
         {
             WorldServerTests.AddPlayerToBackend("ps-save");
