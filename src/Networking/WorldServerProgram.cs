@@ -15,9 +15,10 @@ namespace LansaLix.Networking
     /// The world server's start. Settings, each as "--name value": port (0, the default, takes any
     /// free port), server-type (Local or Cloud; Local by default), version (the server's version;
     /// "unknown" by default, which takes any client), backend-store (a JSON file of the backend's
-    /// player data and character sheets, read at the start and written back at the end), and any
-    /// game parameter by its key's name: World ("hub" by default; a hub world makes the session a
-    /// hub), MaxPlayerCount (1 by default), WorldStageOverride, ChallengeRating, WorldSeedOverride,
+    /// player data, character sheets and parties, read at the start and written back at the end),
+    /// and any game parameter by its key's name: World ("hub" by default; a hub world makes the
+    /// session a hub, which builds the hub's stage unless WorldStageOverride names another),
+    /// MaxPlayerCount (1 by default), WorldStageOverride, ChallengeRating, WorldSeedOverride,
     /// PartyId, IsRanked and the others of GameParameterKey; record-replay (a file the session is
     /// recorded to) or play-replay (a recorded file the session is played back from, with no
     /// clients: the recorded command line, datagrams, clocks and store file stand in for the live
@@ -55,6 +56,11 @@ namespace LansaLix.Networking
                 {
                     gameParameters[key] = value;
                 }
+            }
+            // a hub session builds the hub's stage
+            if (gameParameters[GameParameterKey.World] == "hub")
+            {
+                gameParameters.TryAdd(GameParameterKey.WorldStageOverride, WorldGenerationHelper.HubStageGuid);
             }
             var parameters = new List<GameParameter>();
             foreach (var (key, value) in gameParameters)
@@ -108,6 +114,7 @@ namespace LansaLix.Networking
                         worldServer.DataReceived(received.Data, received.ClientId);
                     }
                     ConnectNextClient(worldServer, globalGameData);
+                    BackendStore.DeliverAnswers();
 
                     float nowSecs = clock.ElapsedTotalSecondsFloat;
                     if (idle && worldServer.GetWorldServerState() != WorldServer.WorldServerState.WaitingForFirstPlayer)
@@ -193,28 +200,41 @@ namespace LansaLix.Networking
 
         private static async Task ConnectClient(WorldServer worldServer, ClientInfo clientInfo, GlobalGameData globalGameData)
         {
-            PartyWrapper party = null;
-            await worldServer.RequestPartyData(string.Empty, result => party = result);
-            int partyMemberIndex = party == null ? 0 : Math.Max(0, Array.FindIndex(party.members, member => member.playerId.Equals(clientInfo.playerId, StringComparison.OrdinalIgnoreCase)));
-            worldServer.AddUnit(clientInfo, party?.members.Length ?? 1, partyMemberIndex, globalGameData, out bool newUnitWasAdded);
+            try
+            {
+                // the backend answers on a later tick: the unit is added once every answer has come,
+                // in the tick the client is connected in
+                var partyAnswer = new TaskCompletionSource<PartyWrapper>();
+                var playerDataAnswer = new TaskCompletionSource<PlayerDataWrapper>();
+                var characterSheetAnswer = new TaskCompletionSource<CharacterSheetWrapper>();
+                await worldServer.RequestPartyData(string.Empty, partyAnswer.SetResult);
+                await worldServer.RequestPlayerData(clientInfo, playerDataAnswer.SetResult);
+                await worldServer.RequestCharacterSheet(clientInfo, characterSheetAnswer.SetResult);
+                PartyWrapper party = await partyAnswer.Task;
+                PlayerDataWrapper playerData = await playerDataAnswer.Task;
+                CharacterSheetWrapper characterSheet = await characterSheetAnswer.Task;
+                // the server lets go of a client it removes
+                if (playerData == null || characterSheet == null || clientInfo.clientId == uint.MaxValue)
+                {
+                    return;
+                }
 
-            PlayerDataWrapper playerData = null;
-            CharacterSheetWrapper characterSheet = null;
-            await worldServer.RequestPlayerData(clientInfo, result => playerData = result);
-            await worldServer.RequestCharacterSheet(clientInfo, result => characterSheet = result);
-            if (playerData == null || characterSheet == null)
-            {
-                return;
-            }
+                int partyMemberIndex = party == null ? 0 : Math.Max(0, Array.FindIndex(party.members, member => member.playerId.Equals(clientInfo.playerId, StringComparison.OrdinalIgnoreCase)));
+                worldServer.AddUnit(clientInfo, party?.members.Length ?? 1, partyMemberIndex, globalGameData, out bool newUnitWasAdded);
 
-            if (newUnitWasAdded)
-            {
-                worldServer.LoadCharacter(clientInfo.clientId, characterSheet, playerData);
+                if (newUnitWasAdded)
+                {
+                    worldServer.LoadCharacter(clientInfo.clientId, characterSheet, playerData);
+                }
+                if (clientInfo.clientId != uint.MaxValue)
+                {
+                    clientInfo.state = ClientInfo.State.Connected;
+                }
             }
-            // the server lets go of a client it removes
-            if (clientInfo.clientId != uint.MaxValue)
+            catch (Exception e)
             {
-                clientInfo.state = ClientInfo.State.Connected;
+                Log.Error(LogGroups.Networking, $"Connecting client {clientInfo.clientId} (player {clientInfo.playerId}) failed: {e}");
+                worldServer.RemoveUnit(clientInfo, evaluateCombatZoneTurnEnd: false, isCleanDisconnect: true, DisconnectReason.LoadCharacterFailed);
             }
         }
 

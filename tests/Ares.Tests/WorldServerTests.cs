@@ -28,7 +28,7 @@ namespace Ares.Tests
             public void RemoveClient(uint clientId, DisconnectReason reason) => removed.Add((clientId, reason));
         }
 
-        internal static AssetLibrary Library() => TestData.LoadWithShipped(("clsWar01", "CharacterClassData", new { }));
+        internal static AssetLibrary Library() => new AssetLibrary(System.IO.Path.Combine(System.AppContext.BaseDirectory, "data"));
 
         /// <summary>
         /// A player the backend knows, whose character plays clsWar01 with a stat of 7, two plain
@@ -73,28 +73,32 @@ namespace Ares.Tests
             public readonly LocalDeployServer deployServer = new LocalDeployServer(isHub: false);
             public readonly WorldServer server;
 
-            public Session(ServerConfig.ServerType serverType = ServerConfig.ServerType.Local, string serverVersion = "100")
+            public Session(ServerConfig.ServerType serverType = ServerConfig.ServerType.Local, string serverVersion = "100", params GameParameter[] gameParameters)
             {
                 var request = new BackendHttpRequest();
                 server = new WorldServer(request, request, request, null, deployServer, serverVersion, "instance", "local", "run", serverType,
                     OfflineType.None, new AnalyticsIdentity(), host);
                 server.BindAssetLibrary(library);
-                server.InitWorld(new[] { new GameParameter(GameParameterKey.MaxPlayerCount, "1") }, string.Empty);
+                server.InitWorld(gameParameters.Length > 0 ? gameParameters : new[] { new GameParameter(GameParameterKey.MaxPlayerCount, "1") }, string.Empty);
                 server.Update(0.05f);
             }
 
             /// <summary>
-            /// A tick of the start: the datagram, the connection step, then the update.
+            /// A tick of the start: the datagram, the connection step, the backend's answers, then
+            /// the update.
             /// </summary>
             public void Tick(float dt, uint clientId = 0, byte[] bytes = null)
             {
                 if (bytes != null)
                     server.DataReceived(bytes, clientId);
                 WorldServerProgram.ConnectNextClient(server, library.GetOrLoadGlobalGameData());
+                BackendStore.DeliverAnswers();
                 server.Update(dt);
             }
 
             public ClientInfo Client(string playerId) => server.GetClientInfoFromPlayerId(playerId);
+
+            public WorldState World => (WorldState)typeof(WorldServer).GetField("worldState", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(server);
         }
 
         [Fact]
@@ -166,6 +170,73 @@ namespace Ares.Tests
 
             Assert.Null(session.server.GetClientInfoFromClientId(4));
             Assert.Equal(WorldServer.WorldServerState.WaitingForFirstPlayer, session.server.GetWorldServerState());
+        }
+
+        [Fact]
+        public void TheHostTakesAnEmptyDatagramOffTheSocketAndReadsTheNextOne()
+        {
+            using var host = new UdpWorldServerHost(0);
+            using var client = new System.Net.Sockets.UdpClient(new System.Net.IPEndPoint(System.Net.IPAddress.Loopback, 0));
+            var to = new System.Net.IPEndPoint(System.Net.IPAddress.Loopback, host.Port);
+            client.Send(new byte[0], 0, to);
+            client.Send(new byte[] { 1, 2 }, 2, to);
+
+            var received = new List<byte[]>();
+            for (int i = 0; i < 100 && received.Count < 2; i++)
+            {
+                host.WaitForData(10);
+                while (host.TryReceive(out _, out byte[] bytes))
+                    received.Add(bytes);
+            }
+
+            Assert.Equal(new[] { 0, 2 }, received.Select(bytes => bytes.Length));
+        }
+
+        [Fact]
+        public void AClientWhoseSavedSheetFailsToLoadIsRemovedAndTheNextOneJoins()
+        {
+            AddPlayerToBackend("ws-broken");
+            BackendStore.CharacterSheets[("ws-broken", "ws-broken-c")].characterClassJson = "not json";
+            AddPlayerToBackend("ws-after");
+            var session = new Session();
+
+            session.Tick(0.05f, 1, ClientPropsBytes("ws-broken", "100"));
+            session.Tick(0.05f, 2, ClientPropsBytes("ws-after", "100"));
+
+            Assert.Equal(new[] { (1u, DisconnectReason.LoadCharacterFailed) }, session.host.removed);
+            Assert.Null(session.Client("ws-broken"));
+            Assert.Equal(ClientInfo.State.Connected, session.Client("ws-after").state);
+        }
+
+        /// <summary>
+        /// The backend answers on a later tick, so the party's ranks are read once InitWorld has
+        /// marked the run ranked.
+        /// </summary>
+        [Fact]
+        public void ARankedPartyRunTakesItsHighestRankAndEachMemberJoinsWithTheirClass()
+        {
+            var party = new PartyWrapper { partyId = "ws-party" };
+            foreach (var (playerId, rank) in new[] { ("ws-rank-a", 120), ("ws-rank-b", 260) })
+            {
+                AddPlayerToBackend(playerId);
+                BackendStore.PlayerData[playerId].statsJson = JsonSerializerShared.Serialize(new StatsWrapper(3, new[] { new Stat { statDataGuid = "rnkDif02", value = rank } }), false);
+                party.members = party.members.Append(new PartyMember { playerId = playerId, isLeader = rank == 120 }).ToArray();
+            }
+            BackendStore.Parties[party.partyId] = party;
+            var session = new Session(gameParameters: new[] { new GameParameter(GameParameterKey.MaxPlayerCount, "2"), new GameParameter(GameParameterKey.PartyId, "ws-party"), new GameParameter(GameParameterKey.IsRanked, "true") });
+
+            session.Tick(0.05f);
+            session.Tick(0.05f);
+            session.Tick(0.05f, 1, ClientPropsBytes("ws-rank-a", "100"));
+            session.Tick(0.05f, 2, ClientPropsBytes("ws-rank-b", "100"));
+
+            Assert.Equal(260, session.World.GetWorldGenerationDBRo().GetRunDifficultyLevel());
+            foreach (string playerId in new[] { "ws-rank-a", "ws-rank-b" })
+            {
+                Assert.Equal(ClientInfo.State.Connected, session.Client(playerId).state);
+                Assert.True(session.World.GetCharacterClassDBRo().TryGetCharacterClassDataId(session.Client(playerId).entHandle, out string classId));
+                Assert.Equal("clsWar01", classId);
+            }
         }
 
         [Fact]
@@ -389,40 +460,82 @@ namespace Ares.Tests
     public class WorldServerStartTests
     {
         /// <summary>
-        /// The server's start runs in a process of its own, with a backend store file that knows
-        /// the player; a ClientProps datagram from here is answered with world-state packages.
+        /// Starts the server's start in a process of its own, with a backend store file that knows
+        /// the player, and gives its port.
         /// </summary>
-        [Fact]
-        public void TheStartedServerAnswersAClientsPropsWithWorldStatePackages()
+        private static System.Diagnostics.Process StartServer(string playerId, string settings, out int port)
         {
             string store = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "ares-tests", System.IO.Path.GetRandomFileName() + ".json");
             System.IO.Directory.CreateDirectory(System.IO.Path.GetDirectoryName(store));
-            var (playerData, characterSheet) = WorldServerTests.SavedPlayer("start-1");
-            System.IO.File.WriteAllText(store, JsonSerializerShared.Serialize(new { playerData = new Dictionary<string, PlayerDataWrapper> { ["start-1"] = playerData }, characterSheets = new[] { characterSheet } }, false));
+            var (playerData, characterSheet) = WorldServerTests.SavedPlayer(playerId);
+            System.IO.File.WriteAllText(store, JsonSerializerShared.Serialize(new { playerData = new Dictionary<string, PlayerDataWrapper> { [playerId] = playerData }, characterSheets = new[] { characterSheet } }, false));
 
-            var startInfo = new System.Diagnostics.ProcessStartInfo("dotnet", $"Ares.dll --version 100 --World run --backend-store \"{store}\"")
+            var startInfo = new System.Diagnostics.ProcessStartInfo("dotnet", $"Ares.dll {settings} --backend-store \"{store}\"")
             {
                 WorkingDirectory = System.AppContext.BaseDirectory,
                 RedirectStandardOutput = true,
             };
-            using var server = System.Diagnostics.Process.Start(startInfo);
+            var server = System.Diagnostics.Process.Start(startInfo);
+            string line;
+            while ((line = server.StandardOutput.ReadLine()) != null && !line.StartsWith("World server listening on 127.0.0.1:"))
+            {
+            }
+            Assert.NotNull(line);
+            port = int.Parse(line.Substring(line.LastIndexOf(':') + 1));
+            return server;
+        }
+
+        /// <summary>
+        /// Sends the player's ClientProps from a new client and gives the unit the first world-state
+        /// package names.
+        /// </summary>
+        private static int Join(System.Net.Sockets.UdpClient client, string playerId, int port)
+        {
+            byte[] props = WorldServerTests.ClientPropsBytes(playerId, "100");
+            client.Send(props, props.Length, new System.Net.IPEndPoint(System.Net.IPAddress.Loopback, port));
+            client.Client.ReceiveTimeout = 20000;
+            System.Net.IPEndPoint from = null;
+            byte[] reply = client.Receive(ref from);
+            Assert.Equal(UdpMessageType.WorldStateFramePackage, UdpMessage.GetMessageType(reply));
+            return System.BitConverter.ToInt32(reply, 2);
+        }
+
+        [Fact]
+        public void TheStartedServerAnswersAClientsPropsWithWorldStatePackages()
+        {
+            using var server = StartServer("start-1", "--version 100 --World run", out int port);
             try
             {
-                string line;
-                while ((line = server.StandardOutput.ReadLine()) != null && !line.StartsWith("World server listening on 127.0.0.1:"))
-                {
-                }
-                Assert.NotNull(line);
-                int port = int.Parse(line.Substring(line.LastIndexOf(':') + 1));
-
                 using var client = new System.Net.Sockets.UdpClient(new System.Net.IPEndPoint(System.Net.IPAddress.Loopback, 0));
-                byte[] props = WorldServerTests.ClientPropsBytes("start-1", "100");
-                client.Send(props, props.Length, new System.Net.IPEndPoint(System.Net.IPAddress.Loopback, port));
-                client.Client.ReceiveTimeout = 20000;
-                System.Net.IPEndPoint from = null;
-                byte[] reply = client.Receive(ref from);
+                Join(client, "start-1", port);
+            }
+            finally
+            {
+                server.Kill();
+            }
+        }
 
-                Assert.Equal(UdpMessageType.WorldStateFramePackage, UdpMessage.GetMessageType(reply));
+        /// <summary>
+        /// A hub session builds the hub's stage, so a player who leaves (here, sent away for bad
+        /// data) loses their unit rather than having it kept for their return.
+        /// </summary>
+        [Fact]
+        public void AStartedHubRemovesTheUnitOfAPlayerWhoLeaves()
+        {
+            using var server = StartServer("start-hub", "--version 100 --World hub --server-type Cloud", out int port);
+            try
+            {
+                using var first = new System.Net.Sockets.UdpClient(new System.Net.IPEndPoint(System.Net.IPAddress.Loopback, 0));
+                int firstUnit = Join(first, "start-hub", port);
+                for (int i = 0; i < 21; i++)
+                    first.Send(new byte[] { UdpMessage.HeaderMagicNumber, 99 }, 2, new System.Net.IPEndPoint(System.Net.IPAddress.Loopback, port));
+                // packages stop coming once the server has removed the client
+                first.Client.ReceiveTimeout = 500;
+                System.Net.IPEndPoint from = null;
+                Assert.Throws<System.Net.Sockets.SocketException>((System.Action)(() => { while (true) first.Receive(ref from); }));
+
+                using var second = new System.Net.Sockets.UdpClient(new System.Net.IPEndPoint(System.Net.IPAddress.Loopback, 0));
+                Assert.NotEqual(firstUnit, Join(second, "start-hub", port));
             }
             finally
             {
