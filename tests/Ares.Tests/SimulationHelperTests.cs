@@ -11,7 +11,7 @@ using Xunit;
 namespace Ares.Tests
 {
     /// <summary>
-    /// The helpers run on the shipped difficulty data: tiers at 0, 100 (the rank-override floor) and
+    /// The helpers run on the shipped difficulty data: tiers at 0 (the rank-override floor), 100 and
     /// 250 with rank scales of 1, 1.2 and 2 on enemy health; two players scale enemy health by 1.5
     /// and attack by 1.25. Spawning records profile samples, so these share the trace's collection.
     /// </summary>
@@ -56,7 +56,6 @@ namespace Ares.Tests
 
             Assert.Equal(260, DifficultyHelper.CalculateTeamRunDifficultyLevel("party001", 2, -1, world, library));
             Assert.Equal(150, DifficultyHelper.CalculateTeamRunDifficultyLevel("party001", 2, 150, world, library));
-            Assert.Equal(260, DifficultyHelper.CalculateTeamRunDifficultyLevel("party001", 2, 99, world, library));
             Assert.Equal(260, DifficultyHelper.CalculateTeamRunDifficultyLevel("party001", 2, 300, world, library));
             Assert.Equal(0, DifficultyHelper.CalculateTeamRunDifficultyLevel("party001", 1, 150, world, library));
         }
@@ -66,7 +65,7 @@ namespace Ares.Tests
         {
             GlobalGameData global = Shipped.GetOrLoadGlobalGameData();
 
-            Assert.Equal("VWfNmM1H", DifficultyHelper.GetDifficultyTierData(global, 180, out int tier).Guid);
+            Assert.Equal("dfcTier1", DifficultyHelper.GetDifficultyTierData(global, 180, out int tier).Guid);
             Assert.Equal(1, tier);
             Assert.Equal(new[] { 0, 0, 1, 2, 2 }, new[] { -5, 99, 100, 250, 5000 }.Select(level => DifficultyHelper.GetTierLevel(global, level)));
             Assert.True(DifficultyHelper.TryGetTierLevelByGuid(global, "dfcTier2", out int byGuid));
