@@ -21,5 +21,6 @@ namespace LansaLix
         DragDrop,
         NpcDialogue,
         Loading,
+        PlayerInteract,
     }
 }

@@ -2,16 +2,18 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using LansaLix.Ares;
 using LansaLix.EcsEventSystem;
 using UnityEngine;
 
 namespace LansaLix
 {
     /// <summary>
-    /// The screens: opened, closed and destroyed through the screen events. Opening a screen
-    /// creates the screen class named for it (ScreenNameAttribute), initializes it with the open
-    /// parameters and loads its visual from the resource it names. Each frame every screen is
-    /// updated; the player's inputs go to the open screens, the newest first.
+    /// The screens: opened, closed and destroyed through the screen events, and opened by the
+    /// events and game states that bring a screen up. Opening a screen creates the screen class
+    /// named for it (ScreenNameAttribute), initializes it with the open parameters and loads its
+    /// visual from the resource it names. Each frame every screen is updated; the player's inputs
+    /// go to the open screens, the newest first.
     /// </summary>
     public sealed class ScreenSystem : EcsSystem<ScreenSystem.Components>
     {
@@ -76,6 +78,32 @@ namespace LansaLix
             eventHandlers.Subscribe<EventScreenClose>(comps.events, HandleEventScreenClose);
             eventHandlers.Subscribe<EventScreensClose>(comps.events, HandleEventScreensClose);
             eventHandlers.Subscribe<EventScreenDestroy>(comps.events, HandleEventScreenDestroy);
+            // A screen opened by its own event is there to take it: it handles the event at its
+            // first update, this same frame.
+            eventHandlers.Subscribe<EventOpenPartyInviteScreen>(comps.events, (ev, wasQueued, c) => OpenScreen(ScreenName.PartyInvite, null, c));
+            eventHandlers.Subscribe<EventOpenRadialMenuScreen>(comps.events, (ev, wasQueued, c) => OpenScreen(ScreenName.RadialMenu, null, c));
+            eventHandlers.Subscribe<EventOpenLogbookScreen>(comps.events, (ev, wasQueued, c) => OpenScreen(ScreenName.Logbook, null, c));
+            eventHandlers.Subscribe<EventOnRunEnd>(comps.events, (ev, wasQueued, c) => OpenScreen(ScreenName.Logbook, null, c));
+        }
+
+        /// <summary>
+        /// In the world the run's HUD is up, and a ranked or daily-challenge run begins with its
+        /// run start screen.
+        /// </summary>
+        public override void OnEnterState_World(Components comps)
+        {
+            currentGameState = GameState.World;
+            OpenScreen(ScreenName.HudRunInfo, null, comps);
+            WorldGenerationDB.IReadonly worldGenerationDbRo = comps.appState.WorldClient.GetWorldStateRo().GetWorldGenerationDBRo();
+            if (worldGenerationDbRo.GetIsRankedRun() || worldGenerationDbRo.GetIsDailyChallenge())
+            {
+                OpenScreen(ScreenName.RunStart, null, comps);
+            }
+        }
+
+        public override void OnEnterState_WorldTransitionOut(Components comps, bool transitionInFailed)
+        {
+            CloseScreen(ScreenName.HudRunInfo, comps);
         }
 
         public override void Deinitialize(Components comps)
@@ -103,25 +131,29 @@ namespace LansaLix
         /// </summary>
         private void HandleEventScreenOpen(EventScreenOpen ev, bool wasQueued, Components comps)
         {
-            if (comps.screens.FindScreen(ev.ScreenName) != null)
+            OpenScreen(ev.ScreenName, ev.OpenParams as IScreenOpenParams, comps);
+        }
+
+        private void OpenScreen(ScreenName screenName, IScreenOpenParams openParams, Components comps)
+        {
+            if (comps.screens.FindScreen(screenName) != null)
             {
                 return;
             }
-            if (!screenTypes.TryGetValue(ev.ScreenName, out Type screenType))
+            if (!screenTypes.TryGetValue(screenName, out Type screenType))
             {
-                Log.Info(LogGroups.UI, $"No screen class for {ev.ScreenName}");
+                Log.Info(LogGroups.UI, $"No screen class for {screenName}");
                 return;
             }
             var screen = (BaseScreen)Activator.CreateInstance(screenType);
-            comps.screens.screens.Add(screen);
-            screen.Initialize(comps.appState, currentGameState, ev.OpenParams as IScreenOpenParams);
-
             var prefab = Resources.Load<GameObject>(screen.GetVisualResourceName());
             if (prefab == null || prefab.GetComponentInChildren<BaseScreenVisual>(true) == null)
             {
-                Log.Info(LogGroups.UI, $"No visual {screen.GetVisualResourceName()} for the screen {ev.ScreenName}");
+                Log.Info(LogGroups.UI, $"No visual {screen.GetVisualResourceName()} for the screen {screenName}");
                 return;
             }
+            comps.screens.screens.Add(screen);
+            screen.Initialize(comps.appState, currentGameState, openParams);
             GameObject instance = UnityEngine.Object.Instantiate(prefab);
             screen.RegisterVisual(instance.GetComponentInChildren<BaseScreenVisual>(true));
         }

@@ -13,7 +13,7 @@ namespace LansaLix
         /// <summary>
         /// What a simple dialog shows and what its buttons do.
         /// </summary>
-        public sealed class OpenParams
+        public sealed class OpenParams : IScreenOpenParams
         {
             public DialogType titleDialogType;
             public (string name, string value) stringParam;

@@ -2,6 +2,7 @@
 // frames until the client is in the world. Usage: ClientHost [persistent-data folder]
 using System;
 using System.IO;
+using System.Linq;
 using LansaLix;
 using UnityEngine;
 
@@ -19,6 +20,7 @@ for (int frame = 1; frame <= 600; frame++)
     if (client.AppState.GameFsm.GetGameStateCur().gameState == GameState.World)
     {
         Console.WriteLine($"In the world after {frame} frames, party {client.AppState.Party.PartyId}");
+        Console.WriteLine($"Screens shown: {string.Join(", ", Enum.GetValues<ScreenName>().Where(name => client.AppState.Screens.IsScreenOpenAndVisible(name, out _)))}");
         return 0;
     }
 }

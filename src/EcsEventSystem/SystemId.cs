@@ -14,6 +14,11 @@ namespace LansaLix.EcsEventSystem
         RadialMenuScreen,
         ChatScreen,
         HudRunInfoScreen,
+        GeneralDialogScreen,
+        PartyMatchmakingDialogScreen,
+        ErrorDialogScreen,
+        PlayerInteractScreen,
+        LogbookScreen,
         VisualEffects,
     }
 }

@@ -13,13 +13,12 @@ namespace Ares.Tests
     public class RemotePlayerMovementTests : IDisposable
     {
         private const float SegmentSeconds = 0.05f;
-        private readonly string folder = Path.Combine(Path.GetTempPath(), "ares-tests", Path.GetRandomFileName());
         private readonly GlobalGameData globalGameData;
         private readonly GameObject units = new GameObject("units");
 
         public RemotePlayerMovementTests()
         {
-            globalGameData = new AssetLibrary(ScreenTestData.Write(folder)).GetOrLoadGlobalGameData();
+            globalGameData = new AssetLibrary(Path.Combine(AppContext.BaseDirectory, "data")).GetOrLoadGlobalGameData();
         }
 
         /// <summary>
@@ -112,7 +111,6 @@ namespace Ares.Tests
         public void Dispose()
         {
             UnityEngine.Object.Destroy(units);
-            Directory.Delete(folder, true);
         }
     }
 }

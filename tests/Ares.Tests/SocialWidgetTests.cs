@@ -28,15 +28,12 @@ namespace Ares.Tests
         public void TheFriendsListMergesPlatformFriendsWithTheBackendsActivity()
         {
             using var host = new ClientTestHost();
-            using var ui = new UiKit();
             ClientApplication client = host.StartClient("fr-a");
             ClientApplication friend = host.StartClient("fr-b");
             client.AppState.Platform.friends.Add(new PlatformFriend { playerId = "FR-B", displayName = "Bea", isOnline = false });
             client.AppState.Platform.friends.Add(new PlatformFriend { playerId = "fr-c", displayName = "Cal", isOnline = true });
             client.AppState.Platform.friends.Add(new PlatformFriend { playerId = "fr-d", displayName = "Abe", isOnline = false });
-            ui.BuildScreenPrefab<PartyInviteScreenVisual>(PartyInviteScreenVisual.ResourceName);
 
-            client.AppState.EventSystemState.AddEvent(EventScreenOpen.Create(ScreenName.PartyInvite, null));
             client.AppState.EventSystemState.AddEvent(EventOpenPartyInviteScreen.Create());
             ClientTestHost.RunFrames(3);
             PartyInviteScreenVisual visual = ((PartyInviteScreen)client.AppState.Screens.FindScreen(ScreenName.PartyInvite)).GetVisualSpecific();
@@ -61,10 +58,14 @@ namespace Ares.Tests
         {
             using var host = new ClientTestHost();
             using var ui = new UiKit();
-            var assetLibrary = new AssetLibrary(ScreenTestData.Write(host.Folder));
+            var assetLibrary = new AssetLibrary(System.IO.Path.Combine(System.AppContext.BaseDirectory, "data"));
             PartyEntryUI entry = ui.Build<PartyEntryUI>();
             PartyRankIconUI rankIcon = UiKit.Get<PartyRankIconUI>(entry, "partyRankIcon");
-            DifficultyTierVisualData tierVisuals = UiKit.TierVisuals(assetLibrary);
+            DifficultyTierVisualData tierVisuals = assetLibrary.Get<DifficultyTierVisualData>("tierVis1");
+            foreach (DifficultyTierVisualEntry tierEntry in UiKit.Get<List<DifficultyTierVisualEntry>>(tierVisuals, "entries"))
+            {
+                tierEntry.partyIconSprite = Sprite.Create(new Texture2D(8, 8), new Rect(0, 0, 8, 8), Vector2.zero);
+            }
             UiKit.Set(rankIcon, "difficultyTierVisualData", tierVisuals);
             var party = new PartyWrapper
             {
@@ -82,12 +83,12 @@ namespace Ares.Tests
             Assert.Equal("party-1", entry.PartyId);
             Assert.EndsWith("partySize=3 maxSize=4", UiKit.Text(UiKit.Get<LocalizeStringEvent>(entry, "partySizeLabelLocEvent")));
             Assert.Equal("Ray", UiKit.Get<TextMeshProUGUI>(entry, "partyLeaderLabel").text);
-            tierVisuals.TryGetEntryForDifficultyTier("tier1", out DifficultyTierVisualEntry tier1);
+            tierVisuals.TryGetEntryForDifficultyTier("dfcTier1", out DifficultyTierVisualEntry tier1);
             Assert.Same(tier1.partyIconSprite, UiKit.Get<Image>(rankIcon, "icon").sprite);
 
-            party.rankedModeDifficultyLevelOverride = 220;
+            party.rankedModeDifficultyLevelOverride = 260;
             entry.Set(party, assetLibrary.GetOrLoadGlobalGameData());
-            tierVisuals.TryGetEntryForDifficultyTier("tier2", out DifficultyTierVisualEntry tier2);
+            tierVisuals.TryGetEntryForDifficultyTier("dfcTier2", out DifficultyTierVisualEntry tier2);
             Assert.Same(tier2.partyIconSprite, UiKit.Get<Image>(rankIcon, "icon").sprite);
 
             party.members = new[] { new PartyMember { characterDisplayName = "Member" } };

@@ -13,13 +13,22 @@ namespace Ares.Tests
         {
             string folder = Path.Combine(Path.GetTempPath(), "ares-tests", Path.GetRandomFileName());
             Directory.CreateDirectory(folder);
-            return Write(folder, objects);
+            Write(folder, objects);
+            return new AssetLibrary(folder);
         }
 
         /// <summary>
         /// The shipped data with the given objects added.
         /// </summary>
         public static AssetLibrary LoadWithShipped(params (string guid, string type, object fields)[] objects)
+        {
+            return new AssetLibrary(WriteWithShipped(objects));
+        }
+
+        /// <summary>
+        /// A data folder of the shipped data with the given objects added, for a client to start on.
+        /// </summary>
+        public static string WriteWithShipped(params (string guid, string type, object fields)[] objects)
         {
             string shipped = Path.Combine(System.AppContext.BaseDirectory, "data");
             string folder = Path.Combine(Path.GetTempPath(), "ares-tests", Path.GetRandomFileName());
@@ -29,14 +38,14 @@ namespace Ares.Tests
                 Directory.CreateDirectory(Path.GetDirectoryName(copy));
                 File.Copy(file, copy);
             }
-            return Write(folder, objects);
+            Write(folder, objects);
+            return folder;
         }
 
-        private static AssetLibrary Write(string folder, (string guid, string type, object fields)[] objects)
+        private static void Write(string folder, (string guid, string type, object fields)[] objects)
         {
             foreach (var (guid, type, fields) in objects)
                 File.WriteAllText(Path.Combine(folder, guid + ".json"), JsonConvert.SerializeObject(new { type = "LansaLix.Ares." + type, name = guid, fields }));
-            return new AssetLibrary(folder);
         }
 
         public static T Get<T>(this AssetLibrary library, string guid) where T : class
