@@ -1,4 +1,4 @@
-// Stand-in for Unity's video playback (the engine is not rebuilt): the clip a player plays, kept as set; no video is decoded, so a clip never reaches its end.
+// Stand-in for Unity's video playback (the engine is not rebuilt): the clip a player plays, kept as set; no video is decoded, so a clip has no frames and reaches its end as soon as it plays.
 namespace UnityEngine.Video
 {
     public sealed partial class VideoClip : Object
@@ -15,6 +15,7 @@ namespace UnityEngine.Video
 
         public void Play()
         {
+            loopPointReached?.Invoke(this);
         }
     }
 }
