@@ -38,30 +38,34 @@ namespace LansaLix
         public static List<BackendChallengeService.SaveDailyChallengeLeaderboardScoreRequestData> DailyChallengeScores { get; } = new List<BackendChallengeService.SaveDailyChallengeLeaderboardScoreRequestData>();
 
         /// <summary>
-        /// The player data and character sheets as a file keeps them.
+        /// The player data, character sheets and parties as a file keeps them.
         /// </summary>
         private sealed class StoreFile
         {
             public Dictionary<string, PlayerDataWrapper> playerData = new Dictionary<string, PlayerDataWrapper>();
             public CharacterSheetWrapper[] characterSheets = new CharacterSheetWrapper[0];
+            public PartyWrapper[] parties = new PartyWrapper[0];
         }
 
         /// <summary>
-        /// Takes in the player data and character sheets of a JSON file:
-        /// { "playerData": { "player id": {...} }, "characterSheets": [ {...} ] }.
+        /// Takes in the player data, character sheets and parties of a JSON file:
+        /// { "playerData": { "player id": {...} }, "characterSheets": [ {...} ], "parties": [ {...} ] }.
+        /// The file is read through the replay, so a playback takes in the recorded contents.
         /// </summary>
         public static void Load(string path)
         {
-            var file = JsonSerializerShared.Deserialize<StoreFile>(File.ReadAllText(path));
+            var file = JsonSerializerShared.Deserialize<StoreFile>(System.Text.Encoding.UTF8.GetString(LansaLix.ReplaySystem.IO.File.ReadAllBytes(path)));
             foreach (var (playerId, playerData) in file.playerData)
                 PlayerData[playerId] = playerData;
             foreach (CharacterSheetWrapper sheet in file.characterSheets)
                 CharacterSheets[(sheet.playerId, sheet.characterId)] = sheet;
+            foreach (PartyWrapper party in file.parties)
+                Parties[party.partyId] = party;
         }
 
         public static void Save(string path)
         {
-            var file = new StoreFile { playerData = new Dictionary<string, PlayerDataWrapper>(PlayerData), characterSheets = CharacterSheets.Values.ToArray() };
+            var file = new StoreFile { playerData = new Dictionary<string, PlayerDataWrapper>(PlayerData), characterSheets = CharacterSheets.Values.ToArray(), parties = Parties.Values.ToArray() };
             File.WriteAllText(path, JsonSerializerShared.Serialize(file, true));
         }
 
