@@ -1,4 +1,4 @@
-// Stand-in for the backend's party service (the backend is not here): it keeps the parties, the matchmaking entries, pings and responses in the backend store and answers at once. A created party has its creator as leader; changing to no party creates a new one for the player.
+// Stand-in for the backend's party service (the backend is not here): it keeps the parties, the matchmaking entries, pings and responses in the backend store and answers at once. A created party has its creator as leader; changing to no party creates a new one for the player; a party a leader leaves is led by its first member left.
 using System;
 using System.Linq;
 using LansaLix.Ares.Networking;
@@ -94,6 +94,11 @@ namespace LansaLix
             if (BackendStore.Parties.TryGetValue(data.partyId ?? string.Empty, out PartyWrapper oldParty))
             {
                 oldParty.members = oldParty.members.Where(member => !IsPlayer(member, data.playerId)).ToArray();
+                // the party keeps a leader: the first member left takes over from a leader who moved
+                if (oldParty.members.Length > 0 && !oldParty.members.Any(member => member.isLeader))
+                {
+                    oldParty.members[0].isLeader = true;
+                }
             }
             if (newParty == null)
             {

@@ -163,6 +163,29 @@ namespace Ares.Tests
         }
 
         [Fact]
+        public void ALeaderWhoLeavesHandsTheLeadToTheMemberLeft()
+        {
+            using var host = new ClientTestHost();
+            ClientApplication leader = host.StartClient("p-lead");
+            ClientApplication member = host.StartClient("p-stay");
+            string partyId = leader.AppState.Party.PartyId;
+            member.AppState.EventSystemState.AddEvent(EventPartyInvite.Create(InviteTo(partyId, member)));
+            ClientTestHost.RunUntil(() => ClientTestHost.FindEvent<EventScreenOpen>(member, ev => ev.ScreenName == ScreenName.GeneralDialog) != null);
+            ((SimpleDialogScreenVisual.OpenParams)ClientTestHost.FindEvent<EventScreenOpen>(member, ev => ev.ScreenName == ScreenName.GeneralDialog).OpenParams).button1Callback();
+            ClientTestHost.RunUntil(() => member.AppState.Party.GetNumPartyMembers() == 2);
+            leader.AppState.EventSystemState.AddEvent(EventPartyRefresh.Create());
+            ClientTestHost.RunUntil(() => leader.AppState.Party.GetNumPartyMembers() == 2);
+
+            leader.AppState.EventSystemState.AddEvent(EventPartyLeave.Create());
+            ClientTestHost.RunUntil(() => leader.AppState.Party.PartyId != partyId);
+            member.AppState.EventSystemState.AddEvent(EventPartyRefresh.Create());
+            ClientTestHost.RunUntil(() => member.AppState.Party.GetNumPartyMembers() == 1);
+
+            Assert.True(member.AppState.Party.IsPartyLeader("p-stay", "p-stay-character"));
+            Assert.True(leader.AppState.Party.IsPartyLeader("p-lead", "p-lead-character"));
+        }
+
+        [Fact]
         public void AnInviteIsRefusedWhileAnotherIsProcessedAndWhenItNamesNoGameSession()
         {
             using var host = new ClientTestHost();
