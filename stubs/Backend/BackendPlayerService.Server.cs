@@ -37,6 +37,11 @@ namespace LansaLix
                 cachedData.Add(data.playerId, writes = new List<Action>());
             writes.Add(() =>
             {
+                if (localRequest != null)
+                {
+                    localRequest.SavePlayer(write);
+                    return;
+                }
                 write(BackendStore.GetOrAddPlayerData(data.playerId), BackendStore.GetOrAddCharacterSheet(data.playerId, data.characterId));
                 BackendStore.SavedParts.Add((data.playerId, part));
             });

@@ -1,4 +1,4 @@
-// Stand-in for the backend's player service (the backend is not here): it answers loads of player data and character sheets from the backend store, at once.
+// Stand-in for the backend's player service (the backend is not here): it answers loads of player data and character sheets from the backend store, at once; saves sent through a local request go to the local listener's controllers instead.
 using System;
 using System.Linq;
 using LansaLix.Ares.Networking;
@@ -13,11 +13,12 @@ namespace LansaLix
             public string characterId;
         }
 
-        /// <summary>
-        /// The requests would go through request; the stand-in answers from the backend store.
-        /// </summary>
+        // the requests to a local listener; the others the stand-in answers from the backend store
+        private readonly LocalHttpRequest localRequest;
+
         public BackendPlayerService(IHttpRequest request)
         {
+            localRequest = request as LocalHttpRequest;
         }
 
         public void GetPlayerData(PlayerRequestData data, int retries, Action<RequestResult, PlayerDataWrapper, DisconnectReason> callback)

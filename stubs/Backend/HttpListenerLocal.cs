@@ -1,6 +1,8 @@
-// Stand-in for the mock backend's local HTTP listener (no sockets here): the controllers that answer the requests sent to its ports, and the requests that go to them.
+// Stand-in for the mock backend's local HTTP listener (no sockets here): the controllers that answer the requests sent to its ports, and the requests that go to them. A save of a player's part goes to each controller that keeps a player's save.
 using System;
 using System.Collections.Generic;
+using System.Linq;
+using LansaLix.Ares.Networking;
 
 namespace LansaLix
 {
@@ -9,13 +11,24 @@ namespace LansaLix
     /// </summary>
     public sealed class MockNetworkPorts
     {
+        /// <summary>
+        /// The listener started on the ports; none before.
+        /// </summary>
+        public HttpListenerLocal Listener { get; set; }
+    }
+
+    /// <summary>
+    /// A controller of the mock backend that keeps a player's save: it takes the parts saved.
+    /// </summary>
+    public interface IMockDataControllerPlayerSave
+    {
+        void SavePlayer(Action<PlayerDataWrapper, CharacterSheetWrapper> write);
     }
 
     public sealed class HttpListenerLocal
     {
         private readonly MockNetworkPorts ports;
         private readonly List<object> controllers = new List<object>();
-        private bool isListening;
 
         public HttpListenerLocal(MockNetworkPorts ports)
         {
@@ -24,12 +37,20 @@ namespace LansaLix
 
         public void Start()
         {
-            isListening = true;
+            ports.Listener = this;
         }
 
         public void AddController(object controller)
         {
             controllers.Add(controller);
+        }
+
+        public void SavePlayer(Action<PlayerDataWrapper, CharacterSheetWrapper> write)
+        {
+            foreach (IMockDataControllerPlayerSave controller in controllers.OfType<IMockDataControllerPlayerSave>())
+            {
+                controller.SavePlayer(write);
+            }
         }
     }
 
@@ -49,6 +70,15 @@ namespace LansaLix
 
         public void ResetNewDailyChallengeAvailableDateTimeUtc()
         {
+        }
+
+        /// <summary>
+        /// Sends the save of a player's part to the listener on the ports; none takes it before
+        /// the listener starts.
+        /// </summary>
+        public void SavePlayer(Action<PlayerDataWrapper, CharacterSheetWrapper> write)
+        {
+            ports.Listener?.SavePlayer(write);
         }
     }
 }

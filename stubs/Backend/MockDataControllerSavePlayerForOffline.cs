@@ -1,11 +1,12 @@
-// Stand-in for the mock backend's controller that keeps the player's save for offline play (the mock backend is not here): the save it serves, changed through its setters; DirtyCount counts the changes.
+// Stand-in for the mock backend's controller that keeps the player's save for offline play (the mock backend is not here): the save it serves, changed through its setters and the parts saved to it through the local listener; DirtyCount counts the changes.
+using System;
 using System.Linq;
 using LansaLix.Ares.Networking;
 using LansaLix.SharedDataLoader;
 
 namespace LansaLix
 {
-    public sealed class MockDataControllerSavePlayerForOffline
+    public sealed class MockDataControllerSavePlayerForOffline : IMockDataControllerPlayerSave
     {
         public PlayerSaveFile PlayerSaveFile { get; }
         public int DirtyCount { get; private set; }
@@ -17,6 +18,12 @@ namespace LansaLix
         public MockDataControllerSavePlayerForOffline(PlayerSaveFile playerSaveFile, AssetLibrary assetLibrary)
         {
             PlayerSaveFile = playerSaveFile;
+        }
+
+        public void SavePlayer(Action<PlayerDataWrapper, CharacterSheetWrapper> write)
+        {
+            write(PlayerSaveFile.PlayerData, PlayerSaveFile.CharacterSheet);
+            DirtyCount++;
         }
 
         public void SetPremiumCurrency(int premiumCurrency)

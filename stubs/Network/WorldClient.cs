@@ -29,11 +29,22 @@ namespace LansaLix.Ares
         }
 
         /// <summary>
-        /// The server adds the player's unit to the world; its handle is returned.
+        /// The server adds the player's unit to the world, an entity of it kept by the databases a
+        /// player's save reads; its handle is returned.
         /// </summary>
         public EntityHandle JoinWorld(string playerId, string characterId, string displayName)
         {
-            return worldState.GetUnitCombatDB().AddPlayerUnit(playerId, characterId, displayName);
+            EntityHandle handle = worldState.GetEntityDB().AddEntity(EntityType.Unit);
+            worldState.GetUnitCombatDB().AddPlayerUnit(handle, playerId, characterId, displayName);
+            worldState.GetQuestDB().RegisterEntity(handle);
+            worldState.GetCosmeticVaultDB().RegisterEntity(handle);
+            worldState.GetFriendshipDB().RegisterEntity(handle);
+            worldState.GetPlayerRecordDB().RegisterEntity(handle);
+            worldState.GetSeasonDB().RegisterEntity(handle);
+            worldState.GetCharacterClassDB().RegisterEntity(handle);
+            // an inventory with no trinket keys, as a new character's is loaded
+            worldState.GetInventoryDB().SetCurrencyAmount(handle, CurrencyType.Trinket, 0);
+            return handle;
         }
 
         public void ReceiveServerWorldStateFrame()

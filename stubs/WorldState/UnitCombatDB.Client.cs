@@ -7,16 +7,14 @@ namespace LansaLix.Ares
     public sealed partial class UnitCombatDB
     {
         /// <summary>
-        /// Adds a unit played by the player's character; its handle is the next free one.
+        /// Adds a unit played by the player's character under the entity's handle.
         /// </summary>
-        public EntityHandle AddPlayerUnit(string playerId, string characterId, string displayName)
+        public void AddPlayerUnit(EntityHandle handle, string playerId, string characterId, string displayName)
         {
-            var handle = new EntityHandle(units.Count == 0 ? 1 : units[units.Count - 1].id + 1);
             AddUnit(handle, Team.Player);
             SetPlayer(handle, playerId, string.Empty);
             Set(handle, "characterId", characterId);
             Set(handle, "displayName", displayName);
-            return handle;
         }
 
         public string GetDisplayName(EntityHandle unit) => Get(unit, "displayName", string.Empty);

@@ -276,6 +276,30 @@ namespace Ares.Tests
     {
         private static string SaveFileName(string playerId) => $"PlayerSave_Mock_{playerId}.plr";
 
+        private static PlayerSaveFile ReadSave(string path)
+        {
+            Assert.True(PlayerSaveFile.TryDeserializeHeader(File.ReadAllBytes(path), out PlayerSaveFile save));
+            save.DeserializeDetails();
+            return save;
+        }
+
+        [Fact]
+        public void APlainOnlineSessionMirrorsItsPlayerToTheLocalSaveAsTheWorldChanges()
+        {
+            using var host = new ClientTestHost();
+            ClientApplication session = host.StartClient("p-mirror");
+            string savePath = Path.Combine(OfflineModeSystem.GetFullSaveDir(), SaveFileName("p-mirror"));
+            ClientTestHost.RunUntil(() => File.Exists(savePath));
+            Assert.Contains("p-mirror hero", ReadSave(savePath).CharacterSheet.characterIdentityJson);
+
+            session.AppState.WorldClient.GetWorldState().GetUnitCombatDB().SetStat(session.AppState.Network.LocalEntityHandle, FunctionalStats.SubscriptionTierLevelMax, 5);
+            ClientTestHost.RunUntil(() => ReadSave(savePath).CharacterSheet.statsJson.Contains(FunctionalStats.SubscriptionTierLevelMax));
+
+            PlayerSaveFile save = ReadSave(savePath);
+            Assert.Equal((OfflineType.None, 2), (save.Header.OfflineType, save.Header.OnlineSaveCount));
+            Assert.False(BackendStore.CharacterSheets.ContainsKey(("p-mirror", "p-mirror-character")));
+        }
+
         [Fact]
         public void TheWorldIsMirroredToTheLocalSaveAndAnOfflineSaveIsDetectedBackedUpAndComparedAtTheNextStart()
         {
@@ -286,11 +310,10 @@ namespace Ares.Tests
             session.AppState.Network.PremiumCurrency = 42;
             session.AppState.EventSystemState.AddEvent(EventOnPremiumCurrencyRefreshed.Create());
             string savePath = Path.Combine(OfflineModeSystem.GetFullSaveDir(), SaveFileName("p-offline"));
-            ClientTestHost.RunUntil(() => File.Exists(savePath));
+            ClientTestHost.RunUntil(() => File.Exists(savePath) && ReadSave(savePath).PlayerData.premiumCurrency == 42);
 
-            Assert.True(PlayerSaveFile.TryDeserializeHeader(File.ReadAllBytes(savePath), out PlayerSaveFile written));
-            written.DeserializeDetails();
-            Assert.Equal((OfflineType.OfflineSoloRun, 1), (written.Header.OfflineType, written.Header.OnlineSaveCount));
+            PlayerSaveFile written = ReadSave(savePath);
+            Assert.Equal((OfflineType.OfflineSoloRun, 2), (written.Header.OfflineType, written.Header.OnlineSaveCount));
             Assert.Equal(42, written.PlayerData.premiumCurrency);
             Assert.Contains("p-offline hero", written.CharacterSheet.characterIdentityJson);
 
