@@ -13,7 +13,8 @@ namespace LansaLix
     /// it for scene objects, and creates the systems and starts them. Each frame it updates every system with the current state,
     /// then moves the game-state machine, calling the systems' state hooks when it enters a state,
     /// and ends the frame's events. The client heads for the world once started. The authored data is read
-    /// from dataFolder.
+    /// from dataFolder. The settings the systems read as they start are given first: offline (the platform
+    /// reports no internet connection), forceOffline (the client config forces offline) and serverType.
     /// </summary>
     public sealed class ClientApplication : MonoBehaviour
     {
@@ -22,6 +23,9 @@ namespace LansaLix
         public string characterId = string.Empty;
         public string characterDisplayName = string.Empty;
         public string dataFolder = Path.Combine(AppContext.BaseDirectory, "data");
+        public bool offline;
+        public bool forceOffline;
+        public ServerConfig.ServerType serverType = ServerConfig.ServerType.Local;
 
         public ClientApplicationState AppState { get; private set; }
 
@@ -31,6 +35,9 @@ namespace LansaLix
         private void Start()
         {
             AppState = new ClientApplicationState(new AssetLibrary(dataFolder));
+            AppState.Platform.onlineStatus = offline ? OnlineStatus.Offline : OnlineStatus.Online;
+            AppState.ClientConfig.forceOffline = forceOffline;
+            AppState.ClientConfig.serverType = serverType;
             gameObject.AddComponent<ApplicationBinding>().Bind(new AudioRequestStandIn());
             waitComps.appState = AppState;
             systems = new EcsSystem[] { new NetworkSystem(), new RunSimSystem(), new PartySystem(), new OfflineModeSystem(), new ScreenSystem(), new VisualEffectsSystem() };

@@ -1,16 +1,38 @@
-// Stand-in for the offline backend that serves an offline session (not here): the progress-report entries the session adds.
-using System.Collections.Generic;
+// Stand-in for the offline backend that serves an offline session (not here): the player's local save, which takes the parts the session saves and the progress-report entries it adds, and is written back to its file marked as an offline solo run.
+using System;
+using LansaLix.Ares.Networking;
 using LansaLix.EcsEventSystem;
 
 namespace LansaLix
 {
-    public sealed class MockDataControllerClientOffline
+    public sealed class MockDataControllerClientOffline : IMockDataControllerPlayerSave
     {
-        public List<Event> ProgressReportEntries { get; } = new List<Event>();
+        private readonly string savePath;
+
+        public PlayerSaveFile PlayerSaveFile { get; }
+
+        public MockDataControllerClientOffline(string savePath, PlayerSaveFile playerSaveFile)
+        {
+            this.savePath = savePath;
+            PlayerSaveFile = playerSaveFile;
+        }
+
+        public void SavePlayer(Action<PlayerDataWrapper, CharacterSheetWrapper> write)
+        {
+            write(PlayerSaveFile.PlayerData, PlayerSaveFile.CharacterSheet);
+            Write();
+        }
 
         public void AddProgressReportEntry(Event entry)
         {
-            ProgressReportEntries.Add(entry);
+            PlayerSaveFile.ProgressReport.entries.Add(entry.GetType().Name);
+            Write();
+        }
+
+        private void Write()
+        {
+            PlayerSaveFile.Header.OfflineType = OfflineType.OfflineSoloRun;
+            OfflineModeSystemHelper.WritePlayerSaveToFile(savePath, PlayerSaveFile);
         }
     }
 }

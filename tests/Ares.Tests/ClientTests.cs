@@ -27,9 +27,10 @@ namespace Ares.Tests
         /// <summary>
         /// A client of a new player, run until it is in the world. With tiers, the ranked
         /// difficulty tiers start at those thresholds, the first being the one the code names;
-        /// with a data folder, the data is read from there.
+        /// with a data folder, the data is read from there; offline, the platform reports no
+        /// internet connection.
         /// </summary>
-        public ClientApplication StartClient(string playerId, int[] tierThresholds = null, bool runToWorld = true, string dataFolder = null)
+        public ClientApplication StartClient(string playerId, int[] tierThresholds = null, bool runToWorld = true, string dataFolder = null, bool offline = false)
         {
             var gameObject = new GameObject(playerId);
             gameObjects.Add(gameObject);
@@ -38,6 +39,7 @@ namespace Ares.Tests
             client.playerDisplayName = playerId + " player";
             client.characterId = playerId + "-character";
             client.characterDisplayName = playerId + " hero";
+            client.offline = offline;
             if (tierThresholds != null)
             {
                 client.dataFolder = WriteTierData(tierThresholds);
@@ -298,6 +300,27 @@ namespace Ares.Tests
             PlayerSaveFile save = ReadSave(savePath);
             Assert.Equal((OfflineType.None, 2), (save.Header.OfflineType, save.Header.OnlineSaveCount));
             Assert.False(BackendStore.CharacterSheets.ContainsKey(("p-mirror", "p-mirror-character")));
+        }
+
+        [Fact]
+        public void AnOfflineStartSavesThroughTheLocalMockBackendAndTheNextOnlineStartAppliesIt()
+        {
+            using var host = new ClientTestHost();
+            ClientApplication offlineSession = host.StartClient("p-away", offline: true);
+            Assert.True(offlineSession.AppState.OfflineMode.IsOfflineMode());
+            string savePath = Path.Combine(OfflineModeSystem.GetFullSaveDir(), SaveFileName("p-away"));
+            offlineSession.AppState.WorldClient.GetWorldState().GetUnitCombatDB().SetStat(offlineSession.AppState.Network.LocalEntityHandle, FunctionalStats.SubscriptionTierLevelMax, 7);
+            ClientTestHost.RunUntil(() => File.Exists(savePath) && ReadSave(savePath).CharacterSheet.statsJson?.Contains(FunctionalStats.SubscriptionTierLevelMax) == true);
+
+            PlayerSaveFile offlineSave = ReadSave(savePath);
+            Assert.Equal(OfflineType.OfflineSoloRun, offlineSave.Header.OfflineType);
+            Assert.Equal(new[] { nameof(EventOnRunConnected) }, offlineSave.ProgressReport.entries);
+            Assert.False(BackendStore.CharacterSheets.ContainsKey(("p-away", "p-away-character")));
+
+            host.Stop(offlineSession);
+            host.StartClient("p-away");
+            ClientTestHost.RunUntil(() => BackendStore.CharacterSheets.TryGetValue(("p-away", "p-away-character"), out CharacterSheetWrapper sheet) && sheet.statsJson == offlineSave.CharacterSheet.statsJson);
+            ClientTestHost.RunUntil(() => ReadSave(savePath).Header.OfflineType == OfflineType.None);
         }
 
         [Fact]
