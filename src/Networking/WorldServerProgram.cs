@@ -101,8 +101,8 @@ namespace LansaLix.Networking
 
         /// <summary>
         /// Starts connecting the client whose turn it is: its unit is added and its saved
-        /// character loaded into it, then it is connected. A client the backend fails for is
-        /// removed by the server instead.
+        /// character, with the progress of an offline solo run the client brings, loaded into it,
+        /// then it is connected. A client the backend fails for is removed by the server instead.
         /// </summary>
         public static void ConnectNextClient(WorldServer worldServer, GlobalGameData globalGameData)
         {
@@ -127,6 +127,17 @@ namespace LansaLix.Networking
             if (playerData == null || characterSheet == null)
             {
                 return;
+            }
+
+            // a client that played an offline solo run brings its save: its progress is applied
+            // to what was loaded and sent to the backend before the character is loaded
+            if (clientInfo.clientPlayerSaveFileBytes.Length > 0 && PlayerSaveFile.TryDeserializeHeader(clientInfo.clientPlayerSaveFileBytes, out PlayerSaveFile offlineProgress))
+            {
+                offlineProgress.DeserializeDetails();
+                if (worldServer.ApplyOfflineProgress(offlineProgress, playerData, characterSheet, clientInfo.clientTimeUtcUnixOffsetSecs))
+                {
+                    await worldServer.BackendRequestApplyOfflineProgress(clientInfo, playerData, characterSheet, (result, _) => { });
+                }
             }
 
             if (newUnitWasAdded)

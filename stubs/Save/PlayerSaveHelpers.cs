@@ -1,8 +1,9 @@
 // Stand-ins for the server's save upgrades, boosted-XP accrual and offline-progress checks (not
 // rebuilt here): saves are taken as the current version with nothing to upgrade or refund, no
-// boosted XP accrues between sessions, and offline progress is handed to the backend as it is.
+// boosted XP accrues between sessions, and offline progress is taken as it is.
 using LansaLix.Ares.Networking;
 using LansaLix.SharedDataLoader;
+using Newtonsoft.Json;
 
 namespace LansaLix.Ares
 {
@@ -46,19 +47,16 @@ namespace LansaLix.Ares
 
     public static class PlayerSaveApplyOfflineProgressHelper
     {
+        /// <summary>
+        /// The offline save's player data and character sheet replace what was loaded.
+        /// </summary>
         public static bool ApplyOfflineProgress(PlayerSaveFile playerSaveFileOfflineProgress, PlayerDataWrapper playerData, CharacterSheetWrapper characterSheet, long timeAdjustmentSecs,
             AntiCheatParams antiCheatParams, BackendPlayerService backendPlayerService, AssetLibrary assetLibrary)
         {
-            var data = new BackendPlayerService.PlayerCharacterSaveRequestData
-            {
-                playerId = characterSheet.playerId,
-                characterId = characterSheet.characterId,
-                playerData = playerSaveFileOfflineProgress.PlayerData,
-                characterData = playerSaveFileOfflineProgress.CharacterSheet,
-            };
-            bool success = false;
-            backendPlayerService.ApplyOfflineProgress(data, 1, (result, _) => success = result.Success);
-            return success;
+            var replace = new JsonSerializerSettings { ObjectCreationHandling = ObjectCreationHandling.Replace };
+            JsonConvert.PopulateObject(JsonSerializerShared.Serialize(playerSaveFileOfflineProgress.PlayerData, false), playerData, replace);
+            JsonConvert.PopulateObject(JsonSerializerShared.Serialize(playerSaveFileOfflineProgress.CharacterSheet, false), characterSheet, replace);
+            return true;
         }
     }
 }

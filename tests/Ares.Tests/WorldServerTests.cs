@@ -57,11 +57,12 @@ namespace Ares.Tests
             });
         }
 
-        internal static byte[] ClientPropsBytes(string playerId, string clientVersion, string playerSessionId = "session")
+        internal static byte[] ClientPropsBytes(string playerId, string clientVersion, string playerSessionId = "session", byte[] playerSaveFileBytes = null)
         {
             var builder = new FlatBufferBuilder(64);
             var props = ClientProps.FbClientProps.CreateFbClientProps(builder, builder.CreateString(playerSessionId), builder.CreateString(playerId),
-                builder.CreateString(playerId + "-c"), builder.CreateString(clientVersion), builder.CreateString("Ada"), builder.CreateString(playerId));
+                builder.CreateString(playerId + "-c"), builder.CreateString(clientVersion), builder.CreateString("Ada"), builder.CreateString(playerId),
+                playerSaveFileBytesOffset: playerSaveFileBytes == null ? default : ClientProps.FbClientProps.CreatePlayerSaveFileBytesVectorBlock(builder, playerSaveFileBytes));
             builder.Finish(FlatBufferMessage.FbFlatBufferMessage.CreateFbFlatBufferMessage(builder, FbMessageType.FbClientProps, props.Value).Value);
             return builder.SizedByteArray();
         }
@@ -177,6 +178,25 @@ namespace Ares.Tests
 
             Assert.Equal(new[] { (5u, DisconnectReason.BackendFailure) }, session.host.removed);
             Assert.Null(session.Client("ws-nobody"));
+        }
+
+        [Fact]
+        public void TheOfflineSoloRunAClientBringsIsAppliedToItsCharacterAndTheBackendAsItConnects()
+        {
+            AddPlayerToBackend("ws-offline");
+            (PlayerDataWrapper playerData, CharacterSheetWrapper sheet) = SavedPlayer("ws-offline");
+            playerData.premiumCurrency = 42;
+            sheet.characterIdentityJson = JsonSerializerShared.Serialize(new CharacterIdentityWrapper(3, "Offline Ada"), false);
+            var stream = new System.IO.MemoryStream();
+            new PlayerSaveFile(new PlayerSaveFileHeader("ws-offline", "ws-offline-c", OfflineType.OfflineSoloRun, 1, default, 0), playerData, sheet, new OfflineProgressReport()).Serialize(new System.IO.BinaryWriter(stream));
+            var session = new Session();
+
+            session.Tick(0.05f, 6, ClientPropsBytes("ws-offline", "100", playerSaveFileBytes: stream.ToArray()));
+            session.Tick(0.05f);
+
+            Assert.Equal(ClientInfo.State.Connected, session.Client("ws-offline").state);
+            Assert.Equal(42, BackendStore.PlayerData["ws-offline"].premiumCurrency);
+            Assert.Contains("Offline Ada", BackendStore.CharacterSheets[("ws-offline", "ws-offline-c")].characterIdentityJson);
         }
 
         [Fact]
