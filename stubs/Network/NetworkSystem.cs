@@ -1,4 +1,4 @@
-// Stand-in for the client's network layer (no world server here): the connection state the systems read, the backend services it holds, and the main-loop callbacks of its requests. On entering a world it joins the stand-in world as the logged-in player, and while in it receives one server world-state frame a frame. Online, the client brings the save of an offline solo run it played, which the server applies to the backend as it is. Offline, the session is an offline solo run: the offline backend serves the player's local save, the player service goes to it through a local listener, and the session's local server saves the player's changed parts to it each frame.
+// Stand-in for the client's network layer (no world server here): the connection state the systems read, the backend services it holds, and the main-loop callbacks of its requests and the backend's answers. On entering a world it joins the stand-in world as the logged-in player, and while in it receives one server world-state frame a frame. Online, the client brings the save of an offline solo run it played, which the server applies to the backend as it is. Offline, the session is an offline solo run: the offline backend serves the player's local save, the player service goes to it through a local listener, and the session's local server saves the player's changed parts to it each frame.
 using System.IO;
 using LansaLix.Ares;
 using LansaLix.Ares.Networking;
@@ -103,6 +103,7 @@ namespace LansaLix
                 }
             }
             comps.network.DeferredCallbacks.InvokeAll(comps);
+            BackendStore.DeliverAnswers();
         }
 
         /// <summary>
