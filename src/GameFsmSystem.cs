@@ -19,6 +19,7 @@ namespace LansaLix
             public GameStateInfo gameStateTarget;
             public readonly LoadingWaitList prolongingGameStateTransition = new LoadingWaitList();
             private GameStateInfo gameStateCur;
+            private bool isWorldChangeRequested;
 
             public GameStateInfo GetGameStateCur()
             {
@@ -28,6 +29,15 @@ namespace LansaLix
             public void RequestGameState(GameState gameState)
             {
                 gameStateTarget.gameState = gameState;
+            }
+
+            /// <summary>
+            /// The client was placed in another world: the machine leaves the world and enters it
+            /// again.
+            /// </summary>
+            public void RequestWorldChange()
+            {
+                isWorldChangeRequested = true;
             }
 
             /// <summary>
@@ -60,10 +70,11 @@ namespace LansaLix
                         next = GameState.ShutDown;
                         break;
                     default:
-                        if (cur == target)
+                        if (cur == target && !(cur == GameState.World && isWorldChangeRequested))
                         {
                             return false;
                         }
+                        isWorldChangeRequested = false;
                         next = GetTransitionOut(cur) ?? GetTransitionIn(target) ?? target;
                         break;
                 }

@@ -15,5 +15,6 @@ namespace LansaLix.EcsEventSystem
         ChatScreen,
         HudRunInfoScreen,
         VisualEffects,
+        NetworkSystem,
     }
 }

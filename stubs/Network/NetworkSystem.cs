@@ -1,4 +1,6 @@
-// Stand-in for the client's network layer (no world server here): the connection state the systems read, the backend services it holds, and the main-loop callbacks of its requests and the backend's answers. On entering a world it joins the stand-in world as the logged-in player, and while in it receives one server world-state frame a frame. Online, the client brings the save of an offline solo run it played, which the server applies to the backend as it is. Offline, the session is an offline solo run: the offline backend serves the player's local save, the player service goes to it through a local listener, and the session's local server saves the player's changed parts to it each frame.
+// Stand-in for the client's network layer (no world server here): the connection state the systems read, the backend services it holds, and the main-loop callbacks of its requests and the backend's answers. On entering a world it joins the stand-in world as the logged-in player, and while in it receives one server world-state frame a frame. A game placement asked for leaves the world and enters the placed one: the hub, a new session of a run's first stage, or a session by its id, in the world it was placed with. Online, the client brings the save of an offline solo run it played, which the server applies to the backend as it is. Offline, the session is an offline solo run: the offline backend serves the player's local save, the player service goes to it through a local listener, and the session's local server saves the player's changed parts to it each frame.
+using System;
+using System.Collections.Generic;
 using System.IO;
 using LansaLix.Ares;
 using LansaLix.Ares.Networking;
@@ -17,6 +19,7 @@ namespace LansaLix
             public IPlayerAccountSystemStateReadonly playerAccount;
             public OfflineModeSystem.State offline;
             public AssetLibrary assetLibrary;
+            public GameFsmSystem.State gameFsm;
 
             public override void Init(ClientApplicationState appState, GameState gameState)
             {
@@ -26,6 +29,7 @@ namespace LansaLix
                 playerAccount = appState.GetPlayerAccountRo();
                 offline = appState.OfflineMode;
                 assetLibrary = appState.AssetLibrary;
+                gameFsm = appState.GameFsm;
             }
         }
 
@@ -51,6 +55,11 @@ namespace LansaLix
             /// since the player joined.
             /// </summary>
             public PlayerSaveEntry OfflinePlayerSaveEntry { get; set; }
+            /// <summary>
+            /// The game session the client was placed in, entered as it next enters a world.
+            /// </summary>
+            public string PlacedGameSessionId { get; set; } = "hub";
+            public EventHandlers<Components> EventHandlers { get; } = new EventHandlers<Components>(SystemId.NetworkSystem);
 
             public State()
             {
@@ -69,6 +78,48 @@ namespace LansaLix
             }
         }
 
+        // the game sessions placed, with their world's stage, as the fleet keeps them; the hub has none
+        private static readonly Dictionary<string, string> gameSessionStages = new Dictionary<string, string>();
+
+        public override void Initialize(Components comps)
+        {
+            comps.network.EventHandlers.Subscribe<EventRequestGamePlacement>(comps.events, HandleEventRequestGamePlacement);
+            comps.network.EventHandlers.Subscribe<EventRequestGamePlacementGameSessionId>(comps.events, HandleEventRequestGamePlacementGameSessionId);
+        }
+
+        public override void Deinitialize(Components comps)
+        {
+            comps.network.EventHandlers.UnsubscribeAll(comps.events);
+        }
+
+        private static void HandleEventRequestGamePlacement(EventRequestGamePlacement ev, bool wasQueued, Components comps)
+        {
+            string world = ev.GameParameters.parameters.GetParameter(GameParameterKey.World)?.GetValue() ?? "hub";
+            string gameSessionId = world == "hub" ? "hub" : Guid.NewGuid().ToString("N");
+            gameSessionStages[gameSessionId] = world == "hub" ? string.Empty : world;
+            Place(comps, gameSessionId);
+        }
+
+        private static void HandleEventRequestGamePlacementGameSessionId(EventRequestGamePlacementGameSessionId ev, bool wasQueued, Components comps)
+        {
+            Place(comps, ev.GameSessionId);
+        }
+
+        private static void Place(Components comps, string gameSessionId)
+        {
+            Log.Info(LogGroups.Networking, $"Placed in game session {gameSessionId}");
+            comps.network.PlacedGameSessionId = gameSessionId;
+            comps.gameFsm.RequestWorldChange();
+        }
+
+        public override void OnEnterState_WorldTransitionOut(Components comps, bool transitionInFailed)
+        {
+            comps.worldClient.LeaveWorld(comps.network.LocalEntityHandleInWorld);
+            comps.network.LocalEntityHandleInWorld = EntityHandle.InvalidEntity;
+            comps.network.FullySynced = false;
+            comps.network.OfflinePlayerSaveEntry = null;
+        }
+
         public override void OnEnterState_WorldTransitionIn(Components comps)
         {
             if (comps.offline.IsOfflineMode() && comps.network.MockDataControllerClientOffline == null)
@@ -78,7 +129,8 @@ namespace LansaLix
             EntityHandle handle = comps.worldClient.JoinWorld(comps.playerAccount.PlayerId, comps.playerAccount.CurrentCharacterId, comps.playerAccount.CurrentCharacterDisplayName);
             comps.network.LocalEntityHandle = handle;
             comps.network.LocalEntityHandleInWorld = handle;
-            comps.network.CurrentGameSessionId = "hub";
+            comps.network.CurrentGameSessionId = comps.network.PlacedGameSessionId;
+            comps.worldClient.GetWorldState().GetWorldGenerationDB().SetStageGuid(gameSessionStages.GetValueOrDefault(comps.network.PlacedGameSessionId, string.Empty));
             comps.network.FullySynced = true;
             if (comps.offline.IsOfflineMode())
             {
@@ -102,6 +154,7 @@ namespace LansaLix
                     _ = CreatePlayerSaveDataHelper.SaveCharacterSheet(comps.network.OfflinePlayerSaveEntry, comps.network.PlayerService, comps.worldClient.GetWorldStateRo(), comps.assetLibrary);
                 }
             }
+            comps.network.EventHandlers.HandleEvents(comps.events, comps, false);
             comps.network.DeferredCallbacks.InvokeAll(comps);
             BackendStore.DeliverAnswers();
         }

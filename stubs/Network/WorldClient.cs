@@ -47,6 +47,14 @@ namespace LansaLix.Ares
             return handle;
         }
 
+        /// <summary>
+        /// The server takes the player's unit out of the world the client leaves.
+        /// </summary>
+        public void LeaveWorld(EntityHandle handle)
+        {
+            EntityDBHelpers.RemoveEntity(worldState, handle);
+        }
+
         public void ReceiveServerWorldStateFrame()
         {
             mostRecentServerWorldStateFrame++;

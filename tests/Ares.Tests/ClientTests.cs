@@ -247,6 +247,48 @@ namespace Ares.Tests
             Assert.Equal(100, BackendStore.Parties[leader.AppState.Party.PartyId].rankedModeDifficultyLevelOverride);
         }
 
+        private static void AcceptInvite(ClientApplication invited, WebSocketMessage.PartyInviteIncoming invite)
+        {
+            invited.AppState.EventSystemState.AddEvent(EventPartyInvite.Create(invite));
+            ClientTestHost.RunUntil(() => ClientTestHost.FindEvent<EventScreenOpen>(invited, ev => ev.ScreenName == ScreenName.GeneralDialog) != null);
+            ((SimpleDialogScreenVisual.OpenParams)ClientTestHost.FindEvent<EventScreenOpen>(invited, ev => ev.ScreenName == ScreenName.GeneralDialog).OpenParams).button1Callback();
+            ClientTestHost.RunUntil(() => invited.AppState.Party.PartyId == invite.partyId);
+        }
+
+        private static bool IsInWorld(ClientApplication client, string gameSessionId) =>
+            client.AppState.GameFsm.GetGameStateCur().gameState == GameState.World && client.AppState.Network.CurrentGameSessionId == gameSessionId;
+
+        [Fact]
+        public void AConfirmedMatchPlacesTheLeaderInARunAnInviteeJoinsItsSessionAndLeavingReturnsToTheHub()
+        {
+            using var host = new ClientTestHost();
+            ClientApplication leader = host.StartClient("p-place");
+            ClientApplication member = host.StartClient("p-mate");
+            AcceptInvite(member, InviteTo(leader.AppState.Party.PartyId, member));
+            leader.AppState.EventSystemState.AddEvent(EventPartyRefresh.Create());
+            ClientTestHost.RunUntil(() => leader.AppState.Party.GetNumPartyMembers() == 2);
+
+            leader.AppState.EventSystemState.AddEvent(EventPartyMatchmakingMatchConfirmed.Create(PartySystem.State.MatchmakingPool.Quick));
+            ClientTestHost.RunUntil(() => IsInWorld(leader, leader.AppState.Network.CurrentGameSessionId) && leader.AppState.Network.CurrentGameSessionId != "hub");
+            string runSessionId = leader.AppState.Network.CurrentGameSessionId;
+            WorldState world = leader.AppState.WorldClient.GetWorldState();
+            Assert.Equal(leader.AppState.AssetLibrary.GetOrLoadGlobalGameData().GetStandardRunConfigurationData().InitialStage.Guid, world.GetWorldGenerationDBRo().GetStageGuid());
+            Assert.True(world.GetEntityDB().GetHasEntity(leader.AppState.Network.LocalEntityHandleInWorld));
+            Assert.Equal("hub", member.AppState.Network.CurrentGameSessionId);
+
+            ClientApplication invitee = host.StartClient("p-late");
+            WebSocketMessage.PartyInviteIncoming invite = InviteTo(leader.AppState.Party.PartyId, invitee);
+            invite.gameSessionId = runSessionId;
+            AcceptInvite(invitee, invite);
+            ClientTestHost.RunUntil(() => IsInWorld(invitee, runSessionId));
+            Assert.False(WorldGenerationHelper.IsCurrentWorldHub(invitee.AppState.WorldClient.GetWorldState().GetWorldGenerationDBRo()));
+
+            leader.AppState.EventSystemState.AddEvent(EventPartyLeave.Create());
+            ClientTestHost.RunUntil(() => IsInWorld(leader, "hub"));
+            Assert.True(WorldGenerationHelper.IsCurrentWorldHub(world.GetWorldGenerationDBRo()));
+            Assert.True(leader.AppState.Party.IsInSoloParty());
+        }
+
         [Fact]
         public void MatchmakingPingsTheBackendEveryFifteenSecondsUntilCanceled()
         {
