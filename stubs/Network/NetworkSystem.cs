@@ -78,7 +78,7 @@ namespace LansaLix
             }
         }
 
-        // the game sessions placed, with their world's stage, as the fleet keeps them; the hub has none
+        // the game sessions placed, with their world's stage, as the fleet keeps them; any other is the hub
         private static readonly Dictionary<string, string> gameSessionStages = new Dictionary<string, string>();
 
         public override void Initialize(Components comps)
@@ -96,7 +96,7 @@ namespace LansaLix
         {
             string world = ev.GameParameters.parameters.GetParameter(GameParameterKey.World)?.GetValue() ?? "hub";
             string gameSessionId = world == "hub" ? "hub" : Guid.NewGuid().ToString("N");
-            gameSessionStages[gameSessionId] = world == "hub" ? string.Empty : world;
+            gameSessionStages[gameSessionId] = world == "hub" ? WorldGenerationHelper.HubStageGuid : world;
             Place(comps, gameSessionId);
         }
 
@@ -130,7 +130,7 @@ namespace LansaLix
             comps.network.LocalEntityHandle = handle;
             comps.network.LocalEntityHandleInWorld = handle;
             comps.network.CurrentGameSessionId = comps.network.PlacedGameSessionId;
-            comps.worldClient.GetWorldState().GetWorldGenerationDB().SetStageGuid(gameSessionStages.GetValueOrDefault(comps.network.PlacedGameSessionId, string.Empty));
+            comps.worldClient.GetWorldState().GetWorldGenerationDB().SetStageGuid(gameSessionStages.GetValueOrDefault(comps.network.PlacedGameSessionId, WorldGenerationHelper.HubStageGuid));
             comps.network.FullySynced = true;
             if (comps.offline.IsOfflineMode())
             {
