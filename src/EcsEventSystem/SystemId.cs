@@ -20,5 +20,6 @@ namespace LansaLix.EcsEventSystem
         PlayerInteractScreen,
         LogbookScreen,
         VisualEffects,
+        NetworkSystem,
     }
 }

@@ -27,9 +27,10 @@ namespace Ares.Tests
         /// <summary>
         /// A client of a new player, run until it is in the world. With tiers, the ranked
         /// difficulty tiers start at those thresholds, the first being the one the code names;
-        /// with a data folder, the data is read from there.
+        /// with a data folder, the data is read from there; offline, the platform reports no
+        /// internet connection.
         /// </summary>
-        public ClientApplication StartClient(string playerId, int[] tierThresholds = null, bool runToWorld = true, string dataFolder = null)
+        public ClientApplication StartClient(string playerId, int[] tierThresholds = null, bool runToWorld = true, string dataFolder = null, bool offline = false)
         {
             var gameObject = new GameObject(playerId);
             gameObjects.Add(gameObject);
@@ -38,6 +39,7 @@ namespace Ares.Tests
             client.playerDisplayName = playerId + " player";
             client.characterId = playerId + "-character";
             client.characterDisplayName = playerId + " hero";
+            client.offline = offline;
             if (tierThresholds != null)
             {
                 client.dataFolder = WriteTierData(tierThresholds);
@@ -163,6 +165,29 @@ namespace Ares.Tests
         }
 
         [Fact]
+        public void ALeaderWhoLeavesHandsTheLeadToTheMemberLeft()
+        {
+            using var host = new ClientTestHost();
+            ClientApplication leader = host.StartClient("p-lead");
+            ClientApplication member = host.StartClient("p-stay");
+            string partyId = leader.AppState.Party.PartyId;
+            member.AppState.EventSystemState.AddEvent(EventPartyInvite.Create(InviteTo(partyId, member)));
+            ClientTestHost.RunUntil(() => ClientTestHost.FindEvent<EventScreenOpen>(member, ev => ev.ScreenName == ScreenName.GeneralDialog) != null);
+            ((SimpleDialogScreenVisual.OpenParams)ClientTestHost.FindEvent<EventScreenOpen>(member, ev => ev.ScreenName == ScreenName.GeneralDialog).OpenParams).button1Callback();
+            ClientTestHost.RunUntil(() => member.AppState.Party.GetNumPartyMembers() == 2);
+            leader.AppState.EventSystemState.AddEvent(EventPartyRefresh.Create());
+            ClientTestHost.RunUntil(() => leader.AppState.Party.GetNumPartyMembers() == 2);
+
+            leader.AppState.EventSystemState.AddEvent(EventPartyLeave.Create());
+            ClientTestHost.RunUntil(() => leader.AppState.Party.PartyId != partyId);
+            member.AppState.EventSystemState.AddEvent(EventPartyRefresh.Create());
+            ClientTestHost.RunUntil(() => member.AppState.Party.GetNumPartyMembers() == 1);
+
+            Assert.True(member.AppState.Party.IsPartyLeader("p-stay", "p-stay-character"));
+            Assert.True(leader.AppState.Party.IsPartyLeader("p-lead", "p-lead-character"));
+        }
+
+        [Fact]
         public void AnInviteIsRefusedWhileAnotherIsProcessedAndWhenItNamesNoGameSession()
         {
             using var host = new ClientTestHost();
@@ -222,6 +247,48 @@ namespace Ares.Tests
             Assert.Equal(100, BackendStore.Parties[leader.AppState.Party.PartyId].rankedModeDifficultyLevelOverride);
         }
 
+        private static void AcceptInvite(ClientApplication invited, WebSocketMessage.PartyInviteIncoming invite)
+        {
+            invited.AppState.EventSystemState.AddEvent(EventPartyInvite.Create(invite));
+            ClientTestHost.RunUntil(() => ClientTestHost.FindEvent<EventScreenOpen>(invited, ev => ev.ScreenName == ScreenName.GeneralDialog) != null);
+            ((SimpleDialogScreenVisual.OpenParams)ClientTestHost.FindEvent<EventScreenOpen>(invited, ev => ev.ScreenName == ScreenName.GeneralDialog).OpenParams).button1Callback();
+            ClientTestHost.RunUntil(() => invited.AppState.Party.PartyId == invite.partyId);
+        }
+
+        private static bool IsInWorld(ClientApplication client, string gameSessionId) =>
+            client.AppState.GameFsm.GetGameStateCur().gameState == GameState.World && client.AppState.Network.CurrentGameSessionId == gameSessionId;
+
+        [Fact]
+        public void AConfirmedMatchPlacesTheLeaderInARunAnInviteeJoinsItsSessionAndLeavingReturnsToTheHub()
+        {
+            using var host = new ClientTestHost();
+            ClientApplication leader = host.StartClient("p-place");
+            ClientApplication member = host.StartClient("p-mate");
+            AcceptInvite(member, InviteTo(leader.AppState.Party.PartyId, member));
+            leader.AppState.EventSystemState.AddEvent(EventPartyRefresh.Create());
+            ClientTestHost.RunUntil(() => leader.AppState.Party.GetNumPartyMembers() == 2);
+
+            leader.AppState.EventSystemState.AddEvent(EventPartyMatchmakingMatchConfirmed.Create(PartySystem.State.MatchmakingPool.Quick));
+            ClientTestHost.RunUntil(() => IsInWorld(leader, leader.AppState.Network.CurrentGameSessionId) && leader.AppState.Network.CurrentGameSessionId != "hub");
+            string runSessionId = leader.AppState.Network.CurrentGameSessionId;
+            WorldState world = leader.AppState.WorldClient.GetWorldState();
+            Assert.Equal(leader.AppState.AssetLibrary.GetOrLoadGlobalGameData().GetStandardRunConfigurationData().InitialStage.Guid, world.GetWorldGenerationDBRo().GetStageGuid());
+            Assert.True(world.GetEntityDB().GetHasEntity(leader.AppState.Network.LocalEntityHandleInWorld));
+            Assert.Equal("hub", member.AppState.Network.CurrentGameSessionId);
+
+            ClientApplication invitee = host.StartClient("p-late");
+            WebSocketMessage.PartyInviteIncoming invite = InviteTo(leader.AppState.Party.PartyId, invitee);
+            invite.gameSessionId = runSessionId;
+            AcceptInvite(invitee, invite);
+            ClientTestHost.RunUntil(() => IsInWorld(invitee, runSessionId));
+            Assert.False(WorldGenerationHelper.IsCurrentWorldHub(invitee.AppState.WorldClient.GetWorldState().GetWorldGenerationDBRo()));
+
+            leader.AppState.EventSystemState.AddEvent(EventPartyLeave.Create());
+            ClientTestHost.RunUntil(() => IsInWorld(leader, "hub"));
+            Assert.True(WorldGenerationHelper.IsCurrentWorldHub(world.GetWorldGenerationDBRo()));
+            Assert.True(leader.AppState.Party.IsInSoloParty());
+        }
+
         [Fact]
         public void MatchmakingPingsTheBackendEveryFifteenSecondsUntilCanceled()
         {
@@ -253,6 +320,51 @@ namespace Ares.Tests
     {
         private static string SaveFileName(string playerId) => $"PlayerSave_Mock_{playerId}.plr";
 
+        private static PlayerSaveFile ReadSave(string path)
+        {
+            Assert.True(PlayerSaveFile.TryDeserializeHeader(File.ReadAllBytes(path), out PlayerSaveFile save));
+            save.DeserializeDetails();
+            return save;
+        }
+
+        [Fact]
+        public void APlainOnlineSessionMirrorsItsPlayerToTheLocalSaveAsTheWorldChanges()
+        {
+            using var host = new ClientTestHost();
+            ClientApplication session = host.StartClient("p-mirror");
+            string savePath = Path.Combine(OfflineModeSystem.GetFullSaveDir(), SaveFileName("p-mirror"));
+            ClientTestHost.RunUntil(() => File.Exists(savePath));
+            Assert.Contains("p-mirror hero", ReadSave(savePath).CharacterSheet.characterIdentityJson);
+
+            session.AppState.WorldClient.GetWorldState().GetUnitCombatDB().SetStat(session.AppState.Network.LocalEntityHandle, FunctionalStats.SubscriptionTierLevelMax, 5);
+            ClientTestHost.RunUntil(() => ReadSave(savePath).CharacterSheet.statsJson.Contains(FunctionalStats.SubscriptionTierLevelMax));
+
+            PlayerSaveFile save = ReadSave(savePath);
+            Assert.Equal((OfflineType.None, 2), (save.Header.OfflineType, save.Header.OnlineSaveCount));
+            Assert.False(BackendStore.CharacterSheets.ContainsKey(("p-mirror", "p-mirror-character")));
+        }
+
+        [Fact]
+        public void AnOfflineStartSavesThroughTheLocalMockBackendAndTheNextOnlineStartAppliesIt()
+        {
+            using var host = new ClientTestHost();
+            ClientApplication offlineSession = host.StartClient("p-away", offline: true);
+            Assert.True(offlineSession.AppState.OfflineMode.IsOfflineMode());
+            string savePath = Path.Combine(OfflineModeSystem.GetFullSaveDir(), SaveFileName("p-away"));
+            offlineSession.AppState.WorldClient.GetWorldState().GetUnitCombatDB().SetStat(offlineSession.AppState.Network.LocalEntityHandle, FunctionalStats.SubscriptionTierLevelMax, 7);
+            ClientTestHost.RunUntil(() => File.Exists(savePath) && ReadSave(savePath).CharacterSheet.statsJson?.Contains(FunctionalStats.SubscriptionTierLevelMax) == true);
+
+            PlayerSaveFile offlineSave = ReadSave(savePath);
+            Assert.Equal(OfflineType.OfflineSoloRun, offlineSave.Header.OfflineType);
+            Assert.Equal(new[] { nameof(EventOnRunConnected) }, offlineSave.ProgressReport.entries);
+            Assert.False(BackendStore.CharacterSheets.ContainsKey(("p-away", "p-away-character")));
+
+            host.Stop(offlineSession);
+            host.StartClient("p-away");
+            ClientTestHost.RunUntil(() => BackendStore.CharacterSheets.TryGetValue(("p-away", "p-away-character"), out CharacterSheetWrapper sheet) && sheet.statsJson == offlineSave.CharacterSheet.statsJson);
+            ClientTestHost.RunUntil(() => ReadSave(savePath).Header.OfflineType == OfflineType.None);
+        }
+
         [Fact]
         public void TheWorldIsMirroredToTheLocalSaveAndAnOfflineSaveIsDetectedBackedUpAndComparedAtTheNextStart()
         {
@@ -263,11 +375,10 @@ namespace Ares.Tests
             session.AppState.Network.PremiumCurrency = 42;
             session.AppState.EventSystemState.AddEvent(EventOnPremiumCurrencyRefreshed.Create());
             string savePath = Path.Combine(OfflineModeSystem.GetFullSaveDir(), SaveFileName("p-offline"));
-            ClientTestHost.RunUntil(() => File.Exists(savePath));
+            ClientTestHost.RunUntil(() => File.Exists(savePath) && ReadSave(savePath).PlayerData.premiumCurrency == 42);
 
-            Assert.True(PlayerSaveFile.TryDeserializeHeader(File.ReadAllBytes(savePath), out PlayerSaveFile written));
-            written.DeserializeDetails();
-            Assert.Equal((OfflineType.OfflineSoloRun, 1), (written.Header.OfflineType, written.Header.OnlineSaveCount));
+            PlayerSaveFile written = ReadSave(savePath);
+            Assert.Equal((OfflineType.OfflineSoloRun, 2), (written.Header.OfflineType, written.Header.OnlineSaveCount));
             Assert.Equal(42, written.PlayerData.premiumCurrency);
             Assert.Contains("p-offline hero", written.CharacterSheet.characterIdentityJson);
 
