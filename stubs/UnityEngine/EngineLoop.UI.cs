@@ -25,13 +25,14 @@ namespace UnityEngine
         }
 
         /// <summary>
-        /// Copied components join the loop together; each one's Awake runs once all have joined.
+        /// Copied components join the loop together; each one's Awake (and OnEnable) runs once all
+        /// have joined.
         /// </summary>
         internal static void AddCopies(List<MonoBehaviour> copies)
         {
             components.AddRange(copies);
             notStarted.AddRange(copies);
-            WithMainThreadContext(() => copies.ForEach(component => Call(component, "Awake")));
+            WithMainThreadContext(() => copies.ForEach(Wake));
         }
 
         private static bool IsRunning(MonoBehaviour component) => components.Contains(component) && component.isActiveAndEnabled;

@@ -1,4 +1,4 @@
-// Stand-in for Unity's player loop (the engine is not rebuilt): what the engine does for script components each frame. A frame advances Time.time and Time.frameCount, calls Start on components new since the last frame, runs the work posted to the main thread (async continuations), then calls Update on every active component, runs the coroutines and calls LateUpdate.
+// Stand-in for Unity's player loop (the engine is not rebuilt): what the engine does for script components. A component added to the loop gets Awake, then OnEnable when it is enabled and its object active; OnEnable and OnDisable follow its enabling and its object's activation; a component ended gets OnDisable (when it was enabled and active), then OnDestroy. A frame advances Time.time and Time.frameCount, calls Start on components new since the last frame, runs the work posted to the main thread (async continuations), then calls Update on every active component, runs the coroutines and calls LateUpdate.
 using System;
 using System.Collections.Generic;
 using System.Reflection;
@@ -17,13 +17,52 @@ namespace UnityEngine
         {
             components.Add(component);
             notStarted.Add(component);
-            WithMainThreadContext(() => Call(component, "Awake"));
+            WithMainThreadContext(() => Wake(component));
         }
 
-        internal static void Remove(MonoBehaviour component)
+        private static void Wake(MonoBehaviour component)
         {
-            components.Remove(component);
+            Call(component, "Awake");
+            if (component.isActiveAndEnabled)
+                Call(component, "OnEnable");
+        }
+
+        /// <summary>
+        /// wasEnabled: the component was enabled on an active object, so it is disabled first.
+        /// </summary>
+        internal static void Remove(MonoBehaviour component, bool wasEnabled)
+        {
+            if (components.Remove(component))
+            {
+                if (wasEnabled)
+                    Call(component, "OnDisable");
+                Call(component, "OnDestroy");
+            }
             notStarted.Remove(component);
+        }
+
+        /// <summary>
+        /// The enabled components of the loop on the object, and on its children that are active
+        /// themselves, are told the object was activated or deactivated.
+        /// </summary>
+        internal static void ActiveChanged(GameObject gameObject, bool isActive)
+        {
+            foreach (Component component in gameObject.GetAllComponents().ToArray())
+            {
+                if (component is MonoBehaviour behaviour && behaviour.enabled)
+                    EnabledChanged(behaviour, isActive);
+            }
+            foreach (Transform child in gameObject.transform.children.ToArray())
+            {
+                if (child.gameObject.activeSelf)
+                    ActiveChanged(child.gameObject, isActive);
+            }
+        }
+
+        internal static void EnabledChanged(MonoBehaviour component, bool isEnabled)
+        {
+            if (components.Contains(component))
+                Call(component, isEnabled ? "OnEnable" : "OnDisable");
         }
 
         public static void RunFrame(float deltaTime)

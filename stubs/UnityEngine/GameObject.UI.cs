@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.GameObject (the engine is not rebuilt): an object is active in the hierarchy when it and every parent are active; destroying it destroys its children.
+// Stand-in for UnityEngine.GameObject (the engine is not rebuilt): an object is active in the hierarchy when it and every parent are active; a change of that tells its components; destroying it destroys its children.
 namespace UnityEngine
 {
     public sealed partial class GameObject
@@ -11,7 +11,10 @@ namespace UnityEngine
 
         public void SetActive(bool value)
         {
+            bool wasActive = activeInHierarchy;
             isActiveSelf = value;
+            if (wasActive != activeInHierarchy)
+                EngineLoop.ActiveChanged(this, !wasActive);
         }
 
         internal void AddCopiedComponent(Component component)
@@ -25,23 +28,29 @@ namespace UnityEngine
         /// <summary>
         /// The object's children go with it.
         /// </summary>
-        internal void DestroyHierarchy()
+        internal void DestroyHierarchy() => DestroyHierarchy(activeInHierarchy);
+
+        /// <summary>
+        /// The object's components end first, then its children's.
+        /// </summary>
+        private void DestroyHierarchy(bool wasActive)
         {
-            while (transform.childCount > 0)
+            Transform[] children = transform.children.ToArray();
+            DestroyComponents(wasActive);
+            foreach (Transform child in children)
             {
-                Transform child = transform.GetChild(0);
                 child.SetParent(null);
-                child.gameObject.DestroyHierarchy();
+                child.gameObject.DestroyHierarchy(wasActive && child.gameObject.activeSelf);
             }
             transform.SetParent(null);
-            DestroyComponents();
         }
 
         internal void RemoveComponent(Component component)
         {
+            component.isDestroyed = true;
             components.Remove(component);
             if (component is MonoBehaviour behaviour)
-                EngineLoop.Remove(behaviour);
+                EngineLoop.Remove(behaviour, behaviour.isActiveAndEnabled);
         }
     }
 }

@@ -1,6 +1,6 @@
 // Stand-in for UnityEngine.GameObject (the engine is not rebuilt): holds components, a transform
-// first; adding a script component calls its Awake, as Unity does for an active object; destroying
-// the object ends them.
+// first; adding a script component calls its Awake and OnEnable, as Unity does for an active
+// object; destroying the object ends them.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -38,12 +38,18 @@ namespace UnityEngine
 
         public Component GetComponent(System.Type type) => components.Find(type.IsInstanceOfType);
 
-        internal void DestroyComponents()
+        /// <summary>
+        /// wasActive: the object was active in the hierarchy, so its enabled components are
+        /// disabled before they are destroyed.
+        /// </summary>
+        internal void DestroyComponents(bool wasActive)
         {
-            foreach (Component component in components)
+            isDestroyed = true;
+            foreach (Component component in components.ToArray())
             {
+                component.isDestroyed = true;
                 if (component is MonoBehaviour behaviour)
-                    EngineLoop.Remove(behaviour);
+                    EngineLoop.Remove(behaviour, wasActive && behaviour.enabled);
             }
             components.Clear();
         }

@@ -1,6 +1,6 @@
 // Stand-in for UnityEngine's components (the engine is not rebuilt): a component belongs to a game
-// object and reaches its transform; a MonoBehaviour is a script component whose Awake, Start and
-// Update the engine stand-in calls.
+// object and reaches its transform; a MonoBehaviour is a script component whose Awake, OnEnable,
+// Start, Update, OnDisable and OnDestroy the engine stand-in calls.
 namespace UnityEngine
 {
     public partial class Component : Object
@@ -12,7 +12,19 @@ namespace UnityEngine
 
     public partial class Behaviour : Component
     {
-        public bool enabled { get; set; } = true;
+        private bool isEnabled = true;
+
+        public bool enabled
+        {
+            get => isEnabled;
+            set
+            {
+                bool changed = isEnabled != value;
+                isEnabled = value;
+                if (changed && this is MonoBehaviour behaviour && gameObject != null && gameObject.activeInHierarchy)
+                    EngineLoop.EnabledChanged(behaviour, value);
+            }
+        }
     }
 
     public partial class MonoBehaviour : Behaviour

@@ -43,6 +43,30 @@ namespace Ares.Tests
         }
 
         [Fact]
+        public void AUIMeshRendererDrawsItsMeshWhileEnabledOnAnActiveObject()
+        {
+            var gameObject = new GameObject("UIMesh");
+            gameObject.SetActive(false);
+            CanvasRenderer canvasRenderer = gameObject.AddComponent<CanvasRenderer>();
+            UIMeshRenderer meshRenderer = gameObject.AddComponent<UIMeshRenderer>();
+            var mesh = new Mesh();
+            UiKit.Set(meshRenderer, "_mesh", mesh);
+            UiKit.Set(meshRenderer, "_material", new Material());
+            Assert.Null(canvasRenderer.mesh);
+
+            gameObject.SetActive(true);
+            Assert.Same(mesh, canvasRenderer.mesh);
+
+            meshRenderer.enabled = false;
+            Assert.Null(canvasRenderer.mesh);
+            meshRenderer.enabled = true;
+            Assert.Same(mesh, canvasRenderer.mesh);
+
+            UnityEngine.Object.Destroy(gameObject);
+            Assert.Null(canvasRenderer.mesh);
+        }
+
+        [Fact]
         public void AnAspectRatioFittedImageFitsItsSpriteAndHidesWithoutOne()
         {
             using var ui = new UiKit();
