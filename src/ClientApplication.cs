@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using LansaLix.Ares;
 using LansaLix.AudioSystem.State;
 using LansaLix.EcsEventSystem;
 using LansaLix.Loading;
@@ -10,7 +11,7 @@ namespace LansaLix
 {
     /// <summary>
     /// The client's start: the component the engine calls. It creates the application state, binds
-    /// it for scene objects, and creates the systems and starts them. Each frame it updates every system with the current state,
+    /// it for scene objects, and creates the systems and starts them; destroyed, it stops them. Each frame it updates every system with the current state,
     /// then moves the game-state machine, calling the systems' state hooks when it enters a state,
     /// and ends the frame's events. The client heads for the world once started. The authored data is read
     /// from dataFolder.
@@ -31,9 +32,11 @@ namespace LansaLix
         private void Start()
         {
             AppState = new ClientApplicationState(new AssetLibrary(dataFolder));
+            AppState.ResourceRegistry.RegisterResourceInstance<VisualEffectsSystemData>("VisualEffectsSystemData", transform);
             gameObject.AddComponent<ApplicationBinding>().Bind(new AudioRequestStandIn());
+            gameObject.AddComponent<UnityMainThreadRunner>();
             waitComps.appState = AppState;
-            systems = new EcsSystem[] { new NetworkSystem(), new RunSimSystem(), new PartySystem(), new OfflineModeSystem(), new ScreenSystem(), new VisualEffectsSystem() };
+            systems = new EcsSystem[] { new NetworkSystem(), new RunSimSystem(), new PartySystem(), new OfflineModeSystem(), new ScreenSystem(), new SceneSystem(), new CreateUnityEntitiesSystem(), new VisualEffectsSystem() };
             AppState.PlayerAccount.LogIn(playerId, playerDisplayName, characterId, characterDisplayName);
             GameState gameState = AppState.GameFsm.GetGameStateCur().gameState;
             foreach (EcsSystem system in systems)
@@ -59,6 +62,14 @@ namespace LansaLix
                 }
             }
             AppState.EventSystemState.EndFrame();
+        }
+
+        private void OnDestroy()
+        {
+            foreach (EcsSystem system in systems)
+            {
+                system.Deinitialize();
+            }
         }
     }
 }

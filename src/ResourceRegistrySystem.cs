@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using UnityEngine;
 
 namespace LansaLix
 {
@@ -14,6 +15,21 @@ namespace LansaLix
             public void RegisterResource(string resourceName, UnityEngine.Object resource)
             {
                 resources[resourceName] = resource;
+            }
+
+            /// <summary>
+            /// Makes the scene object the shipped resource of that name holds, under parent, and
+            /// registers its T under the name; null when nothing ships under the name.
+            /// </summary>
+            public T RegisterResourceInstance<T>(string resourceName, Transform parent = null) where T : Component
+            {
+                GameObject prefab = Resources.Load<GameObject>(resourceName);
+                T instance = prefab != null ? Object.Instantiate(prefab, parent).GetComponent<T>() : null;
+                if (instance != null)
+                {
+                    RegisterResource(resourceName, instance);
+                }
+                return instance;
             }
 
             /// <summary>

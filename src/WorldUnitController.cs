@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using FixedPointy;
 using LansaLix.Ares;
+using LansaLix.SharedDataLoader;
 using UnityEngine;
 
 namespace LansaLix
@@ -144,6 +145,32 @@ namespace LansaLix
 
     public partial class WorldAIUnitController : WorldUnitController
     {
+        private FxHandle targetingFxHandle;
+
+        /// <summary>
+        /// The unit's intent in the world state shows as its targeting guide, aimed with the
+        /// intent's ability at the intent's position; without an intent the guide is let go of. The
+        /// guide also goes once the unit has left the world.
+        /// </summary>
+        public void UpdateIntentTargetingFx(VisualEffectsSystem.State.IFxRequest fxRequest, WorldState.IReadonly worldStateRo, AssetLibrary assetLibrary)
+        {
+            if (!worldStateRo.GetAIActionIntentDBRo().TryGetIntent(EntityHandle, out _, out _, out _, out string abilityGuid, out FixVec2 targetPosition, out _, out _, out _, out _) ||
+                !assetLibrary.TryGetData(abilityGuid, out AbilityData abilityData))
+            {
+                fxRequest.DespawnFx(ref targetingFxHandle);
+                return;
+            }
+            if (!fxRequest.TryGetSpawnedFxInstance(targetingFxHandle, out FxTargetingController targetingFx))
+            {
+                if (!fxRequest.TrySpawnTargetingFx(this, PredictionId.Invalid, out targetingFxHandle) ||
+                    !fxRequest.TryGetSpawnedFxInstance(targetingFxHandle, out targetingFx))
+                {
+                    return;
+                }
+                fxRequest.SetDespawnMode(targetingFxHandle, FxDespawnMode.InvalidEntityRelease);
+            }
+            targetingFx.SetAim(abilityData, targetPosition.FixVec2ToVector3());
+        }
     }
 
     /// <summary>

@@ -1,4 +1,4 @@
-// Stand-in for the client's network layer (no world server here): the connection state the systems read, the backend services it holds, and the main-loop callbacks of its requests. On entering a world it joins the stand-in world as the logged-in player, and while in it receives one server world-state frame a frame.
+// Stand-in for the client's network layer (no world server here): the connection state the systems read, the backend services it holds, and the main-loop callbacks of its requests. On entering a world it joins the stand-in world as the logged-in player, and while in it receives the server's world-state frames at the server's 20 Hz.
 using LansaLix.Ares;
 using LansaLix.Ares.Networking;
 using LansaLix.EcsEventSystem;
@@ -71,7 +71,7 @@ namespace LansaLix
         {
             if (gameState == GameState.World && comps.network.LocalEntityHandleInWorld.IsValid)
             {
-                comps.worldClient.ReceiveServerWorldStateFrame();
+                comps.worldClient.ReceiveServerWorldStateFrames(ReplaySystem.UnityTime.Time.deltaTime);
             }
             comps.network.DeferredCallbacks.InvokeAll(comps);
         }

@@ -1,4 +1,4 @@
-// Stand-in for the client's world connection (no world server or simulation here): the world state as the server last sent it (no prediction, so the predicted state is the same), the messages and commands sent to the server, and the server frames received.
+// Stand-in for the client's world connection (no world server or simulation here): the world state as the server last sent it (no prediction, so the predicted state is the same), the messages and commands sent to the server, and the server frames received, at the server's rate.
 using System.Collections.Generic;
 
 namespace LansaLix.Ares
@@ -8,6 +8,7 @@ namespace LansaLix.Ares
         private readonly WorldState worldState = new WorldState();
         private readonly WorldEngine worldEngine = new WorldEngine();
         private int mostRecentServerWorldStateFrame;
+        private float timeInWorld;
 
         public List<object> SentMessages { get; } = new List<object>();
         public List<WorldCommand> BufferedWorldCommands { get; } = new List<WorldCommand>();
@@ -33,12 +34,16 @@ namespace LansaLix.Ares
         /// </summary>
         public EntityHandle JoinWorld(string playerId, string characterId, string displayName)
         {
-            return worldState.GetUnitCombatDB().AddPlayerUnit(playerId, characterId, displayName);
+            return worldState.GetUnitCombatDB().AddPlayerUnit(worldState.GetEntityDB().AddEntity(EntityType.Unit), playerId, characterId, displayName);
         }
 
-        public void ReceiveServerWorldStateFrame()
+        /// <summary>
+        /// The server's frames come at its 20 Hz: those due over the time in the world are received.
+        /// </summary>
+        public void ReceiveServerWorldStateFrames(float deltaTime)
         {
-            mostRecentServerWorldStateFrame++;
+            timeInWorld += deltaTime;
+            mostRecentServerWorldStateFrame = (int)(timeInWorld * SimUpdateRate.UpdateRateFixed + 0.001f);
         }
 
         public partial interface IReadonly

@@ -1,6 +1,7 @@
-// Stand-in for Unity's Timeline package (not served by a registry): a timeline holds tracks; a track holds clips (each a playable asset with a start and a duration) and markers, and makes the mixer its clips play into; the director stand-in plays them.
+// Stand-in for Unity's Timeline package (not served by a registry): a timeline holds tracks; a track holds clips (each a playable asset with a start and a duration) and markers, and makes the mixer its clips play into; the director stand-in plays them. Tracks, clips and markers are serialized fields, as in Unity, so a timeline ships as data.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine.Playables;
 
 namespace UnityEngine.Timeline
@@ -60,7 +61,14 @@ namespace UnityEngine.Timeline
 
     public abstract partial class Marker : ScriptableObject, IMarker
     {
-        public double time { get; set; }
+        [SerializeField] private double m_Time;
+
+        public double time
+        {
+            get => m_Time;
+            set => m_Time = value;
+        }
+
         public TrackAsset parent { get; private set; }
 
         public virtual void Initialize(TrackAsset parent)
@@ -69,29 +77,49 @@ namespace UnityEngine.Timeline
         }
     }
 
+    [Serializable]
     public sealed partial class TimelineClip
     {
-        public PlayableAsset asset { get; set; }
-        public double start { get; set; }
-        public double duration { get; set; }
+        [SerializeField] private PlayableAsset m_Asset;
+        [SerializeField] private double m_Start;
+        [SerializeField] private double m_Duration;
+
+        public PlayableAsset asset
+        {
+            get => m_Asset;
+            set => m_Asset = value;
+        }
+
+        public double start
+        {
+            get => m_Start;
+            set => m_Start = value;
+        }
+
+        public double duration
+        {
+            get => m_Duration;
+            set => m_Duration = value;
+        }
+
         public double end => start + duration;
     }
 
     public abstract partial class TrackAsset : PlayableAsset
     {
-        private readonly List<TimelineClip> clips = new List<TimelineClip>();
-        private readonly List<IMarker> markers = new List<IMarker>();
+        [SerializeField] private List<TimelineClip> m_Clips = new List<TimelineClip>();
+        [SerializeField] private List<ScriptableObject> m_Markers = new List<ScriptableObject>();
 
-        public IEnumerable<TimelineClip> GetClips() => clips;
+        public IEnumerable<TimelineClip> GetClips() => m_Clips;
 
-        public IEnumerable<IMarker> GetMarkers() => markers;
+        public IEnumerable<IMarker> GetMarkers() => m_Markers.Cast<IMarker>();
 
         public override double duration
         {
             get
             {
                 double end = 0;
-                foreach (TimelineClip clip in clips)
+                foreach (TimelineClip clip in m_Clips)
                 {
                     end = Math.Max(end, clip.end);
                 }
@@ -102,7 +130,7 @@ namespace UnityEngine.Timeline
         public TimelineClip CreateClip<T>() where T : PlayableAsset, new()
         {
             var clip = new TimelineClip { asset = new T(), duration = 5 };
-            clips.Add(clip);
+            m_Clips.Add(clip);
             return clip;
         }
 
@@ -110,7 +138,7 @@ namespace UnityEngine.Timeline
         {
             var marker = new T { time = time };
             marker.Initialize(this);
-            markers.Add(marker);
+            m_Markers.Add(marker);
             return marker;
         }
 
@@ -139,14 +167,14 @@ namespace UnityEngine.Timeline
 
     public partial class TimelineAsset : PlayableAsset
     {
-        private readonly List<TrackAsset> tracks = new List<TrackAsset>();
+        [SerializeField] private List<TrackAsset> m_Tracks = new List<TrackAsset>();
 
-        public IEnumerable<TrackAsset> GetOutputTracks() => tracks;
+        public IEnumerable<TrackAsset> GetOutputTracks() => m_Tracks;
 
         public T CreateTrack<T>() where T : TrackAsset, new()
         {
             var track = new T();
-            tracks.Add(track);
+            m_Tracks.Add(track);
             return track;
         }
 
@@ -155,7 +183,7 @@ namespace UnityEngine.Timeline
             get
             {
                 double end = 0;
-                foreach (TrackAsset track in tracks)
+                foreach (TrackAsset track in m_Tracks)
                 {
                     end = Math.Max(end, track.duration);
                 }

@@ -1,5 +1,6 @@
 // Stand-in for the simulation's AIActionIntentDB (not rebuilt here): the intents AI units set up for
-// their next turn. Only the AI, which is not rebuilt, writes intents, so this one holds none.
+// their next turn, each its timing, the ability and the position aimed at, kept as written.
+using System.Collections.Generic;
 using FixedPointy;
 
 namespace LansaLix.Ares
@@ -27,20 +28,27 @@ namespace LansaLix.Ares
 
     public sealed partial class AIActionIntentDB : AIActionIntentDB.IReadonly
     {
+        private readonly Dictionary<EntityHandle, (AIActionTimingType timingType, string abilityGuid, FixVec2 targetPosition)> intents = new Dictionary<EntityHandle, (AIActionTimingType, string, FixVec2)>();
+
+        public void SetIntent(EntityHandle unit, AIActionTimingType timingType, string abilityGuid, FixVec2 targetPosition) => intents[unit] = (timingType, abilityGuid, targetPosition);
+
+        public void RemoveIntent(EntityHandle unit) => intents.Remove(unit);
+
         public bool TryGetIntent(EntityHandle unit, out AIActionTimingType timingType, out AIWhenTargetChangedBehavior whenTargetChangedBehavior,
             out AIActionIntentType intentType, out string abilityGuid, out FixVec2 targetPosition, out bool didHitUnit, out string transitionToStateName,
             out int onHitUnitToUnitCooldown, out int hitTargetUnitCooldown)
         {
-            timingType = default;
+            bool found = intents.TryGetValue(unit, out var intent);
+            timingType = intent.timingType;
             whenTargetChangedBehavior = default;
             intentType = default;
-            abilityGuid = null;
-            targetPosition = default;
+            abilityGuid = intent.abilityGuid;
+            targetPosition = intent.targetPosition;
             didHitUnit = false;
             transitionToStateName = null;
             onHitUnitToUnitCooldown = 0;
             hitTargetUnitCooldown = 0;
-            return false;
+            return found;
         }
 
         public bool TryGetDirectAttackIntent(EntityHandle unit, out AIActionIntentType intentType, out string abilityGuid, out Team team,
@@ -65,6 +73,9 @@ namespace LansaLix.Ares
 
         public partial interface IReadonly
         {
+            bool TryGetIntent(EntityHandle unit, out AIActionTimingType timingType, out AIWhenTargetChangedBehavior whenTargetChangedBehavior,
+                out AIActionIntentType intentType, out string abilityGuid, out FixVec2 targetPosition, out bool didHitUnit, out string transitionToStateName,
+                out int onHitUnitToUnitCooldown, out int hitTargetUnitCooldown);
         }
     }
 }

@@ -86,6 +86,7 @@ namespace LansaLix.Ares
     {
         public static void RemoveAIUnitRegularIntents(AIActionIntentDB aiActionIntentDB, EntityHandle unit, WorldStateChanges worldStateChanges)
         {
+            aiActionIntentDB.RemoveIntent(unit);
         }
 
         public static void RemoveAIUnitDirectAttackIntents(AIActionIntentDB aiActionIntentDB, EntityHandle unit, WorldStateChanges worldStateChanges)

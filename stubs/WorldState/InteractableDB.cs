@@ -9,6 +9,10 @@ namespace LansaLix.Ares
         private readonly Dictionary<EntityHandle, string> interactableDataGuids = new Dictionary<EntityHandle, string>();
         private readonly Dictionary<(EntityHandle, EntityHandle), InteractionStateHandle> perPlayerStates = new Dictionary<(EntityHandle, EntityHandle), InteractionStateHandle>();
 
+        public void AddInteractable(EntityHandle interactable, string interactableDataGuid) => interactableDataGuids[interactable] = interactableDataGuid;
+
+        public void RemoveInteractable(EntityHandle interactable) => interactableDataGuids.Remove(interactable);
+
         public IEnumerable<EntityHandle> GetInteractables() => interactableDataGuids.Keys;
         public string GetInteractableDataGuid(EntityHandle interactable) => interactableDataGuids.TryGetValue(interactable, out string guid) ? guid : string.Empty;
 

@@ -7,11 +7,10 @@ namespace LansaLix.Ares
     public sealed partial class UnitCombatDB
     {
         /// <summary>
-        /// Adds a unit played by the player's character; its handle is the next free one.
+        /// Adds the unit entity played by the player's character.
         /// </summary>
-        public EntityHandle AddPlayerUnit(string playerId, string characterId, string displayName)
+        public EntityHandle AddPlayerUnit(EntityHandle handle, string playerId, string characterId, string displayName)
         {
-            var handle = new EntityHandle(units.Count == 0 ? 1 : units[units.Count - 1].id + 1);
             AddUnit(handle, Team.Player);
             SetPlayer(handle, playerId, string.Empty);
             Set(handle, "characterId", characterId);

@@ -1,4 +1,6 @@
-// Stand-in for the simulation's WorldBoardDB (continued): whether an entity is on the board and moving, as written.
+// Stand-in for the simulation's WorldBoardDB (continued): whether an entity is on the board and moving, and where it faces, as written.
+using FixedPointy;
+
 namespace LansaLix.Ares
 {
     public sealed partial class WorldBoardDB
@@ -7,10 +9,13 @@ namespace LansaLix.Ares
 
         public bool GetEntityIsMoving(EntityHandle entity) => isMoving.TryGetValue(entity, out bool moving) && moving;
 
+        public Fix GetEntityRotation(EntityHandle entity) => rotations.TryGetValue(entity, out Fix rotation) ? rotation : Fix.Zero;
+
         public partial interface IReadonly
         {
             bool GetHasEntity(EntityHandle entity);
             bool GetEntityIsMoving(EntityHandle entity);
+            Fix GetEntityRotation(EntityHandle entity);
         }
     }
 }

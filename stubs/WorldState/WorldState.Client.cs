@@ -1,4 +1,4 @@
-// Stand-in for the simulation engine's world state (continued): the season database the client reads.
+// Stand-in for the simulation engine's world state (continued): the season database, the AI units' intents and the interactables the client reads.
 namespace LansaLix.Ares
 {
     public sealed partial class WorldState
@@ -7,9 +7,15 @@ namespace LansaLix.Ares
 
         public SeasonDB.IReadonly GetSeasonDBRo() => seasonDB;
 
+        public AIActionIntentDB.IReadonly GetAIActionIntentDBRo() => aiActionIntentDB;
+
+        public InteractableDB.IReadonly GetInteractableDBRo() => interactableDB;
+
         public partial interface IReadonly
         {
             SeasonDB.IReadonly GetSeasonDBRo();
+            AIActionIntentDB.IReadonly GetAIActionIntentDBRo();
+            InteractableDB.IReadonly GetInteractableDBRo();
         }
     }
 }

@@ -29,10 +29,10 @@ namespace Ares.Tests
         }
 
         [Fact]
-        public void TheMainThreadRunnerRunsOnTheMainThreadAnActionQueuedFromAnother()
+        public void TheClientsMainThreadRunnerRunsOnTheMainThreadAnActionQueuedFromAnother()
         {
-            using var ui = new UiKit();
-            ui.Build<UnityMainThreadRunner>();
+            using var host = new ClientTestHost();
+            host.StartClient("runner");
             int ranOnThread = 0;
 
             Task.Run(() => UnityMainThreadRunner.Run(() => ranOnThread = Environment.CurrentManagedThreadId)).Wait();

@@ -13,13 +13,12 @@ namespace Ares.Tests
     public class RemotePlayerMovementTests : IDisposable
     {
         private const float SegmentSeconds = 0.05f;
-        private readonly string folder = Path.Combine(Path.GetTempPath(), "ares-tests", Path.GetRandomFileName());
         private readonly GlobalGameData globalGameData;
         private readonly GameObject units = new GameObject("units");
 
         public RemotePlayerMovementTests()
         {
-            globalGameData = new AssetLibrary(ScreenTestData.Write(folder)).GetOrLoadGlobalGameData();
+            globalGameData = new AssetLibrary(Path.Combine(AppContext.BaseDirectory, "data")).GetOrLoadGlobalGameData();
         }
 
         /// <summary>
@@ -74,6 +73,25 @@ namespace Ares.Tests
         }
 
         [Fact]
+        public void ARemotePlayerInTheClientsWorldFollowsTheFramesTheClientReceives()
+        {
+            using var host = new ClientTestHost();
+            ClientApplication client = host.StartClient("watcher");
+            WorldState world = client.AppState.WorldClient.GetWorldState();
+            EntityHandle other = world.GetUnitCombatDB().AddPlayerUnit(world.GetEntityDB().AddEntity(EntityType.Unit), "other", "other-hero", "Other");
+            world.GetWorldBoardDB().SetEntityIsMoving(other, true);
+            for (int step = 1; step <= 20; step++)
+            {
+                world.GetWorldBoardDB().SetEntityPosition(other, new FixVec2((Fix)step, (Fix)0));
+                ClientTestHost.RunFrames(1, SegmentSeconds);
+            }
+
+            WorldRemotePlayerUnitController remote = Assert.IsType<WorldRemotePlayerUnitController>(client.AppState.Entities.GetWorldUnitController(other));
+            Assert.True(remote.IsMoving());
+            Assert.Equal(17f, remote.transform.position.x, 3);
+        }
+
+        [Fact]
         public void ASkippedFrameIsIgnoredAndABufferFarAheadOrACutsceneStartsOver()
         {
             WorldRemotePlayerUnitController unit = NewUnit(new WorldClient());
@@ -112,7 +130,6 @@ namespace Ares.Tests
         public void Dispose()
         {
             UnityEngine.Object.Destroy(units);
-            Directory.Delete(folder, true);
         }
     }
 }
