@@ -374,8 +374,8 @@ namespace LansaLix
 
         /// <summary>
         /// Moves the vote along: the server's agreement starts the finishing beam, the beam's end
-        /// finishes the vote, a failed vote ends. sequenceChanged tells whether the sequence differs
-        /// from the last call's.
+        /// finishes the vote, a failed vote ends. sequenceChanged tells whether the sequence or the
+        /// update mode differs from the last call's: the first update in an outro mode is a change.
         /// </summary>
         private void VfxSystem_UpdateVotingSequence(Components comps, out bool sequenceChanged)
         {
@@ -392,8 +392,9 @@ namespace LansaLix
                     vfxState.SetVotingSequence(State.VotingSequence.NotVoting);
                     break;
             }
-            sequenceChanged = vfxState.voteSequence != vfxState.voteSequenceLastUpdate;
+            sequenceChanged = vfxState.voteSequence != vfxState.voteSequenceLastUpdate || vfxState.updateMode != vfxState.voteUpdateModeLastUpdate;
             vfxState.voteSequenceLastUpdate = vfxState.voteSequence;
+            vfxState.voteUpdateModeLastUpdate = vfxState.updateMode;
         }
 
         /// <summary>
@@ -488,6 +489,7 @@ namespace LansaLix
             public UpdateMode updateMode = UpdateMode.Initializing;
             public VotingSequence voteSequence = VotingSequence.NotVoting;
             public VotingSequence voteSequenceLastUpdate = VotingSequence.NotVoting;
+            public UpdateMode voteUpdateModeLastUpdate = UpdateMode.Initializing;
             public int simFrameServer;
             public int simFrameLocalPlayerFirstSpawn;
             public int simFrameLastLootSpawn;

@@ -95,8 +95,8 @@ namespace LansaLix
                         }
                         case VisualEffectsSystem.State.UpdateMode.Gameplay:
                         {
-                            // This may move the mode into WaitingForStageChangeOutro. In that case
-                            // wasTransitionReady is true.
+                            // This may move the mode into a stage-change or world-change outro. In
+                            // that case wasTransitionReady is true.
                             VfxSystem_HandleWorldStateChanges(comps, out var wasTransitionReady);
                             if (wasTransitionReady)
                             {
@@ -402,7 +402,7 @@ namespace LansaLix
         /// Reads this frame's simulation world state changes in order and turns them into ability
         /// tracking and voting state. Order matters: ActionBegin records latestParentIndex, which
         /// later UnitPlayAbility and ActionEnd entries in the same list use. didChangeUpdateMode is
-        /// true only when a stage change moved the mode into the stage-change outro.
+        /// true only when a stage change or the vote for a new run moved the mode into its outro.
         /// </summary>
         private void VfxSystem_HandleWorldStateChanges(Components comps, out bool didChangeUpdateMode)
         {
@@ -432,6 +432,7 @@ namespace LansaLix
                 else if (wsc is WorldStateChangeNewRunVoteFinished wscNewRunVoteFinished)
                 {
                     HandleWscNewRunVoteFinished(wscNewRunVoteFinished, comps);
+                    didChangeUpdateMode = true;
                 }
                 else if (wsc is WorldStateChangeStageChanged wscStageChanged)
                 {
