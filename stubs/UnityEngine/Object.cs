@@ -16,11 +16,13 @@ namespace UnityEngine
         /// </summary>
         public static implicit operator bool(Object obj) => !ReferenceEquals(obj, null) && !obj.isDestroyed;
 
-#pragma warning disable CS0660, CS0661
         public static bool operator ==(Object x, Object y) => ReferenceEquals(x, y) || (!x && !y);
 
         public static bool operator !=(Object x, Object y) => !(x == y);
-#pragma warning restore CS0660, CS0661
+
+        public override bool Equals(object other) => base.Equals(other);
+
+        public override int GetHashCode() => base.GetHashCode();
 
         public override string ToString() => name;
 
