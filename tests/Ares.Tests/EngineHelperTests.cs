@@ -1,8 +1,12 @@
 using System;
+using System.IO;
 using System.Threading;
 using System.Threading.Tasks;
 using LansaLix;
+using LansaLix.AudioSystem.State;
+using LansaLix.SharedDataLoader;
 using UnityEngine;
+using UnityEngine.AddressableAssets;
 using UnityEngine.UI;
 using Xunit;
 
@@ -40,6 +44,41 @@ namespace Ares.Tests
             ClientTestHost.RunFrames(1);
 
             Assert.Equal(Environment.CurrentManagedThreadId, ranOnThread);
+        }
+
+        private sealed class FootstepsHeard : IAudioRequest
+        {
+            public int Count { get; private set; }
+
+            public int GetDefaultFootstepSoundType() => (int)FootstepSoundType.None;
+
+            public void PlayFootstepSound(FootstepSoundType footstepSoundType, Vector3 position) => Count++;
+
+            public void PlayOneShot(string eventName, Vector3 position)
+            {
+            }
+        }
+
+        [Fact]
+        public void AShippedUnitsFootstepsSoundThroughTheBoundApplicationAtMostOnceInFiftyMilliseconds()
+        {
+            new AssetLibrary(Path.Combine(AppContext.BaseDirectory, "data"));
+            var application = new GameObject("Application");
+            var footsteps = new FootstepsHeard();
+            application.AddComponent<ApplicationBinding>().Bind(footsteps);
+            GameObject grunt = UnityEngine.Object.Instantiate(Addressables.LoadAssetAsync<GameObject>("b32456f481e14c519e5e8d64d9ea01d7").WaitForCompletion());
+            ClientTestHost.RunFrames(1, 0.03f);
+            var dispatcher = grunt.GetComponent<AnimationEventDispatcher>();
+
+            dispatcher.Footstep();
+            ClientTestHost.RunFrames(1, 0.03f);
+            dispatcher.Footstep();
+            ClientTestHost.RunFrames(1, 0.03f);
+            dispatcher.Footstep();
+
+            Assert.Equal(2, footsteps.Count);
+            UnityEngine.Object.Destroy(grunt);
+            UnityEngine.Object.Destroy(application);
         }
 
         [Fact]
