@@ -1,7 +1,7 @@
 // Does the engine's part for the client: starts its component under the Unity stand-in and runs
 // frames until the client is in the world. There, as the world server would (the client's network
-// layer is a stand-in), it writes into the client's world a Grunt with an intent, another player
-// walking along x and the Grunt's claw, and shows what the client's world makes of them.
+// layer is a stand-in), it writes into the client's world a Striker with an intent, another player
+// walking along x and the Striker's claw, and shows what the client's world makes of them.
 // Usage: ClientHost [persistent-data folder]
 using System;
 using System.IO;
@@ -31,13 +31,14 @@ while (client.AppState?.GameFsm.GetGameStateCur().gameState != GameState.World)
     EngineLoop.RunFrame(FrameSeconds);
 }
 Console.WriteLine($"In the world after {frame} frames, party {client.AppState.Party.PartyId}");
+Console.WriteLine($"Screens shown: {string.Join(", ", Enum.GetValues<ScreenName>().Where(name => client.AppState.Screens.IsScreenOpenAndVisible(name, out _)))}");
 
 WorldState world = client.AppState.WorldClient.GetWorldState();
-EntityHandle grunt = world.GetEntityDB().AddEntity(EntityType.Unit);
-world.GetUnitCombatDB().AddUnit(grunt, Team.Enemy);
-world.GetScriptableObjectDB().SetGuid(grunt, "enmUnit1");
-world.GetWorldBoardDB().SetEntityPosition(grunt, new FixVec2(2, 2));
-world.GetAIActionIntentDB().SetIntent(grunt, AIActionTimingType.OnNextTurn, "enmClaw1", new FixVec2(5, 6));
+EntityHandle striker = world.GetEntityDB().AddEntity(EntityType.Unit);
+world.GetUnitCombatDB().AddUnit(striker, Team.Enemy);
+world.GetScriptableObjectDB().SetGuid(striker, "enmStrk1");
+world.GetWorldBoardDB().SetEntityPosition(striker, new FixVec2(2, 2));
+world.GetAIActionIntentDB().SetIntent(striker, AIActionTimingType.OnNextTurn, "enmClaw1", new FixVec2(5, 6));
 EntityHandle other = world.GetUnitCombatDB().AddPlayerUnit(world.GetEntityDB().AddEntity(EntityType.Unit), "player-2", "character-2", "Bea");
 world.GetWorldBoardDB().SetEntityIsMoving(other, true);
 
@@ -59,8 +60,8 @@ foreach (FxTargetingController guide in effects.OfType<FxTargetingController>())
 
 if (client.AppState.AssetLibrary.TryGetData("enmClaw1", out AbilityData claw))
 {
-    client.AppState.RunSim.AddWorldStateChange(new WorldStateChangeUnitPlayAbility(grunt, claw, false, new FixVec2(5, 6)));
-    client.AppState.RunSim.AddWorldStateChange(new WorldStateChangeUnitFinishPlayAbility(grunt, claw));
+    client.AppState.RunSim.AddWorldStateChange(new WorldStateChangeUnitPlayAbility(striker, claw, false, new FixVec2(5, 6)));
+    client.AppState.RunSim.AddWorldStateChange(new WorldStateChangeUnitFinishPlayAbility(striker, claw));
     EngineLoop.RunFrame(FrameSeconds);
     FxAbilityCast cast = client.AppState.VisualEffects.activeFxInstances.List.OfType<FxAbilityCast>().FirstOrDefault();
     Console.WriteLine(cast == null ? "The claw spawned no effect" : $"Claw cast {cast.gameObject.name} spawned on {cast.BoundUnitController.gameObject.name}, playing {cast.IsPlaying}");

@@ -18,7 +18,8 @@ namespace LansaLix.SharedDataLoader
     /// The file name, without ".json", is the object's guid. The fields are the serialized fields
     /// of the type, under their names (or a FormerlySerializedAs name); a field the file leaves
     /// out keeps its initial value. A field that holds another data object holds its guid, and a
-    /// fixed-point number is written as a decimal number.
+    /// fixed-point number is written as a decimal number. Once all are loaded, each object that
+    /// asks to be told is, as Unity does.
     /// A <c>UnityEngine.GameObject</c> object is a prefab: its "active" flag, its "components"
     /// (each a type and its fields) and its "children" (each a name, an active flag, components
     /// and children). A prefab's field that holds a game object or component may name one inside
@@ -71,6 +72,8 @@ namespace LansaLix.SharedDataLoader
                 serializer.Populate(reader, component);
             }
             prefabRoot = null;
+            foreach (var loaded in dataByGuid.Values.OfType<global::UnityEngine.ISerializationCallbackReceiver>())
+                loaded.OnAfterDeserialize();
 
             string resourcesFolder = Path.Combine(dataFolder, "Resources");
             foreach (string file in files)

@@ -66,9 +66,9 @@ namespace Ares.Tests
             var application = new GameObject("Application");
             var footsteps = new FootstepsHeard();
             application.AddComponent<ApplicationBinding>().Bind(footsteps);
-            GameObject grunt = UnityEngine.Object.Instantiate(Addressables.LoadAssetAsync<GameObject>("b32456f481e14c519e5e8d64d9ea01d7").WaitForCompletion());
+            GameObject striker = UnityEngine.Object.Instantiate(Addressables.LoadAssetAsync<GameObject>("b32456f481e14c519e5e8d64d9ea01d7").WaitForCompletion());
             ClientTestHost.RunFrames(1, 0.03f);
-            var dispatcher = grunt.GetComponent<AnimationEventDispatcher>();
+            var dispatcher = striker.GetComponent<AnimationEventDispatcher>();
 
             dispatcher.Footstep();
             ClientTestHost.RunFrames(1, 0.03f);
@@ -77,7 +77,7 @@ namespace Ares.Tests
             dispatcher.Footstep();
 
             Assert.Equal(2, footsteps.Count);
-            UnityEngine.Object.Destroy(grunt);
+            UnityEngine.Object.Destroy(striker);
             UnityEngine.Object.Destroy(application);
         }
 

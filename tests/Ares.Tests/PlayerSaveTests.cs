@@ -65,6 +65,43 @@ namespace Ares.Tests
         }
 
         [Fact]
+        public void ASeasonRewardSavedTwiceIsLoadedOnce()
+        {
+            var (playerData, characterSheet) = WorldServerTests.SavedPlayer("ps-season");
+            var pending = new LansaLix.Ares.Networking.PendingSeasonReward("season01", "reward01");
+            playerData.seasonsJson = JsonSerializerShared.Serialize(new SeasonsWrapper(3, new Season
+            {
+                currentSeasonGuid = "season01",
+                pendingSeasonRewards = new[] { pending, pending },
+                claimedSeasonRewards = new[] { new LansaLix.Ares.Networking.ClaimedSeasonReward("reward00"), new LansaLix.Ares.Networking.ClaimedSeasonReward("reward00") },
+            }), false);
+
+            EntityHandle unit = LoadPlayer(playerData, characterSheet);
+
+            Assert.Equal("reward01", Assert.Single(world.GetSeasonDBRo().GetPendingSeasonRewards(unit)).GetSeasonRewardDataGuid());
+            Assert.Equal("reward00", Assert.Single(world.GetSeasonDBRo().GetClaimedSeasonRewards(unit)).GetSeasonRewardDataGuid());
+        }
+
+        [Fact]
+        public void RecordSetsAreSavedWithTheCharacterOrThePlayerAsTheManifestScopesThem()
+        {
+            var (playerData, characterSheet) = WorldServerTests.SavedPlayer("ps-records");
+            string RecordsJson(short setId) => JsonSerializerShared.Serialize(new RecordsWrapper(3, 0, new[] { new RecordVariableSet
+            {
+                setId = setId, setDataType = PlayerRecordVariableDataType.Bool, base64EncodedData = System.Convert.ToBase64String(new byte[PlayerRecordManifestData.MAX_BYTES_PER_SET]),
+            } }, new RolledDialogueEvents(), false), false);
+            characterSheet.recordsJson = RecordsJson(1);
+            playerData.recordsJson = RecordsJson(17);
+
+            EntityHandle unit = LoadPlayer(playerData, characterSheet);
+
+            Assert.True(CreatePlayerSaveDataHelper.TryCreateCharacterRecordSaveData(unit, world, library, out RecordsWrapper characterRecords));
+            Assert.True(CreatePlayerSaveDataHelper.TryCreatePlayerRecordSaveData(unit, world, library, out RecordsWrapper playerRecords));
+            Assert.Equal(new short[] { 1 }, characterRecords.variableSets.Select(set => set.setId));
+            Assert.Equal(new short[] { 17 }, playerRecords.variableSets.Select(set => set.setId));
+        }
+
+        [Fact]
         public void ASaveSendsOnlyThePartsThatChangedAndASecondSaveSendsNone()
         {
             WorldServerTests.AddPlayerToBackend("ps-save");

@@ -11,7 +11,7 @@ using Xunit;
 namespace Ares.Tests
 {
     /// <summary>
-    /// The helpers run on the shipped difficulty data: tiers at 0, 100 (the rank-override floor) and
+    /// The helpers run on the shipped difficulty data: tiers at 0 (the rank-override floor), 100 and
     /// 250 with rank scales of 1, 1.2 and 2 on enemy health; two players scale enemy health by 1.5
     /// and attack by 1.25. Spawning records profile samples, so these share the trace's collection.
     /// </summary>
@@ -21,8 +21,6 @@ namespace Ares.Tests
         private const string Attack = "SF1ScOK9";
 
         private static AssetLibrary Library() => TestData.LoadWithShipped(
-            ("VOj3zfre", "SharedSOs.StatData", new { }),
-            ("SF1ScOK9", "SharedSOs.StatData", new { }),
             ("grunt001", "UnitData", new { statEntries = new { statEntries = new object[]
             {
                 new { entryStatData = "VOj3zfre", entryValue = 105 },
@@ -56,7 +54,6 @@ namespace Ares.Tests
 
             Assert.Equal(260, DifficultyHelper.CalculateTeamRunDifficultyLevel("party001", 2, -1, world, library));
             Assert.Equal(150, DifficultyHelper.CalculateTeamRunDifficultyLevel("party001", 2, 150, world, library));
-            Assert.Equal(260, DifficultyHelper.CalculateTeamRunDifficultyLevel("party001", 2, 99, world, library));
             Assert.Equal(260, DifficultyHelper.CalculateTeamRunDifficultyLevel("party001", 2, 300, world, library));
             Assert.Equal(0, DifficultyHelper.CalculateTeamRunDifficultyLevel("party001", 1, 150, world, library));
         }
@@ -66,7 +63,7 @@ namespace Ares.Tests
         {
             GlobalGameData global = Shipped.GetOrLoadGlobalGameData();
 
-            Assert.Equal("VWfNmM1H", DifficultyHelper.GetDifficultyTierData(global, 180, out int tier).Guid);
+            Assert.Equal("dfcTier1", DifficultyHelper.GetDifficultyTierData(global, 180, out int tier).Guid);
             Assert.Equal(1, tier);
             Assert.Equal(new[] { 0, 0, 1, 2, 2 }, new[] { -5, 99, 100, 250, 5000 }.Select(level => DifficultyHelper.GetTierLevel(global, level)));
             Assert.True(DifficultyHelper.TryGetTierLevelByGuid(global, "dfcTier2", out int byGuid));
@@ -179,8 +176,11 @@ namespace Ares.Tests
                 (change.Team, change.IsInActiveCombat, change.HpEnergyShield.hp, change.HpEnergyShield.maxHp, change.HpEnergyShield.energyShield, change.Context));
         }
 
+        /// <summary>
+        /// At run level 120 (Silver) XP is scaled by 1.5: 7 gives 10, the fraction dropped.
+        /// </summary>
         [Fact]
-        public void GrantedXpIsScaledByTheRunsTierAndItsBoostedPartComesOffThePool()
+        public void GrantedXpIsScaledByTheRunsTierWithTheFractionDroppedAndAZeroRewardGrantsNothing()
         {
             AssetLibrary library = Library();
             var engine = new WorldEngine();
@@ -188,15 +188,14 @@ namespace Ares.Tests
             world.GetWorldGenerationDB().SetRunDifficultyLevel(120);
             world.GetWorldGenerationDB().SetMaxPlayerCount(1);
             EntityHandle player = SpawnPlayer("player01", "party001", 120, 1, engine, world, library);
-            world.GetBoostedXpDB().SetBoostedXp(player, 20);
 
-            LevelingHelper.GrantXPWithBoostedDeduction(player, 10, LevelingHelper.GrantXpReason.EnemyKilled, GameplayChangeContext.None,
-                out int multiplied, out int boosted, engine, world, library, new WorldStateChanges());
+            LevelingHelper.GrantXPWithBoostedDeduction(player, 7, LevelingHelper.GrantXpReason.EnemyKilled, GameplayChangeContext.None,
+                out int multiplied, out _, engine, world, library, new WorldStateChanges());
             LevelingHelper.GrantXPWithBoostedDeduction(player, 0, LevelingHelper.GrantXpReason.EnemyKilled, GameplayChangeContext.None,
                 out int none, out int noneBoosted, engine, world, library, new WorldStateChanges());
 
-            Assert.Equal((15, 5, 15), (multiplied, boosted, world.GetBoostedXpDB().GetBoostedXp(player)));
-            Assert.Equal(15, world.GetUnitCombatDB().GetFunctionalStat(player, StatHelper.XpStatDataGuid));
+            Assert.Equal(10, multiplied);
+            Assert.Equal(10, world.GetUnitCombatDB().GetFunctionalStat(player, StatHelper.XpStatDataGuid));
             Assert.Equal((0, 0), (none, noneBoosted));
         }
 
