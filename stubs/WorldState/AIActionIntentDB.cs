@@ -1,6 +1,6 @@
 // Stand-in for the simulation's AIActionIntentDB (not rebuilt here): the intents AI units set up for
-// their next turn. Only the AI, which is not rebuilt, writes intents: the direct attacks it sets are
-// kept; its other intents are not, so this one holds none of them.
+// their next turn, kept as written: each regular intent its timing, the ability and the position
+// aimed at, and the direct attacks.
 using System.Collections.Generic;
 using FixedPointy;
 
@@ -29,20 +29,27 @@ namespace LansaLix.Ares
 
     public sealed partial class AIActionIntentDB : AIActionIntentDB.IReadonly
     {
+        private readonly Dictionary<EntityHandle, (AIActionTimingType timingType, string abilityGuid, FixVec2 targetPosition)> intents = new Dictionary<EntityHandle, (AIActionTimingType, string, FixVec2)>();
+
+        public void SetIntent(EntityHandle unit, AIActionTimingType timingType, string abilityGuid, FixVec2 targetPosition) => intents[unit] = (timingType, abilityGuid, targetPosition);
+
+        public void RemoveIntent(EntityHandle unit) => intents.Remove(unit);
+
         public bool TryGetIntent(EntityHandle unit, out AIActionTimingType timingType, out AIWhenTargetChangedBehavior whenTargetChangedBehavior,
             out AIActionIntentType intentType, out string abilityGuid, out FixVec2 targetPosition, out bool didHitUnit, out string transitionToStateName,
             out int onHitUnitToUnitCooldown, out int hitTargetUnitCooldown)
         {
-            timingType = default;
+            bool found = intents.TryGetValue(unit, out var intent);
+            timingType = intent.timingType;
             whenTargetChangedBehavior = default;
             intentType = default;
-            abilityGuid = null;
-            targetPosition = default;
+            abilityGuid = intent.abilityGuid;
+            targetPosition = intent.targetPosition;
             didHitUnit = false;
             transitionToStateName = null;
             onHitUnitToUnitCooldown = 0;
             hitTargetUnitCooldown = 0;
-            return false;
+            return found;
         }
 
         /// <summary>
@@ -94,6 +101,9 @@ namespace LansaLix.Ares
 
         public partial interface IReadonly
         {
+            bool TryGetIntent(EntityHandle unit, out AIActionTimingType timingType, out AIWhenTargetChangedBehavior whenTargetChangedBehavior,
+                out AIActionIntentType intentType, out string abilityGuid, out FixVec2 targetPosition, out bool didHitUnit, out string transitionToStateName,
+                out int onHitUnitToUnitCooldown, out int hitTargetUnitCooldown);
         }
     }
 }

@@ -7,14 +7,15 @@ namespace LansaLix.Ares
     public sealed partial class UnitCombatDB
     {
         /// <summary>
-        /// Adds a unit played by the player's character under the entity's handle.
+        /// Adds the unit entity played by the player's character.
         /// </summary>
-        public void AddPlayerUnit(EntityHandle handle, string playerId, string characterId, string displayName)
+        public EntityHandle AddPlayerUnit(EntityHandle handle, string playerId, string characterId, string displayName)
         {
             AddUnit(handle, Team.Player);
             SetPlayer(handle, playerId, string.Empty);
             Set(handle, "characterId", characterId);
             Set(handle, "displayName", displayName);
+            return handle;
         }
 
         public string GetDisplayName(EntityHandle unit) => Get(unit, "displayName", string.Empty);

@@ -1,8 +1,12 @@
 using System;
+using System.IO;
 using System.Threading;
 using System.Threading.Tasks;
 using LansaLix;
+using LansaLix.AudioSystem.State;
+using LansaLix.SharedDataLoader;
 using UnityEngine;
+using UnityEngine.AddressableAssets;
 using UnityEngine.UI;
 using Xunit;
 
@@ -29,10 +33,10 @@ namespace Ares.Tests
         }
 
         [Fact]
-        public void TheMainThreadRunnerRunsOnTheMainThreadAnActionQueuedFromAnother()
+        public void TheClientsMainThreadRunnerRunsOnTheMainThreadAnActionQueuedFromAnother()
         {
-            using var ui = new UiKit();
-            ui.Build<UnityMainThreadRunner>();
+            using var host = new ClientTestHost();
+            host.StartClient("runner");
             int ranOnThread = 0;
 
             Task.Run(() => UnityMainThreadRunner.Run(() => ranOnThread = Environment.CurrentManagedThreadId)).Wait();
@@ -40,6 +44,65 @@ namespace Ares.Tests
             ClientTestHost.RunFrames(1);
 
             Assert.Equal(Environment.CurrentManagedThreadId, ranOnThread);
+        }
+
+        private sealed class FootstepsHeard : IAudioRequest
+        {
+            public int Count { get; private set; }
+
+            public int GetDefaultFootstepSoundType() => (int)FootstepSoundType.None;
+
+            public void PlayFootstepSound(FootstepSoundType footstepSoundType, Vector3 position) => Count++;
+
+            public void PlayOneShot(string eventName, Vector3 position)
+            {
+            }
+        }
+
+        [Fact]
+        public void AShippedUnitsFootstepsSoundThroughTheBoundApplicationAtMostOnceInFiftyMilliseconds()
+        {
+            new AssetLibrary(Path.Combine(AppContext.BaseDirectory, "data"));
+            var application = new GameObject("Application");
+            var footsteps = new FootstepsHeard();
+            application.AddComponent<ApplicationBinding>().Bind(footsteps);
+            GameObject striker = UnityEngine.Object.Instantiate(Addressables.LoadAssetAsync<GameObject>("b32456f481e14c519e5e8d64d9ea01d7").WaitForCompletion());
+            ClientTestHost.RunFrames(1, 0.03f);
+            var dispatcher = striker.GetComponent<AnimationEventDispatcher>();
+
+            dispatcher.Footstep();
+            ClientTestHost.RunFrames(1, 0.03f);
+            dispatcher.Footstep();
+            ClientTestHost.RunFrames(1, 0.03f);
+            dispatcher.Footstep();
+
+            Assert.Equal(2, footsteps.Count);
+            UnityEngine.Object.Destroy(striker);
+            UnityEngine.Object.Destroy(application);
+        }
+
+        [Fact]
+        public void AUIMeshRendererDrawsItsMeshWhileEnabledOnAnActiveObject()
+        {
+            var gameObject = new GameObject("UIMesh");
+            gameObject.SetActive(false);
+            CanvasRenderer canvasRenderer = gameObject.AddComponent<CanvasRenderer>();
+            UIMeshRenderer meshRenderer = gameObject.AddComponent<UIMeshRenderer>();
+            var mesh = new Mesh();
+            UiKit.Set(meshRenderer, "_mesh", mesh);
+            UiKit.Set(meshRenderer, "_material", new Material());
+            Assert.Null(canvasRenderer.mesh);
+
+            gameObject.SetActive(true);
+            Assert.Same(mesh, canvasRenderer.mesh);
+
+            meshRenderer.enabled = false;
+            Assert.Null(canvasRenderer.mesh);
+            meshRenderer.enabled = true;
+            Assert.Same(mesh, canvasRenderer.mesh);
+
+            UnityEngine.Object.Destroy(gameObject);
+            Assert.Null(canvasRenderer.mesh);
         }
 
         [Fact]

@@ -73,6 +73,25 @@ namespace Ares.Tests
         }
 
         [Fact]
+        public void ARemotePlayerInTheClientsWorldFollowsTheFramesTheClientReceives()
+        {
+            using var host = new ClientTestHost();
+            ClientApplication client = host.StartClient("watcher");
+            WorldState world = client.AppState.WorldClient.GetWorldState();
+            EntityHandle other = world.GetUnitCombatDB().AddPlayerUnit(world.GetEntityDB().AddEntity(EntityType.Unit), "other", "other-hero", "Other");
+            world.GetWorldBoardDB().SetEntityIsMoving(other, true);
+            for (int step = 1; step <= 20; step++)
+            {
+                world.GetWorldBoardDB().SetEntityPosition(other, new FixVec2((Fix)step, (Fix)0));
+                ClientTestHost.RunFrames(1, SegmentSeconds);
+            }
+
+            WorldRemotePlayerUnitController remote = Assert.IsType<WorldRemotePlayerUnitController>(client.AppState.Entities.GetWorldUnitController(other));
+            Assert.True(remote.IsMoving());
+            Assert.Equal(17f, remote.transform.position.x, 3);
+        }
+
+        [Fact]
         public void ASkippedFrameIsIgnoredAndABufferFarAheadOrACutsceneStartsOver()
         {
             WorldRemotePlayerUnitController unit = NewUnit(new WorldClient());
