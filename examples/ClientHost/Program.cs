@@ -1,9 +1,10 @@
-// Does the engine's part for the client: starts its component under the Unity stand-in with the
-// settings given, runs frames until the client is in the world and 600 frames more, and tells what
-// the local player save holds. Settings, each as "--name value": persistent-data (the folder of the
-// local saves), offline (true: the platform reports no internet connection), force-offline (true:
-// the client config forces offline), server-type (Local or Cloud), backend-store (a JSON file of the
-// backend stand-in's player data and character sheets, read at the start and written back at the end).
+// Does the engine's part for the client: opens a 1920x1080 window, starts its component under the
+// Unity stand-in with the settings given, runs frames until the client is in the world and 600
+// frames more, and tells what the local player save holds. Settings, each as "--name value":
+// persistent-data (the folder of the local saves), offline (true: the platform reports no internet
+// connection), force-offline (true: the client config forces offline), server-type (Local or
+// Cloud), backend-store (a JSON file of the backend stand-in's player data and character sheets,
+// read at the start and written back at the end).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -25,6 +26,7 @@ if (backendStorePath != null && File.Exists(backendStorePath))
     BackendStore.Load(backendStorePath);
 }
 
+Screen.SetResolution(1920, 1080, false);
 var client = new GameObject("Client").AddComponent<ClientApplication>();
 client.playerId = "player-1";
 client.playerDisplayName = "Player One";

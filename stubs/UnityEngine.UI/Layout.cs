@@ -41,6 +41,10 @@ namespace UnityEngine.UI
         }
     }
 
+    public partial class HorizontalLayoutGroup : LayoutGroup
+    {
+    }
+
     public static partial class LayoutRebuilder
     {
         public static void ForceRebuildLayoutImmediate(RectTransform layoutRoot)

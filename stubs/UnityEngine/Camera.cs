@@ -1,9 +1,9 @@
-// Stand-in for UnityEngine.Camera (the engine is not rebuilt): an orthographic camera's size, kept as set.
+// Stand-in for UnityEngine.Camera (the engine is not rebuilt): an orthographic camera's size, kept as set; fields, so a prefab sets them.
 namespace UnityEngine
 {
     public sealed partial class Camera : Behaviour
     {
-        public bool orthographic { get; set; }
-        public float orthographicSize { get; set; } = 5f;
+        public bool orthographic;
+        public float orthographicSize = 5f;
     }
 }

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Object.Instantiate (the engine is not rebuilt): copies a game object with its children and components as Unity copies a prefab. Serialized fields are copied (a script's public or SerializeField ones, not NonSerialized; all of an engine component's); those that name an object inside the copied hierarchy name its copy, others (assets) stay shared; lists and serializable classes are copied the same way; other fields keep their initial values. The copies' Awake runs once all are in place.
+// Stand-in for UnityEngine.Object.Instantiate (the engine is not rebuilt): copies a game object with its children and components as Unity copies a prefab. Serialized fields are copied (a script's public or SerializeField ones, not NonSerialized; all of an engine component's); those that name an object inside the copied hierarchy name its copy, others (assets) stay shared; lists and serializable classes are copied the same way, and structs whole with the objects they name mapped; other fields keep their initial values. The copies' Awake runs once all are in place.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -75,10 +75,23 @@ namespace UnityEngine
             }
         }
 
+        private static readonly MethodInfo MemberwiseCloneMethod = typeof(object).GetMethod("MemberwiseClone", BindingFlags.Instance | BindingFlags.NonPublic);
+
         private static object CopyValue(object value, Dictionary<object, object> copies)
         {
-            if (value == null || value is string || value.GetType().IsValueType)
+            if (value == null || value is string)
                 return value;
+            if (value.GetType().IsValueType)
+            {
+                // A struct is copied whole; the objects it names are named by their copies.
+                object structCopy = MemberwiseCloneMethod.Invoke(value, null);
+                foreach (FieldInfo field in value.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
+                {
+                    if (typeof(Object).IsAssignableFrom(field.FieldType))
+                        field.SetValue(structCopy, CopyValue(field.GetValue(value), copies));
+                }
+                return structCopy;
+            }
             if (value is Object)
                 return copies.TryGetValue(value, out object copy) ? copy : value;
             if (value is Array array)

@@ -14,5 +14,12 @@ namespace UnityEngine
             this.width = width;
             this.height = height;
         }
+
+        /// <summary>
+        /// A texture of the shipped data, a blank placeholder.
+        /// </summary>
+        private Texture2D()
+        {
+        }
     }
 }
