@@ -75,22 +75,20 @@ namespace UnityEngine
             }
         }
 
-        private static readonly MethodInfo MemberwiseCloneMethod = typeof(object).GetMethod("MemberwiseClone", BindingFlags.Instance | BindingFlags.NonPublic);
-
         private static object CopyValue(object value, Dictionary<object, object> copies)
         {
-            if (value == null || value is string)
+            if (value == null || value is string || value.GetType().IsPrimitive || value.GetType().IsEnum)
                 return value;
             if (value.GetType().IsValueType)
             {
-                // A struct is copied whole; the objects it names are named by their copies.
-                object structCopy = MemberwiseCloneMethod.Invoke(value, null);
+                // A boxed struct read from a field or an element is already a copy: the objects
+                // it names are pointed at their copies in place.
                 foreach (FieldInfo field in value.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
                 {
                     if (typeof(Object).IsAssignableFrom(field.FieldType))
-                        field.SetValue(structCopy, CopyValue(field.GetValue(value), copies));
+                        field.SetValue(value, CopyValue(field.GetValue(value), copies));
                 }
-                return structCopy;
+                return value;
             }
             if (value is Object)
                 return copies.TryGetValue(value, out object copy) ? copy : value;
