@@ -1,6 +1,6 @@
-// Does the engine's part for the client: opens a 1920x1080 window, starts its component under the
-// Unity stand-in with the settings given, runs frames until the client is in the world and 600
-// frames more, and tells what the local player save holds. Settings, each as "--name value":
+// Does the engine's part for the client: sets the engine stand-in's screen to 1920x1080 (it opens no
+// window), starts its component under the Unity stand-in with the settings given, runs frames until
+// the client is in the world and 600 frames more, and tells what the local player save holds. Settings, each as "--name value":
 // persistent-data (the folder of the local saves), offline (true: the platform reports no internet
 // connection), force-offline (true: the client config forces offline), server-type (Local or
 // Cloud), backend-store (a JSON file of the backend stand-in's player data and character sheets,

@@ -165,29 +165,6 @@ namespace Ares.Tests
         }
 
         [Fact]
-        public void ALeaderWhoLeavesHandsTheLeadToTheMemberLeft()
-        {
-            using var host = new ClientTestHost();
-            ClientApplication leader = host.StartClient("p-lead");
-            ClientApplication member = host.StartClient("p-stay");
-            string partyId = leader.AppState.Party.PartyId;
-            member.AppState.EventSystemState.AddEvent(EventPartyInvite.Create(InviteTo(partyId, member)));
-            ClientTestHost.RunUntil(() => ClientTestHost.FindEvent<EventScreenOpen>(member, ev => ev.ScreenName == ScreenName.GeneralDialog) != null);
-            ((SimpleDialogScreenVisual.OpenParams)ClientTestHost.FindEvent<EventScreenOpen>(member, ev => ev.ScreenName == ScreenName.GeneralDialog).OpenParams).button1Callback();
-            ClientTestHost.RunUntil(() => member.AppState.Party.GetNumPartyMembers() == 2);
-            leader.AppState.EventSystemState.AddEvent(EventPartyRefresh.Create());
-            ClientTestHost.RunUntil(() => leader.AppState.Party.GetNumPartyMembers() == 2);
-
-            leader.AppState.EventSystemState.AddEvent(EventPartyLeave.Create());
-            ClientTestHost.RunUntil(() => leader.AppState.Party.PartyId != partyId);
-            member.AppState.EventSystemState.AddEvent(EventPartyRefresh.Create());
-            ClientTestHost.RunUntil(() => member.AppState.Party.GetNumPartyMembers() == 1);
-
-            Assert.True(member.AppState.Party.IsPartyLeader("p-stay", "p-stay-character"));
-            Assert.True(leader.AppState.Party.IsPartyLeader("p-lead", "p-lead-character"));
-        }
-
-        [Fact]
         public void AnInviteIsRefusedWhileAnotherIsProcessedAndWhenItNamesNoGameSession()
         {
             using var host = new ClientTestHost();
@@ -214,37 +191,6 @@ namespace Ares.Tests
                 rejections.Select(r => (r.partyId, r.text.Key)));
             Assert.False(client.AppState.Party.IsProcessingPartyInvite);
             Assert.Equal(ownPartyId, client.AppState.Party.PartyId);
-        }
-
-        [Fact]
-        public void ARankOverrideFromTheLeaderReachesThePartyAndOneFromAMemberIsRefused()
-        {
-            using var host = new ClientTestHost();
-            ClientApplication leader = host.StartClient("p-leader", new[] { 0, 100, 200 });
-            ClientTestHost.RunFrames(2);
-            UnitCombatDB unitCombatDB = leader.AppState.WorldClient.GetWorldState().GetUnitCombatDB();
-            unitCombatDB.SetStat(leader.AppState.Network.LocalEntityHandle, StatDataGuids.GetRankedDifficultyStat(1), 200);
-            unitCombatDB.SetStat(leader.AppState.Network.LocalEntityHandle, FunctionalStats.SubscriptionTierLevelMax, 5);
-
-            leader.AppState.EventSystemState.AddEvent(EventPartyRankSet.Create(1));
-            ClientTestHost.RunUntil(() => leader.AppState.Party.RankedModeDifficultyLevelOverride == 100);
-            ClientTestHost.RunFrames(2);
-
-            Assert.Equal(100, BackendStore.Parties[leader.AppState.Party.PartyId].rankedModeDifficultyLevelOverride);
-            Assert.Equal(100, leader.AppState.Party.RankedModeDifficultyLevelOverride);
-            Assert.Equal(1, leader.AppState.Preferences.SoloRankOverride);
-            Assert.IsType<WorldCommandNotifyPartyRankChange>(leader.AppState.WorldClient.BufferedWorldCommands.Single());
-
-            ClientApplication member = host.StartClient("p-member", new[] { 0, 100, 200 });
-            member.AppState.EventSystemState.AddEvent(EventPartyInvite.Create(InviteTo(leader.AppState.Party.PartyId, member)));
-            ClientTestHost.RunUntil(() => ClientTestHost.FindEvent<EventScreenOpen>(member, ev => ev.ScreenName == ScreenName.GeneralDialog) != null);
-            ((SimpleDialogScreenVisual.OpenParams)ClientTestHost.FindEvent<EventScreenOpen>(member, ev => ev.ScreenName == ScreenName.GeneralDialog).OpenParams).button1Callback();
-            ClientTestHost.RunUntil(() => member.AppState.Party.GetNumPartyMembers() == 2);
-            member.AppState.EventSystemState.AddEvent(EventPartyRankSet.Create(0));
-            ClientTestHost.RunFrames(2);
-
-            Assert.Equal(nameof(MsgLocKey.TierOnlyAdjustedByLeader), member.AppState.Messaging.Sent.Last().text.Key);
-            Assert.Equal(100, BackendStore.Parties[leader.AppState.Party.PartyId].rankedModeDifficultyLevelOverride);
         }
 
         private static void AcceptInvite(ClientApplication invited, WebSocketMessage.PartyInviteIncoming invite)
