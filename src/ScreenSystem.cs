@@ -101,9 +101,18 @@ namespace LansaLix
             }
         }
 
+        /// <summary>
+        /// Leaving the world closes the HUD and removes the run start screen, shown or not, so the
+        /// next run opens its own.
+        /// </summary>
         public override void OnEnterState_WorldTransitionOut(Components comps, bool transitionInFailed)
         {
             CloseScreen(ScreenName.HudRunInfo, comps);
+            BaseScreen runStart = comps.screens.FindScreen(ScreenName.RunStart);
+            if (runStart != null)
+            {
+                DestroyScreen(runStart, comps);
+            }
         }
 
         public override void Deinitialize(Components comps)
