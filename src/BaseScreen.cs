@@ -31,6 +31,8 @@ namespace LansaLix
 
         internal abstract bool ClosesOnRequest { get; }
 
+        internal abstract bool IsClosing { get; }
+
         internal abstract BaseScreenVisual GetVisual();
 
         internal abstract void Initialize(ClientApplicationState appState, GameState gameState, IScreenOpenParams screenParams);
@@ -110,6 +112,8 @@ namespace LansaLix
         }
 
         internal override bool ClosesOnRequest => screenStateHelper.ClosesOnRequest;
+
+        internal override bool IsClosing => screenStateHelper.IsClosing;
 
         internal override BaseScreenVisual GetVisual()
         {

@@ -135,8 +135,8 @@ namespace LansaLix
         }
 
         /// <summary>
-        /// A screen already there stays as it is. A screen with no class of its own, or whose
-        /// visual's resource is not there, is logged and left out.
+        /// A screen already there stays as it is; one still closing is ended first. A screen with
+        /// no class of its own, or whose visual's resource is not there, is logged and left out.
         /// </summary>
         private void HandleEventScreenOpen(EventScreenOpen ev, bool wasQueued, Components comps)
         {
@@ -145,9 +145,14 @@ namespace LansaLix
 
         private void OpenScreen(ScreenName screenName, IScreenOpenParams openParams, Components comps)
         {
-            if (comps.screens.FindScreen(screenName) != null)
+            BaseScreen existing = comps.screens.FindScreen(screenName);
+            if (existing != null && !existing.IsClosing)
             {
                 return;
+            }
+            if (existing != null)
+            {
+                DestroyScreen(existing, comps);
             }
             if (!screenTypes.TryGetValue(screenName, out Type screenType))
             {
