@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Transform's hierarchy (the engine is not rebuilt): a parent and ordered children; local and world values are kept as set, not derived from each other.
+// Stand-in for UnityEngine.Transform's hierarchy (the engine is not rebuilt): a parent and ordered children; the local position, from which the world position is derived (a child set under a new parent keeps its local position); the local rotation is kept as set, apart from the world one.
 using System.Collections.Generic;
 
 namespace UnityEngine

@@ -1,10 +1,16 @@
 // Stand-in for UnityEngine.Transform and the math types it uses (the engine is not rebuilt): a
-// position, a rotation and a scale, kept as set.
+// position, a rotation and a scale; a child's position is its parent's plus its local position, and
+// setting one sets the other; the rotation and scale are kept as set.
 namespace UnityEngine
 {
     public partial class Transform : Component
     {
-        public Vector3 position { get; set; }
+        public Vector3 position
+        {
+            get => parent != null ? parent.position + localPosition : localPosition;
+            set => localPosition = parent != null ? value - parent.position : value;
+        }
+
         public Quaternion rotation { get; set; } = Quaternion.identity;
         public Vector3 localScale { get; set; } = new Vector3(1, 1, 1);
     }

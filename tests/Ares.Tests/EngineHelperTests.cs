@@ -28,13 +28,15 @@ namespace Ares.Tests
             FollowTransform shadow = striker.transform.GetChild(0).gameObject.GetComponent<FollowTransform>();
 
             striker.transform.position = new Vector3(1, 2, 3);
+            shadow.transform.localPosition = new Vector3(0, 0, 1);
             ClientTestHost.RunFrames(1);
             Assert.Equal(new Vector3(1, 2, 3), shadow.transform.position);
 
             shadow.enabled = false;
             striker.transform.position = new Vector3(4, 5, 6);
+            shadow.transform.localPosition = new Vector3(0, 0, 1);
             ClientTestHost.RunFrames(1);
-            Assert.Equal(new Vector3(1, 2, 3), shadow.transform.position);
+            Assert.Equal(new Vector3(4, 5, 7), shadow.transform.position);
             UnityEngine.Object.Destroy(striker);
         }
 
