@@ -9,7 +9,8 @@ namespace LansaLix.Ares
     /// A targeting guide's effect on the unit or totem aiming. Each update it drives the targeting
     /// element under it that takes the aimed ability's range mode, and hides the others: from its
     /// bound unit toward the aimed position, with the ability's targeting, the targeting state and
-    /// the units of the world. A new ability or element builds the element's meshes anew.
+    /// the units of the world, telling it whether the aim is in range. A new ability or element
+    /// builds the element's meshes anew.
     /// </summary>
     [AddComponentMenu("")]
     public class FxTargetingController : FxController
@@ -85,6 +86,7 @@ namespace LansaLix.Ares
             {
                 element.UpdateAbility(info);
             }
+            element.SetTargetingIsInRange(info.isInRange);
             element.UpdateRetargetFx();
         }
 
