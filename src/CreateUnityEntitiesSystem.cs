@@ -15,7 +15,7 @@ namespace LansaLix
     /// player's or an AI unit's) with the unit's prefab under it for its visuals, registered with
     /// the viewers, and each interactable its prefab with its controller; an entity gone from the
     /// world state loses its controller once no system holds it. Each frame the remote players get the frames the client received and the AI units
-    /// show their intents.
+    /// still in the world stand where the frames put them and show their intents.
     /// </summary>
     public sealed partial class CreateUnityEntitiesSystem : EcsSystem<CreateUnityEntitiesSystem.Components>
     {
@@ -80,6 +80,10 @@ namespace LansaLix
                 }
                 else if (unitController is WorldAIUnitController aiUnit)
                 {
+                    if (unitCombatDbRo.GetHasEntity(unit))
+                    {
+                        aiUnit.SetEntityWorldPosition(worldBoardDbRo.GetEntityPosition(unit));
+                    }
                     aiUnit.UpdateIntentTargetingFx(comps.vfxState, worldStateRo, comps.assetLibrary);
                 }
             }
