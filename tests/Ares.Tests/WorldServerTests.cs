@@ -60,8 +60,10 @@ namespace Ares.Tests
         internal static byte[] ClientPropsBytes(string playerId, string clientVersion, string playerSessionId = "session", byte[] playerSaveFileBytes = null)
         {
             var builder = new FlatBufferBuilder(64);
-            var props = ClientProps.FbClientProps.CreateFbClientProps(builder, builder.CreateString(playerSessionId), builder.CreateString(playerId),
-                builder.CreateString(playerId + "-c"), builder.CreateString(clientVersion), builder.CreateString("Ada"), builder.CreateString(playerId),
+            // a null string is left out of the message
+            StringOffset String(string value) => value == null ? default : builder.CreateString(value);
+            var props = ClientProps.FbClientProps.CreateFbClientProps(builder, builder.CreateString(playerSessionId), String(playerId),
+                builder.CreateString(playerId + "-c"), String(clientVersion), builder.CreateString("Ada"), String(playerId),
                 playerSaveFileBytesOffset: playerSaveFileBytes == null ? default : ClientProps.FbClientProps.CreatePlayerSaveFileBytesVectorBlock(builder, playerSaveFileBytes));
             builder.Finish(FlatBufferMessage.FbFlatBufferMessage.CreateFbFlatBufferMessage(builder, FbMessageType.FbClientProps, props.Value).Value);
             return builder.SizedByteArray();
@@ -157,6 +159,23 @@ namespace Ares.Tests
 
             Assert.Empty(session.host.removed);
             Assert.Equal(ClientInfo.State.Connected, session.Client("ws-any").state);
+        }
+
+        [Fact]
+        public void ClientPropsWithNoVersionOrNoPlayerIdAreRefusedAndALaterClientJoinsAndPlays()
+        {
+            AddPlayerToBackend("ws-later");
+            var session = new Session();
+
+            session.Tick(0.05f, 1, ClientPropsBytes("ws-later", null));
+            session.Tick(0.05f, 2, ClientPropsBytes(null, "100"));
+            session.Tick(0.05f, 3, ClientPropsBytes("ws-later", "100"));
+            session.Tick(0.1f);
+
+            Assert.Equal(new[] { (1u, DisconnectReason.VersionMismatch), (2u, DisconnectReason.BackendFailure) }, session.host.removed);
+            Assert.Equal(ClientInfo.State.Connected, session.Client("ws-later").state);
+            Assert.Equal(WorldServer.WorldServerState.Running, session.server.GetWorldServerState());
+            Assert.Single(session.server.GetConnectedClients());
         }
 
         [Fact]

@@ -136,12 +136,12 @@ namespace LansaLix.Ares.Networking
                 return this.UnPackTo(_o);
             }
             public ClientProps UnPackTo(ClientProps _o) {
-                _o.playerSessionId = this.PlayerSessionId;
-                _o.playerId = this.PlayerId;
-                _o.characterId = this.CharacterId;
-                _o.clientVersion = this.ClientVersion;
-                _o.characterDisplayName = this.CharacterDisplayName;
-                _o.playerDisplayName = this.PlayerDisplayName;
+                _o.playerSessionId = this.PlayerSessionId ?? string.Empty;
+                _o.playerId = this.PlayerId ?? string.Empty;
+                _o.characterId = this.CharacterId ?? string.Empty;
+                _o.clientVersion = this.ClientVersion ?? string.Empty;
+                _o.characterDisplayName = this.CharacterDisplayName ?? string.Empty;
+                _o.playerDisplayName = this.PlayerDisplayName ?? string.Empty;
                 _o.saveGameFileBytes = this.GetSaveGameFileBytesArray() ?? Array.Empty<byte>();
                 _o.forceSaveGame = this.ForceSaveGame;
                 _o.playerSaveFileBytes = this.GetPlayerSaveFileBytesArray() ?? Array.Empty<byte>();
