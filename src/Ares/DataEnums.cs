@@ -225,7 +225,7 @@ namespace LansaLix.Ares
     public enum EmoteType { }
     public enum FilteredPlayerRecordUpdateReason { }
     public enum GrammaticalGender { }
-    public enum PlayerRecordQueryComparisonMethod { }
+    public enum PlayerRecordQueryComparisonMethod { Equals, NotEquals, GreaterThan, LessThan }
     public enum QuestAbilityType { }
     public enum QuestNotificationLevel { }
     public enum QuestSubObjectiveProgressLifetime { }

@@ -131,14 +131,6 @@ namespace LansaLix.Ares
         }
     }
 
-    public static partial class PlayerRecordQuerySystem
-    {
-        /// <summary>
-        /// Player record values are the backend's; none is read here, so no condition is met.
-        /// </summary>
-        public static bool MakeConditionQuery(EntityHandle unit, PlayerRecordCondition condition, WorldEngine worldEngine, WorldState worldState, AssetLibrary assetLibrary) => false;
-    }
-
     public static partial class InventoryDBHelper
     {
         private static void AddToInventory(EntityHandle owner, EntityHandle item, InventoryLocation location, int stackCount, WorldState worldState)

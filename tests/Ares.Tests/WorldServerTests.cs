@@ -71,17 +71,18 @@ namespace Ares.Tests
 
         private sealed class Session
         {
-            public readonly AssetLibrary library = Library();
+            public readonly AssetLibrary library;
             public readonly RecordingHost host = new RecordingHost();
             public readonly LocalDeployServer deployServer = new LocalDeployServer(isHub: false);
             public readonly WorldServer server;
 
-            public Session(ServerConfig.ServerType serverType = ServerConfig.ServerType.Local, string serverVersion = "100", params GameParameter[] gameParameters)
+            public Session(ServerConfig.ServerType serverType = ServerConfig.ServerType.Local, string serverVersion = "100", AssetLibrary library = null, params GameParameter[] gameParameters)
             {
+                this.library = library ?? Library();
                 var request = new BackendHttpRequest();
                 server = new WorldServer(request, request, request, null, deployServer, serverVersion, "instance", "local", "run", serverType,
                     OfflineType.None, new AnalyticsIdentity(), host);
-                server.BindAssetLibrary(library);
+                server.BindAssetLibrary(this.library);
                 server.InitWorld(gameParameters.Length > 0 ? gameParameters : new[] { new GameParameter(GameParameterKey.MaxPlayerCount, "1") }, string.Empty);
                 server.Update(0.05f);
             }
@@ -287,6 +288,36 @@ namespace Ares.Tests
             Assert.Equal(ClientInfo.State.Connected, session.Client("ws-offline").state);
             Assert.Equal(42, BackendStore.PlayerData["ws-offline"].premiumCurrency);
             Assert.Contains("Offline Ada", BackendStore.CharacterSheets[("ws-offline", "ws-offline-c")].characterIdentityJson);
+        }
+
+        /// <summary>
+        /// The shipped data with a logbook unlock condition: a player-scope flag, at set 17
+        /// position 3, is true. Only a player whose stored record meets it gets daily quests.
+        /// </summary>
+        [Fact]
+        public void DailyQuestsRefreshOnlyForAPlayerWhoseStoredRecordMeetsTheLogbookUnlockCondition()
+        {
+            string data = TestData.WriteWithShipped(("varLog01", "PlayerRecordVariableData", new { setId = 17, setPosition = 3, dataType = "Bool", scope = "Player" }));
+            string globalPath = System.IO.Path.Combine(data, "GlobalGameData", "gGd00001.json");
+            var global = Newtonsoft.Json.Linq.JObject.Parse(System.IO.File.ReadAllText(globalPath));
+            global["fields"]["logbookUnlockCondition"] = Newtonsoft.Json.Linq.JObject.FromObject(new { playerRecordVariable = "varLog01", comparisonMethod = "Equals", value = new { dataType = "Bool", boolValue = true } });
+            System.IO.File.WriteAllText(globalPath, global.ToString());
+            foreach (var (playerId, flags) in new[] { ("ws-logbook", (byte)0b1000), ("ws-no-logbook", (byte)0b0100) })
+            {
+                AddPlayerToBackend(playerId);
+                var records = new RecordVariableSet { setId = 17, setDataType = PlayerRecordVariableDataType.Bool, base64EncodedData = System.Convert.ToBase64String(new[] { flags }) };
+                BackendStore.PlayerData[playerId].recordsJson = JsonSerializerShared.Serialize(new RecordsWrapper(3, 0, new[] { records }, new RolledDialogueEvents(), false), false);
+            }
+            var session = new Session(library: new AssetLibrary(data), gameParameters: new GameParameter(GameParameterKey.MaxPlayerCount, "2"));
+
+            session.Tick(0.05f, 1, ClientPropsBytes("ws-logbook", "100"));
+            session.Tick(0.05f, 2, ClientPropsBytes("ws-no-logbook", "100"));
+            session.Tick(0.05f);
+
+            int prev = 0;
+            int today = QuestHelper.CurrentOffsetDayOfYearForDailyQuestRefresh(session.library.GetOrLoadGlobalGameData(), ref prev);
+            Assert.Equal(today, session.World.GetQuestDBRo().GetDailyQuestDayLastRefreshed(session.Client("ws-logbook").entHandle));
+            Assert.NotEqual(today, session.World.GetQuestDBRo().GetDailyQuestDayLastRefreshed(session.Client("ws-no-logbook").entHandle));
         }
 
         [Fact]
