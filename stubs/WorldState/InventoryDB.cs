@@ -17,15 +17,17 @@ namespace LansaLix.Ares
             return list;
         }
 
+        private static List<T> Read<T>(Dictionary<EntityHandle, List<T>> byUnit, EntityHandle unit) => byUnit.TryGetValue(unit, out var list) ? list : new List<T>();
+
         public void AddInventoryState(EntityHandle unit, InventoryState inventoryState) => For(inventories, unit).Add(inventoryState);
 
         public IEnumerable<Handle<Inventory>> GetInventoryStates(EntityHandle unit)
         {
-            foreach (InventoryState state in For(inventories, unit))
+            foreach (InventoryState state in Read(inventories, unit))
                 yield return state.GetInventoryHandle();
         }
 
-        private InventoryState Find(EntityHandle unit, Handle<Inventory> inventoryHandle) => For(inventories, unit).Find(state => state.GetInventoryHandle() == inventoryHandle);
+        private InventoryState Find(EntityHandle unit, Handle<Inventory> inventoryHandle) => Read(inventories, unit).Find(state => state.GetInventoryHandle() == inventoryHandle);
 
         public InventoryLocation GetInventoryLocation(EntityHandle unit, Handle<Inventory> inventoryHandle) => Find(unit, inventoryHandle)?.GetInventoryLocation() ?? InventoryLocation.None;
         public EntityHandle GetItemEntityHandle(EntityHandle unit, Handle<Inventory> inventoryHandle) => Find(unit, inventoryHandle)?.GetItemEntityHandle() ?? EntityHandle.InvalidEntity;
@@ -42,7 +44,7 @@ namespace LansaLix.Ares
             state.SetAmount(amount);
         }
 
-        public long GetCurrencyAmount(EntityHandle unit, CurrencyType currencyType) => For(currencies, unit).Find(c => c.GetCurrencyType() == currencyType)?.GetAmount() ?? 0;
+        public long GetCurrencyAmount(EntityHandle unit, CurrencyType currencyType) => Read(currencies, unit).Find(c => c.GetCurrencyType() == currencyType)?.GetAmount() ?? 0;
 
         public partial interface IReadonly
         {

@@ -508,6 +508,23 @@ namespace Ares.Tests
         }
 
         [Fact]
+        public void ReadingAnInventoryLeavesTheWorldsHashAsItWas()
+        {
+            AddPlayerToBackend("ws-read");
+            var session = new Session();
+            session.Tick(0.05f, 1, ClientPropsBytes("ws-read", "100"));
+            EntityHandle player = session.Client("ws-read").entHandle;
+            InventoryDB.IReadonly inventory = session.World.GetInventoryDBRo();
+            int hash = session.World.GetVerifyHash(new VerifyHash());
+
+            Assert.Equal(0, inventory.GetCurrencyAmount(player, CurrencyType.BonusXpScrip));
+            Assert.Empty(inventory.GetInventoryStates(EntityHandle.InvalidEntity));
+            Assert.Equal(EntityHandle.InvalidEntity, inventory.GetItemEntityHandle(EntityHandle.InvalidEntity, default));
+
+            Assert.Equal(hash, session.World.GetVerifyHash(new VerifyHash()));
+        }
+
+        [Fact]
         public void AnotherSessionOfTheSamePlayerTakesOverFromTheFirst()
         {
             AddPlayerToBackend("ws-session");
