@@ -15,7 +15,7 @@ namespace LansaLix.Networking
     /// The world server's start. Settings, each as "--name value": port (0, the default, takes any
     /// free port), server-type (Local or Cloud; Local by default), version (the server's version;
     /// "unknown" by default, which takes any client), backend-store (a JSON file of the backend's
-    /// player data, character sheets and parties, read at the start and written back at the end),
+    /// player data, character sheets and parties, read at the start when it exists and written back at the end),
     /// and any game parameter by its key's name: World ("hub" by default; a hub world makes the
     /// session a hub, which builds the hub's stage unless WorldStageOverride names another),
     /// MaxPlayerCount (1 by default), WorldStageOverride, ChallengeRating, WorldSeedOverride,
@@ -69,7 +69,8 @@ namespace LansaLix.Networking
             }
 
             string backendStorePath = settings.GetValueOrDefault("backend-store");
-            if (backendStorePath != null)
+            // a store file that doesn't exist yet starts the store empty and is written at the end
+            if (backendStorePath != null && LansaLix.ReplaySystem.IO.File.Exists(backendStorePath))
             {
                 BackendStore.Load(backendStorePath);
             }

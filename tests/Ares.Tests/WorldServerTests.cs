@@ -546,16 +546,25 @@ namespace Ares.Tests
 {
     public class WorldServerStartTests
     {
-        /// <summary>
-        /// Starts the server's start in a process of its own, with a backend store file that knows
-        /// the player, and gives its port.
-        /// </summary>
-        private static System.Diagnostics.Process StartServer(string playerId, string settings, out int port)
+        private static string NewStorePath()
         {
             string store = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "ares-tests", System.IO.Path.GetRandomFileName() + ".json");
             System.IO.Directory.CreateDirectory(System.IO.Path.GetDirectoryName(store));
-            var (playerData, characterSheet) = WorldServerTests.SavedPlayer(playerId);
-            System.IO.File.WriteAllText(store, JsonSerializerShared.Serialize(new { playerData = new Dictionary<string, PlayerDataWrapper> { [playerId] = playerData }, characterSheets = new[] { characterSheet } }, false));
+            return store;
+        }
+
+        /// <summary>
+        /// Starts the server's start in a process of its own, with a backend store file that knows
+        /// the player (or the given store file, as it is), and gives its port.
+        /// </summary>
+        private static System.Diagnostics.Process StartServer(string playerId, string settings, out int port, string store = null)
+        {
+            if (store == null)
+            {
+                store = NewStorePath();
+                var (playerData, characterSheet) = WorldServerTests.SavedPlayer(playerId);
+                System.IO.File.WriteAllText(store, JsonSerializerShared.Serialize(new { playerData = new Dictionary<string, PlayerDataWrapper> { [playerId] = playerData }, characterSheets = new[] { characterSheet } }, false));
+            }
 
             var startInfo = new System.Diagnostics.ProcessStartInfo("dotnet", $"Ares.dll {settings} --backend-store \"{store}\"")
             {
@@ -600,6 +609,23 @@ namespace Ares.Tests
             {
                 server.Kill();
             }
+        }
+
+        /// <summary>
+        /// A store file that doesn't exist yet: the store starts empty, so the player is refused and
+        /// the local server ends, writing the store there.
+        /// </summary>
+        [Fact]
+        public void AStartedServerWithANewStoreFileStartsItEmptyAndWritesItAtTheEnd()
+        {
+            string store = NewStorePath();
+            using var server = StartServer("start-new", "--version 100 --World run", out int port, store);
+            using var client = new System.Net.Sockets.UdpClient(new System.Net.IPEndPoint(System.Net.IPAddress.Loopback, 0));
+            byte[] props = WorldServerTests.ClientPropsBytes("start-new", "100");
+            client.Send(props, props.Length, new System.Net.IPEndPoint(System.Net.IPAddress.Loopback, port));
+
+            Assert.True(server.WaitForExit(20000));
+            Assert.Empty(Newtonsoft.Json.Linq.JObject.Parse(System.IO.File.ReadAllText(store))["playerData"]);
         }
 
         /// <summary>
