@@ -271,6 +271,10 @@ namespace Ares.Tests
             Assert.Null(session.Client("ws-nobody"));
         }
 
+        /// <summary>
+        /// The run's progress is taken; the premium currency the save raised is the backend's, so
+        /// the loaded one stays.
+        /// </summary>
         [Fact]
         public void TheOfflineSoloRunAClientBringsIsAppliedToItsCharacterAndTheBackendAsItConnects()
         {
@@ -286,7 +290,7 @@ namespace Ares.Tests
             session.Tick(0.05f);
 
             Assert.Equal(ClientInfo.State.Connected, session.Client("ws-offline").state);
-            Assert.Equal(42, BackendStore.PlayerData["ws-offline"].premiumCurrency);
+            Assert.Equal(0, BackendStore.PlayerData["ws-offline"].premiumCurrency);
             Assert.Contains("Offline Ada", BackendStore.CharacterSheets[("ws-offline", "ws-offline-c")].characterIdentityJson);
         }
 
