@@ -60,8 +60,10 @@ namespace Ares.Tests
         internal static byte[] ClientPropsBytes(string playerId, string clientVersion, string playerSessionId = "session", byte[] playerSaveFileBytes = null)
         {
             var builder = new FlatBufferBuilder(64);
-            var props = ClientProps.FbClientProps.CreateFbClientProps(builder, builder.CreateString(playerSessionId), builder.CreateString(playerId),
-                builder.CreateString(playerId + "-c"), builder.CreateString(clientVersion), builder.CreateString("Ada"), builder.CreateString(playerId),
+            // a null string is left out of the message
+            StringOffset String(string value) => value == null ? default : builder.CreateString(value);
+            var props = ClientProps.FbClientProps.CreateFbClientProps(builder, builder.CreateString(playerSessionId), String(playerId),
+                builder.CreateString(playerId + "-c"), String(clientVersion), builder.CreateString("Ada"), String(playerId),
                 playerSaveFileBytesOffset: playerSaveFileBytes == null ? default : ClientProps.FbClientProps.CreatePlayerSaveFileBytesVectorBlock(builder, playerSaveFileBytes));
             builder.Finish(FlatBufferMessage.FbFlatBufferMessage.CreateFbFlatBufferMessage(builder, FbMessageType.FbClientProps, props.Value).Value);
             return builder.SizedByteArray();
@@ -69,17 +71,18 @@ namespace Ares.Tests
 
         private sealed class Session
         {
-            public readonly AssetLibrary library = Library();
+            public readonly AssetLibrary library;
             public readonly RecordingHost host = new RecordingHost();
             public readonly LocalDeployServer deployServer = new LocalDeployServer(isHub: false);
             public readonly WorldServer server;
 
-            public Session(ServerConfig.ServerType serverType = ServerConfig.ServerType.Local, string serverVersion = "100", params GameParameter[] gameParameters)
+            public Session(ServerConfig.ServerType serverType = ServerConfig.ServerType.Local, string serverVersion = "100", AssetLibrary library = null, params GameParameter[] gameParameters)
             {
+                this.library = library ?? Library();
                 var request = new BackendHttpRequest();
                 server = new WorldServer(request, request, request, null, deployServer, serverVersion, "instance", "local", "run", serverType,
                     OfflineType.None, new AnalyticsIdentity(), host);
-                server.BindAssetLibrary(library);
+                server.BindAssetLibrary(this.library);
                 server.InitWorld(gameParameters.Length > 0 ? gameParameters : new[] { new GameParameter(GameParameterKey.MaxPlayerCount, "1") }, string.Empty);
                 server.Update(0.05f);
             }
@@ -157,6 +160,23 @@ namespace Ares.Tests
 
             Assert.Empty(session.host.removed);
             Assert.Equal(ClientInfo.State.Connected, session.Client("ws-any").state);
+        }
+
+        [Fact]
+        public void ClientPropsWithNoVersionOrNoPlayerIdAreRefusedAndALaterClientJoinsAndPlays()
+        {
+            AddPlayerToBackend("ws-later");
+            var session = new Session();
+
+            session.Tick(0.05f, 1, ClientPropsBytes("ws-later", null));
+            session.Tick(0.05f, 2, ClientPropsBytes(null, "100"));
+            session.Tick(0.05f, 3, ClientPropsBytes("ws-later", "100"));
+            session.Tick(0.1f);
+
+            Assert.Equal(new[] { (1u, DisconnectReason.VersionMismatch), (2u, DisconnectReason.BackendFailure) }, session.host.removed);
+            Assert.Equal(ClientInfo.State.Connected, session.Client("ws-later").state);
+            Assert.Equal(WorldServer.WorldServerState.Running, session.server.GetWorldServerState());
+            Assert.Single(session.server.GetConnectedClients());
         }
 
         [Fact]
@@ -251,6 +271,10 @@ namespace Ares.Tests
             Assert.Null(session.Client("ws-nobody"));
         }
 
+        /// <summary>
+        /// The run's progress is taken; the premium currency the save raised is the backend's, so
+        /// the loaded one stays.
+        /// </summary>
         [Fact]
         public void TheOfflineSoloRunAClientBringsIsAppliedToItsCharacterAndTheBackendAsItConnects()
         {
@@ -266,8 +290,38 @@ namespace Ares.Tests
             session.Tick(0.05f);
 
             Assert.Equal(ClientInfo.State.Connected, session.Client("ws-offline").state);
-            Assert.Equal(42, BackendStore.PlayerData["ws-offline"].premiumCurrency);
+            Assert.Equal(0, BackendStore.PlayerData["ws-offline"].premiumCurrency);
             Assert.Contains("Offline Ada", BackendStore.CharacterSheets[("ws-offline", "ws-offline-c")].characterIdentityJson);
+        }
+
+        /// <summary>
+        /// The shipped data with a logbook unlock condition: a player-scope flag, at set 17
+        /// position 3, is true. Only a player whose stored record meets it gets daily quests.
+        /// </summary>
+        [Fact]
+        public void DailyQuestsRefreshOnlyForAPlayerWhoseStoredRecordMeetsTheLogbookUnlockCondition()
+        {
+            string data = TestData.WriteWithShipped(("varLog01", "PlayerRecordVariableData", new { setId = 17, setPosition = 3, dataType = "Bool", scope = "Player" }));
+            string globalPath = System.IO.Path.Combine(data, "GlobalGameData", "gGd00001.json");
+            var global = Newtonsoft.Json.Linq.JObject.Parse(System.IO.File.ReadAllText(globalPath));
+            global["fields"]["logbookUnlockCondition"] = Newtonsoft.Json.Linq.JObject.FromObject(new { playerRecordVariable = "varLog01", comparisonMethod = "Equals", value = new { dataType = "Bool", boolValue = true } });
+            System.IO.File.WriteAllText(globalPath, global.ToString());
+            foreach (var (playerId, flags) in new[] { ("ws-logbook", (byte)0b1000), ("ws-no-logbook", (byte)0b0100) })
+            {
+                AddPlayerToBackend(playerId);
+                var records = new RecordVariableSet { setId = 17, setDataType = PlayerRecordVariableDataType.Bool, base64EncodedData = System.Convert.ToBase64String(new[] { flags }) };
+                BackendStore.PlayerData[playerId].recordsJson = JsonSerializerShared.Serialize(new RecordsWrapper(3, 0, new[] { records }, new RolledDialogueEvents(), false), false);
+            }
+            var session = new Session(library: new AssetLibrary(data), gameParameters: new GameParameter(GameParameterKey.MaxPlayerCount, "2"));
+
+            session.Tick(0.05f, 1, ClientPropsBytes("ws-logbook", "100"));
+            session.Tick(0.05f, 2, ClientPropsBytes("ws-no-logbook", "100"));
+            session.Tick(0.05f);
+
+            int prev = 0;
+            int today = QuestHelper.CurrentOffsetDayOfYearForDailyQuestRefresh(session.library.GetOrLoadGlobalGameData(), ref prev);
+            Assert.Equal(today, session.World.GetQuestDBRo().GetDailyQuestDayLastRefreshed(session.Client("ws-logbook").entHandle));
+            Assert.NotEqual(today, session.World.GetQuestDBRo().GetDailyQuestDayLastRefreshed(session.Client("ws-no-logbook").entHandle));
         }
 
         [Fact]
@@ -458,6 +512,23 @@ namespace Ares.Tests
         }
 
         [Fact]
+        public void ReadingAnInventoryLeavesTheWorldsHashAsItWas()
+        {
+            AddPlayerToBackend("ws-read");
+            var session = new Session();
+            session.Tick(0.05f, 1, ClientPropsBytes("ws-read", "100"));
+            EntityHandle player = session.Client("ws-read").entHandle;
+            InventoryDB.IReadonly inventory = session.World.GetInventoryDBRo();
+            int hash = session.World.GetVerifyHash(new VerifyHash());
+
+            Assert.Equal(0, inventory.GetCurrencyAmount(player, CurrencyType.BonusXpScrip));
+            Assert.Empty(inventory.GetInventoryStates(EntityHandle.InvalidEntity));
+            Assert.Equal(EntityHandle.InvalidEntity, inventory.GetItemEntityHandle(EntityHandle.InvalidEntity, default));
+
+            Assert.Equal(hash, session.World.GetVerifyHash(new VerifyHash()));
+        }
+
+        [Fact]
         public void AnotherSessionOfTheSamePlayerTakesOverFromTheFirst()
         {
             AddPlayerToBackend("ws-session");
@@ -479,16 +550,25 @@ namespace Ares.Tests
 {
     public class WorldServerStartTests
     {
-        /// <summary>
-        /// Starts the server's start in a process of its own, with a backend store file that knows
-        /// the player, and gives its port.
-        /// </summary>
-        private static System.Diagnostics.Process StartServer(string playerId, string settings, out int port)
+        private static string NewStorePath()
         {
             string store = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "ares-tests", System.IO.Path.GetRandomFileName() + ".json");
             System.IO.Directory.CreateDirectory(System.IO.Path.GetDirectoryName(store));
-            var (playerData, characterSheet) = WorldServerTests.SavedPlayer(playerId);
-            System.IO.File.WriteAllText(store, JsonSerializerShared.Serialize(new { playerData = new Dictionary<string, PlayerDataWrapper> { [playerId] = playerData }, characterSheets = new[] { characterSheet } }, false));
+            return store;
+        }
+
+        /// <summary>
+        /// Starts the server's start in a process of its own, with a backend store file that knows
+        /// the player (or the given store file, as it is), and gives its port.
+        /// </summary>
+        private static System.Diagnostics.Process StartServer(string playerId, string settings, out int port, string store = null)
+        {
+            if (store == null)
+            {
+                store = NewStorePath();
+                var (playerData, characterSheet) = WorldServerTests.SavedPlayer(playerId);
+                System.IO.File.WriteAllText(store, JsonSerializerShared.Serialize(new { playerData = new Dictionary<string, PlayerDataWrapper> { [playerId] = playerData }, characterSheets = new[] { characterSheet } }, false));
+            }
 
             var startInfo = new System.Diagnostics.ProcessStartInfo("dotnet", $"Ares.dll {settings} --backend-store \"{store}\"")
             {
@@ -533,6 +613,23 @@ namespace Ares.Tests
             {
                 server.Kill();
             }
+        }
+
+        /// <summary>
+        /// A store file that doesn't exist yet: the store starts empty, so the player is refused and
+        /// the local server ends, writing the store there.
+        /// </summary>
+        [Fact]
+        public void AStartedServerWithANewStoreFileStartsItEmptyAndWritesItAtTheEnd()
+        {
+            string store = NewStorePath();
+            using var server = StartServer("start-new", "--version 100 --World run", out int port, store);
+            using var client = new System.Net.Sockets.UdpClient(new System.Net.IPEndPoint(System.Net.IPAddress.Loopback, 0));
+            byte[] props = WorldServerTests.ClientPropsBytes("start-new", "100");
+            client.Send(props, props.Length, new System.Net.IPEndPoint(System.Net.IPAddress.Loopback, port));
+
+            Assert.True(server.WaitForExit(20000));
+            Assert.Empty(Newtonsoft.Json.Linq.JObject.Parse(System.IO.File.ReadAllText(store))["playerData"]);
         }
 
         /// <summary>
