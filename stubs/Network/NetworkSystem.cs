@@ -1,10 +1,12 @@
-// Stand-in for the client's network layer (no world server here): the connection state the systems read, the backend services it holds, and the main-loop callbacks of its requests and the backend's answers. On entering a world it joins the stand-in world as the logged-in player, and while in it receives the server's world-state frames at the server's 20 Hz. A game placement asked for leaves the world and enters the placed one: the hub, a new session of a run's first stage, or a session by its id, in the world it was placed with. Online, the client brings the save of an offline solo run it played, which the server applies to the backend as it is. Offline, the session is an offline solo run: the offline backend serves the player's local save, the player service goes to it through a local listener, and the session's local server saves the player's changed parts to it each frame.
+// Stand-in for the client's network layer (no world server here): the connection state the systems read, the backend services it holds, and the main-loop callbacks of its requests and the backend's answers. On entering a world it joins the stand-in world as the logged-in player, whose character the server loads as the backend holds it, and while in it receives the server's world-state frames at the server's 20 Hz. A game placement asked for leaves the world and enters the placed one: the hub, a new session of a run's first stage, or a session by its id, in the world it was placed with. Online, the client brings the save of an offline solo run it played, which the server applies to the backend as it is before it loads the character; a refresh of the premium currency asks the backend. Offline, the session is an offline solo run: the offline backend serves the player's local save, the player service goes to it through a local listener, and the session's local server saves the player's changed parts to it each frame.
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Threading.Tasks;
 using LansaLix.Ares;
 using LansaLix.Ares.Networking;
 using LansaLix.EcsEventSystem;
+using LansaLix.ReplaySystem;
 using LansaLix.SharedDataLoader;
 
 namespace LansaLix
@@ -85,6 +87,7 @@ namespace LansaLix
         {
             comps.network.EventHandlers.Subscribe<EventRequestGamePlacement>(comps.events, HandleEventRequestGamePlacement);
             comps.network.EventHandlers.Subscribe<EventRequestGamePlacementGameSessionId>(comps.events, HandleEventRequestGamePlacementGameSessionId);
+            comps.network.EventHandlers.Subscribe<EventRefreshPremiumCurrency>(comps.events, HandleEventRefreshPremiumCurrency);
         }
 
         public override void Deinitialize(Components comps)
@@ -126,22 +129,57 @@ namespace LansaLix
             {
                 StartOfflineBackend(comps);
             }
-            EntityHandle handle = comps.worldClient.JoinWorld(comps.playerAccount.PlayerId, comps.playerAccount.CurrentCharacterId, comps.playerAccount.CurrentCharacterDisplayName);
-            comps.network.LocalEntityHandle = handle;
-            comps.network.LocalEntityHandleInWorld = handle;
-            comps.network.CurrentGameSessionId = comps.network.PlacedGameSessionId;
-            comps.worldClient.GetWorldState().GetWorldGenerationDB().SetStageGuid(gameSessionStages.GetValueOrDefault(comps.network.PlacedGameSessionId, WorldGenerationHelper.HubStageGuid));
-            comps.network.FullySynced = true;
-            if (comps.offline.IsOfflineMode())
-            {
-                comps.network.OfflinePlayerSaveEntry = new PlayerSaveEntry(comps.playerAccount.PlayerId, comps.playerAccount.CurrentCharacterId,
-                    PlayerSaveHashes.CreateAndInitialize(handle, comps.worldClient.GetWorldStateRo(), comps.assetLibrary));
-                comps.events.AddEvent(EventOnRunConnected.Create());
-            }
-            else if (comps.offline.WasOfflineSoloRun())
+            else if (!comps.offline.IsOfflineMode() && comps.offline.WasOfflineSoloRun())
             {
                 ApplyOfflineProgress(comps);
             }
+            comps.network.CurrentGameSessionId = comps.network.PlacedGameSessionId;
+            comps.worldClient.GetWorldState().GetWorldGenerationDB().SetStageGuid(gameSessionStages.GetValueOrDefault(comps.network.PlacedGameSessionId, WorldGenerationHelper.HubStageGuid));
+            _ = JoinWorld(comps);
+        }
+
+        /// <summary>
+        /// The server loads the player's character as the backend holds it (offline, the local save
+        /// the offline backend serves; a player the backend does not know starts blank), with the
+        /// premium currency of the player data; the world is entered once it has.
+        /// </summary>
+        private static async Task JoinWorld(Components comps)
+        {
+            bool joined = false;
+            comps.gameFsm.prolongingGameStateTransition.AddWait(new WaitForPredicate(nameof(JoinWorld), a => joined));
+            string playerId = comps.playerAccount.PlayerId;
+            string characterId = comps.playerAccount.CurrentCharacterId;
+            PlayerSaveFile offlineSave = comps.network.MockDataControllerClientOffline?.PlayerSaveFile;
+            (_, _, PlayerDataWrapper playerData, CharacterSheetWrapper characterSheet) = offlineSave != null ? (true, string.Empty, offlineSave.PlayerData, offlineSave.CharacterSheet)
+                : await NetworkSystemHelper.DownloadPlayerSave(playerId, characterId, comps.network, OfflineModeSystem.State.maxTimeWaitForAuthenticationSecs).RecPlayAwait();
+            playerData ??= new PlayerDataWrapper();
+            characterSheet ??= new CharacterSheetWrapper { playerId = playerId, characterId = characterId };
+            EntityHandle handle = comps.worldClient.JoinWorld(playerId, characterId, comps.playerAccount.CurrentCharacterDisplayName, playerData, characterSheet, comps.assetLibrary);
+            comps.network.LocalEntityHandle = handle;
+            comps.network.LocalEntityHandleInWorld = handle;
+            comps.network.PremiumCurrency = playerData.premiumCurrency;
+            comps.network.FullySynced = true;
+            if (comps.offline.IsOfflineMode())
+            {
+                comps.network.OfflinePlayerSaveEntry = new PlayerSaveEntry(playerId, characterId, PlayerSaveHashes.CreateAndInitialize(handle, comps.worldClient.GetWorldStateRo(), comps.assetLibrary));
+                comps.events.AddEvent(EventOnRunConnected.Create());
+            }
+            joined = true;
+        }
+
+        /// <summary>
+        /// The premium currency is asked of the backend again.
+        /// </summary>
+        private static void HandleEventRefreshPremiumCurrency(EventRefreshPremiumCurrency ev, bool wasQueued, Components comps)
+        {
+            comps.network.PlayerService.GetPlayerData(new BackendPlayerService.PlayerRequestData { playerId = comps.playerAccount.PlayerId }, 1, (result, playerData, _) =>
+            {
+                if (result.Success)
+                {
+                    comps.network.PremiumCurrency = playerData.premiumCurrency;
+                    comps.events.AddEvent(EventOnPremiumCurrencyRefreshed.Create());
+                }
+            });
         }
 
         public override void Update(Components comps, GameState gameState)

@@ -1,5 +1,7 @@
-// Stand-in for the client's world connection (no world server or simulation here): the world state as the server last sent it (no prediction, so the predicted state is the same), the messages and commands sent to the server, and the server frames received, at the server's rate.
+// Stand-in for the client's world connection (no world server or simulation here): the world state as the server last sent it, with the player's unit loaded as the server loads it (no prediction, so the predicted state is the same), the messages and commands sent to the server, and the server frames received, at the server's rate.
 using System.Collections.Generic;
+using LansaLix.Ares.Networking;
+using LansaLix.SharedDataLoader;
 
 namespace LansaLix.Ares
 {
@@ -31,9 +33,10 @@ namespace LansaLix.Ares
 
         /// <summary>
         /// The server adds the player's unit to the world, an entity of it kept by the databases a
-        /// player's save reads; its handle is returned.
+        /// player's save reads, and loads the character into it from the player data and character
+        /// sheet given, as the world server does; its handle is returned.
         /// </summary>
-        public EntityHandle JoinWorld(string playerId, string characterId, string displayName)
+        public EntityHandle JoinWorld(string playerId, string characterId, string displayName, PlayerDataWrapper playerData, CharacterSheetWrapper characterSheet, AssetLibrary assetLibrary)
         {
             EntityHandle handle = worldState.GetEntityDB().AddEntity(EntityType.Unit);
             worldState.GetUnitCombatDB().AddPlayerUnit(handle, playerId, characterId, displayName);
@@ -43,8 +46,7 @@ namespace LansaLix.Ares
             worldState.GetPlayerRecordDB().RegisterEntity(handle);
             worldState.GetSeasonDB().RegisterEntity(handle);
             worldState.GetCharacterClassDB().RegisterEntity(handle);
-            // an inventory with no trinket keys, as a new character's is loaded
-            worldState.GetInventoryDB().SetCurrencyAmount(handle, CurrencyType.Trinket, 0);
+            LoadCharacterHelper.LoadCharacter(handle, playerData, characterSheet, SaveComponentHelper.saveComponentsNone, worldEngine, worldState, assetLibrary, new WorldStateChanges());
             return handle;
         }
 

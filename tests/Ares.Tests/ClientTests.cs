@@ -25,12 +25,10 @@ namespace Ares.Tests
         }
 
         /// <summary>
-        /// A client of a new player, run until it is in the world. With tiers, the ranked
-        /// difficulty tiers start at those thresholds, the first being the one the code names;
-        /// with a data folder, the data is read from there; offline, the platform reports no
-        /// internet connection.
+        /// A client of a new player, run until it is in the world. With a data folder, the data is
+        /// read from there; offline, the platform reports no internet connection.
         /// </summary>
-        public ClientApplication StartClient(string playerId, int[] tierThresholds = null, bool runToWorld = true, string dataFolder = null, bool offline = false)
+        public ClientApplication StartClient(string playerId, bool runToWorld = true, string dataFolder = null, bool offline = false)
         {
             var gameObject = new GameObject(playerId);
             gameObjects.Add(gameObject);
@@ -40,10 +38,6 @@ namespace Ares.Tests
             client.characterId = playerId + "-character";
             client.characterDisplayName = playerId + " hero";
             client.offline = offline;
-            if (tierThresholds != null)
-            {
-                client.dataFolder = WriteTierData(tierThresholds);
-            }
             client.dataFolder = dataFolder ?? client.dataFolder;
             if (runToWorld)
             {
@@ -88,23 +82,6 @@ namespace Ares.Tests
         {
             EventDB eventDB = client.AppState.EventSystemState.GetEventDB();
             return Enumerable.Range(0, eventDB.GetNumEvents()).Select(i => eventDB[i]).OfType<T>().LastOrDefault(match);
-        }
-
-        private string WriteTierData(int[] thresholds)
-        {
-            string dataFolder = Path.Combine(Folder, "data");
-            Directory.CreateDirectory(dataFolder);
-            string[] guids = thresholds.Select((_, i) => i == 0 ? DifficultyHelper.NeedlessDifficultyLevelData : "tier" + i).ToArray();
-            for (int i = 0; i < thresholds.Length; i++)
-            {
-                File.WriteAllText(Path.Combine(dataFolder, guids[i] + ".json"),
-                    $"{{\"type\":\"LansaLix.Ares.SharedSOs.DifficultyTierData\",\"name\":\"Tier{i}\",\"fields\":{{\"startingThreshold\":{thresholds[i]},\"tierNumber\":{i}}}}}");
-            }
-            File.WriteAllText(Path.Combine(dataFolder, "ranked.json"),
-                $"{{\"type\":\"LansaLix.Ares.SharedSOs.DifficultyData\",\"name\":\"Ranked\",\"fields\":{{\"difficultyLevelData\":[{string.Join(",", guids.Select(g => $"\"{g}\""))}]}}}}");
-            File.WriteAllText(Path.Combine(dataFolder, "global.json"),
-                "{\"type\":\"LansaLix.Ares.GlobalGameData\",\"name\":\"Global\",\"fields\":{\"rankedDifficultyData\":\"ranked\"}}");
-            return dataFolder;
         }
 
         public void Dispose()
@@ -220,10 +197,10 @@ namespace Ares.Tests
         public void ARankOverrideFromTheLeaderReachesThePartyAndOneFromAMemberIsRefused()
         {
             using var host = new ClientTestHost();
-            ClientApplication leader = host.StartClient("p-leader", new[] { 0, 100, 200 });
+            ClientApplication leader = host.StartClient("p-leader");
             ClientTestHost.RunFrames(2);
             UnitCombatDB unitCombatDB = leader.AppState.WorldClient.GetWorldState().GetUnitCombatDB();
-            unitCombatDB.SetStat(leader.AppState.Network.LocalEntityHandle, StatDataGuids.GetRankedDifficultyStat(1), 200);
+            unitCombatDB.SetStat(leader.AppState.Network.LocalEntityHandle, StatDataGuids.GetRankedDifficultyStat(1), 250);
             unitCombatDB.SetStat(leader.AppState.Network.LocalEntityHandle, FunctionalStats.SubscriptionTierLevelMax, 5);
 
             leader.AppState.EventSystemState.AddEvent(EventPartyRankSet.Create(1));
@@ -235,7 +212,7 @@ namespace Ares.Tests
             Assert.Equal(1, leader.AppState.Preferences.SoloRankOverride);
             Assert.IsType<WorldCommandNotifyPartyRankChange>(leader.AppState.WorldClient.BufferedWorldCommands.Single());
 
-            ClientApplication member = host.StartClient("p-member", new[] { 0, 100, 200 });
+            ClientApplication member = host.StartClient("p-member");
             member.AppState.EventSystemState.AddEvent(EventPartyInvite.Create(InviteTo(leader.AppState.Party.PartyId, member)));
             ClientTestHost.RunUntil(() => ClientTestHost.FindEvent<EventScreenOpen>(member, ev => ev.ScreenName == ScreenName.GeneralDialog) != null);
             ((SimpleDialogScreenVisual.OpenParams)ClientTestHost.FindEvent<EventScreenOpen>(member, ev => ev.ScreenName == ScreenName.GeneralDialog).OpenParams).button1Callback();
@@ -363,6 +340,43 @@ namespace Ares.Tests
             host.StartClient("p-away");
             ClientTestHost.RunUntil(() => BackendStore.CharacterSheets.TryGetValue(("p-away", "p-away-character"), out CharacterSheetWrapper sheet) && sheet.statsJson == offlineSave.CharacterSheet.statsJson);
             ClientTestHost.RunUntil(() => ReadSave(savePath).Header.OfflineType == OfflineType.None);
+        }
+
+        [Fact]
+        public void TheStoredCharacterIsLoadedOnlineFromTheBackendAndOfflineFromTheLocalSaveAndKeptThroughBoth()
+        {
+            using var host = new ClientTestHost();
+            BackendStore.PlayerData["p-stored"] = new PlayerDataWrapper { premiumCurrency = 500 };
+            BackendStore.CharacterSheets[("p-stored", "p-stored-character")] = new CharacterSheetWrapper
+            {
+                playerId = "p-stored", characterId = "p-stored-character",
+                characterIdentityJson = JsonSerializerShared.Serialize(new CharacterIdentityWrapper(3, "Ada II"), false),
+                statsJson = JsonSerializerShared.Serialize(new StatsWrapper(3, new[] { new Stat { statDataGuid = StatDataGuids.MaxHealth, value = 700 } }), false),
+            };
+            string savePath = Path.Combine(OfflineModeSystem.GetFullSaveDir(), SaveFileName("p-stored"));
+            (string, int) Unit(ClientApplication client, string statDataGuid) => (client.AppState.WorldClient.GetWorldState().GetUnitCombatDB().GetDisplayName(client.AppState.Network.LocalEntityHandle),
+                client.AppState.WorldClient.GetWorldState().GetUnitCombatDB().GetRawStat(client.AppState.Network.LocalEntityHandle, statDataGuid));
+
+            ClientApplication online = host.StartClient("p-stored");
+            Assert.Equal(("Ada II", 700), Unit(online, StatDataGuids.MaxHealth));
+            ClientTestHost.RunUntil(() => File.Exists(savePath));
+            PlayerSaveFile mirror = ReadSave(savePath);
+            Assert.Equal((500, "Ada II"), (mirror.PlayerData.premiumCurrency, mirror.CharacterSheet.CharacterIdentity.displayName));
+            Assert.Contains(mirror.CharacterSheet.Stats.stats, stat => stat.statDataGuid == StatDataGuids.MaxHealth && stat.value == 700);
+
+            host.Stop(online);
+            ClientApplication offline = host.StartClient("p-stored", offline: true);
+            Assert.Equal(("Ada II", 700), Unit(offline, StatDataGuids.MaxHealth));
+            offline.AppState.WorldClient.GetWorldState().GetUnitCombatDB().SetStat(offline.AppState.Network.LocalEntityHandle, FunctionalStats.SubscriptionTierLevelMax, 7);
+            ClientTestHost.RunUntil(() => ReadSave(savePath).CharacterSheet.statsJson.Contains(FunctionalStats.SubscriptionTierLevelMax));
+
+            host.Stop(offline);
+            ClientApplication next = host.StartClient("p-stored");
+            Assert.Equal(("Ada II", 700), Unit(next, StatDataGuids.MaxHealth));
+            Assert.Equal(7, Unit(next, FunctionalStats.SubscriptionTierLevelMax).Item2);
+            ClientTestHost.RunUntil(() => ClientTestHost.FindEvent<EventOnPremiumCurrencyRefreshed>(next, ev => true) != null);
+            Assert.Equal(500, next.AppState.Network.PremiumCurrency);
+            Assert.Equal(500, BackendStore.PlayerData["p-stored"].premiumCurrency);
         }
 
         [Fact]
