@@ -1,5 +1,6 @@
-// Stand-in for the client's world connection (no world server or simulation here): the world state as the server last sent it, with the player's unit loaded as the server loads it (no prediction, so the predicted state is the same), the messages and commands sent to the server, and the server frames received, at the server's rate.
+// Stand-in for the client's world connection (no world server or simulation here): the world state as the server last sent it, with the player's unit loaded as the server loads it (no prediction, so the predicted state is the same), the messages and commands sent to the server (a refresh of party membership sets the party of the members' units, as the world server does), and the server frames received, at the server's rate.
 using System.Collections.Generic;
+using System.Linq;
 using LansaLix.Ares.Networking;
 using LansaLix.SharedDataLoader;
 
@@ -9,6 +10,7 @@ namespace LansaLix.Ares
     {
         private readonly WorldState worldState = new WorldState();
         private readonly WorldEngine worldEngine = new WorldEngine();
+        private readonly BackendPartyService partyService = new BackendPartyService(null);
         private int mostRecentServerWorldStateFrame;
         private float timeInWorld;
 
@@ -24,6 +26,39 @@ namespace LansaLix.Ares
         public void SendMessageToServer(object message)
         {
             SentMessages.Add(message);
+            if (message is ClientMessageRefreshPartyMembership refreshPartyMembership)
+            {
+                RefreshPartyMembership(refreshPartyMembership.GetPartyId());
+            }
+        }
+
+        /// <summary>
+        /// As the world server does: each member of the party as the backend keeps it who has a unit
+        /// in the world is set in the party, with its leader and members.
+        /// </summary>
+        private void RefreshPartyMembership(string partyId)
+        {
+            if (string.IsNullOrEmpty(partyId))
+            {
+                return;
+            }
+            partyService.GetParty(new BackendPartyService.PartyRequestData { partyId = partyId }, (result, partyWrapper) =>
+            {
+                if (!result.Success || partyWrapper == null)
+                {
+                    return;
+                }
+                List<string> partyPlayerIds = partyWrapper.members.Select(member => member.playerId).ToList();
+                string leaderPlayerId = partyWrapper.members.FirstOrDefault(member => member.isLeader)?.playerId ?? string.Empty;
+                foreach (string playerId in partyPlayerIds)
+                {
+                    EntityHandle unit = worldState.GetUnitCombatDBRo().GetEntityHandleByPlayerId(playerId);
+                    if (unit.IsValid)
+                    {
+                        worldEngine.ResolveWorldCommand(new WorldCommandSetPlayerParty(unit, partyId, leaderPlayerId, partyPlayerIds), worldState, new WorldStateChanges());
+                    }
+                }
+            });
         }
 
         public void BufferWorldCommand(WorldCommand worldCommand)
