@@ -1,7 +1,8 @@
-// Stand-in for the client's network layer (no world server here): the connection state the systems read, the backend services it holds, and the main-loop callbacks of its requests and the backend's answers. On entering a world it joins the stand-in world as the logged-in player, whose character the server loads as the backend holds it, and while in it receives the server's world-state frames at the server's 20 Hz. A game placement asked for leaves the world and enters the placed one: the hub, a new session of a run's first stage, or a session by its id, in the world it was placed with. Online, the client brings the save of an offline solo run it played, which the server applies to the backend as it is before it loads the character; a refresh of the premium currency asks the backend. Offline, the session is an offline solo run: the offline backend serves the player's local save, the player service goes to it through a local listener, and the session's local server saves the player's changed parts to it each frame.
+// Stand-in for the client's network layer (no world server here): the connection state the systems read, the backend services it holds, and the main-loop callbacks of its requests and the backend's answers. On entering a world it joins the stand-in world as the logged-in player, whose character the server loads as the backend holds it, and while in it receives the server's world-state frames at the server's 20 Hz. A game placement asked for leaves the world and enters the placed one: the hub, a new session of a run's first stage, or a session by its id, in the world its game parameters say (stage, ranked, daily); a party's placement places every member's client in the session. Online, the client brings the save of an offline solo run it played, which the server applies to the backend as it is before it loads the character; a refresh of the premium currency asks the backend. Offline, the session is an offline solo run: the offline backend serves the player's local save, the player service goes to it through a local listener, and the session's local server saves the player's changed parts to it each frame.
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Threading.Tasks;
 using LansaLix.Ares;
 using LansaLix.Ares.Networking;
@@ -80,8 +81,10 @@ namespace LansaLix
             }
         }
 
-        // the game sessions placed, with their world's stage, as the fleet keeps them; any other is the hub
-        private static readonly Dictionary<string, string> gameSessionStages = new Dictionary<string, string>();
+        // the game sessions placed, with the game parameters their world starts with, as the fleet keeps them; any other is the hub
+        private static readonly Dictionary<string, GameParameter[]> gameSessions = new Dictionary<string, GameParameter[]>();
+        // the players the fleet placed in a game session, until their client takes the placement
+        private static readonly Dictionary<string, string> playerPlacements = new Dictionary<string, string>();
 
         public override void Initialize(Components comps)
         {
@@ -95,12 +98,21 @@ namespace LansaLix
             comps.network.EventHandlers.UnsubscribeAll(comps.events);
         }
 
+        /// <summary>
+        /// A party's placement places every member of the party, as the backend keeps it, in the
+        /// game session; any other places the player asking.
+        /// </summary>
         private static void HandleEventRequestGamePlacement(EventRequestGamePlacement ev, bool wasQueued, Components comps)
         {
-            string world = ev.GameParameters.parameters.GetParameter(GameParameterKey.World)?.GetValue() ?? "hub";
+            GameParameter[] parameters = ev.GameParameters.parameters;
+            string world = parameters.GetParameter(GameParameterKey.World)?.GetValue() ?? "hub";
             string gameSessionId = world == "hub" ? "hub" : Guid.NewGuid().ToString("N");
-            gameSessionStages[gameSessionId] = world == "hub" ? WorldGenerationHelper.HubStageGuid : world;
-            Place(comps, gameSessionId);
+            gameSessions[gameSessionId] = parameters;
+            BackendStore.Parties.TryGetValue(parameters.GetParameter(GameParameterKey.PartyId)?.GetValue() ?? string.Empty, out PartyWrapper party);
+            foreach (string playerId in party?.members.Select(member => member.playerId) ?? new[] { comps.playerAccount.PlayerId })
+            {
+                playerPlacements[playerId] = gameSessionId;
+            }
         }
 
         private static void HandleEventRequestGamePlacementGameSessionId(EventRequestGamePlacementGameSessionId ev, bool wasQueued, Components comps)
@@ -134,7 +146,12 @@ namespace LansaLix
                 ApplyOfflineProgress(comps);
             }
             comps.network.CurrentGameSessionId = comps.network.PlacedGameSessionId;
-            comps.worldClient.GetWorldState().GetWorldGenerationDB().SetStageGuid(gameSessionStages.GetValueOrDefault(comps.network.PlacedGameSessionId, WorldGenerationHelper.HubStageGuid));
+            // the world is generated from its game session's parameters, as the world server's start reads them
+            GameParameter[] parameters = gameSessions.GetValueOrDefault(comps.network.PlacedGameSessionId, Array.Empty<GameParameter>());
+            WorldGenerationDB worldGenerationDB = comps.worldClient.GetWorldState().GetWorldGenerationDB();
+            worldGenerationDB.SetStageGuid(parameters.GetParameter(GameParameterKey.WorldStageOverride)?.GetValue() ?? WorldGenerationHelper.HubStageGuid);
+            worldGenerationDB.SetIsRanked(bool.TryParse(parameters.GetParameter(GameParameterKey.IsRanked)?.GetValue(), out bool isRanked) && isRanked);
+            worldGenerationDB.SetIsDailyChallenge(bool.TryParse(parameters.GetParameter(GameParameterKey.IsDailyChallenge)?.GetValue(), out bool isDailyChallenge) && isDailyChallenge);
             _ = JoinWorld(comps);
         }
 
@@ -193,6 +210,10 @@ namespace LansaLix
                 }
             }
             comps.network.EventHandlers.HandleEvents(comps.events, comps, false);
+            if (playerPlacements.Remove(comps.playerAccount.PlayerId, out string placedGameSessionId))
+            {
+                Place(comps, placedGameSessionId);
+            }
             comps.network.DeferredCallbacks.InvokeAll(comps);
             BackendStore.DeliverAnswers();
         }

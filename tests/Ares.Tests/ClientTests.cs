@@ -236,7 +236,7 @@ namespace Ares.Tests
             client.AppState.GameFsm.GetGameStateCur().gameState == GameState.World && client.AppState.Network.CurrentGameSessionId == gameSessionId;
 
         [Fact]
-        public void AConfirmedMatchPlacesTheLeaderInARunAnInviteeJoinsItsSessionAndLeavingReturnsToTheHub()
+        public void AConfirmedRankedMatchPlacesThePartyInOneRankedRunAnInviteeJoinsItsSessionAndLeavingReturnsToTheHub()
         {
             using var host = new ClientTestHost();
             ClientApplication leader = host.StartClient("p-place");
@@ -245,13 +245,19 @@ namespace Ares.Tests
             leader.AppState.EventSystemState.AddEvent(EventPartyRefresh.Create());
             ClientTestHost.RunUntil(() => leader.AppState.Party.GetNumPartyMembers() == 2);
 
-            leader.AppState.EventSystemState.AddEvent(EventPartyMatchmakingMatchConfirmed.Create(PartySystem.State.MatchmakingPool.Quick));
+            leader.AppState.EventSystemState.AddEvent(EventPartyMatchmakingMatchConfirmed.Create(PartySystem.State.MatchmakingPool.Deep));
             ClientTestHost.RunUntil(() => IsInWorld(leader, leader.AppState.Network.CurrentGameSessionId) && leader.AppState.Network.CurrentGameSessionId != "hub");
             string runSessionId = leader.AppState.Network.CurrentGameSessionId;
+            ClientTestHost.RunUntil(() => IsInWorld(member, runSessionId));
             WorldState world = leader.AppState.WorldClient.GetWorldState();
-            Assert.Equal(leader.AppState.AssetLibrary.GetOrLoadGlobalGameData().GetStandardRunConfigurationData().InitialStage.Guid, world.GetWorldGenerationDBRo().GetStageGuid());
+            foreach (ClientApplication placed in new[] { leader, member })
+            {
+                WorldState placedWorld = placed.AppState.WorldClient.GetWorldState();
+                ClientTestHost.RunUntil(() => placedWorld.GetUnitCombatDBRo().GetPartyId(placed.AppState.Network.LocalEntityHandleInWorld) == leader.AppState.Party.PartyId);
+                Assert.Equal(leader.AppState.AssetLibrary.GetOrLoadGlobalGameData().GetRankedRunConfigurationData().InitialStage.Guid, placedWorld.GetWorldGenerationDBRo().GetStageGuid());
+                Assert.True(placedWorld.GetWorldGenerationDBRo().GetIsRankedRun());
+            }
             Assert.True(world.GetEntityDB().GetHasEntity(leader.AppState.Network.LocalEntityHandleInWorld));
-            Assert.Equal("hub", member.AppState.Network.CurrentGameSessionId);
 
             ClientApplication invitee = host.StartClient("p-late");
             WebSocketMessage.PartyInviteIncoming invite = InviteTo(leader.AppState.Party.PartyId, invitee);
