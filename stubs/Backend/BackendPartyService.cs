@@ -1,4 +1,4 @@
-// Stand-in for the backend's party service (the backend is not here): it keeps the parties, the matchmaking entries, pings and responses in the backend store and answers at once, but a party asked for on a later tick. A created party has its creator as leader; changing to no party creates a new one for the player; a party a leader leaves is led by its first member left.
+// Stand-in for the backend's party service (the backend is not here): it keeps the parties, the matchmaking entries, pings and responses in the backend store and answers at once, but a party asked for on a later tick. A created party has its creator as leader and is idle, in no run; changing to no party creates a new one for the player; a party a leader leaves is led by its first member left.
 using System;
 using System.Linq;
 using LansaLix.Ares.Networking;
@@ -199,6 +199,7 @@ namespace LansaLix
             {
                 partyId = Guid.NewGuid().ToString("N"),
                 members = new[] { new PartyMember { playerId = data.playerId, characterId = data.characterId, characterDisplayName = data.characterDisplayName, isLeader = true } },
+                state = PartyWrapper.PartyState.Idle.ToString(),
             };
             BackendStore.Parties[party.partyId] = party;
             return party;

@@ -28,7 +28,7 @@ namespace Ares.Tests
         /// A client of a new player, run until it is in the world. With a data folder, the data is
         /// read from there; offline, the platform reports no internet connection.
         /// </summary>
-        public ClientApplication StartClient(string playerId, bool runToWorld = true, string dataFolder = null, bool offline = false)
+        public ClientApplication StartClient(string playerId, bool runToWorld = true, string dataFolder = null, bool offline = false, ServerConfig.ServerType serverType = ServerConfig.ServerType.Local)
         {
             var gameObject = new GameObject(playerId);
             gameObjects.Add(gameObject);
@@ -38,6 +38,7 @@ namespace Ares.Tests
             client.characterId = playerId + "-character";
             client.characterDisplayName = playerId + " hero";
             client.offline = offline;
+            client.serverType = serverType;
             client.dataFolder = dataFolder ?? client.dataFolder;
             if (runToWorld)
             {
@@ -270,6 +271,20 @@ namespace Ares.Tests
             ClientTestHost.RunUntil(() => IsInWorld(leader, "hub"));
             Assert.True(WorldGenerationHelper.IsCurrentWorldHub(world.GetWorldGenerationDBRo()));
             Assert.True(leader.AppState.Party.IsInSoloParty());
+        }
+
+        [Fact]
+        public void UnderTheCloudServerTypeANewPartysInviteIsSentAndAccepted()
+        {
+            using var host = new ClientTestHost();
+            ClientApplication leader = host.StartClient("p-cloud", serverType: ServerConfig.ServerType.Cloud);
+            ClientApplication member = host.StartClient("p-cloudmate", serverType: ServerConfig.ServerType.Cloud);
+
+            leader.AppState.EventSystemState.AddEvent(EventPartyInviteSend.Create("p-cloudmate", PartySystem.State.PartyFormedMethod.ChatDisplayNameInvite));
+            ClientTestHost.RunUntil(() => leader.AppState.Messaging.Sent.Any(sent => sent.type == nameof(MessagingSystem.State.SendPartyInvite)));
+            AcceptInvite(member, InviteTo(leader.AppState.Party.PartyId, member));
+
+            Assert.Equal(new[] { "p-cloud", "p-cloudmate" }, BackendStore.Parties[leader.AppState.Party.PartyId].members.Select(m => m.playerId));
         }
 
         [Fact]

@@ -7,6 +7,7 @@ namespace LansaLix.Ares.Networking
     {
         public enum PartyState
         {
+            Idle,
             RunPending,
             RunActive,
         }
