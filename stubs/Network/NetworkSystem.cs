@@ -1,4 +1,4 @@
-// Stand-in for the client's network layer (no world server here): the connection state the systems read, the backend services it holds, and the main-loop callbacks of its requests and the backend's answers. On entering a world it joins the stand-in world as the logged-in player, whose character the server loads as the backend holds it, and while in it receives the server's world-state frames at the server's 20 Hz. A game placement asked for leaves the world and enters the placed one: the hub, a new session of a run's first stage, or a session by its id, in the world its game parameters say (stage, ranked, daily); a party's placement places every member's client in the session. Online, the client brings the save of an offline solo run it played, which the server applies to the backend as it is before it loads the character; a refresh of the premium currency asks the backend. Offline, the session is an offline solo run: the offline backend serves the player's local save, the player service goes to it through a local listener, and the session's local server saves the player's changed parts to it each frame.
+// Stand-in for the client's network layer (no world server here): the connection state the systems read, the backend services it holds, and the main-loop callbacks of its requests and the backend's answers. On entering a world it joins the stand-in world as the logged-in player, whose character the server loads as the backend holds it, and while in it receives the server's world-state frames at the server's 20 Hz, with the end of the world's stage, raised once as the run's end. A game placement asked for leaves the world and enters the placed one: the hub, a new session of a run's first stage, or a session by its id, in the world its game parameters say (stage, ranked, daily); a party's placement places every member's client in the session. Online, the client brings the save of an offline solo run it played, which the server applies to the backend as it is before it loads the character; a refresh of the premium currency asks the backend. Offline, the session is an offline solo run: the offline backend serves the player's local save, the player service goes to it through a local listener, and the session's local server saves the player's changed parts to it each frame.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -62,6 +62,10 @@ namespace LansaLix
             /// The game session the client was placed in, entered as it next enters a world.
             /// </summary>
             public string PlacedGameSessionId { get; set; } = "hub";
+            /// <summary>
+            /// Whether the end of the world's stage was handled, as the world server marks it.
+            /// </summary>
+            public bool StageEndedHandled { get; set; }
             public EventHandlers<Components> EventHandlers { get; } = new EventHandlers<Components>(SystemId.NetworkSystem);
 
             public State()
@@ -152,6 +156,10 @@ namespace LansaLix
             worldGenerationDB.SetStageGuid(parameters.GetParameter(GameParameterKey.WorldStageOverride)?.GetValue() ?? WorldGenerationHelper.HubStageGuid);
             worldGenerationDB.SetIsRanked(bool.TryParse(parameters.GetParameter(GameParameterKey.IsRanked)?.GetValue(), out bool isRanked) && isRanked);
             worldGenerationDB.SetIsDailyChallenge(bool.TryParse(parameters.GetParameter(GameParameterKey.IsDailyChallenge)?.GetValue(), out bool isDailyChallenge) && isDailyChallenge);
+            // its stage is a new one, not yet ended
+            comps.worldClient.GetWorldState().GetStageRecordDB().SetStageObjectivesRegisteredCompleted(false);
+            comps.worldClient.GetWorldState().GetStageRecordDB().SetStageLost(false);
+            comps.network.StageEndedHandled = false;
             _ = JoinWorld(comps);
         }
 
@@ -204,6 +212,13 @@ namespace LansaLix
             if (gameState == GameState.World && comps.network.LocalEntityHandleInWorld.IsValid)
             {
                 comps.worldClient.ReceiveServerWorldStateFrames(ReplaySystem.UnityTime.Time.deltaTime);
+                // the end of the stage, read as the world server reads it, comes with its frames once
+                StageRecordDB.IReadonly stageRecordDBRo = comps.worldClient.GetWorldStateRo().GetStageRecordDBRo();
+                if (!comps.network.StageEndedHandled && (stageRecordDBRo.GetStageObjectivesRegisteredCompleted() || stageRecordDBRo.GetStageLost()))
+                {
+                    comps.network.StageEndedHandled = true;
+                    comps.events.AddEvent(EventOnRunEnd.Create());
+                }
                 if (comps.network.OfflinePlayerSaveEntry != null)
                 {
                     _ = CreatePlayerSaveDataHelper.SaveCharacterSheet(comps.network.OfflinePlayerSaveEntry, comps.network.PlayerService, comps.worldClient.GetWorldStateRo(), comps.assetLibrary);
