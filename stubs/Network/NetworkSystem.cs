@@ -1,10 +1,13 @@
-// Stand-in for the client's network layer (no world server here): the connection state the systems read, the backend services it holds, and the main-loop callbacks of its requests and the backend's answers. On entering a world it joins the stand-in world as the logged-in player, and while in it receives the server's world-state frames at the server's 20 Hz. A game placement asked for leaves the world and enters the placed one: the hub, a new session of a run's first stage, or a session by its id, in the world it was placed with. Online, the client brings the save of an offline solo run it played, which the server applies to the backend as it is. Offline, the session is an offline solo run: the offline backend serves the player's local save, the player service goes to it through a local listener, and the session's local server saves the player's changed parts to it each frame.
+// Stand-in for the client's network layer (no world server here): the connection state the systems read, the backend services it holds, and the main-loop callbacks of its requests and the backend's answers. On entering a world it joins the stand-in world as the logged-in player, whose character the server loads as the backend holds it, and while in it receives the server's world-state frames at the server's 20 Hz, with the end of the world's stage, raised once as the run's end. A game placement asked for leaves the world and enters the placed one: the hub, a new session of a run's first stage, or a session by its id, in the world its game parameters say (stage, ranked, daily); a party's placement places every member's client in the session. Online, the client brings the save of an offline solo run it played, which the server applies to the backend as it is before it loads the character; a refresh of the premium currency asks the backend. Offline, the session is an offline solo run: the offline backend serves the player's local save, the player service goes to it through a local listener, and the session's local server saves the player's changed parts to it each frame.
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
+using System.Threading.Tasks;
 using LansaLix.Ares;
 using LansaLix.Ares.Networking;
 using LansaLix.EcsEventSystem;
+using LansaLix.ReplaySystem;
 using LansaLix.SharedDataLoader;
 
 namespace LansaLix
@@ -59,6 +62,10 @@ namespace LansaLix
             /// The game session the client was placed in, entered as it next enters a world.
             /// </summary>
             public string PlacedGameSessionId { get; set; } = "hub";
+            /// <summary>
+            /// Whether the end of the world's stage was handled, as the world server marks it.
+            /// </summary>
+            public bool StageEndedHandled { get; set; }
             public EventHandlers<Components> EventHandlers { get; } = new EventHandlers<Components>(SystemId.NetworkSystem);
 
             public State()
@@ -78,13 +85,16 @@ namespace LansaLix
             }
         }
 
-        // the game sessions placed, with their world's stage, as the fleet keeps them; any other is the hub
-        private static readonly Dictionary<string, string> gameSessionStages = new Dictionary<string, string>();
+        // the game sessions placed, with the game parameters their world starts with, as the fleet keeps them; any other is the hub
+        private static readonly Dictionary<string, GameParameter[]> gameSessions = new Dictionary<string, GameParameter[]>();
+        // the players the fleet placed in a game session, until their client takes the placement
+        private static readonly Dictionary<string, string> playerPlacements = new Dictionary<string, string>();
 
         public override void Initialize(Components comps)
         {
             comps.network.EventHandlers.Subscribe<EventRequestGamePlacement>(comps.events, HandleEventRequestGamePlacement);
             comps.network.EventHandlers.Subscribe<EventRequestGamePlacementGameSessionId>(comps.events, HandleEventRequestGamePlacementGameSessionId);
+            comps.network.EventHandlers.Subscribe<EventRefreshPremiumCurrency>(comps.events, HandleEventRefreshPremiumCurrency);
         }
 
         public override void Deinitialize(Components comps)
@@ -92,12 +102,21 @@ namespace LansaLix
             comps.network.EventHandlers.UnsubscribeAll(comps.events);
         }
 
+        /// <summary>
+        /// A party's placement places every member of the party, as the backend keeps it, in the
+        /// game session; any other places the player asking.
+        /// </summary>
         private static void HandleEventRequestGamePlacement(EventRequestGamePlacement ev, bool wasQueued, Components comps)
         {
-            string world = ev.GameParameters.parameters.GetParameter(GameParameterKey.World)?.GetValue() ?? "hub";
+            GameParameter[] parameters = ev.GameParameters.parameters;
+            string world = parameters.GetParameter(GameParameterKey.World)?.GetValue() ?? "hub";
             string gameSessionId = world == "hub" ? "hub" : Guid.NewGuid().ToString("N");
-            gameSessionStages[gameSessionId] = world == "hub" ? WorldGenerationHelper.HubStageGuid : world;
-            Place(comps, gameSessionId);
+            gameSessions[gameSessionId] = parameters;
+            BackendStore.Parties.TryGetValue(parameters.GetParameter(GameParameterKey.PartyId)?.GetValue() ?? string.Empty, out PartyWrapper party);
+            foreach (string playerId in party?.members.Select(member => member.playerId) ?? new[] { comps.playerAccount.PlayerId })
+            {
+                playerPlacements[playerId] = gameSessionId;
+            }
         }
 
         private static void HandleEventRequestGamePlacementGameSessionId(EventRequestGamePlacementGameSessionId ev, bool wasQueued, Components comps)
@@ -126,22 +145,66 @@ namespace LansaLix
             {
                 StartOfflineBackend(comps);
             }
-            EntityHandle handle = comps.worldClient.JoinWorld(comps.playerAccount.PlayerId, comps.playerAccount.CurrentCharacterId, comps.playerAccount.CurrentCharacterDisplayName);
-            comps.network.LocalEntityHandle = handle;
-            comps.network.LocalEntityHandleInWorld = handle;
-            comps.network.CurrentGameSessionId = comps.network.PlacedGameSessionId;
-            comps.worldClient.GetWorldState().GetWorldGenerationDB().SetStageGuid(gameSessionStages.GetValueOrDefault(comps.network.PlacedGameSessionId, WorldGenerationHelper.HubStageGuid));
-            comps.network.FullySynced = true;
-            if (comps.offline.IsOfflineMode())
-            {
-                comps.network.OfflinePlayerSaveEntry = new PlayerSaveEntry(comps.playerAccount.PlayerId, comps.playerAccount.CurrentCharacterId,
-                    PlayerSaveHashes.CreateAndInitialize(handle, comps.worldClient.GetWorldStateRo(), comps.assetLibrary));
-                comps.events.AddEvent(EventOnRunConnected.Create());
-            }
-            else if (comps.offline.WasOfflineSoloRun())
+            else if (!comps.offline.IsOfflineMode() && comps.offline.WasOfflineSoloRun())
             {
                 ApplyOfflineProgress(comps);
             }
+            comps.network.CurrentGameSessionId = comps.network.PlacedGameSessionId;
+            // the world is generated from its game session's parameters, as the world server's start reads them
+            GameParameter[] parameters = gameSessions.GetValueOrDefault(comps.network.PlacedGameSessionId, Array.Empty<GameParameter>());
+            WorldGenerationDB worldGenerationDB = comps.worldClient.GetWorldState().GetWorldGenerationDB();
+            worldGenerationDB.SetStageGuid(parameters.GetParameter(GameParameterKey.WorldStageOverride)?.GetValue() ?? WorldGenerationHelper.HubStageGuid);
+            worldGenerationDB.SetIsRanked(bool.TryParse(parameters.GetParameter(GameParameterKey.IsRanked)?.GetValue(), out bool isRanked) && isRanked);
+            worldGenerationDB.SetIsDailyChallenge(bool.TryParse(parameters.GetParameter(GameParameterKey.IsDailyChallenge)?.GetValue(), out bool isDailyChallenge) && isDailyChallenge);
+            // its stage is a new one, not yet ended
+            comps.worldClient.GetWorldState().GetStageRecordDB().SetStageObjectivesRegisteredCompleted(false);
+            comps.worldClient.GetWorldState().GetStageRecordDB().SetStageLost(false);
+            comps.network.StageEndedHandled = false;
+            _ = JoinWorld(comps);
+        }
+
+        /// <summary>
+        /// The server loads the player's character as the backend holds it (offline, the local save
+        /// the offline backend serves; a player the backend does not know starts blank), with the
+        /// premium currency of the player data; the world is entered once it has.
+        /// </summary>
+        private static async Task JoinWorld(Components comps)
+        {
+            bool joined = false;
+            comps.gameFsm.prolongingGameStateTransition.AddWait(new WaitForPredicate(nameof(JoinWorld), a => joined));
+            string playerId = comps.playerAccount.PlayerId;
+            string characterId = comps.playerAccount.CurrentCharacterId;
+            PlayerSaveFile offlineSave = comps.network.MockDataControllerClientOffline?.PlayerSaveFile;
+            (_, _, PlayerDataWrapper playerData, CharacterSheetWrapper characterSheet) = offlineSave != null ? (true, string.Empty, offlineSave.PlayerData, offlineSave.CharacterSheet)
+                : await NetworkSystemHelper.DownloadPlayerSave(playerId, characterId, comps.network, OfflineModeSystem.State.maxTimeWaitForAuthenticationSecs).RecPlayAwait();
+            playerData ??= new PlayerDataWrapper();
+            characterSheet ??= new CharacterSheetWrapper { playerId = playerId, characterId = characterId };
+            EntityHandle handle = comps.worldClient.JoinWorld(playerId, characterId, comps.playerAccount.CurrentCharacterDisplayName, playerData, characterSheet, comps.assetLibrary);
+            comps.network.LocalEntityHandle = handle;
+            comps.network.LocalEntityHandleInWorld = handle;
+            comps.network.PremiumCurrency = playerData.premiumCurrency;
+            comps.network.FullySynced = true;
+            if (comps.offline.IsOfflineMode())
+            {
+                comps.network.OfflinePlayerSaveEntry = new PlayerSaveEntry(playerId, characterId, PlayerSaveHashes.CreateAndInitialize(handle, comps.worldClient.GetWorldStateRo(), comps.assetLibrary));
+                comps.events.AddEvent(EventOnRunConnected.Create());
+            }
+            joined = true;
+        }
+
+        /// <summary>
+        /// The premium currency is asked of the backend again.
+        /// </summary>
+        private static void HandleEventRefreshPremiumCurrency(EventRefreshPremiumCurrency ev, bool wasQueued, Components comps)
+        {
+            comps.network.PlayerService.GetPlayerData(new BackendPlayerService.PlayerRequestData { playerId = comps.playerAccount.PlayerId }, 1, (result, playerData, _) =>
+            {
+                if (result.Success)
+                {
+                    comps.network.PremiumCurrency = playerData.premiumCurrency;
+                    comps.events.AddEvent(EventOnPremiumCurrencyRefreshed.Create());
+                }
+            });
         }
 
         public override void Update(Components comps, GameState gameState)
@@ -149,12 +212,23 @@ namespace LansaLix
             if (gameState == GameState.World && comps.network.LocalEntityHandleInWorld.IsValid)
             {
                 comps.worldClient.ReceiveServerWorldStateFrames(ReplaySystem.UnityTime.Time.deltaTime);
+                // the end of the stage, read as the world server reads it, comes with its frames once
+                StageRecordDB.IReadonly stageRecordDBRo = comps.worldClient.GetWorldStateRo().GetStageRecordDBRo();
+                if (!comps.network.StageEndedHandled && (stageRecordDBRo.GetStageObjectivesRegisteredCompleted() || stageRecordDBRo.GetStageLost()))
+                {
+                    comps.network.StageEndedHandled = true;
+                    comps.events.AddEvent(EventOnRunEnd.Create());
+                }
                 if (comps.network.OfflinePlayerSaveEntry != null)
                 {
                     _ = CreatePlayerSaveDataHelper.SaveCharacterSheet(comps.network.OfflinePlayerSaveEntry, comps.network.PlayerService, comps.worldClient.GetWorldStateRo(), comps.assetLibrary);
                 }
             }
             comps.network.EventHandlers.HandleEvents(comps.events, comps, false);
+            if (playerPlacements.Remove(comps.playerAccount.PlayerId, out string placedGameSessionId))
+            {
+                Place(comps, placedGameSessionId);
+            }
             comps.network.DeferredCallbacks.InvokeAll(comps);
             BackendStore.DeliverAnswers();
         }

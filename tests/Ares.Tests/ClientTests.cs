@@ -25,12 +25,10 @@ namespace Ares.Tests
         }
 
         /// <summary>
-        /// A client of a new player, run until it is in the world. With tiers, the ranked
-        /// difficulty tiers start at those thresholds, the first being the one the code names;
-        /// with a data folder, the data is read from there; offline, the platform reports no
-        /// internet connection.
+        /// A client of a new player, run until it is in the world. With a data folder, the data is
+        /// read from there; offline, the platform reports no internet connection.
         /// </summary>
-        public ClientApplication StartClient(string playerId, int[] tierThresholds = null, bool runToWorld = true, string dataFolder = null, bool offline = false)
+        public ClientApplication StartClient(string playerId, bool runToWorld = true, string dataFolder = null, bool offline = false, ServerConfig.ServerType serverType = ServerConfig.ServerType.Local)
         {
             var gameObject = new GameObject(playerId);
             gameObjects.Add(gameObject);
@@ -40,10 +38,7 @@ namespace Ares.Tests
             client.characterId = playerId + "-character";
             client.characterDisplayName = playerId + " hero";
             client.offline = offline;
-            if (tierThresholds != null)
-            {
-                client.dataFolder = WriteTierData(tierThresholds);
-            }
+            client.serverType = serverType;
             client.dataFolder = dataFolder ?? client.dataFolder;
             if (runToWorld)
             {
@@ -88,23 +83,6 @@ namespace Ares.Tests
         {
             EventDB eventDB = client.AppState.EventSystemState.GetEventDB();
             return Enumerable.Range(0, eventDB.GetNumEvents()).Select(i => eventDB[i]).OfType<T>().LastOrDefault(match);
-        }
-
-        private string WriteTierData(int[] thresholds)
-        {
-            string dataFolder = Path.Combine(Folder, "data");
-            Directory.CreateDirectory(dataFolder);
-            string[] guids = thresholds.Select((_, i) => i == 0 ? DifficultyHelper.NeedlessDifficultyLevelData : "tier" + i).ToArray();
-            for (int i = 0; i < thresholds.Length; i++)
-            {
-                File.WriteAllText(Path.Combine(dataFolder, guids[i] + ".json"),
-                    $"{{\"type\":\"LansaLix.Ares.SharedSOs.DifficultyTierData\",\"name\":\"Tier{i}\",\"fields\":{{\"startingThreshold\":{thresholds[i]},\"tierNumber\":{i}}}}}");
-            }
-            File.WriteAllText(Path.Combine(dataFolder, "ranked.json"),
-                $"{{\"type\":\"LansaLix.Ares.SharedSOs.DifficultyData\",\"name\":\"Ranked\",\"fields\":{{\"difficultyLevelData\":[{string.Join(",", guids.Select(g => $"\"{g}\""))}]}}}}");
-            File.WriteAllText(Path.Combine(dataFolder, "global.json"),
-                "{\"type\":\"LansaLix.Ares.GlobalGameData\",\"name\":\"Global\",\"fields\":{\"rankedDifficultyData\":\"ranked\"}}");
-            return dataFolder;
         }
 
         public void Dispose()
@@ -205,7 +183,7 @@ namespace Ares.Tests
             client.AppState.GameFsm.GetGameStateCur().gameState == GameState.World && client.AppState.Network.CurrentGameSessionId == gameSessionId;
 
         [Fact]
-        public void AConfirmedMatchPlacesTheLeaderInARunAnInviteeJoinsItsSessionAndLeavingReturnsToTheHub()
+        public void AConfirmedRankedMatchPlacesThePartyInOneRankedRunAnInviteeJoinsItsSessionAndLeavingReturnsToTheHub()
         {
             using var host = new ClientTestHost();
             ClientApplication leader = host.StartClient("p-place");
@@ -214,13 +192,19 @@ namespace Ares.Tests
             leader.AppState.EventSystemState.AddEvent(EventPartyRefresh.Create());
             ClientTestHost.RunUntil(() => leader.AppState.Party.GetNumPartyMembers() == 2);
 
-            leader.AppState.EventSystemState.AddEvent(EventPartyMatchmakingMatchConfirmed.Create(PartySystem.State.MatchmakingPool.Quick));
+            leader.AppState.EventSystemState.AddEvent(EventPartyMatchmakingMatchConfirmed.Create(PartySystem.State.MatchmakingPool.Deep));
             ClientTestHost.RunUntil(() => IsInWorld(leader, leader.AppState.Network.CurrentGameSessionId) && leader.AppState.Network.CurrentGameSessionId != "hub");
             string runSessionId = leader.AppState.Network.CurrentGameSessionId;
+            ClientTestHost.RunUntil(() => IsInWorld(member, runSessionId));
             WorldState world = leader.AppState.WorldClient.GetWorldState();
-            Assert.Equal(leader.AppState.AssetLibrary.GetOrLoadGlobalGameData().GetStandardRunConfigurationData().InitialStage.Guid, world.GetWorldGenerationDBRo().GetStageGuid());
+            foreach (ClientApplication placed in new[] { leader, member })
+            {
+                WorldState placedWorld = placed.AppState.WorldClient.GetWorldState();
+                ClientTestHost.RunUntil(() => placedWorld.GetUnitCombatDBRo().GetPartyId(placed.AppState.Network.LocalEntityHandleInWorld) == leader.AppState.Party.PartyId);
+                Assert.Equal(leader.AppState.AssetLibrary.GetOrLoadGlobalGameData().GetRankedRunConfigurationData().InitialStage.Guid, placedWorld.GetWorldGenerationDBRo().GetStageGuid());
+                Assert.True(placedWorld.GetWorldGenerationDBRo().GetIsRankedRun());
+            }
             Assert.True(world.GetEntityDB().GetHasEntity(leader.AppState.Network.LocalEntityHandleInWorld));
-            Assert.Equal("hub", member.AppState.Network.CurrentGameSessionId);
 
             ClientApplication invitee = host.StartClient("p-late");
             WebSocketMessage.PartyInviteIncoming invite = InviteTo(leader.AppState.Party.PartyId, invitee);
@@ -233,6 +217,20 @@ namespace Ares.Tests
             ClientTestHost.RunUntil(() => IsInWorld(leader, "hub"));
             Assert.True(WorldGenerationHelper.IsCurrentWorldHub(world.GetWorldGenerationDBRo()));
             Assert.True(leader.AppState.Party.IsInSoloParty());
+        }
+
+        [Fact]
+        public void UnderTheCloudServerTypeANewPartysInviteIsSentAndAccepted()
+        {
+            using var host = new ClientTestHost();
+            ClientApplication leader = host.StartClient("p-cloud", serverType: ServerConfig.ServerType.Cloud);
+            ClientApplication member = host.StartClient("p-cloudmate", serverType: ServerConfig.ServerType.Cloud);
+
+            leader.AppState.EventSystemState.AddEvent(EventPartyInviteSend.Create("p-cloudmate", PartySystem.State.PartyFormedMethod.ChatDisplayNameInvite));
+            ClientTestHost.RunUntil(() => leader.AppState.Messaging.Sent.Any(sent => sent.type == nameof(MessagingSystem.State.SendPartyInvite)));
+            AcceptInvite(member, InviteTo(leader.AppState.Party.PartyId, member));
+
+            Assert.Equal(new[] { "p-cloud", "p-cloudmate" }, BackendStore.Parties[leader.AppState.Party.PartyId].members.Select(m => m.playerId));
         }
 
         [Fact]
@@ -309,6 +307,43 @@ namespace Ares.Tests
             host.StartClient("p-away");
             ClientTestHost.RunUntil(() => BackendStore.CharacterSheets.TryGetValue(("p-away", "p-away-character"), out CharacterSheetWrapper sheet) && sheet.statsJson == offlineSave.CharacterSheet.statsJson);
             ClientTestHost.RunUntil(() => ReadSave(savePath).Header.OfflineType == OfflineType.None);
+        }
+
+        [Fact]
+        public void TheStoredCharacterIsLoadedOnlineFromTheBackendAndOfflineFromTheLocalSaveAndKeptThroughBoth()
+        {
+            using var host = new ClientTestHost();
+            BackendStore.PlayerData["p-stored"] = new PlayerDataWrapper { premiumCurrency = 500 };
+            BackendStore.CharacterSheets[("p-stored", "p-stored-character")] = new CharacterSheetWrapper
+            {
+                playerId = "p-stored", characterId = "p-stored-character",
+                characterIdentityJson = JsonSerializerShared.Serialize(new CharacterIdentityWrapper(3, "Ada II"), false),
+                statsJson = JsonSerializerShared.Serialize(new StatsWrapper(3, new[] { new Stat { statDataGuid = StatDataGuids.MaxHealth, value = 700 } }), false),
+            };
+            string savePath = Path.Combine(OfflineModeSystem.GetFullSaveDir(), SaveFileName("p-stored"));
+            (string, int) Unit(ClientApplication client, string statDataGuid) => (client.AppState.WorldClient.GetWorldState().GetUnitCombatDB().GetDisplayName(client.AppState.Network.LocalEntityHandle),
+                client.AppState.WorldClient.GetWorldState().GetUnitCombatDB().GetRawStat(client.AppState.Network.LocalEntityHandle, statDataGuid));
+
+            ClientApplication online = host.StartClient("p-stored");
+            Assert.Equal(("Ada II", 700), Unit(online, StatDataGuids.MaxHealth));
+            ClientTestHost.RunUntil(() => File.Exists(savePath));
+            PlayerSaveFile mirror = ReadSave(savePath);
+            Assert.Equal((500, "Ada II"), (mirror.PlayerData.premiumCurrency, mirror.CharacterSheet.CharacterIdentity.displayName));
+            Assert.Contains(mirror.CharacterSheet.Stats.stats, stat => stat.statDataGuid == StatDataGuids.MaxHealth && stat.value == 700);
+
+            host.Stop(online);
+            ClientApplication offline = host.StartClient("p-stored", offline: true);
+            Assert.Equal(("Ada II", 700), Unit(offline, StatDataGuids.MaxHealth));
+            offline.AppState.WorldClient.GetWorldState().GetUnitCombatDB().SetStat(offline.AppState.Network.LocalEntityHandle, FunctionalStats.SubscriptionTierLevelMax, 7);
+            ClientTestHost.RunUntil(() => ReadSave(savePath).CharacterSheet.statsJson.Contains(FunctionalStats.SubscriptionTierLevelMax));
+
+            host.Stop(offline);
+            ClientApplication next = host.StartClient("p-stored");
+            Assert.Equal(("Ada II", 700), Unit(next, StatDataGuids.MaxHealth));
+            Assert.Equal(7, Unit(next, FunctionalStats.SubscriptionTierLevelMax).Item2);
+            ClientTestHost.RunUntil(() => ClientTestHost.FindEvent<EventOnPremiumCurrencyRefreshed>(next, ev => true) != null);
+            Assert.Equal(500, next.AppState.Network.PremiumCurrency);
+            Assert.Equal(500, BackendStore.PlayerData["p-stored"].premiumCurrency);
         }
 
         [Fact]
