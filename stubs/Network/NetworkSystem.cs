@@ -1,4 +1,4 @@
-// Stand-in for the client's network layer (no world server here): the connection state the systems read, the backend services it holds, and the main-loop callbacks of its requests and the backend's answers. On entering a world it joins the stand-in world as the logged-in player, whose character the server loads as the backend holds it, and while in it receives the server's world-state frames at the server's 20 Hz, with the end of the world's stage, raised once as the run's end. A game placement asked for leaves the world and enters the placed one: the hub, a new session of a run's first stage, or a session by its id, in the world its game parameters say (stage, ranked, daily); a party's placement places every member's client in the session. Online, the client brings the save of an offline solo run it played, which the server applies to the backend as it is before it loads the character; a refresh of the premium currency asks the backend. Offline, the session is an offline solo run: the offline backend serves the player's local save, the player service goes to it through a local listener, and the session's local server saves the player's changed parts to it each frame.
+// Stand-in for the client's network layer (no world server here): the connection state the systems read, the backend services it holds, and the main-loop callbacks of its requests and the backend's answers. On entering a world it joins the stand-in world as the logged-in player, whose character the server loads as the backend holds it and whose changed parts it saves back each frame, as the world server does, and while in it receives the server's world-state frames at the server's 20 Hz, with the end of the world's stage, raised once as the run's end. A game placement asked for leaves the world and enters the placed one: the hub, a new session of a run's first stage, or a session by its id, in the world its game parameters say (stage, ranked, daily); a party's placement places every member's client in the session. Online, the client brings the save of an offline solo run it played, which the server applies to the backend as it is before it loads the character; a refresh of the premium currency asks the backend. Offline, the session is an offline solo run: the offline backend serves the player's local save, the player service goes to it through a local listener, and the session's local server saves the player's changed parts to it each frame.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -54,10 +54,10 @@ namespace LansaLix
             /// </summary>
             public MockDataControllerClientOffline MockDataControllerClientOffline { get; set; }
             /// <summary>
-            /// What the local server of an offline session saves of the player: the parts changed
-            /// since the player joined.
+            /// What the session's server saves of the player to the backend (offline, the offline
+            /// backend): the parts changed since the player joined.
             /// </summary>
-            public PlayerSaveEntry OfflinePlayerSaveEntry { get; set; }
+            public PlayerSaveEntry PlayerSaveEntry { get; set; }
             /// <summary>
             /// The game session the client was placed in, entered as it next enters a world.
             /// </summary>
@@ -136,7 +136,7 @@ namespace LansaLix
             comps.worldClient.LeaveWorld(comps.network.LocalEntityHandleInWorld);
             comps.network.LocalEntityHandleInWorld = EntityHandle.InvalidEntity;
             comps.network.FullySynced = false;
-            comps.network.OfflinePlayerSaveEntry = null;
+            comps.network.PlayerSaveEntry = null;
         }
 
         public override void OnEnterState_WorldTransitionIn(Components comps)
@@ -184,9 +184,9 @@ namespace LansaLix
             comps.network.LocalEntityHandleInWorld = handle;
             comps.network.PremiumCurrency = playerData.premiumCurrency;
             comps.network.FullySynced = true;
+            comps.network.PlayerSaveEntry = new PlayerSaveEntry(playerId, characterId, PlayerSaveHashes.CreateAndInitialize(handle, comps.worldClient.GetWorldStateRo(), comps.assetLibrary));
             if (comps.offline.IsOfflineMode())
             {
-                comps.network.OfflinePlayerSaveEntry = new PlayerSaveEntry(playerId, characterId, PlayerSaveHashes.CreateAndInitialize(handle, comps.worldClient.GetWorldStateRo(), comps.assetLibrary));
                 comps.events.AddEvent(EventOnRunConnected.Create());
             }
             joined = true;
@@ -219,9 +219,9 @@ namespace LansaLix
                     comps.network.StageEndedHandled = true;
                     comps.events.AddEvent(EventOnRunEnd.Create());
                 }
-                if (comps.network.OfflinePlayerSaveEntry != null)
+                if (comps.network.PlayerSaveEntry != null)
                 {
-                    _ = CreatePlayerSaveDataHelper.SaveCharacterSheet(comps.network.OfflinePlayerSaveEntry, comps.network.PlayerService, comps.worldClient.GetWorldStateRo(), comps.assetLibrary);
+                    _ = CreatePlayerSaveDataHelper.SaveCharacterSheet(comps.network.PlayerSaveEntry, comps.network.PlayerService, comps.worldClient.GetWorldStateRo(), comps.assetLibrary);
                 }
             }
             comps.network.EventHandlers.HandleEvents(comps.events, comps, false);

@@ -272,7 +272,7 @@ namespace Ares.Tests
         }
 
         [Fact]
-        public void APlainOnlineSessionMirrorsItsPlayerToTheLocalSaveAsTheWorldChanges()
+        public void APlainOnlineSessionMirrorsItsPlayerToTheLocalSaveAndSavesItToTheBackendAsTheWorldChanges()
         {
             using var host = new ClientTestHost();
             ClientApplication session = host.StartClient("p-mirror");
@@ -285,7 +285,11 @@ namespace Ares.Tests
 
             PlayerSaveFile save = ReadSave(savePath);
             Assert.Equal((OfflineType.None, 2), (save.Header.OfflineType, save.Header.OnlineSaveCount));
-            Assert.False(BackendStore.CharacterSheets.ContainsKey(("p-mirror", "p-mirror-character")));
+            Assert.Contains(FunctionalStats.SubscriptionTierLevelMax, BackendStore.CharacterSheets[("p-mirror", "p-mirror-character")].statsJson);
+
+            host.Stop(session);
+            ClientApplication next = host.StartClient("p-mirror");
+            Assert.Equal(5, next.AppState.WorldClient.GetWorldState().GetUnitCombatDB().GetRawStat(next.AppState.Network.LocalEntityHandle, FunctionalStats.SubscriptionTierLevelMax));
         }
 
         [Fact]
