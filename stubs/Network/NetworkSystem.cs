@@ -1,4 +1,4 @@
-// Stand-in for the client's network layer (no world server here): the connection state the systems read, the backend services it holds, and the main-loop callbacks of its requests and the backend's answers. On entering a world it joins the stand-in world as the logged-in player, whose character the server loads as the backend holds it and whose changed parts it saves back each frame, as the world server does, and while in it receives the server's world-state frames at the server's 20 Hz, with the end of the world's stage, raised once as the run's end. A game placement asked for leaves the world and enters the placed one: the hub, a new session of a run's first stage, or a session by its id, in the world its game parameters say (stage, ranked, daily); a party's placement places every member's client in the session. Online, the client brings the save of an offline solo run it played, which the server applies to the backend as it is before it loads the character; a refresh of the premium currency asks the backend. Offline, the session is an offline solo run: the offline backend serves the player's local save, the player service goes to it through a local listener, and the session's local server saves the player's changed parts to it each frame.
+// Stand-in for the client's network layer (no world server here): the connection state the systems read, the backend services it holds, and the main-loop callbacks of its requests and the backend's answers. On entering a world it joins the stand-in world as the logged-in player, whose character the server loads as the backend holds it and whose changed parts it saves back each frame, as the world server does, and while in it receives the server's world-state frames at the server's 20 Hz, with the end of the world's stage, raised once as the run's end. A game placement asked for leaves the world and enters the placed one: the hub, a new session of a run's first stage, or a session by its id, in the world its game parameters say (stage, ranked, daily); a party's placement places every member's client in the session. Online, the client brings the save of an offline solo run it played, which the server applies to what the backend holds, as the world server does, and sends to the backend before it loads the character; a refresh of the premium currency asks the backend. Offline, the session is an offline solo run: the offline backend serves the player's local save, the player service goes to it through a local listener, and the session's local server saves the player's changed parts to it each frame.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -145,10 +145,6 @@ namespace LansaLix
             {
                 StartOfflineBackend(comps);
             }
-            else if (!comps.offline.IsOfflineMode() && comps.offline.WasOfflineSoloRun())
-            {
-                ApplyOfflineProgress(comps);
-            }
             comps.network.CurrentGameSessionId = comps.network.PlacedGameSessionId;
             // the world is generated from its game session's parameters, as the world server's start reads them
             GameParameter[] parameters = gameSessions.GetValueOrDefault(comps.network.PlacedGameSessionId, Array.Empty<GameParameter>());
@@ -165,8 +161,9 @@ namespace LansaLix
 
         /// <summary>
         /// The server loads the player's character as the backend holds it (offline, the local save
-        /// the offline backend serves; a player the backend does not know starts blank), with the
-        /// premium currency of the player data; the world is entered once it has.
+        /// the offline backend serves; a player the backend does not know starts blank), after an
+        /// offline solo run's progress is applied to it, with the premium currency of the player
+        /// data; the world is entered once it has.
         /// </summary>
         private static async Task JoinWorld(Components comps)
         {
@@ -174,11 +171,16 @@ namespace LansaLix
             comps.gameFsm.prolongingGameStateTransition.AddWait(new WaitForPredicate(nameof(JoinWorld), a => joined));
             string playerId = comps.playerAccount.PlayerId;
             string characterId = comps.playerAccount.CurrentCharacterId;
+            bool applyOfflineProgress = !comps.offline.IsOfflineMode() && comps.offline.WasOfflineSoloRun();
             PlayerSaveFile offlineSave = comps.network.MockDataControllerClientOffline?.PlayerSaveFile;
             (_, _, PlayerDataWrapper playerData, CharacterSheetWrapper characterSheet) = offlineSave != null ? (true, string.Empty, offlineSave.PlayerData, offlineSave.CharacterSheet)
                 : await NetworkSystemHelper.DownloadPlayerSave(playerId, characterId, comps.network, OfflineModeSystem.State.maxTimeWaitForAuthenticationSecs).RecPlayAwait();
             playerData ??= new PlayerDataWrapper();
             characterSheet ??= new CharacterSheetWrapper { playerId = playerId, characterId = characterId };
+            if (applyOfflineProgress)
+            {
+                ApplyOfflineProgress(comps, playerData, characterSheet);
+            }
             EntityHandle handle = comps.worldClient.JoinWorld(playerId, characterId, comps.playerAccount.CurrentCharacterDisplayName, playerData, characterSheet, comps.assetLibrary);
             comps.network.LocalEntityHandle = handle;
             comps.network.LocalEntityHandleInWorld = handle;
@@ -259,19 +261,24 @@ namespace LansaLix
             comps.network.CurrentNetworkMode = NetworkMode.OfflineSoloRun;
         }
 
-        private static void ApplyOfflineProgress(Components comps)
+        /// <summary>
+        /// As the world server does: the offline solo run's progress is applied to what was loaded,
+        /// which is sent to the backend.
+        /// </summary>
+        private static void ApplyOfflineProgress(Components comps, PlayerDataWrapper playerData, CharacterSheetWrapper characterSheet)
         {
             if (!PlayerSaveFile.TryDeserializeHeader(comps.offline.PlayerSaveWasOfflineBytes, out PlayerSaveFile save))
             {
                 return;
             }
             save.DeserializeDetails();
+            PlayerSaveApplyOfflineProgressHelper.ApplyOfflineProgress(save, playerData, characterSheet, 0, null, comps.network.PlayerService, comps.assetLibrary);
             var data = new BackendPlayerService.PlayerCharacterSaveRequestData
             {
                 playerId = comps.playerAccount.PlayerId,
                 characterId = comps.playerAccount.CurrentCharacterId,
-                playerData = save.PlayerData,
-                characterData = save.CharacterSheet,
+                playerData = playerData,
+                characterData = characterSheet,
             };
             comps.network.PlayerService.ApplyOfflineProgress(data, 1, (result, _) =>
                 Log.Info(LogGroups.Networking, $"Offline progress of {data.playerId} applied: {result.Success}, progress report {string.Join(", ", save.ProgressReport.entries)}"));

@@ -342,6 +342,13 @@ namespace Ares.Tests
             ClientTestHost.RunUntil(() => ReadSave(savePath).CharacterSheet.statsJson.Contains(FunctionalStats.SubscriptionTierLevelMax));
 
             host.Stop(offline);
+            // the premium currency is the backend's: one raised in the offline save is not taken
+            PlayerSaveFile raised = ReadSave(savePath);
+            raised.PlayerData.premiumCurrency = 9999;
+            using (var writer = new BinaryWriter(File.Create(savePath)))
+            {
+                raised.Serialize(writer);
+            }
             ClientApplication next = host.StartClient("p-stored");
             Assert.Equal(("Ada II", 700), Unit(next, StatDataGuids.MaxHealth));
             Assert.Equal(7, Unit(next, FunctionalStats.SubscriptionTierLevelMax).Item2);
