@@ -36,6 +36,7 @@ namespace LansaLix
         }
 
         private bool isInitialized;
+        private int seasonXpBeforeRun;
 
         protected override SystemId EventSystemId => SystemId.LogbookScreen;
 
@@ -45,8 +46,13 @@ namespace LansaLix
 
         public override string GetVisualResourceName() => LogbookScreenVisual.ResourceName;
 
+        /// <summary>
+        /// The logbook is there from the run's beginning: it keeps the season XP the player begins
+        /// the run with.
+        /// </summary>
         protected override void InitializeInternal(Components comps, IScreenOpenParams screenParams = null)
         {
+            seasonXpBeforeRun = GetSeasonXp(comps);
             EventHandlers.Subscribe<EventOpenLogbookScreen>(comps.events, HandleEventOpenLogbookScreen);
             EventHandlers.Subscribe<EventOnRunEnd>(comps.events, HandleEventOnRunEnd);
             screenStateHelper.SetMustClose();
@@ -67,7 +73,8 @@ namespace LansaLix
         }
 
         /// <summary>
-        /// Quests completed in the run are those with rewards still to grant.
+        /// Quests completed in the run are those with rewards still to grant; the season XP goes
+        /// from what the run began with to what the player has now.
         /// </summary>
         private void HandleEventOnRunEnd(EventOnRunEnd ev, bool wasQueued, Components comps)
         {
@@ -76,7 +83,13 @@ namespace LansaLix
             {
                 numQuestsCompletedThisRun = comps.worldStateRo.GetQuestDBRo().GetPendingQuestRewards(comps.networkRo.LocalEntityHandleInWorld).Count,
             };
-            visual?.PlayEndRunSequence(comps.worldStateRo.GetWorldGenerationDBRo().GetIsDailyChallenge(), new PlayerSeasonWrapper(), playerQuestsWrapper, new List<EquipmentData>());
+            var playerSeasonWrapper = new PlayerSeasonWrapper { seasonXpBeforeRun = seasonXpBeforeRun, seasonXp = GetSeasonXp(comps) };
+            visual?.PlayEndRunSequence(comps.worldStateRo.GetWorldGenerationDBRo().GetIsDailyChallenge(), playerSeasonWrapper, playerQuestsWrapper, new List<EquipmentData>());
+        }
+
+        private static int GetSeasonXp(Components comps)
+        {
+            return comps.worldStateRo.GetUnitCombatDBRo().GetFunctionalStat(comps.networkRo.LocalEntityHandleInWorld, "ggntvzpF");
         }
 
         private LogbookScreenVisual Show(Components comps)

@@ -87,13 +87,14 @@ namespace LansaLix
         }
 
         /// <summary>
-        /// In the world the run's HUD is up, and a ranked or daily-challenge run begins with its
-        /// run start screen.
+        /// In the world the run's HUD is up, the logbook is there, hidden, from the run's
+        /// beginning, and a ranked or daily-challenge run begins with its run start screen.
         /// </summary>
         public override void OnEnterState_World(Components comps)
         {
             currentGameState = GameState.World;
             OpenScreen(ScreenName.HudRunInfo, null, comps);
+            OpenScreen(ScreenName.Logbook, null, comps);
             WorldGenerationDB.IReadonly worldGenerationDbRo = comps.appState.WorldClient.GetWorldStateRo().GetWorldGenerationDBRo();
             if (worldGenerationDbRo.GetIsRankedRun() || worldGenerationDbRo.GetIsDailyChallenge())
             {
@@ -102,16 +103,19 @@ namespace LansaLix
         }
 
         /// <summary>
-        /// Leaving the world closes the HUD and removes the run start screen, shown or not, so the
-        /// next run opens its own.
+        /// Leaving the world closes the HUD and removes the run start screen and the logbook, shown
+        /// or not, so the next run opens its own.
         /// </summary>
         public override void OnEnterState_WorldTransitionOut(Components comps, bool transitionInFailed)
         {
             CloseScreen(ScreenName.HudRunInfo, comps);
-            BaseScreen runStart = comps.screens.FindScreen(ScreenName.RunStart);
-            if (runStart != null)
+            foreach (ScreenName screenName in new[] { ScreenName.RunStart, ScreenName.Logbook })
             {
-                DestroyScreen(runStart, comps);
+                BaseScreen screen = comps.screens.FindScreen(screenName);
+                if (screen != null)
+                {
+                    DestroyScreen(screen, comps);
+                }
             }
         }
 

@@ -126,6 +126,7 @@ namespace LansaLix
 
         public void SetUnitWorldPositionForCutscene(FixVec2 worldPosition, bool isCutscene)
         {
+            CutsceneMode = isCutscene;
             transform.position = worldPosition.FixVec2ToVector3();
         }
 

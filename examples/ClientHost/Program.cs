@@ -4,7 +4,8 @@
 // persistent-data (the folder of the local saves), offline (true: the platform reports no internet
 // connection), force-offline (true: the client config forces offline), server-type (Local or
 // Cloud), backend-store (a JSON file of the backend stand-in's player data and character sheets,
-// read at the start and written back at the end).
+// read at the start and written back at the end). The player, player-1, is one the backend holds: unless
+// the store holds it, its character, Ada, of the shipped class clsWar01, is added to the backend.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -24,6 +25,18 @@ string backendStorePath = settings.GetValueOrDefault("backend-store");
 if (backendStorePath != null && File.Exists(backendStorePath))
 {
     BackendStore.Load(backendStorePath);
+}
+// the player is one the backend holds, with a character of a shipped class, unless the store already holds it
+if (!BackendStore.PlayerData.ContainsKey("player-1"))
+{
+    BackendStore.PlayerData["player-1"] = new PlayerDataWrapper();
+    BackendStore.CharacterSheets[("player-1", "character-1")] = new CharacterSheetWrapper
+    {
+        playerId = "player-1",
+        characterId = "character-1",
+        characterIdentityJson = JsonSerializerShared.Serialize(new CharacterIdentityWrapper(3, "Ada"), false),
+        characterClassJson = JsonSerializerShared.Serialize(new CharacterClassWrapper(3, "clsWar01", string.Empty), false),
+    };
 }
 
 Screen.SetResolution(1920, 1080, false);

@@ -1,4 +1,4 @@
-// Stand-in for the offline backend that serves an offline session (not here): the player's local save, which takes the parts the session saves and the progress-report entries it adds, and is written back to its file marked as an offline solo run.
+// Stand-in for the offline backend that serves an offline session (not here): the player's local save, which takes the parts the session saves and the progress-report entries it adds, and is written back to its file marked as an offline solo run; a save served with no file is kept in memory.
 using System;
 using LansaLix.Ares.Networking;
 using LansaLix.EcsEventSystem;
@@ -32,7 +32,10 @@ namespace LansaLix
         private void Write()
         {
             PlayerSaveFile.Header.OfflineType = OfflineType.OfflineSoloRun;
-            OfflineModeSystemHelper.WritePlayerSaveToFile(savePath, PlayerSaveFile);
+            if (savePath != null)
+            {
+                OfflineModeSystemHelper.WritePlayerSaveToFile(savePath, PlayerSaveFile);
+            }
         }
     }
 }

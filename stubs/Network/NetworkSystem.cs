@@ -1,7 +1,6 @@
-// Stand-in for the client's network layer (no world server here): the connection state the systems read, the backend services it holds, and the main-loop callbacks of its requests and the backend's answers. On entering a world it joins the stand-in world as the logged-in player, whose character the server loads as the backend holds it and whose changed parts it saves back each frame, as the world server does, and while in it receives the server's world-state frames at the server's 20 Hz, with the end of the world's stage, raised once as the run's end. A game placement asked for leaves the world and enters the placed one: the hub, a new session of a run's first stage, or a session by its id, in the world its game parameters say (stage, ranked, daily); a party's placement places every member's client in the session. Online, the client brings the save of an offline solo run it played, which the server applies to what the backend holds, as the world server does, and sends to the backend before it loads the character; a refresh of the premium currency asks the backend. Offline, the session is an offline solo run: the offline backend serves the player's local save, the player service goes to it through a local listener, and the session's local server saves the player's changed parts to it each frame.
+// Stand-in for the client's network layer (no world server here): the connection state the systems read, the backend services it holds, and the main-loop callbacks of its requests and the backend's answers. On entering a world it joins the stand-in world as the logged-in player, whose character the server loads as the backend holds it and whose changed parts it saves back each frame, as the world server does, and while in it receives the server's world-state frames at the server's 20 Hz, with the end of the world's stage, raised once as the run's end. A game placement asked for leaves the world and enters the placed one: the hub, a new session of a run's first stage, or a session by its id, in the world its game parameters say (stage, ranked, daily); a party's placement places every member's client in the session. Online, the client brings the save of an offline solo run it played, which the server applies to what the backend holds, as the world server does, and sends to the backend before it loads the character; a refresh of the premium currency asks the backend. Offline, the session is an offline solo run: the offline backend serves the player's local save (with none it can read, a blank one it does not write), the player service goes to it through a local listener, and the session's local server saves the player's changed parts to it each frame.
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using LansaLix.Ares;
@@ -156,7 +155,8 @@ namespace LansaLix
             comps.worldClient.GetWorldState().GetStageRecordDB().SetStageObjectivesRegisteredCompleted(false);
             comps.worldClient.GetWorldState().GetStageRecordDB().SetStageLost(false);
             comps.network.StageEndedHandled = false;
-            _ = JoinWorld(comps);
+            // a join that fails is logged with its cause, as the server's start logs a failed connect
+            JoinWorld(comps).ContinueWith(join => Log.Error(LogGroups.Networking, $"Joining the world as player {comps.playerAccount.PlayerId} failed: {join.Exception.InnerException}"), TaskContinuationOptions.OnlyOnFaulted);
         }
 
         /// <summary>
@@ -236,26 +236,29 @@ namespace LansaLix
         }
 
         /// <summary>
-        /// The offline backend serves the completed local save, or a new one when there is none.
+        /// The offline backend serves the completed local save, written back to its file. With no
+        /// readable one it serves a new one, kept in memory only: made up here, it is no progress of
+        /// the player's character.
         /// </summary>
         private static void StartOfflineBackend(Components comps)
         {
             string playerId = comps.playerAccount.PlayerId;
             string characterId = comps.playerAccount.CurrentCharacterId;
+            string savePath = null;
             if (OfflineModeSystemHelper.TryGetCompletedPlayerSaveFile(comps.offline, out PlayerSaveFile save, out _))
             {
                 save.DeserializeDetails();
+                savePath = comps.offline.GetPlayerSaveCompletedFilePath();
             }
             else
             {
                 save = new PlayerSaveFile(new PlayerSaveFileHeader(playerId, characterId, OfflineType.OfflineSoloRun, 0, default, 0), new PlayerDataWrapper(),
                     new CharacterSheetWrapper { playerId = playerId, characterId = characterId }, new OfflineProgressReport());
-                Directory.CreateDirectory(OfflineModeSystem.GetFullSaveDir());
             }
             var ports = new MockNetworkPorts();
             var listener = new HttpListenerLocal(ports);
             listener.Start();
-            comps.network.MockDataControllerClientOffline = new MockDataControllerClientOffline(comps.offline.GetPlayerSaveCompletedFilePath(), save);
+            comps.network.MockDataControllerClientOffline = new MockDataControllerClientOffline(savePath, save);
             listener.AddController(comps.network.MockDataControllerClientOffline);
             comps.network.PlayerService = new BackendPlayerService(new LocalHttpRequest(ports));
             comps.network.CurrentNetworkMode = NetworkMode.OfflineSoloRun;

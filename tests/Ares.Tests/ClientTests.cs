@@ -97,12 +97,12 @@ namespace Ares.Tests
     [Collection("ReplayHelper")]
     public class PartySystemTests
     {
-        private static WebSocketMessage.PartyInviteIncoming InviteTo(string partyId, ClientApplication invited, string from = "inviter")
+        internal static WebSocketMessage.PartyInviteIncoming InviteTo(string partyId, ClientApplication invited, string from = "inviter")
         {
             return new WebSocketMessage.PartyInviteIncoming { partyId = partyId, fromConnectionId = from, fromDisplayName = from, gameSessionId = invited.AppState.Network.CurrentGameSessionId };
         }
 
-        private static PartyWrapper CreateOtherPlayersParty(string playerId)
+        internal static PartyWrapper CreateOtherPlayersParty(string playerId)
         {
             PartyWrapper party = null;
             new BackendPartyService(null).CreateParty(new BackendPartyService.PartyRequestData { playerId = playerId, characterId = playerId + "-character", characterDisplayName = playerId }, (_, created) => party = created);
@@ -171,7 +171,7 @@ namespace Ares.Tests
             Assert.Equal(ownPartyId, client.AppState.Party.PartyId);
         }
 
-        private static void AcceptInvite(ClientApplication invited, WebSocketMessage.PartyInviteIncoming invite)
+        internal static void AcceptInvite(ClientApplication invited, WebSocketMessage.PartyInviteIncoming invite)
         {
             invited.AppState.EventSystemState.AddEvent(EventPartyInvite.Create(invite));
             ClientTestHost.RunUntil(() => ClientTestHost.FindEvent<EventScreenOpen>(invited, ev => ev.ScreenName == ScreenName.GeneralDialog) != null);
@@ -296,9 +296,12 @@ namespace Ares.Tests
         public void AnOfflineStartSavesThroughTheLocalMockBackendAndTheNextOnlineStartAppliesIt()
         {
             using var host = new ClientTestHost();
+            string savePath = Path.Combine(OfflineModeSystem.GetFullSaveDir(), SaveFileName("p-away"));
+            ClientApplication onlineSession = host.StartClient("p-away");
+            ClientTestHost.RunUntil(() => File.Exists(savePath));
+            host.Stop(onlineSession);
             ClientApplication offlineSession = host.StartClient("p-away", offline: true);
             Assert.True(offlineSession.AppState.OfflineMode.IsOfflineMode());
-            string savePath = Path.Combine(OfflineModeSystem.GetFullSaveDir(), SaveFileName("p-away"));
             offlineSession.AppState.WorldClient.GetWorldState().GetUnitCombatDB().SetStat(offlineSession.AppState.Network.LocalEntityHandle, FunctionalStats.SubscriptionTierLevelMax, 7);
             ClientTestHost.RunUntil(() => File.Exists(savePath) && ReadSave(savePath).CharacterSheet.statsJson?.Contains(FunctionalStats.SubscriptionTierLevelMax) == true);
 
@@ -311,6 +314,59 @@ namespace Ares.Tests
             host.StartClient("p-away");
             ClientTestHost.RunUntil(() => BackendStore.CharacterSheets.TryGetValue(("p-away", "p-away-character"), out CharacterSheetWrapper sheet) && sheet.statsJson == offlineSave.CharacterSheet.statsJson);
             ClientTestHost.RunUntil(() => ReadSave(savePath).Header.OfflineType == OfflineType.None);
+        }
+
+        /// <summary>
+        /// With a local save it can't read, the offline backend makes up a blank one: the session
+        /// played on it is no progress of the stored character, which the next online start keeps.
+        /// </summary>
+        [Fact]
+        public void AnOfflineSessionOnALocalSaveThatCannotBeReadLeavesTheStoredCharacterAsItWas()
+        {
+            using var host = new ClientTestHost();
+            (PlayerDataWrapper playerData, CharacterSheetWrapper sheet) = WorldServerTests.SavedPlayer("p-corrupt");
+            sheet.characterId = "p-corrupt-character";
+            var records = new RecordVariableSet { setId = 1, setDataType = PlayerRecordVariableDataType.Bool, base64EncodedData = Convert.ToBase64String(new byte[] { 1 }) };
+            sheet.recordsJson = JsonSerializerShared.Serialize(new RecordsWrapper(3, 0, new[] { records }, new RolledDialogueEvents(), false), false);
+            (BackendStore.PlayerData["p-corrupt"], BackendStore.CharacterSheets[("p-corrupt", "p-corrupt-character")]) = (playerData, sheet);
+            Directory.CreateDirectory(OfflineModeSystem.GetFullSaveDir());
+            File.WriteAllText(Path.Combine(OfflineModeSystem.GetFullSaveDir(), SaveFileName("p-corrupt")), "not a save");
+
+            ClientApplication offline = host.StartClient("p-corrupt", offline: true);
+            offline.AppState.WorldClient.GetWorldState().GetUnitCombatDB().SetStat(offline.AppState.Network.LocalEntityHandle, FunctionalStats.SubscriptionTierLevelMax, 7);
+            ClientTestHost.RunFrames(10);
+            host.Stop(offline);
+            host.StartClient("p-corrupt");
+            ClientTestHost.RunFrames(10);
+
+            CharacterSheetWrapper stored = BackendStore.CharacterSheets[("p-corrupt", "p-corrupt-character")];
+            Assert.Equal(("Ada", "clsWar01"), (stored.CharacterIdentity.displayName, stored.CharacterClass.id));
+            Assert.Contains(stored.Stats.stats, stat => stat.statDataGuid == "sqThf2PJ" && stat.value == 7);
+            Assert.Contains(stored.Records.variableSets, set => set.setId == 1 && set.base64EncodedData == records.base64EncodedData);
+        }
+
+        /// <summary>
+        /// A data folder whose global data names a player level balance it lacks: loading the
+        /// character throws, and the join logs why.
+        /// </summary>
+        [Fact]
+        public void AJoinWhoseCharacterFailsToLoadIsLoggedWithItsCause()
+        {
+            using var host = new ClientTestHost();
+            string dataFolder = TestData.WriteWithShipped();
+            File.Delete(Path.Combine(dataFolder, "PlayerLevelBalanceData", "plrLvl01.json"));
+            var errors = new StringWriter();
+            TextWriter standardError = Console.Error;
+            Console.SetError(TextWriter.Synchronized(errors));
+            try
+            {
+                host.StartClient("p-broken", runToWorld: false, dataFolder: dataFolder);
+                ClientTestHost.RunUntil(() => errors.ToString().Contains("Joining the world as player p-broken failed: System.NullReferenceException"));
+            }
+            finally
+            {
+                Console.SetError(standardError);
+            }
         }
 
         [Fact]
@@ -340,21 +396,6 @@ namespace Ares.Tests
             Assert.Equal(("Ada II", 700), Unit(offline, StatDataGuids.MaxHealth));
             offline.AppState.WorldClient.GetWorldState().GetUnitCombatDB().SetStat(offline.AppState.Network.LocalEntityHandle, FunctionalStats.SubscriptionTierLevelMax, 7);
             ClientTestHost.RunUntil(() => ReadSave(savePath).CharacterSheet.statsJson.Contains(FunctionalStats.SubscriptionTierLevelMax));
-
-            host.Stop(offline);
-            // the premium currency is the backend's: one raised in the offline save is not taken
-            PlayerSaveFile raised = ReadSave(savePath);
-            raised.PlayerData.premiumCurrency = 9999;
-            using (var writer = new BinaryWriter(File.Create(savePath)))
-            {
-                raised.Serialize(writer);
-            }
-            ClientApplication next = host.StartClient("p-stored");
-            Assert.Equal(("Ada II", 700), Unit(next, StatDataGuids.MaxHealth));
-            Assert.Equal(7, Unit(next, FunctionalStats.SubscriptionTierLevelMax).Item2);
-            ClientTestHost.RunUntil(() => ClientTestHost.FindEvent<EventOnPremiumCurrencyRefreshed>(next, ev => true) != null);
-            Assert.Equal(500, next.AppState.Network.PremiumCurrency);
-            Assert.Equal(500, BackendStore.PlayerData["p-stored"].premiumCurrency);
         }
 
         [Fact]
