@@ -246,6 +246,8 @@ namespace LansaLix.Networking
                 if (clientInfo.clientId != uint.MaxValue)
                 {
                     clientInfo.state = ClientInfo.State.Connected;
+                    // the backend counts the player's online sessions, and the client is sent the count
+                    worldServer.BackendRequestIncrementSessionCount(clientInfo, _ => { });
                 }
             }
             catch (Exception e)

@@ -1,4 +1,4 @@
-// Stand-in for the client's network layer (no world server here): the connection state the systems read, the backend services it holds, and the main-loop callbacks of its requests and the backend's answers. On entering a world it joins the stand-in world as the logged-in player, whose character the server loads as the backend holds it and whose changed parts it saves back each frame, as the world server does, and while in it receives the server's world-state frames at the server's 20 Hz, with the end of the world's stage, raised once as the run's end. A game placement asked for leaves the world and enters the placed one: the hub, a new session of a run's first stage, or a session by its id, in the world its game parameters say (stage, ranked, daily); a party's placement places every member's client in the session. Online, the client brings the save of an offline solo run it played, which the server applies to what the backend holds, as the world server does, and sends to the backend before it loads the character; a refresh of the premium currency asks the backend. Offline, the session is an offline solo run: the offline backend serves the player's local save (with none it can read, a blank one it does not write), the player service goes to it through a local listener, and the session's local server saves the player's changed parts to it each frame.
+// Stand-in for the client's network layer (no world server here): the connection state the systems read, the backend services it holds, and the main-loop callbacks of its requests and the backend's answers. On entering a world it joins the stand-in world as the logged-in player, whose character the server loads as the backend holds it and whose changed parts it saves back each frame, as the world server does, and while in it receives the server's world-state frames at the server's 20 Hz, with the end of the world's stage, raised once as the run's end. A game placement asked for leaves the world and enters the placed one: the hub, a new session of a run's first stage, or a session by its id, in the world its game parameters say (stage, ranked, daily); a party's placement places every member's client in the session. Online, the client brings the save of an offline solo run it played, which the server applies to what the backend holds, as the world server does, and sends to the backend before it loads the character; a refresh of the premium currency asks the backend; as the client joins, the backend counts its online session and the count reaches the client as the server's message. Offline, the session is an offline solo run: the offline backend serves the player's local save (with none it can read, a blank one it does not write), the player service goes to it through a local listener, and the session's local server saves the player's changed parts to it each frame.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -190,6 +190,17 @@ namespace LansaLix
             if (comps.offline.IsOfflineMode())
             {
                 comps.events.AddEvent(EventOnRunConnected.Create());
+            }
+            else
+            {
+                // as the world server does for each client it connects: the backend counts the session, and the client is sent the count
+                comps.network.PlayerService.IncrementSessionCount(playerId, (result, sessionCount) =>
+                {
+                    if (result.Success)
+                    {
+                        comps.network.NetworkManager.ReceiveServerMessage(new ServerMessage(new ServerMessageOnlineSessionCount(sessionCount.playerId, sessionCount.sessionCount)));
+                    }
+                });
             }
             joined = true;
         }

@@ -275,10 +275,13 @@ namespace Ares.Tests
         public void APlainOnlineSessionMirrorsItsPlayerToTheLocalSaveAndSavesItToTheBackendAsTheWorldChanges()
         {
             using var host = new ClientTestHost();
+            BackendStore.PlayerData["p-mirror"] = new PlayerDataWrapper { onlineSessionCount = 4 };
             ClientApplication session = host.StartClient("p-mirror");
             string savePath = Path.Combine(OfflineModeSystem.GetFullSaveDir(), SaveFileName("p-mirror"));
             ClientTestHost.RunUntil(() => File.Exists(savePath));
             Assert.Contains("p-mirror hero", ReadSave(savePath).CharacterSheet.characterIdentityJson);
+            // the online session the backend counted as the client joined
+            Assert.Equal(5, ReadSave(savePath).PlayerData.onlineSessionCount);
 
             session.AppState.WorldClient.GetWorldState().GetUnitCombatDB().SetStat(session.AppState.Network.LocalEntityHandle, FunctionalStats.SubscriptionTierLevelMax, 5);
             ClientTestHost.RunUntil(() => ReadSave(savePath).CharacterSheet.statsJson.Contains(FunctionalStats.SubscriptionTierLevelMax));

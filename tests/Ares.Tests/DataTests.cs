@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Text;
 using FixedPointy;
 using LansaLix;
@@ -227,6 +228,27 @@ namespace Ares.Tests
             library.Get<PlayerRecordPatchData>("patch001").GetAllPatchesNecessary(1, results);
 
             Assert.Equal(new[] { 3, 2 }, results.ConvertAll(e => e.PatchVersion));
+        }
+
+        /// <summary>
+        /// The player's integer set 5 holds 9, 0 and 7: a condition on its variable at position 2
+        /// compares 7 by the condition's method.
+        /// </summary>
+        [Fact]
+        public void AConditionComparesTheIntegerAtItsVariablesPositionByItsMethod()
+        {
+            var tests = new (string method, int value, bool met)[] { ("NotEquals", 7, false), ("NotEquals", 9, true), ("GreaterThan", 6, true), ("GreaterThan", 7, false), ("LessThan", 8, true), ("LessThan", 7, false) };
+            AssetLibrary library = TestData.Load(("varInt01", "PlayerRecordVariableData", new { setId = 5, setPosition = 2, dataType = "Integer" }),
+                ("vest0001", "EquipmentData", new { requiredPlayerRecordConditions = Array.ConvertAll(tests, test => new { playerRecordVariable = "varInt01", comparisonMethod = test.method, value = new { dataType = "Integer", intValue = test.value } }) }));
+            var world = new WorldState();
+            EntityHandle player = world.GetEntityDB().AddEntity(EntityType.Unit);
+            byte[] bytes = new byte[12];
+            BitConverter.GetBytes(9).CopyTo(bytes, 0);
+            BitConverter.GetBytes(7).CopyTo(bytes, 8);
+            world.GetPlayerRecordDB().LoadIntegerVariableSet(player, new PlayerRecordIntegerVariableSet(5, Convert.ToBase64String(bytes)));
+
+            IReadOnlyList<PlayerRecordCondition> conditions = library.Get<EquipmentData>("vest0001").RequiredPlayerRecordConditions;
+            Assert.Equal(Array.ConvertAll(tests, test => test.met), conditions.Select(condition => PlayerRecordQuerySystem.MakeConditionQuery(player, condition, new WorldEngine(), world, library)));
         }
 
         [Fact]

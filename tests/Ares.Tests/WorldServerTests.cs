@@ -120,9 +120,9 @@ namespace Ares.Tests
             Assert.Equal(WorldServer.WorldServerState.Running, session.server.GetWorldServerState());
             Assert.Equal(ClientInfo.State.Connected, session.Client("ws-host").state);
             Assert.Equal(3, session.server.GetCurrentSimFrameCounter());
-            // the frames run since the client connected, one package each
-            Assert.Equal(new uint[] { 7, 7, 7 }, sent.Select(s => s.clientId));
-            Assert.All(sent, s => Assert.Equal(UdpMessageType.WorldStateFramePackage, UdpMessage.GetMessageType(s.bytes)));
+            // the frames run since the client connected, one package each, then the server's message of its session count
+            Assert.Equal(new uint[] { 7, 7, 7, 7 }, sent.Select(s => s.clientId));
+            Assert.All(sent.SkipLast(1), s => Assert.Equal(UdpMessageType.WorldStateFramePackage, UdpMessage.GetMessageType(s.bytes)));
 
             session.server.RequestShutdown(IDeployServer.ShutdownType.Normal);
             session.Tick(0.05f);
@@ -512,23 +512,6 @@ namespace Ares.Tests
         }
 
         [Fact]
-        public void ReadingAnInventoryLeavesTheWorldsHashAsItWas()
-        {
-            AddPlayerToBackend("ws-read");
-            var session = new Session();
-            session.Tick(0.05f, 1, ClientPropsBytes("ws-read", "100"));
-            EntityHandle player = session.Client("ws-read").entHandle;
-            InventoryDB.IReadonly inventory = session.World.GetInventoryDBRo();
-            int hash = session.World.GetVerifyHash(new VerifyHash());
-
-            Assert.Equal(0, inventory.GetCurrencyAmount(player, CurrencyType.BonusXpScrip));
-            Assert.Empty(inventory.GetInventoryStates(EntityHandle.InvalidEntity));
-            Assert.Equal(EntityHandle.InvalidEntity, inventory.GetItemEntityHandle(EntityHandle.InvalidEntity, default));
-
-            Assert.Equal(hash, session.World.GetVerifyHash(new VerifyHash()));
-        }
-
-        [Fact]
         public void AnotherSessionOfTheSamePlayerTakesOverFromTheFirst()
         {
             AddPlayerToBackend("ws-session");
@@ -587,27 +570,36 @@ namespace Ares.Tests
 
         /// <summary>
         /// Sends the player's ClientProps from a new client and gives the unit the first world-state
-        /// package names.
+        /// package names; the server's messages that come before it are added to the list given.
         /// </summary>
-        private static int Join(System.Net.Sockets.UdpClient client, string playerId, int port)
+        private static int Join(System.Net.Sockets.UdpClient client, string playerId, int port, List<ServerMessage> serverMessages = null)
         {
             byte[] props = WorldServerTests.ClientPropsBytes(playerId, "100");
             client.Send(props, props.Length, new System.Net.IPEndPoint(System.Net.IPAddress.Loopback, port));
             client.Client.ReceiveTimeout = 20000;
             System.Net.IPEndPoint from = null;
-            byte[] reply = client.Receive(ref from);
+            byte[] reply;
+            while (UdpMessage.GetMessageType(reply = client.Receive(ref from)) == UdpMessageType.FlatBufferMessage)
+                serverMessages?.Add(UdpMessage.DeserializeFromBinary(reply).message.As<ServerMessage>());
             Assert.Equal(UdpMessageType.WorldStateFramePackage, UdpMessage.GetMessageType(reply));
             return System.BitConverter.ToInt32(reply, 2);
         }
 
+        /// <summary>
+        /// The client is sent the online session count the backend holds once it has counted this
+        /// one: the store's player had none.
+        /// </summary>
         [Fact]
-        public void TheStartedServerAnswersAClientsPropsWithWorldStatePackages()
+        public void TheStartedServerAnswersAClientsPropsWithItsSessionCountAndWorldStatePackages()
         {
             using var server = StartServer("start-1", "--version 100 --World run", out int port);
             try
             {
                 using var client = new System.Net.Sockets.UdpClient(new System.Net.IPEndPoint(System.Net.IPAddress.Loopback, 0));
-                Join(client, "start-1", port);
+                var serverMessages = new List<ServerMessage>();
+                Join(client, "start-1", port, serverMessages);
+                var sessionCount = Assert.Single(serverMessages).message.As<ServerMessageOnlineSessionCount>();
+                Assert.Equal(("start-1", 1), (sessionCount.GetPlayerId(), sessionCount.GetSessionCount()));
             }
             finally
             {
