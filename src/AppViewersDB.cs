@@ -95,9 +95,9 @@ namespace LansaLix
     }
 
     /// <summary>
-    /// Shows a remote player's unit from the world state.
+    /// Shows a remote player's unit from the world state; it is a player's unit, with its cutscene mode.
     /// </summary>
-    public partial interface IDataViewerUnitRemotePlayer : IDataViewer
+    public partial interface IDataViewerUnitRemotePlayer : IDataViewerUnitPlayer
     {
     }
 

@@ -82,7 +82,14 @@ namespace LansaLix
             // first update, this same frame.
             eventHandlers.Subscribe<EventOpenPartyInviteScreen>(comps.events, (ev, wasQueued, c) => OpenScreen(ScreenName.PartyInvite, null, c));
             eventHandlers.Subscribe<EventOpenRadialMenuScreen>(comps.events, (ev, wasQueued, c) => OpenScreen(ScreenName.RadialMenu, null, c));
-            eventHandlers.Subscribe<EventOpenLogbookScreen>(comps.events, (ev, wasQueued, c) => OpenScreen(ScreenName.Logbook, null, c));
+            // Between worlds there is no unit for the logbook: the world's entry opens the run's own.
+            eventHandlers.Subscribe<EventOpenLogbookScreen>(comps.events, (ev, wasQueued, c) =>
+            {
+                if (currentGameState == GameState.World)
+                {
+                    OpenScreen(ScreenName.Logbook, null, c);
+                }
+            });
             eventHandlers.Subscribe<EventOnRunEnd>(comps.events, (ev, wasQueued, c) => OpenScreen(ScreenName.Logbook, null, c));
         }
 

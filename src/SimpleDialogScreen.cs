@@ -20,14 +20,14 @@ namespace LansaLix
         }
 
         private SimpleDialogScreenVisual.OpenParams openParams;
-        private float timerEndTime;
+        private float timerStartTime;
 
         public override string GetVisualResourceName() => SimpleDialogScreenVisual.ResourceName;
 
         protected override void InitializeInternal(Components comps, IScreenOpenParams screenParams = null)
         {
             openParams = screenParams as SimpleDialogScreenVisual.OpenParams ?? new SimpleDialogScreenVisual.OpenParams();
-            timerEndTime = UnityTime.Time.time + openParams.timerSeconds;
+            timerStartTime = UnityTime.Time.time;
             screenStateHelper.CheckCloseScreen();
         }
 
@@ -48,7 +48,7 @@ namespace LansaLix
             {
                 return;
             }
-            float secondsLeft = Mathf.Max(timerEndTime - UnityTime.Time.time, 0f);
+            float secondsLeft = Mathf.Max(openParams.timerSeconds - (UnityTime.Time.time - timerStartTime), 0f);
             visual.SetSecondsLeft(Mathf.CeilToInt(secondsLeft));
             if (secondsLeft <= 0f)
             {

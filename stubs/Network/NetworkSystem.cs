@@ -155,8 +155,8 @@ namespace LansaLix
             comps.worldClient.GetWorldState().GetStageRecordDB().SetStageObjectivesRegisteredCompleted(false);
             comps.worldClient.GetWorldState().GetStageRecordDB().SetStageLost(false);
             comps.network.StageEndedHandled = false;
-            // a join that fails is logged with its cause, as the server's start logs a failed connect
-            JoinWorld(comps).ContinueWith(join => Log.Error(LogGroups.Networking, $"Joining the world as player {comps.playerAccount.PlayerId} failed: {join.Exception.InnerException}"), TaskContinuationOptions.OnlyOnFaulted);
+            // a join that fails is logged with its cause as it fails, as the server's start logs a failed connect
+            JoinWorld(comps).ContinueWith(join => Log.Error(LogGroups.Networking, $"Joining the world as player {comps.playerAccount.PlayerId} failed: {join.Exception.InnerException}"), TaskContinuationOptions.OnlyOnFaulted | TaskContinuationOptions.ExecuteSynchronously);
         }
 
         /// <summary>

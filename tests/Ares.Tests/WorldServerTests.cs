@@ -598,6 +598,14 @@ namespace Ares.Tests
                 using var client = new System.Net.Sockets.UdpClient(new System.Net.IPEndPoint(System.Net.IPAddress.Loopback, 0));
                 var serverMessages = new List<ServerMessage>();
                 Join(client, "start-1", port, serverMessages);
+                // a tick sends the client's packages before its messages, so the count may come after the first package
+                System.Net.IPEndPoint from = null;
+                while (serverMessages.Count == 0)
+                {
+                    byte[] reply = client.Receive(ref from);
+                    if (UdpMessage.GetMessageType(reply) == UdpMessageType.FlatBufferMessage)
+                        serverMessages.Add(UdpMessage.DeserializeFromBinary(reply).message.As<ServerMessage>());
+                }
                 var sessionCount = Assert.Single(serverMessages).message.As<ServerMessageOnlineSessionCount>();
                 Assert.Equal(("start-1", 1), (sessionCount.GetPlayerId(), sessionCount.GetSessionCount()));
             }
