@@ -790,7 +790,7 @@ namespace LansaLix.Ares
                                         faceDecalsOrNull: faceDecalsArray,
                                         goldAmount: goldAmount,
                                         trinketAmount: trinketAmount,
-                                        hasResetCharacterAppearance: false,
+                                        hasResetCharacterAppearance: inventoryDB.HasResetCharacterAppearance(clientEntHandle),
                                         resetCharacterAppearanceOrNull: resetCharacterAppearance);
                                     return true;
                                 }
