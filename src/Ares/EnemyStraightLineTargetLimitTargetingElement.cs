@@ -47,7 +47,7 @@ namespace LansaLix.Ares {
             SetFxPosition(targetElementInfo.positionOrigin);
             Quaternion directionToMousePosition = Quaternion.LookRotation(targetElementInfo.toTargetPosDir, Vector3.up);
             SetFxRotation(directionToMousePosition);
-            SetTargetingIsInRange(this.isInRange, true);
+            SetTargetingIsInRange(targetElementInfo.isInRange, true);
 
             float width = targetElementInfo.targetingInfo.GetWidth().ToFloat();
 
