@@ -299,6 +299,18 @@ public sealed class FxAbilityCast : FxAbility {
 		if (!ReceivedFireMarkerEvent)
 		{
 			OnTimelineFireMarkerInternal();
+
+			if (HasExtensionProjectileVisuals)
+			{
+				foreach (var extension in fxAbilityCastExtensions)
+				{
+					extension.OnTimelineFireMarker();
+				}
+			}
+			else if (projectileTriggerOption == FxProjectileTriggerOption.OnTimelineFireMarker)
+			{
+				FireDefaultProjectile();
+			}
 		}
 	}
 

@@ -113,6 +113,10 @@ namespace LansaLix.Ares
         {
         }
 
+        public virtual void OnTimelineFireMarker()
+        {
+        }
+
         public virtual bool TryGetScheduledWaitDurationOnPlayed(float animImpactTime, out float totalWaitDuration)
         {
             totalWaitDuration = 0f;
