@@ -52,6 +52,13 @@ namespace LansaLix.Ares
         {
             if (IsSpawned)
             {
+                foreach (var target in trackedTargetElements)
+                {
+                    if (target.Value != null)
+                    {
+                        target.Value.Despawn();
+                    }
+                }
                 trackedTargetElements.Clear();
                 if (pool != null)
                 {
