@@ -68,10 +68,12 @@ namespace LansaLix.Ares
                     impactPosition = abilityTargetPosition;
                     if (targetedUnitData.controller != null)
                     {
-                        // The result of the lookup is ignored, so the next line reads the
-                        // transform even when the lookup fails.
-                        targetedUnitData.controller.TryGetFxConstraintLocation(constraintLocationRoot, out Transform targetLocatorTransform);
-                        impactPosition = targetLocatorTransform.position;
+                        // The transform is read only when the lookup succeeds; otherwise the
+                        // impact stays at the targeted position.
+                        if (targetedUnitData.controller.TryGetFxConstraintLocation(constraintLocationRoot, out Transform targetLocatorTransform))
+                        {
+                            impactPosition = targetLocatorTransform.position;
+                        }
                     }
                     break;
             }
