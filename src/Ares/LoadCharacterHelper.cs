@@ -347,10 +347,13 @@ namespace LansaLix.Ares
                     // patch version loaded from the character sheet.
                     PlayerRecordHelper.PatchPlayerRecord(unitHandle, playerRecordDb.GetPatchVersion(unitHandle), worldEngine, worldState, assetLibrary, worldStateChanges);
 
-                    // All saved equipment is removed here. The prologue block below re-adds
-                    // default gear afterwards, so the order of these two steps must not be
-                    // swapped.
-                    RemoveAllEquipmentFromInventoryIfOutsideRun(unitHandle, worldEngine, worldState, assetLibrary, worldStateChanges);
+                    // All saved equipment is removed here when outside a run (hub or prologue). The
+                    // prologue block below re-adds default gear afterwards, so the order of these
+                    // two steps must not be swapped.
+                    if (WorldGenerationHelper.IsCurrentWorldHub(worldGenerationDBRo) || worldGenerationDBRo.GetStageGuid() == "r3xJS9yy")
+                    {
+                        RemoveAllEquipmentFromInventoryIfOutsideRun(unitHandle, worldEngine, worldState, assetLibrary, worldStateChanges);
+                    }
 
                     // Manual state initialization, before "processing"
                     int maxHealth = UnitCombatDBHelper.GetUnitMaxHealth(unitHandle, unitCombatDb);

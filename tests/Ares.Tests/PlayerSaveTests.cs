@@ -64,6 +64,22 @@ namespace Ares.Tests
             Assert.Contains(changes.WorldStateChangesListRo, change => change is WorldStateChangePlayerSaveEnable enable && enable.saveHashes.GetPlayerEntHandle() == unit);
         }
 
+        [Theory]
+        [InlineData("stgLate1", true)]
+        [InlineData(WorldGenerationHelper.HubStageGuid, false)]
+        public void SavedEquipmentIsKeptInARunsStageAndRemovedInTheHub(string stageGuid, bool kept)
+        {
+            var (playerData, characterSheet) = WorldServerTests.SavedPlayer("ps-gear");
+            var vest = new InventoryItem { location = new InventoryLocation(InventoryLocationType.Paperdoll, 0), stackCount = 1 };
+            vest.equipmentWrapper.equipments = new[] { new Equipment("vest0001", 1, new EquipmentRolls(), new EquipmentDynamicStats()) };
+            characterSheet.inventoryJson = JsonSerializerShared.Serialize(new InventoryWrapper { inventoryItems = new[] { vest } }, false);
+            world.GetWorldGenerationDB().SetStageGuid(stageGuid);
+
+            EntityHandle unit = LoadPlayer(playerData, characterSheet);
+
+            Assert.Equal(kept, world.GetInventoryDB().GetInventoryStates(unit).Any());
+        }
+
         [Fact]
         public void ASeasonRewardSavedTwiceIsLoadedOnce()
         {
