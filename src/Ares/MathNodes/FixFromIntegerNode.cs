@@ -23,7 +23,7 @@ namespace LansaLix.Ares.MathNodes
 
             int x = GetPortInteger("input", methodParams);
 
-            return new Fix(x);
+            return (Fix)x;
         }
 
         [SerializeField, Input(typeConstraint: TypeConstraint.Strict, connectionType = ConnectionType.Override)] private PortInteger input = new();
