@@ -880,7 +880,7 @@ namespace LansaLix.Ares.Navigation
             return Approximately(self.min, other.min) && Approximately(self.max, other.max);
         }
 
-        public static Fix Epsilon = Fix.MinValue;
+        public static Fix Epsilon = Fix.Epsilon;
     }
 
 }
