@@ -166,7 +166,7 @@ namespace LansaLix.Ares
             UpdateRotation(rotation);
 
             // Set to range first
-            SetTargetingIsInRange(isInRange, forceUpdate: true);
+            SetTargetingIsInRange(targetElementInfo.isInRange, forceUpdate: true);
 
             var width = targetElementInfo.targetingInfo.GetWidth().ToFloat();
             // For example, distance 3 with startOffset 0.5 gives 2.5; distance 0.7 would give 0.2,
