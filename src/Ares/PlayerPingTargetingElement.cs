@@ -201,9 +201,10 @@ namespace LansaLix.Ares
 
         private void GenerateTargetingAssets(TargetElementInfo targetElementInfo, string abilityId)
         {
-            // The handle is reset so the next ping compares as changed and visibility is
-            // reapplied.
+            // The handle is reset and visibility set to the no-target state, so a later ping
+            // with a target compares as changed.
             currentPingTargetHandle = EntityHandle.InvalidEntity;
+            targetParentObject.gameObject.SetActive(true);
             selectionParentObject.gameObject.SetActive(false);
             targetFiligrees.CreateRadialFiligrees(abilityId, 180f, -targetSize);
             selectionRanges.Clear();
