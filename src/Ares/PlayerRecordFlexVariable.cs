@@ -133,7 +133,7 @@ namespace LansaLix.Ares
 				case PlayerRecordVariableDataType.Integer:
 					return var1.intValue == var2.intValue;
 				case PlayerRecordVariableDataType.DateTime:
-                    return var1.dateTimeValue.ToDateTime() == var2.dateTimeValue.ToDateTime();
+                    return var1.GetDateTime() == var2.GetDateTime();
 				default:
 					return false;
 			}
@@ -154,7 +154,7 @@ namespace LansaLix.Ares
 				case PlayerRecordVariableDataType.Integer:
 					return var1.intValue != var2.intValue;
 				case PlayerRecordVariableDataType.DateTime:
-                    return var1.dateTimeValue.ToDateTime() != var2.dateTimeValue.ToDateTime();
+                    return var1.GetDateTime() != var2.GetDateTime();
 				default:
 					return true;
 			}
@@ -179,7 +179,7 @@ namespace LansaLix.Ares
 				case PlayerRecordVariableDataType.Byte:
 					return var1.byteValue > var2.byteValue;
                 case PlayerRecordVariableDataType.DateTime:
-                    return var1.dateTimeValue.ToDateTime() > var2.dateTimeValue.ToDateTime();
+                    return var1.GetDateTime() > var2.GetDateTime();
 				default:
 					return false;
 			}
@@ -200,7 +200,7 @@ namespace LansaLix.Ares
 				case PlayerRecordVariableDataType.Byte:
 					return var1.byteValue < var2.byteValue;
                 case PlayerRecordVariableDataType.DateTime:
-                    return var1.dateTimeValue.ToDateTime() < var2.dateTimeValue.ToDateTime();
+                    return var1.GetDateTime() < var2.GetDateTime();
 				default:
 					return false;
 			}
@@ -233,7 +233,7 @@ namespace LansaLix.Ares
 				case PlayerRecordVariableDataType.Integer:
 					return this.intValue == var2.intValue;
 				case PlayerRecordVariableDataType.DateTime:
-                    return this.dateTimeValue.ToDateTime() == var2.dateTimeValue.ToDateTime();
+                    return this.GetDateTime() == var2.GetDateTime();
 				default:
 					return false;
 			}

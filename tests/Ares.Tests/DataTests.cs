@@ -254,13 +254,14 @@ namespace Ares.Tests
         [Fact]
         public void FlexVariablesCompareOnlyWithinTheirType()
         {
-            PlayerRecordFlexVariable five = default, three = default, zeroInt = default, zeroByte = default, later = default, earlier = default;
+            PlayerRecordFlexVariable five = default, three = default, zeroInt = default, zeroByte = default, later = default, earlier = default, unsetDate = default;
             five.Set(5);
             three.Set(3);
             zeroInt.Set(0);
             zeroByte.Set((byte)0);
             later.Set(new DateTime(2026, 2, 1, 0, 0, 0, DateTimeKind.Utc));
             earlier.Set(new DateTime(2026, 1, 1, 0, 0, 0, DateTimeKind.Utc));
+            unsetDate.SpecifyDataType(PlayerRecordVariableDataType.DateTime);
 
             Assert.True(five > three);
             Assert.False(three > five);
@@ -268,6 +269,9 @@ namespace Ares.Tests
             Assert.False(zeroInt.Equals(zeroByte));
             Assert.True(later > earlier);
             Assert.True(earlier < later);
+            // a date with no value yet reads as the earliest date
+            Assert.True(unsetDate < earlier);
+            Assert.True(unsetDate.Equals(unsetDate));
             Assert.True(zeroInt.IsDefaultValue());
             Assert.False(later.IsDefaultValue());
         }
