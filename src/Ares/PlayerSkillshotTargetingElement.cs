@@ -254,7 +254,7 @@ namespace LansaLix.Ares
 
             var rotation = Quaternion.LookRotation(targetElementInfo.toTargetPosDir, Vector3.up);
             SetFxRotation(rotation);
-            SetTargetingIsInRange(isInRange, true);
+            SetTargetingIsInRange(targetElementInfo.isInRange, true);
 
             var lineWidth = targetElementInfo.targetingInfo.GetWidth().ToFloat();
             // Never shorter than forcedVisibleLength; for example a distance of 0.7 with
