@@ -107,6 +107,28 @@ namespace Ares.Tests
         }
 
         /// <summary>
+        /// The descriptions' example and its like: 20 percent of 200 max health is 40, and 60 of
+        /// 200 health is 30 percent.
+        /// </summary>
+        [Fact]
+        public void TheHealthPercentageNodesGiveExactPercentages()
+        {
+            AssetLibrary library = Load(
+                ("action", "ActionData", new { }),
+                ("targeting", "SetupNodes.ActionNodeTargeting", new { }),
+                ("health", "UnitStatNodes.GetUnitHealthPercentageNode", new { }),
+                ("share", "UnitStatNodes.GetUnitPercentageOfMaxHealthNode", new { percentage = new { value = 20 } }));
+            var health = Get<GetUnitHealthPercentageNode>(library, "health");
+            var share = Get<GetUnitPercentageOfMaxHealthNode>(library, "share");
+            Connect(Get<ActionNodeTargeting>(library, "targeting"), "targetEntityHandle", health, "unitEntityHandle");
+            Connect(Get<ActionNodeTargeting>(library, "targeting"), "targetEntityHandle", share, "unitEntityHandle");
+            world.GetUnitCombatDB().SetStat(Target, "nJj1wHLS", 60);
+            world.GetUnitCombatDB().SetStat(Target, StatDataGuids.MaxHealth, 200);
+
+            Assert.Equal((30, 40), (health.GetInteger("value", Params(library)), share.GetInteger("value", Params(library))));
+        }
+
+        /// <summary>
         /// The shipped Strike graph, its nodes and their connections loaded from data/: its damage
         /// node previews the caster's attack times the action's 150 percent, over 100, rounded down.
         /// </summary>

@@ -42,7 +42,7 @@ namespace LansaLix.Ares.SharedSOs.UnitStatNodes
 			
 			// Truncated by the int cast: 37 of 120 gives 30.83, returned as 30. Current health
 			// above max returns more than 100.
-			return (int)((Fix.Ratio(currentHealth, 1) / Fix.Ratio(maxHealth, 1)) * Fix.Ratio(100, 1));
+			return (int)Fix.Ratio(currentHealth * 100, maxHealth);
 		}
 	}
 }
