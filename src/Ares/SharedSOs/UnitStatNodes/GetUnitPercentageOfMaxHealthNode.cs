@@ -39,7 +39,7 @@ namespace LansaLix.Ares.SharedSOs.UnitStatNodes
 			int maxHealth = UnitCombatDBHelper.GetUnitMaxHealth(unitEntityHandle, methodParams.worldStateRo.GetUnitCombatDBRo());
 
 			percentage = Math.Clamp(percentage, 0, 100);
-			// At 100 the max health is returned directly, without going through the fixed-point
+			// At 100 the max health is returned directly, without going through the
 			// product.
 			if (percentage >= 100)
 			{
@@ -47,7 +47,7 @@ namespace LansaLix.Ares.SharedSOs.UnitStatNodes
 			}
 			
 			// Floored: 33 percent of 50 is 16.5, which gives 16.
-			return (int)FixMath.Floor(Fix.Ratio(percentage, 100) * Fix.Ratio(maxHealth, 1));
+			return (int)((long)percentage * maxHealth / 100);
 		}
 	}
 }
