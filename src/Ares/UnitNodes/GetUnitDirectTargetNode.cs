@@ -36,9 +36,9 @@ namespace LansaLix.Ares.UnitNodes
             var unitCombatDBRo = methodParams.worldStateRo.GetUnitCombatDBRo();
             EntityHandle handle = GetPortEntityHandle("unitEntityHandle", methodParams);
 
-            // This answers port "value", while the output field is named directTarget, so the
-            // handle is only produced when "value" is requested.
-            if (portName == "value" && handle.IsValid)
+            // This answers port "directTarget", matching the output field name, so the
+            // handle is only produced when "directTarget" is requested.
+            if (portName == "directTarget" && handle.IsValid)
             {
                 // Unlike the lock check, there is no GetHasEntity guard here. The handle is only
                 // checked for validity.
