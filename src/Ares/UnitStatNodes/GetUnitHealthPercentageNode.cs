@@ -40,7 +40,7 @@ namespace LansaLix.Ares.UnitStatNodes
 
             // Fixed-point math keeps the result deterministic; e.g. 37 of 120 health gives 30.83,
             // cast to 30.
-            Fix pct = Fix.Ratio(currHealth, 1) / Fix.Ratio(maxHealth, 1)*Fix.Ratio(100,1);
+            Fix pct = Fix.Ratio(currHealth * 100, maxHealth);
             return (int)pct;
         }
     }
