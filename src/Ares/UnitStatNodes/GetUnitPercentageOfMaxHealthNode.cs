@@ -42,7 +42,7 @@ namespace LansaLix.Ares.UnitStatNodes
             }
 
             // Example: 33 percent of 200 max health is 66; 33 percent of 10 is 3.3, floored to 3.
-            Fix pct = FixMath.Floor(Fix.Ratio(percent, 100) * Fix.Ratio(maxHealth, 1));
+            Fix pct = FixMath.Floor(Fix.Ratio(percent * maxHealth, 100));
             return (int)pct;
         }
     }
