@@ -241,6 +241,7 @@ namespace LansaLix {
       if (entHandle.IsInvalid) {
         addressableSpriteHelperClassIcon.Clear();
         classIcon.gameObject.SetActive(false);
+        lastAddressableClass = UnsetAddressableQualifier;
         return;
       }
 
