@@ -70,8 +70,9 @@ namespace LansaLix
             }
             else
             {
-                // An instant set leaves a running tween alive, which can then overwrite this
+                // An instant set kills any running tween first so it cannot overwrite this
                 // colour.
+                _setColorTween?.Kill();
                 graphic.color = color;
             }
         }
