@@ -176,6 +176,15 @@ namespace LansaLix
             {
                 combinerkeyUi.gameObject.SetActive(false);
             }
+            foreach (StatusEffectUI stageMutatorUi in stageMutatorButtons)
+            {
+                stageMutatorUi.gameObject.SetActive(false);
+            }
+            foreach (StatusEffectUI dailyChallengeUi in dailyChallengeMutatorButtons)
+            {
+                dailyChallengeUi.gameObject.SetActive(false);
+            }
+            RedoNavigation();
         }
 
         /// <summary>
