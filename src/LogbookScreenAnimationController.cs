@@ -94,8 +94,8 @@ namespace LansaLix
                 logbookScreenVisual.SetNextTab(LogbookScreenVisual.Tab.Leaderboard);
             }
 
-            // Reached only when the sequence runs to the end. KillAnimation does not change this
-            // flag.
+            // Reached only when the sequence runs to the end. KillAnimation clears this flag when
+            // it stops the sequence early.
             IsAnimationInProgress = false;
         }
 
@@ -107,6 +107,7 @@ namespace LansaLix
             {
                 StopCoroutine(animationCoroutine);
                 animationCoroutine = null;
+                IsAnimationInProgress = false;
             }
         }
 
