@@ -656,8 +656,12 @@ namespace LansaLix {
     /// </summary>
     private static async void SerializePlayerSaveInThread(bool blocking, State offline) {
         offline.isSerializationDone = false;
-        // The shared MemoryStream is rewound and truncated so that a save shorter than the last
-        // one does not keep trailing bytes from it.
+        // Each run gets its own MemoryStream, so a run still finishing on the worker thread never
+        // writes into it, and it starts empty with no trailing bytes from an earlier save.
+        MemoryStream memoryStream = new MemoryStream();
+        BinaryWriter binaryWriter = new BinaryWriter(memoryStream);
+        offline.memoryStream = memoryStream;
+        offline.binaryWriter = binaryWriter;
         offline.memoryStream.Position = 0;
         offline.memoryStream.SetLength(0);
         // The file is captured in a local before going to the worker thread, so replacing
@@ -666,7 +670,7 @@ namespace LansaLix {
         Task<string> serializeThreadTask = Task.Run(() => {
             try {
                 // actual serialization:
-                playerSaveFile.Serialize(offline.binaryWriter);
+                playerSaveFile.Serialize(binaryWriter);
                 return "";
             } catch (Exception e) {
                 // An exception on the worker thread is turned into a message string, and an empty
@@ -677,11 +681,16 @@ namespace LansaLix {
         });
         // In blocking mode the result is waited for on the calling thread. This lets the
         // synchronous SavePlayerState run the whole coroutine to completion inside one call.
+        string serializationError;
         if (blocking) {
-            offline.serializationError = TaskUtil.WaitForResult(serializeThreadTask);
+            serializationError = TaskUtil.WaitForResult(serializeThreadTask);
         } else {
-            offline.serializationError = await serializeThreadTask.RecPlayAwait();
+            serializationError = await serializeThreadTask.RecPlayAwait();
         }
+        if (offline.memoryStream != memoryStream) {
+            return; // a newer run has started, so this result is stale
+        }
+        offline.serializationError = serializationError;
         offline.isSerializationDone = true;
     }
 
