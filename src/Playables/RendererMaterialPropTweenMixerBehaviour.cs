@@ -16,6 +16,8 @@ namespace LansaLix.Playables {
 
         private Dictionary<int , MaterialPropertyType > tweenParamIds = new Dictionary<int , MaterialPropertyType >();
 
+        private Material[] originalSharedMaterials;
+
         public override void OnBehaviourPlay( Playable playable, FrameData info ) {
             // The track normally sets the binding when it builds the mixer; the output's user data
             // is the fallback.
@@ -26,8 +28,11 @@ namespace LansaLix.Playables {
                 return;
             }
             // Start items are applied before tweening begins. SaveProperties records only which
-            // property IDs the clips touch, not their values; the values are read back from
-            // sharedMaterials on stop.
+            // property IDs the clips touch, not their values; the values are read back on stop from
+            // the shared materials recorded here before the renderer's materials are instanced.
+            if ( originalSharedMaterials == null ) {
+                originalSharedMaterials = trackBinding.sharedMaterials;
+            }
             ApplyOnStartItems();
             SaveProperties( playable );
         }
@@ -44,6 +49,7 @@ namespace LansaLix.Playables {
             }
             // Cleared so that a replay resolves the binding again in OnBehaviourPlay.
             trackBinding = null;
+            originalSharedMaterials = null;
         }
 
         public override void ProcessFrame( Playable playable, FrameData info, object playerData ) {
@@ -142,17 +148,17 @@ namespace LansaLix.Playables {
                 return;
             }
 
-            if ( trackBinding.sharedMaterials == null ) {
+            if ( originalSharedMaterials == null ) {
                 return;
             }
 
             // materials and sharedMaterials are paired by index, and the shorter array limits the
             // count.
-            int count = Mathf.Min( trackBinding.materials.Length, trackBinding.sharedMaterials.Length );
+            int count = Mathf.Min( trackBinding.materials.Length, originalSharedMaterials.Length );
 
             for ( int i = 0; i < count; i++ ) {
                 Material material = trackBinding.materials[i];
-                Material materialSource = trackBinding.sharedMaterials[i];
+                Material materialSource = originalSharedMaterials[i];
 
                 if ( material == null || materialSource == null ) {
                     continue;
