@@ -116,7 +116,7 @@ namespace LansaLix.Playables
                 // Mathf.Sign returns 1 for zero, so a clip's contribution turns negative only when
                 // its gain is below the current gain.
                 float sign = Mathf.Sign(input.m_AmplitudeGain - m_TrackBinding.m_AmplitudeGain);
-                float sign2 = Mathf.Sign(input.m_AmplitudeGain - m_TrackBinding.m_AmplitudeGain);
+                float sign2 = Mathf.Sign(input.m_FrequencyGain - m_TrackBinding.m_FrequencyGain);
                 
                 appliedAmplitudeGain += sign * input.m_AmplitudeGain * inputWeight;
                 appliedFrequencyGain += sign2 * input.m_FrequencyGain * inputWeight;
