@@ -138,7 +138,7 @@ namespace LansaLix.Playables
                 VirtualCameraShakeBehaviour input = inputPlayable.GetBehaviour();
                 
                 float sign = Mathf.Sign(input.AmplitudeGain - perlin.m_AmplitudeGain);
-                float sign2 = Mathf.Sign(input.AmplitudeGain - perlin.m_AmplitudeGain);
+                float sign2 = Mathf.Sign(input.FrequencyGain - perlin.m_FrequencyGain);
                 
                 appliedAmplitudeGain += sign * input.AmplitudeGain * inputWeight;
                 appliedFrequencyGain += sign2 * input.FrequencyGain * inputWeight;
