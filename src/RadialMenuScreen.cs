@@ -93,6 +93,7 @@ namespace LansaLix
                     switch (screenName)
                     {
                         case ScreenName.StatDetails:
+                            comps.events.AddEvent(EventGamepadUILayerWaitForTransition.Create());
                             comps.events.AddEvent(EventOpenStatDetailsScreen.Create());
                             break;
                         case ScreenName.Logbook:
