@@ -630,6 +630,7 @@ namespace LansaLix.ReplaySystem
                     // path such as "%TEMP%\r.bin" resolves to a real directory.
                     this.replayFilePath = Path.GetFullPath(Environment.ExpandEnvironmentVariables(replayFilePath));
                     this.maxRecordingSize = maxRecordingSize;
+                    this.isReplayFileCompressed = false;
                     Directory.CreateDirectory(Path.GetDirectoryName(this.replayFilePath));
                     // FileShare.Read lets other processes read the file while it grows.
                     // CreateCompressedCopy() opens it again with ReadWrite sharing.

@@ -177,6 +177,16 @@ namespace Ares.Tests
 
             Assert.Equal(9, seed);
             Assert.Equal(File.ReadAllBytes(path), recording.CreateCompressedCopy());
+
+            // a second recording on the same replay is compressed as it stops, too
+            string secondPath = TempFile();
+            recording.StartRecording(secondPath, new ReplayHeader { AppType = ReplayAppType.Server }, int.MaxValue);
+            int secondSeed = 4;
+            recording.RecPlaySeed(ref secondSeed);
+            recording.Stop("done");
+            secondSeed = 0;
+            Play(secondPath).RecPlaySeed(ref secondSeed);
+            Assert.Equal(4, secondSeed);
         }
 
         [Fact]
