@@ -120,7 +120,7 @@ namespace LansaLix
                 var currentRankTier = DifficultyHelper.GetDifficultyTierData(comps.assetLibrary.GetOrLoadGlobalGameData(), partyDifficultyLevel, out var _);
                 // The last choice is the highest tier the party may pick, because choices are
                 // added in ascending tier order.
-                visual.SetRankedRun(comps.networkRo.LocalEntityHandleInWorld, currentRankTier, rankChoices[rankChoices.Count - 1], comps.worldStateRo, comps.assetLibrary);
+                visual.SetRankedRun(comps.networkRo.LocalEntityHandleInWorld, currentRankTier, rankChoices.Count > 0 ? rankChoices[rankChoices.Count - 1] : currentRankTier, comps.worldStateRo, comps.assetLibrary);
 
                 // The leader is identified by both player id and character id, so only the
                 // account's current character counts.
