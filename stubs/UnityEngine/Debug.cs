@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Debug (the engine is not rebuilt): Break does nothing outside the Editor.
+// Stand-in for UnityEngine.Debug (the engine is not rebuilt): Break does nothing outside the Editor; an exception is written to the console.
 namespace UnityEngine
 {
     public static partial class Debug
@@ -6,5 +6,7 @@ namespace UnityEngine
         public static void Break()
         {
         }
+
+        public static void LogException(System.Exception exception) => System.Console.WriteLine(exception);
     }
 }

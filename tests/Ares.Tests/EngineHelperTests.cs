@@ -52,6 +52,12 @@ namespace Ares.Tests
             ClientTestHost.RunFrames(1);
 
             Assert.Equal(Environment.CurrentManagedThreadId, ranOnThread);
+
+            // an action that throws runs once, and is not run again in the next frame
+            int runs = 0;
+            UnityMainThreadRunner.Run(() => { runs++; throw new InvalidOperationException("queued action failed"); });
+            ClientTestHost.RunFrames(2);
+            Assert.Equal(1, runs);
         }
 
         private sealed class FootstepsHeard : IAudioRequest
