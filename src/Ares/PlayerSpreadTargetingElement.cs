@@ -140,7 +140,7 @@ namespace LansaLix.Ares
             // Rotates just the line and arrow head, so the radial marker keeps its fixed world
             // orientation.
             UpdateRotation(rotation);
-            SetTargetingIsInRange(isInRange, true);
+            SetTargetingIsInRange(targetElementInfo.isInRange, true);
             
             var lineWidth = targetElementInfo.targetingInfo.GetWidth().ToFloat();
             var visibleLength = Mathf.Max(targetElementInfo.distanceToTargetPos - startOffset, forcedVisibleLength);
