@@ -106,7 +106,7 @@ namespace LansaLix
         }
 
         /// <summary>
-        /// Stopping does not reset IsAnimationInProgress or restore the items' alpha.
+        /// Stopping clears IsAnimationInProgress but does not restore the items' alpha.
         /// </summary>
         public void KillAnimation()
         {
@@ -114,6 +114,7 @@ namespace LansaLix
             {
                 StopCoroutine(animationCoroutine);
                 animationCoroutine = null;
+                IsAnimationInProgress = false;
             }
         }
 
