@@ -662,8 +662,6 @@ namespace LansaLix {
         BinaryWriter binaryWriter = new BinaryWriter(memoryStream);
         offline.memoryStream = memoryStream;
         offline.binaryWriter = binaryWriter;
-        offline.memoryStream.Position = 0;
-        offline.memoryStream.SetLength(0);
         // The file is captured in a local before going to the worker thread, so replacing
         // offlinePlayerSaveController during serialization does not change what this run writes.
         PlayerSaveFile playerSaveFile = offline.offlinePlayerSaveController.PlayerSaveFile; // local variable for scope since we set a new one after old sent to thread
