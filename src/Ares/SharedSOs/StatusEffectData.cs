@@ -121,10 +121,10 @@ namespace LansaLix.Ares.SharedSOs
         public bool CreateNewInstanceOnAdd => createNewInstanceOnAdd;
         public bool CreateNewInstancePerUnit => createNewInstancePerUnit;
         /// <summary>
-        /// Merging only takes effect when the effect is not shown in the UI; with any other
+        /// Merging only takes effect when the effect is shown on the player unit; with any other
         /// location the flag is ignored and this returns false.
         /// </summary>
-        public bool MergeVisualStacksAcrossInstances => visualizeInUILocation == VisualizeInUILocation.DO_NOT_SHOW && mergeVisualStacksAcrossInstances;
+        public bool MergeVisualStacksAcrossInstances => visualizeInUILocation == VisualizeInUILocation.PlayerUnit && mergeVisualStacksAcrossInstances;
         
         public int MaxStacks => maxStacks;
 
