@@ -35,9 +35,8 @@ namespace LansaLix.Ares.SharedSOs.UnitNodes
             var minRarity = GetPortRarityType("minRarityInclusive", methodParams);
             var maxRarity = GetPortRarityType("maxRarityInclusive", methodParams);
             
-            // A max of Common is read as Legendary, so min Common with max Common counts every
-            // rarity from Common through Legendary.
-            maxRarity = maxRarity == RarityType.Common ? RarityType.Legendary : maxRarity;
+            // An Invalid max is read as Legendary, so an unset upper bound counts up to Legendary.
+            maxRarity = maxRarity == RarityType.Invalid ? RarityType.Legendary : maxRarity;
 
             // An invalid handle counts nothing. The rarity inputs are still read before this
             // check.
