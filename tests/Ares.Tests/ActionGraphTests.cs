@@ -198,6 +198,23 @@ namespace Ares.Tests
         }
 
         [Fact]
+        public void TheMovedWhenCastingNodeGivesTheDistanceTheCasterMoved()
+        {
+            AssetLibrary library = Load(
+                ("action", "ActionData", new { }),
+                ("targeting", "SetupNodes.ActionNodeTargeting", new { }),
+                ("moved", "UnitNodes.GetPlayerMovedWhenCasting", new { }));
+            var moved = Get<LansaLix.Ares.UnitNodes.GetPlayerMovedWhenCasting>(library, "moved");
+            Connect(Get<ActionNodeTargeting>(library, "targeting"), "ownerEntityHandle", moved, "playerUnitHandle");
+            world.GetUnitCombatDB().AddUnit(Caster, Team.Player);
+            ActionNodeMethodParameters methodParams = Params(library);
+            methodParams.casterPositionNew = new FixVec2(3, 4);
+
+            Assert.True(moved.GetBool("output", methodParams));
+            Assert.Equal((Fix)5, moved.GetFix("distanceMoved", methodParams));
+        }
+
+        [Fact]
         public void UnconnectedPortsGiveTheirBackingValueAndAHandlePortTheInvalidHandle()
         {
             AssetLibrary library = Load(

@@ -52,8 +52,7 @@ namespace LansaLix.Ares.UnitNodes
             {
                 if (portName == "distanceMoved")
                 {
-                    // The distance is scaled by 10, so a move of 1.5 units reports 15.
-                    result = (methodParams.casterPositionPrevious - methodParams.casterPositionNew).GetMagnitude() * 10;
+                    result = (methodParams.casterPositionPrevious - methodParams.casterPositionNew).GetMagnitude();
                 }
             }
 

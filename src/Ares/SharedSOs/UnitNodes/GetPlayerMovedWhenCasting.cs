@@ -6,7 +6,7 @@ namespace LansaLix.Ares.SharedSOs.UnitNodes
 {
     /// <summary>
     /// The bool output says whether the caster moved during the current ability. The Fix output
-    /// distanceMoved gives that distance scaled by 10.
+    /// distanceMoved gives that distance.
     /// </summary>
     [Node.CreateNodeMenu("UnitNodes", "Get player moved when casting", tint = "#A000A0", about = "Checks if a player unit moved from its starting position when playing their current ability.")]
     [Node.NodeTint("#A000A0")]
@@ -58,8 +58,7 @@ namespace LansaLix.Ares.SharedSOs.UnitNodes
             {
                 var moveDistanceUnscaled = (methodParams.casterPositionPrevious - methodParams.casterPositionNew).GetMagnitude();
                 
-                // Scaled by 10, so a move of 1.5 units reads as 15.
-                distanceMoved = moveDistanceUnscaled * 10;                
+                distanceMoved = moveDistanceUnscaled;                
             }
 
             return distanceMoved;
