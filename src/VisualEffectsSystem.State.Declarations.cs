@@ -1011,10 +1011,9 @@ namespace LansaLix
 			public bool TryGetNextTarget(out TargetUnitInfo victim)
 			{
 				var tempIndex = currentTargetIndex + 1;
-				// Unlike TryGetFirstTarget, later targets need a non-null controller. A
-				// handle-only target added through the EntityHandle overload ends the walk here,
-				// even if more targets follow. On failure currentTargetIndex is left unchanged.
-				if (tempIndex < targets.Count && (targets[tempIndex].controller != null))
+				// Like TryGetFirstTarget, a target with a controller or a valid handle is accepted.
+				// On failure currentTargetIndex is left unchanged.
+				if (tempIndex < targets.Count && (targets[tempIndex].controller != null || targets[tempIndex].unitHandle.IsValid))
 				{
 					currentTargetIndex = tempIndex;
 					victim = targets[currentTargetIndex];
