@@ -8,13 +8,13 @@ namespace LansaLix
         // MAP = TABLE
         protected Dictionary<uint, T>    mTable = new Dictionary<uint, T>();
         /// <summary>
-        /// Filled lazily from the keys on first index query and never refreshed, so Add after that
-        /// point leaves it stale; positions follow dictionary enumeration order.
+        /// Filled lazily from the keys on an index query, and again once Add has changed the count;
+        /// positions follow dictionary enumeration order.
         /// </summary>
         protected uint[]                 _keyArray;
 
         /// <summary>
-        /// Reused between calls to GetTableDisplayList and sized once, on the first call.
+        /// Reused between calls to GetTableDisplayList while the table's count stays the same.
         /// </summary>
         protected string[]                _valueDisplayArray;
 
@@ -84,10 +84,9 @@ namespace LansaLix
         public int IndexOfSymbolHashCode(uint hashCode, int failureIndex = 0)
         {
             // lazy create the filter array, Bit of a hot path?
-            if (_keyArray == null)
+            if (_keyArray == null || _keyArray.Length != mTable.Count)
             {
-                // A snapshot of the keys taken once; later adds are not reflected in index
-                // lookups.
+                // A snapshot of the keys, taken again after adds.
                 _keyArray = new uint[mTable.Keys.Count];
                 mTable.Keys.CopyTo(_keyArray, 0);
             }
@@ -104,10 +103,8 @@ namespace LansaLix
 
         public string[] GetTableDisplayList()
         {
-            if (_valueDisplayArray == null)
+            if (_valueDisplayArray == null || _valueDisplayArray.Length != mTable.Count)
             {
-                // Sized from the first call only; if entries are added later the write loop runs
-                // past the end and throws IndexOutOfRangeException.
                 _valueDisplayArray = new string[mTable.Values.Count];
             }
             int index = 0;
@@ -126,7 +123,7 @@ namespace LansaLix
         /// </summary>
         public uint IndexOfSymbolHashCode(int index)
         {
-            if (_keyArray == null)
+            if (_keyArray == null || _keyArray.Length != mTable.Count)
             {
                 _keyArray = new uint[mTable.Keys.Count];
                 mTable.Keys.CopyTo(_keyArray, 0);
@@ -143,7 +140,7 @@ namespace LansaLix
         public uint[] GetSymbolHashCodes()
         {
             // lazy create the filter array, Bit of a hot path?
-            if (_keyArray == null)
+            if (_keyArray == null || _keyArray.Length != mTable.Count)
             {
                 _keyArray = new uint[mTable.Keys.Count];
                 mTable.Keys.CopyTo(_keyArray, 0);

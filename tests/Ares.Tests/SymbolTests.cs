@@ -18,6 +18,12 @@ namespace Ares.Tests
             Assert.Equal("a sword", sword);
             Assert.True(table.TryGetValue(new CoreSymbolName("shield").value, out var shield, null));
             Assert.Equal("a shield", shield);
+
+            Assert.Equal(2, table.GetTableDisplayList().Length);
+            Assert.Equal(-1, table.IndexOfSymbolHashCode(new CoreSymbol("bow").value, -1));
+            table.AddName("bow", "a bow");
+            Assert.Equal(new[] { "a sword", "a shield", "a bow" }, table.GetTableDisplayList());
+            Assert.Equal(2, table.IndexOfSymbolHashCode(new CoreSymbol("bow").value, -1));
         }
 
         [Fact]
